@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Java{
+	/// <summary>
+	/// Empty placeholder; has no members besides its constructor.
+	/// </summary>
+	public class AudioTrackPresenter{
+		public AudioTrackPresenter(){
+			
+		}
+	}
+
+}

@@ -1,0 +1,10 @@
+namespace Java{
+	/// <summary>
+	/// Empty placeholder; has no members besides its constructor.
+	/// </summary>
+	public class PushManager{
+		public PushManager(){
+			
+		}
+	}
+}

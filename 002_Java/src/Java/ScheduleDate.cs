@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Java{
+	/// <summary>
+	/// Empty placeholder; has no members besides its constructor.
+	/// </summary>
+	public class ScheduleDate{
+		public ScheduleDate(){
+			
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SJIS2UTF
+{
+	public partial class SJIS2UTF
+	{
+	}
+}
