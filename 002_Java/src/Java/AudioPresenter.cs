@@ -74,7 +74,7 @@ namespace Java
 		protected AudioPresenter(GameObject gameObject)
 		{
 			this.m_resource = null;
-			this.m_audio = (gameObject.AddComponent("AudioSource") as AudioSource);
+			this.m_audio = gameObject.AddComponent<AudioSource>();
 		}
 
 		public Audio3D getAudio3D()

@@ -1163,7 +1163,7 @@ namespace Java
 
 			UnityEngine.Camera.main.farClipPlane = 30000;
 			UnityEngine.Camera.main.nearClipPlane = 0.01f;
-			UnityEngine.Camera.main.fov = 45;
+			UnityEngine.Camera.main.fieldOfView = 45;
 		}
 		
         public static void Update() {

@@ -343,7 +343,7 @@ namespace Java
 			UnityEngine.Camera.main.nearClipPlane = zNear;
 			// Angle is read on a 0..2047 scale mapped to 0..180 degrees; e.g. 1024 gives about
 			// 90.04.
-			UnityEngine.Camera.main.fov = (float)((float)angle / 2047f) * 180f;
+			UnityEngine.Camera.main.fieldOfView = (float)((float)angle / 2047f) * 180f;
 		}
 
 		public void setPerspective(int zNear, int zFar, int width, int height)

@@ -60,7 +60,7 @@ namespace Java
 			margin_bottom	= tex_margin;
 
 		}
-		override public Texture getImage(){
+		override public UnityEngine.Texture getImage(){
 			return m_image.m_texture.mainTexture;
 		}
 		override public Material getMaterial(){

@@ -59,7 +59,7 @@ namespace Java
 			m_trans = 0;
 			m_clipsw = true;
 		}
-		override public Texture getImage(){
+		override public UnityEngine.Texture getImage(){
 			if (m_image == null){
 				return null;
 			}

@@ -9,12 +9,12 @@ namespace Java
 	 */
 	class RenderObjectPrimitives : RenderObject
 	{
-		Texture m_image;
+		UnityEngine.Texture m_image;
 		Vector3[] m_primitives;
 		Vector2[] m_uvs;
 		Color[] m_colors;
 
-		public RenderObjectPrimitives(Vector3[]  primitives, Vector2[] uvs, Color[] colors, Texture image, Material mat) 
+		public RenderObjectPrimitives(Vector3[]  primitives, Vector2[] uvs, Color[] colors, UnityEngine.Texture image, Material mat) 
 		{
 			// The arrays are kept by reference and read on every draw.
 			m_primitives = primitives; m_colors = colors; m_uvs = uvs; 
@@ -216,7 +216,7 @@ namespace Java
 			
 		}
 		
-		override public Texture getImage(){
+		override public UnityEngine.Texture getImage(){
 			return m_image;
 		}
 	}

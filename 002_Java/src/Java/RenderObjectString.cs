@@ -10,13 +10,13 @@ namespace Java
 	 */
 	class RenderObjectString : RenderObject
 	{
-		private Font m_font;
+		private UnityEngine.Font m_font;
 		private int m_size;
 		private float m_x;
 		private float m_y;
 		private string m_str;
 
-		public RenderObjectString (string str, float x, float y, Font font, Material mat,int size, Color col)
+		public RenderObjectString (string str, float x, float y, UnityEngine.Font font, Material mat,int size, Color col)
 		{
 			m_x = x;
 			m_y = y;
@@ -29,7 +29,7 @@ namespace Java
 		public override Material getMaterial(){
 			return m_font.material;
 		}
-		public override Texture getImage(){
+		public override UnityEngine.Texture getImage(){
 			return m_font.material.mainTexture;
 		}
 		public override void draw ()

@@ -9,10 +9,10 @@ namespace Java {
 
 		private Vector3[] vertex;
 		private Vector2[] uv;
-		private Texture tex;
+		private UnityEngine.Texture tex;
 
 		/**new*/
-		public RenderObjectTexture(Texture texture, float posX, float posY, float width, float height) {
+		public RenderObjectTexture(UnityEngine.Texture texture, float posX, float posY, float width, float height) {
 			// Takes the whole texture as the source rectangle.
 			float sw = texture.width;
 			float sh = texture.height;
@@ -20,17 +20,17 @@ namespace Java {
 		}
 
 		/**only draw */
-		public RenderObjectTexture(Texture texture, float posX, float posY, float width, float height, float sx, float sy, float sw, float sh) {
+		public RenderObjectTexture(UnityEngine.Texture texture, float posX, float posY, float width, float height, float sx, float sy, float sw, float sh) {
 			init(texture, posX, posY, width, height, sx, sy, sw, sh);
 		}
 
 		/**get texture */
-		public Texture getTexture() {
+		public UnityEngine.Texture getTexture() {
 			return tex;
 		}
 
 		/**do the init with two kind of contructor's */
-		private void init(Texture texture, float posX, float posY, float width, float height, float sx, float sy, float sw, float sh) {
+		private void init(UnityEngine.Texture texture, float posX, float posY, float width, float height, float sx, float sy, float sw, float sh) {
 			tex = texture;
 
 			vertex = new Vector3[4];

@@ -4,6 +4,8 @@ using System.Collections;
 using Java;
 using System.Collections.Generic;
 using System.Threading;
+using Texture = UnityEngine.Texture;
+using Thread = System.Threading.Thread;
 
 namespace KeyPad
 {

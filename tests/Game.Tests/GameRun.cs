@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using Xunit;
+
+// The game keeps its state in statics and the working folder holds its saves, so these tests run
+// one at a time, each game in a fresh copy of the assemblies.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the program from its start: the host, the game and the Unity stand-in loaded afresh,
+/// in a working folder of the test's own, reading the repository's Assets.
+/// </summary>
+sealed class GameRun : AssemblyLoadContext
+{
+	public readonly string Folder;
+
+	public GameRun(string folder = null) : base(isCollectible: true)
+	{
+		Folder = folder ?? Directory.CreateTempSubdirectory("game-test-").FullName;
+		Directory.CreateDirectory(Path.Combine(Folder, "Assets", "Resources"));
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(RepoRoot, "Assets"));
+	}
+
+	static string RepoRoot
+	{
+		get
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "Game.sln"))) {
+				dir = Path.GetDirectoryName(dir);
+			}
+			return dir;
+		}
+	}
+
+	protected override Assembly Load(AssemblyName name)
+	{
+		string file = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+		return name.Name is "host" or "Game" or "UnityEngine" ? LoadFromAssemblyPath(file) : null;
+	}
+
+	/// <summary>Feeds the host these input lines, from the program's start; gives its exit code.</summary>
+	public int Play(params string[] lines)
+	{
+		string before = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(Folder);
+		try {
+			MethodInfo run = LoadFromAssemblyName(new AssemblyName("host")).GetType("Player").GetMethod("Run");
+			return (int)run.Invoke(null, new object[] { new StringReader(string.Join("\n", lines)) });
+		} finally {
+			Directory.SetCurrentDirectory(before);
+		}
+	}
+
+	public Type Type(string name, string assembly = "Game") => LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name, true);
+
+	/// <summary>Reads a static field or calls a static method of this run's copy of a class.</summary>
+	public object Static(string type, string member, params object[] args)
+	{
+		const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		Type t = Type(type, type.StartsWith("UnityEngine.") ? "UnityEngine" : "Game");
+		FieldInfo f = t.GetField(member, all);
+		return f != null ? f.GetValue(null) : t.GetMethod(member, all).Invoke(null, args);
+	}
+}
