@@ -646,7 +646,7 @@ public partial class talveliaCanvas : MonoBehaviour
     /// tr 0 is the BGM track. Passing tr -1 requests BGM without first stopping the current track.
     /// Passing no -1 on tr 0 replays the last BGM through req_bgm_no.
     /// </summary>
-    private void snd_req_sub(int no, int tr)
+    private void snd_req_sub(int no, int tr = 1)
     {
         int pause_flg;
 

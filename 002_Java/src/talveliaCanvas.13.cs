@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using SJIS2UTF;
-using SJIS2UTF.jis;
 
 using Java;
 

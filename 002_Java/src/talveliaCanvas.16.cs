@@ -19,9 +19,9 @@ public partial class talveliaCanvas : MonoBehaviour
         // bit 4096 or an effect is active, so a tap cannot move the player during those states.
         if (this.sys_save[12] == 0 || (this.isXperiaPlay && this.xperiaPlayMode == 0))
         {
-            if (this.mnuFlg == 0 && !Scr_lock_chk() && this.scr_msg_wait == 0 && (this.cptDrw & 4096) == 0 && this.efe_draw_flg == 0)
+            if (talveliaCanvas.mnuFlg == 0 && !Scr_lock_chk() && talveliaCanvas.scr_msg_wait == 0 && (talveliaCanvas.cptDrw & 4096) == 0 && talveliaCanvas.efe_draw_flg == 0)
             {
-                Vector2 touchPosOfsLength = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+                Vector2 touchPosOfsLength = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
                 if (touchPosOfsLength.x != -1f && touchPosOfsLength.y != -1f)
                 {
                     int talkIdx = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 1);
@@ -33,8 +33,8 @@ public partial class talveliaCanvas : MonoBehaviour
                         // one 20-unit tile is 56 pixels wide. Subtracting 28 more (half a tile)
                         // measures the tap from the centre of the player's tile instead of its
                         // corner. gchr_z/32 lifts the sprite by its height.
-                        ofsX -= this.MAP_OFS_X + (this.gchr_x[0] - scr_x + this.scr_ofs_x) * 140 * 2 / 100 + 28;
-                        ofsY -= (this.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + this.scr_ofs_y) * 140 * 2 / 100 + 28;
+                        ofsX -= this.MAP_OFS_X + (this.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 + 28;
+                        ofsY -= (this.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100 + 28;
                         // This is the inverse scale, 100/280. A tap 56 pixels right of centre
                         // gives 56*100/280 = 20 units, exactly one tile. Integer division means
                         // anything under 2.8 pixels rounds to zero.
@@ -49,27 +49,27 @@ public partial class talveliaCanvas : MonoBehaviour
                         {
                             if ((tapY < this.gchr_y[0] && this.gchr_muki[0] == 1) || (tapY > this.gchr_y[0] && this.gchr_muki[0] == 3))
                             {
-                                this.joyTrg |= 1048576;
+                                talveliaCanvas.joyTrg |= 1048576;
                             }
                         }
                         else if (tapY - this.gchr_y[0] == 0)
                         {
                             if ((tapX < this.gchr_x[0] && this.gchr_muki[0] == 2) || (tapX > this.gchr_x[0] && this.gchr_muki[0] == 0))
                             {
-                                this.joyTrg |= 1048576;
+                                talveliaCanvas.joyTrg |= 1048576;
                             }
                         }
                     }
                 }
                 // Once this frame's tap has been taken as a talk request, it is not also used as a
                 // move target.
-                if ((this.joyTrg & 1048576) == 0)
+                if ((talveliaCanvas.joyTrg & 1048576) == 0)
                 {
-                    touchPosOfsLength = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, false);
+                    touchPosOfsLength = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, false);
                     // Touches inside the 136-pixel squares at the top-left and top-right screen
                     // corners are discarded. They are reset to -1 so the "no touch" test below
                     // treats them the same as no touch at all.
-                    if ((touchPosOfsLength.x >= 1f && touchPosOfsLength.x <= 136f && touchPosOfsLength.y >= 1f && touchPosOfsLength.y <= 136f) || (touchPosOfsLength.x >= this.SCREEN_WIDTH - 1f - 135f && touchPosOfsLength.x <= this.SCREEN_WIDTH - 1f && touchPosOfsLength.y >= 1f && touchPosOfsLength.y <= 136f))
+                    if ((touchPosOfsLength.x >= 1f && touchPosOfsLength.x <= 136f && touchPosOfsLength.y >= 1f && touchPosOfsLength.y <= 136f) || (touchPosOfsLength.x >= talveliaCanvas.SCREEN_WIDTH - 1f - 135f && touchPosOfsLength.x <= talveliaCanvas.SCREEN_WIDTH - 1f && touchPosOfsLength.y >= 1f && touchPosOfsLength.y <= 136f))
                     {
                         touchPosOfsLength.x = -1f;
                         touchPosOfsLength.y = -1f;
@@ -81,37 +81,37 @@ public partial class talveliaCanvas : MonoBehaviour
                         this.move_touch_pos.y = touchPosOfsLength.y;
                         int touchX = (int)this.move_touch_pos.x;
                         int touchY = (int)this.move_touch_pos.y;
-                        touchX -= this.MAP_OFS_X + (this.gchr_x[0] - scr_x + this.scr_ofs_x) * 140 * 2 / 100;
-                        touchY -= (this.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + this.scr_ofs_y) * 140 * 2 / 100;
+                        touchX -= this.MAP_OFS_X + (this.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100;
+                        touchY -= (this.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100;
                         // move_tag_x/y is the tap in map units, snapped to the 20-unit tile grid.
                         // C# % keeps the sign of the dividend, so a negative value truncates
                         // toward zero: 47 -> 40, but -47 -> -40. Targets left of or above the
                         // origin therefore snap differently from those on the positive side.
-                        this.move_tag_x = this.gchr_x[0] + touchX * 100 / 280;
-                        this.move_tag_x -= this.move_tag_x % 20;
-                        this.move_tag_y = this.gchr_y[0] + touchY * 100 / 280;
-                        this.move_tag_y -= this.move_tag_y % 20;
+                        talveliaCanvas.move_tag_x = this.gchr_x[0] + touchX * 100 / 280;
+                        talveliaCanvas.move_tag_x -= talveliaCanvas.move_tag_x % 20;
+                        talveliaCanvas.move_tag_y = this.gchr_y[0] + touchY * 100 / 280;
+                        talveliaCanvas.move_tag_y -= talveliaCanvas.move_tag_y % 20;
                         // Facing changes immediately only when the target is on the same row or
                         // column as the player. A diagonal target leaves the facing to whichever
                         // axis the player walks first.
-                        if (this.move_tag_x - this.gchr_x[0] == 0)
+                        if (talveliaCanvas.move_tag_x - this.gchr_x[0] == 0)
                         {
-                            if (this.move_tag_y < this.gchr_y[0])
+                            if (talveliaCanvas.move_tag_y < this.gchr_y[0])
                             {
                                 this.gchr_muki[0] = 1;
                             }
-                            else if (this.move_tag_y > this.gchr_y[0])
+                            else if (talveliaCanvas.move_tag_y > this.gchr_y[0])
                             {
                                 this.gchr_muki[0] = 3;
                             }
                         }
-                        else if (this.move_tag_y - this.gchr_y[0] == 0)
+                        else if (talveliaCanvas.move_tag_y - this.gchr_y[0] == 0)
                         {
-                            if (this.move_tag_x < this.gchr_x[0])
+                            if (talveliaCanvas.move_tag_x < this.gchr_x[0])
                             {
                                 this.gchr_muki[0] = 2;
                             }
-                            else if (this.move_tag_x > this.gchr_x[0])
+                            else if (talveliaCanvas.move_tag_x > this.gchr_x[0])
                             {
                                 this.gchr_muki[0] = 0;
                             }
@@ -120,52 +120,52 @@ public partial class talveliaCanvas : MonoBehaviour
                         // vertical. Vertical is chosen when the target is straight above or below.
                         // It is also chosen when |dx| > |dy| and dy is not zero, so the shorter
                         // leg is walked first and the longer straight run is kept for last.
-                        this.move_axis_sw = 0;
-                        if (((this.move_tag_x - this.gchr_x[0]) * (this.move_tag_x - this.gchr_x[0]) > (this.move_tag_y - this.gchr_y[0]) * (this.move_tag_y - this.gchr_y[0]) && this.move_tag_y - this.gchr_y[0] != 0) || this.move_tag_x - this.gchr_x[0] == 0)
+                        talveliaCanvas.move_axis_sw = 0;
+                        if (((talveliaCanvas.move_tag_x - this.gchr_x[0]) * (talveliaCanvas.move_tag_x - this.gchr_x[0]) > (talveliaCanvas.move_tag_y - this.gchr_y[0]) * (talveliaCanvas.move_tag_y - this.gchr_y[0]) && talveliaCanvas.move_tag_y - this.gchr_y[0] != 0) || talveliaCanvas.move_tag_x - this.gchr_x[0] == 0)
                         {
-                            this.move_axis_sw = 1;
+                            talveliaCanvas.move_axis_sw = 1;
                         }
                         // If the tile one step (20 units) along the chosen axis is blocked
                         // (get_muki_atr non-zero), the start axis is flipped so the first step can
                         // go around the obstacle.
-                        if (this.move_axis_sw == 0)
+                        if (talveliaCanvas.move_axis_sw == 0)
                         {
-                            if (this.move_tag_x < this.gchr_x[0])
+                            if (talveliaCanvas.move_tag_x < this.gchr_x[0])
                             {
                                 if (this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] - 20), this.gchr_y[0], 0, 0), 0) != 0)
                                 {
-                                    this.move_axis_sw = (this.move_axis_sw + 1) % 2;
+                                    talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                                 }
                             }
-                            else if (this.move_tag_x > this.gchr_x[0] && this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0) != 0)
+                            else if (talveliaCanvas.move_tag_x > this.gchr_x[0] && this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0) != 0)
                             {
-                                this.move_axis_sw = (this.move_axis_sw + 1) % 2;
+                                talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                             }
                         }
-                        else if (this.move_tag_y < this.gchr_y[0])
+                        else if (talveliaCanvas.move_tag_y < this.gchr_y[0])
                         {
                             if (this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] - 20), 0, 0), 0) != 0)
                             {
-                                this.move_axis_sw = (this.move_axis_sw + 1) % 2;
+                                talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                             }
                         }
-                        else if (this.move_tag_y > this.gchr_y[0] && this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0) != 0)
+                        else if (talveliaCanvas.move_tag_y > this.gchr_y[0] && this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0) != 0)
                         {
-                            this.move_axis_sw = (this.move_axis_sw + 1) % 2;
+                            talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                         }
                         // A new tap resets the axis-flip counter, so every target gets a fresh
                         // budget of four flips.
-                        this.move_axis_change_cnt = 0;
+                        talveliaCanvas.move_axis_change_cnt = 0;
                     }
                     // Walks toward the target for as long as fewer than four axis flips have
                     // happened in a row. Each frame it looks at the tile one step ahead on the
                     // current axis.
-                    if (this.move_axis_change_cnt < 4 && this.move_tag_x != -1 && this.move_tag_y != -1)
+                    if (talveliaCanvas.move_axis_change_cnt < 4 && talveliaCanvas.move_tag_x != -1 && talveliaCanvas.move_tag_y != -1)
                     {
                         int atr = 0;
-                        if ((this.move_axis_sw == 0 || this.move_tag_y - this.gchr_y[0] == 0) && this.move_tag_x - this.gchr_x[0] != 0)
+                        if ((talveliaCanvas.move_axis_sw == 0 || talveliaCanvas.move_tag_y - this.gchr_y[0] == 0) && talveliaCanvas.move_tag_x - this.gchr_x[0] != 0)
                         {
-                            if (this.move_tag_x < this.gchr_x[0])
+                            if (talveliaCanvas.move_tag_x < this.gchr_x[0])
                             {
                                 atr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] - 20), this.gchr_y[0], 0, 0), 0);
                                 // Attributes 1, 5, 10 and 15 block the step, so the axis is
@@ -179,20 +179,20 @@ public partial class talveliaCanvas : MonoBehaviour
                                     case 5:
                                     case 10:
                                     case 15:
-                                        this.move_axis_sw = (this.move_axis_sw + 1) % 2;
-                                        this.move_axis_change_cnt++;
+                                        talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
+                                        talveliaCanvas.move_axis_change_cnt++;
                                         break;
                                     default:
                                         // 65536 is the bit for moving in the smaller-x direction.
                                         // The branches below use 262144 for larger x, 131072 for
                                         // smaller y and 524288 for larger y. Together they make
                                         // the mask 983040 that is tested under gamPha 13.
-                                        this.joy |= 65536;
-                                        this.move_axis_change_cnt = 0;
+                                        talveliaCanvas.joy |= 65536;
+                                        talveliaCanvas.move_axis_change_cnt = 0;
                                         break;
                                 }
                             }
-                            else if (this.move_tag_x > this.gchr_x[0])
+                            else if (talveliaCanvas.move_tag_x > this.gchr_x[0])
                             {
                                 atr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0);
                                 switch (atr)
@@ -201,19 +201,19 @@ public partial class talveliaCanvas : MonoBehaviour
                                     case 5:
                                     case 10:
                                     case 15:
-                                        this.move_axis_sw = (this.move_axis_sw + 1) % 2;
-                                        this.move_axis_change_cnt++;
+                                        talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
+                                        talveliaCanvas.move_axis_change_cnt++;
                                         break;
                                     default:
-                                        this.joy |= 262144;
-                                        this.move_axis_change_cnt = 0;
+                                        talveliaCanvas.joy |= 262144;
+                                        talveliaCanvas.move_axis_change_cnt = 0;
                                         break;
                                 }
                             }
                         }
-                        else if (this.move_tag_y - this.gchr_y[0] != 0)
+                        else if (talveliaCanvas.move_tag_y - this.gchr_y[0] != 0)
                         {
-                            if (this.move_tag_y < this.gchr_y[0])
+                            if (talveliaCanvas.move_tag_y < this.gchr_y[0])
                             {
                                 atr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] - 20), 0, 0), 0);
                                 switch (atr)
@@ -222,16 +222,16 @@ public partial class talveliaCanvas : MonoBehaviour
                                     case 5:
                                     case 10:
                                     case 15:
-                                        this.move_axis_sw = (this.move_axis_sw + 1) % 2;
-                                        this.move_axis_change_cnt++;
+                                        talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
+                                        talveliaCanvas.move_axis_change_cnt++;
                                         break;
                                     default:
-                                        this.joy |= 131072;
-                                        this.move_axis_change_cnt = 0;
+                                        talveliaCanvas.joy |= 131072;
+                                        talveliaCanvas.move_axis_change_cnt = 0;
                                         break;
                                 }
                             }
-                            else if (this.move_tag_y > this.gchr_y[0])
+                            else if (talveliaCanvas.move_tag_y > this.gchr_y[0])
                             {
                                 atr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0);
                                 switch (atr)
@@ -240,19 +240,19 @@ public partial class talveliaCanvas : MonoBehaviour
                                     case 5:
                                     case 10:
                                     case 15:
-                                        this.move_axis_sw = (this.move_axis_sw + 1) % 2;
-                                        this.move_axis_change_cnt++;
+                                        talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
+                                        talveliaCanvas.move_axis_change_cnt++;
                                         break;
                                     default:
-                                        this.joy |= 524288;
-                                        this.move_axis_change_cnt = 0;
+                                        talveliaCanvas.joy |= 524288;
+                                        talveliaCanvas.move_axis_change_cnt = 0;
                                         break;
                                 }
                             }
                         }
                         else
                         {
-                            this.move_axis_change_cnt = 4;
+                            talveliaCanvas.move_axis_change_cnt = 4;
                         }
                     }
                     else
@@ -260,26 +260,26 @@ public partial class talveliaCanvas : MonoBehaviour
                         // Arrival, or giving up after four flips. Before the target is cleared,
                         // the player is turned toward it and may trigger an interaction with the
                         // tile in front.
-                        if (this.move_tag_x != -1 && this.move_tag_y != -1)
+                        if (talveliaCanvas.move_tag_x != -1 && talveliaCanvas.move_tag_y != -1)
                         {
-                            if (this.move_tag_x - this.gchr_x[0] == 0)
+                            if (talveliaCanvas.move_tag_x - this.gchr_x[0] == 0)
                             {
-                                if (this.move_tag_y < this.gchr_y[0])
+                                if (talveliaCanvas.move_tag_y < this.gchr_y[0])
                                 {
                                     this.gchr_muki[0] = 1;
                                 }
-                                else if (this.move_tag_y > this.gchr_y[0])
+                                else if (talveliaCanvas.move_tag_y > this.gchr_y[0])
                                 {
                                     this.gchr_muki[0] = 3;
                                 }
                             }
-                            else if (this.move_tag_y - this.gchr_y[0] >= -5 && 5 >= this.move_tag_y - this.gchr_y[0])
+                            else if (talveliaCanvas.move_tag_y - this.gchr_y[0] >= -5 && 5 >= talveliaCanvas.move_tag_y - this.gchr_y[0])
                             {
-                                if (this.move_tag_x < this.gchr_x[0])
+                                if (talveliaCanvas.move_tag_x < this.gchr_x[0])
                                 {
                                     this.gchr_muki[0] = 2;
                                 }
-                                else if (this.move_tag_x > this.gchr_x[0])
+                                else if (talveliaCanvas.move_tag_x > this.gchr_x[0])
                                 {
                                     this.gchr_muki[0] = 0;
                                 }
@@ -293,60 +293,60 @@ public partial class talveliaCanvas : MonoBehaviour
                                 // be no more than 30 units away (about one and a half tiles). For
                                 // attribute 15 it can be up to 50 units away. This lets a tap just
                                 // past a blocking object interact with it.
-                                if (this.move_tag_x - this.gchr_x[0] >= -8 && 8 >= this.move_tag_x - this.gchr_x[0])
+                                if (talveliaCanvas.move_tag_x - this.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - this.gchr_x[0])
                                 {
-                                    if (this.gchr_y[0] - this.move_tag_y <= 30 && frontAtr == 10)
+                                    if (this.gchr_y[0] - talveliaCanvas.move_tag_y <= 30 && frontAtr == 10)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (this.gchr_y[0] - this.move_tag_y <= 50 && frontAtr == 15)
+                                    if (this.gchr_y[0] - talveliaCanvas.move_tag_y <= 50 && frontAtr == 15)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
                             else if (this.gchr_muki[0] == 3)
                             {
                                 frontAtr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0);
-                                if (this.move_tag_x - this.gchr_x[0] >= -8 && 8 >= this.move_tag_x - this.gchr_x[0])
+                                if (talveliaCanvas.move_tag_x - this.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - this.gchr_x[0])
                                 {
-                                    if (this.move_tag_y - this.gchr_y[0] <= 30 && frontAtr == 10)
+                                    if (talveliaCanvas.move_tag_y - this.gchr_y[0] <= 30 && frontAtr == 10)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (this.move_tag_y - this.gchr_y[0] <= 50 && frontAtr == 15)
+                                    if (talveliaCanvas.move_tag_y - this.gchr_y[0] <= 50 && frontAtr == 15)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
                             else if (this.gchr_muki[0] == 2)
                             {
                                 frontAtr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] - 20), this.gchr_y[0], 0, 0), 0);
-                                if (this.move_tag_y - this.gchr_y[0] >= -8 && 8 >= this.move_tag_y - this.gchr_y[0])
+                                if (talveliaCanvas.move_tag_y - this.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - this.gchr_y[0])
                                 {
-                                    if (this.gchr_x[0] - this.move_tag_x <= 30 && frontAtr == 10)
+                                    if (this.gchr_x[0] - talveliaCanvas.move_tag_x <= 30 && frontAtr == 10)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (this.gchr_x[0] - this.move_tag_x <= 50 && frontAtr == 15)
+                                    if (this.gchr_x[0] - talveliaCanvas.move_tag_x <= 50 && frontAtr == 15)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
                             else if (this.gchr_muki[0] == 0)
                             {
                                 frontAtr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0);
-                                if (this.move_tag_y - this.gchr_y[0] >= -8 && 8 >= this.move_tag_y - this.gchr_y[0])
+                                if (talveliaCanvas.move_tag_y - this.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - this.gchr_y[0])
                                 {
-                                    if (this.move_tag_x - this.gchr_x[0] <= 30 && frontAtr == 10)
+                                    if (talveliaCanvas.move_tag_x - this.gchr_x[0] <= 30 && frontAtr == 10)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (this.move_tag_x - this.gchr_x[0] <= 50 && frontAtr == 15)
+                                    if (talveliaCanvas.move_tag_x - this.gchr_x[0] <= 50 && frontAtr == 15)
                                     {
-                                        this.joyTrg |= 1048576;
+                                        talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
@@ -354,9 +354,9 @@ public partial class talveliaCanvas : MonoBehaviour
                         // -1 marks "no touch target". It is the value checked at the start of the
                         // walking branch, so clearing it here stops all touch-driven movement
                         // until the next tap.
-                        this.move_tag_x = -1;
-                        this.move_tag_y = -1;
-                        this.move_axis_change_cnt = 0;
+                        talveliaCanvas.move_tag_x = -1;
+                        talveliaCanvas.move_tag_y = -1;
+                        talveliaCanvas.move_axis_change_cnt = 0;
                     }
                 }
             }
@@ -364,32 +364,32 @@ public partial class talveliaCanvas : MonoBehaviour
         // In phase 13, any of the four touch direction bits (983040 = 65536|131072|262144|524288)
         // resets continueCnt to 5 and clears continueSw. With no direction held, continueSw
         // becomes 1.
-        if (this.gamPha == 13)
+        if (talveliaCanvas.gamPha == 13)
         {
-            if ((this.joy & 983040) != 0)
+            if ((talveliaCanvas.joy & 983040) != 0)
             {
-                this.continueCnt = 5;
-                this.continueSw = 0;
+                talveliaCanvas.continueCnt = 5;
+                talveliaCanvas.continueSw = 0;
             }
             else
             {
-                this.continueSw = 1;
+                talveliaCanvas.continueSw = 1;
             }
         }
         this.map_rewrite_flg = 1;
         // Queued entries in eat_keep_data are handled one per frame, starting from the last
         // (eat_keep_max - 1). That makes the queue last-in-first-out. Each entry starts script 36
         // through scr_hensu[3] and scr_hensu[0].
-        if (this.eat_keep_max != 0)
+        if (talveliaCanvas.eat_keep_max != 0)
         {
             scr_hensu[273] = 0;
             // A negative item index in the entry means there is no name to show. Both strings are
             // then blanked and scr_hensu[273] is set to 1 so the script can tell this case apart.
             // A non-negative index must be valid for ply_name_tbl and item_nam_tbl.
-            if (this.eat_keep_data[this.eat_keep_max - 1][1] >= 0)
+            if (talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1] >= 0)
             {
-                this.code_put_work_str[0] = this.ply_name_tbl[(int)this.eat_keep_data[this.eat_keep_max - 1][0]];
-                this.code_put_work_str[1] = this.item_nam_tbl[(int)this.eat_keep_data[this.eat_keep_max - 1][1]];
+                this.code_put_work_str[0] = this.ply_name_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][0]];
+                this.code_put_work_str[1] = this.item_nam_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1]];
             }
             else
             {
@@ -399,28 +399,28 @@ public partial class talveliaCanvas : MonoBehaviour
             }
             scr_hensu[3] = 36;
             scr_hensu[0] = 1;
-            this.eat_keep_max--;
+            talveliaCanvas.eat_keep_max--;
         }
-        else if (!this.move_play_chk(0))
+        else if (!talveliaCanvas.move_play_chk(0))
         {
-            if (this.move_aft_eve == -1 || this.move_chr_cnt != 1 || (this.scr_msg_wait != 3 && !this.mov_next_flg))
+            if (talveliaCanvas.move_aft_eve == -1 || talveliaCanvas.move_chr_cnt != 1 || (talveliaCanvas.scr_msg_wait != 3 && !talveliaCanvas.mov_next_flg))
             {
                 // The event under the player is worked out again only on request. It is remembered
                 // so that standing on that same event does not start it again each step.
-                if (this.ply_atr_now_eve_set_flg)
+                if (talveliaCanvas.ply_atr_now_eve_set_flg)
                 {
-                    this.ply_atr_now_eve = (int)this.chr_idx_search(0, this.gchr_x[0], this.gchr_y[0], 4);
-                    this.ply_atr_now_eve_set_flg = false;
+                    talveliaCanvas.ply_atr_now_eve = (int)this.chr_idx_search(0, this.gchr_x[0], this.gchr_y[0], 4);
+                    talveliaCanvas.ply_atr_now_eve_set_flg = false;
                 }
                 // A non-zero air_ship_addy means the airship is moving vertically. air_ship_ofy
                 // moves 4 units per frame and is kept between 0 and 32. Soft keys are blanked
                 // while it moves.
-                if (this.air_ship_addy != 0)
+                if (talveliaCanvas.air_ship_addy != 0)
                 {
-                    this.air_ship_ofy += (int)this.air_ship_addy;
-                    this.sftKeyChg = 0;
-                    this.sftKeyChg2 = 0;
-                    if (this.air_ship_ofy <= 0)
+                    talveliaCanvas.air_ship_ofy += (short)talveliaCanvas.air_ship_addy;
+                    talveliaCanvas.sftKeyChg = 0;
+                    talveliaCanvas.sftKeyChg2 = 0;
+                    if (talveliaCanvas.air_ship_ofy <= 0)
                     {
                         int chrIdx = (int)this.chr_idx_search(0, this.gchr_x[0], this.gchr_y[0], 0);
                         int landOk = 0;
@@ -431,7 +431,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         if (chrIdx < 0)
                         {
                             int hitAtr = this.hit_chk2(this.gchr_x[0], this.gchr_y[0], 0, 0);
-                            if (hitAtr < (int)((short)this.map_hit_tbl[(int)this.map_png_tbl[0][0]][0]) && hitAtr >= 999)
+                            if (hitAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
                             {
                                 if (hitAtr < 25 || hitAtr > 28)
                                 {
@@ -444,13 +444,13 @@ public partial class talveliaCanvas : MonoBehaviour
                         }
                         if (landOk == 0)
                         {
-                            this.air_ship_ofy = 0;
-                            this.air_ship_addy = 4;
+                            talveliaCanvas.air_ship_ofy = 0;
+                            talveliaCanvas.air_ship_addy = 4;
                         }
                         else
                         {
-                            this.air_ship_addy = 0;
-                            this.air_ship_ofy = 0;
+                            talveliaCanvas.air_ship_addy = 0;
+                            talveliaCanvas.air_ship_ofy = 0;
                             scr_hensu[3] = 27;
                             scr_hensu[0] = 1;
                             // A successful landing runs script 27. It also places character 1 on
@@ -459,10 +459,10 @@ public partial class talveliaCanvas : MonoBehaviour
                             scr_hensu[94] = (int)(this.gchr_y[1] = this.gchr_y[0]);
                         }
                     }
-                    else if (this.air_ship_ofy >= 32)
+                    else if (talveliaCanvas.air_ship_ofy >= 32)
                     {
-                        this.air_ship_ofy = 32;
-                        this.air_ship_addy = 0;
+                        talveliaCanvas.air_ship_ofy = 32;
+                        talveliaCanvas.air_ship_addy = 0;
                     }
                 }
                 else
@@ -473,11 +473,11 @@ public partial class talveliaCanvas : MonoBehaviour
                     // the system menu below.
                     if ((gchr_flg[0] & 3072) == 0)
                     {
-                        this.sftKeyChg = 2;
-                        this.sftKeyChg2 = 0;
-                        if (scr_flg[15] == 0 && scr_hensu[230] == 0 && this.btl_jump == 0)
+                        talveliaCanvas.sftKeyChg = 2;
+                        talveliaCanvas.sftKeyChg2 = 0;
+                        if (scr_flg[15] == 0 && scr_hensu[230] == 0 && talveliaCanvas.btl_jump == 0)
                         {
-                            this.sftKeyChg2 = 20;
+                            talveliaCanvas.sftKeyChg2 = 20;
                         }
                     }
                     // gchr_think returning 0 means the player is free for input this frame.
@@ -497,9 +497,9 @@ public partial class talveliaCanvas : MonoBehaviour
                         // A pending opening message runs before anything else: iniMesFlg 1 starts
                         // script 4, any other non-zero value starts script 22. The flag is cleared
                         // so it fires only once.
-                        if (this.iniMesFlg != 0)
+                        if (talveliaCanvas.iniMesFlg != 0)
                         {
-                            if (this.iniMesFlg == 1)
+                            if (talveliaCanvas.iniMesFlg == 1)
                             {
                                 scr_hensu[3] = 4;
                             }
@@ -509,7 +509,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                 this.eve_msg_go_chk();
                             }
                             scr_hensu[0] = 1;
-                            this.iniMesFlg = 0;
+                            talveliaCanvas.iniMesFlg = 0;
                         }
                         else
                         {
@@ -521,24 +521,24 @@ public partial class talveliaCanvas : MonoBehaviour
                             // Step-end work runs once per completed step: no push target, and bit
                             // 4 of player_walk_end_flg set. worpWalk counts down forced steps
                             // after a warp. When it reaches zero, a quick save is queued.
-                            if (this.pshChr == -1 && (this.player_walk_end_flg & 4) != 0)
+                            if (talveliaCanvas.pshChr == -1 && (talveliaCanvas.player_walk_end_flg & 4) != 0)
                             {
-                                if (this.worpWalk != 0)
+                                if (talveliaCanvas.worpWalk != 0)
                                 {
-                                    this.worpWalk--;
-                                    if (this.worpWalk == 0)
+                                    talveliaCanvas.worpWalk--;
+                                    if (talveliaCanvas.worpWalk == 0)
                                     {
                                         this.quick_save_flg = 1;
                                     }
                                 }
-                                this.player_walk_end_flg = 0;
+                                talveliaCanvas.player_walk_end_flg = 0;
                                 // A player with no hp left ends the frame here, after the step
                                 // flag has been cleared, so no event or floor damage is checked.
                                 if (gchr_hp[0] <= 0)
                                 {
                                     return;
                                 }
-                                if (this.worpWalk == 0)
+                                if (talveliaCanvas.worpWalk == 0)
                                 {
                                     eventChr = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 0);
                                     // Which events may start depends on scr_flg[37]. When it is 1,
@@ -567,7 +567,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     // does not start it again. scr_flg[34] is set to 1 when the
                                     // player and the event character face the same way. A queued
                                     // quick save is raised to 2 here.
-                                    if (this.ply_atr_now_eve != eventChr && this.Scr_event_go_chk((byte)eventChr))
+                                    if (talveliaCanvas.ply_atr_now_eve != eventChr && this.Scr_event_go_chk((byte)eventChr))
                                     {
                                         scr_flg[34] = 0;
                                         if ((int)this.gchr_muki[0] == (int)this.gchr_muki[eventChr])
@@ -578,30 +578,30 @@ public partial class talveliaCanvas : MonoBehaviour
                                         {
                                             this.quick_save_flg = 2;
                                         }
-                                        this.mini_map_wait = 0;
-                                        this.ply_atr_now_eve = eventChr;
+                                        talveliaCanvas.mini_map_wait = 0;
+                                        talveliaCanvas.ply_atr_now_eve = eventChr;
                                         scr_flg[35] = -1;
                                     }
                                     else if (this.gchr_char_type[eventChr] != 9)
                                     {
-                                        if (this.ply_atr_now_eve != eventChr)
+                                        if (talveliaCanvas.ply_atr_now_eve != eventChr)
                                         {
-                                            this.ply_atr_now_eve = -1;
+                                            talveliaCanvas.ply_atr_now_eve = -1;
                                         }
                                         eventChr = -1;
                                     }
-                                    this.worp_snd_flg = 0;
+                                    talveliaCanvas.worp_snd_flg = 0;
                                 }
                                 else
                                 {
-                                    this.ply_atr_now_eve = -1;
+                                    talveliaCanvas.ply_atr_now_eve = -1;
                                     // Floor damage applies when the floor attribute is inside the
                                     // atrWlk[0] range, scr_hensu[491] is 0 and party_dmg reports a
                                     // hit. With debug mode on, a non-zero wlkTrw turns it off.
                                     if (!IApplication.DebugMode() || this.wlkTrw == 0)
                                     {
                                         int floorAtr = this.hit_chk2(this.gchr_x[0], this.gchr_y[0], 0, 0);
-                                        if (this.atrWlk[0][0] != -1 && floorAtr >= this.atrWlk[0][0] && floorAtr <= this.atrWlk[0][1] && scr_hensu[491] == 0 && this.party_dmg(-1, 3) != 0)
+                                        if (talveliaCanvas.atrWlk[0][0] != -1 && floorAtr >= talveliaCanvas.atrWlk[0][0] && floorAtr <= talveliaCanvas.atrWlk[0][1] && scr_hensu[491] == 0 && this.party_dmg(-1, 3) != 0)
                                         {
                                             this.snd_req_sub(15, 1);
                                             this.efe_set(1, 1, 1, 3, 0);
@@ -611,89 +611,89 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             if (eventChr == -1)
                             {
-                                if (this.efe_draw_flg == 0 || (this.efe_draw_flg & 128) != 0)
+                                if (talveliaCanvas.efe_draw_flg == 0 || (talveliaCanvas.efe_draw_flg & 128) != 0)
                                 {
                                     // Input is read only when the player's think counter is 0, or
                                     // tnk_act_chk allows it and nothing is being pushed.
-                                    if (this.gchr_think_cnt[0] == 0 || (tnk_act_chk(0) && this.pshChr == -1))
+                                    if (this.gchr_think_cnt[0] == 0 || (tnk_act_chk(0) && talveliaCanvas.pshChr == -1))
                                     {
-                                        this.genFlg = 1;
-                                        if (holdWalk == 0 && this.worpWalk == 0)
+                                        talveliaCanvas.genFlg = 1;
+                                        if (holdWalk == 0 && talveliaCanvas.worpWalk == 0)
                                         {
                                             int resetValue = 0;
-                                            this.delFlg = (byte)resetValue;
-                                            this.genFlg = (byte)resetValue;
+                                            talveliaCanvas.delFlg = (byte)resetValue;
+                                            talveliaCanvas.genFlg = (byte)resetValue;
                                             // The menu branches are tried in order and only the
                                             // first match runs. Opening the menu saves the
                                             // player's object position and facing into
                                             // scr_hensu[500], [501] and [609], so they can be
                                             // restored on exit.
-                                            if (this.movKey == 0 && (this.joyTrg & 2097152) != 0 && scr_flg[91] == 0)
+                                            if (talveliaCanvas.movKey == 0 && (talveliaCanvas.joyTrg & 2097152) != 0 && scr_flg[91] == 0)
                                             {
                                                 this.snd_req_sub(17, 1);
-                                                this.mnuFlg = 32;
-                                                this.sftKeyChg = 3;
-                                                this.sftKeyChg2 = 44;
+                                                talveliaCanvas.mnuFlg = 32;
+                                                talveliaCanvas.sftKeyChg = 3;
+                                                talveliaCanvas.sftKeyChg2 = 44;
                                                 scr_hensu[7] = 1;
-                                                this.selMnu = 0;
-                                                this.sel_ctrl_sub_init(2, this.selMnu, 8, 4, 1);
+                                                talveliaCanvas.selMnu = 0;
+                                                talveliaCanvas.sel_ctrl_sub_init(2, talveliaCanvas.selMnu, 8, 4, 1);
                                                 scr_hensu[500] = (int)this.gchr_object_x[0];
                                                 scr_hensu[501] = (int)this.gchr_object_y[0];
                                                 scr_hensu[609] = (int)this.gchr_muki[0];
                                                 scr_flg[35] = -1;
-                                                this.cur_col = 0;
-                                                this.show_stat_sel = 0;
-                                                this.show_chr = 0;
-                                                this.show_skill_flg = 0;
-                                                this.show_hissatu_flg = 0;
-                                                this.show_chr_sel = 0;
-                                                this.sub_menu_flg = 0;
-                                                this.menu_act_time = 0;
-                                                this.item_chg_flg = 0;
-                                                this.player_max = (byte)this.player_num_get();
+                                                talveliaCanvas.cur_col = 0;
+                                                talveliaCanvas.show_stat_sel = 0;
+                                                talveliaCanvas.show_chr = 0;
+                                                talveliaCanvas.show_skill_flg = 0;
+                                                talveliaCanvas.show_hissatu_flg = 0;
+                                                talveliaCanvas.show_chr_sel = 0;
+                                                talveliaCanvas.sub_menu_flg = 0;
+                                                talveliaCanvas.menu_act_time = 0;
+                                                talveliaCanvas.item_chg_flg = 0;
+                                                talveliaCanvas.player_max = (byte)this.player_num_get();
                                                 scr_hensu[286] = this.get_quest_num(0, 0);
                                                 scr_hensu[581] = this.get_quest_num(1, 0);
-                                                this.map_name_pha = 0;
-                                                this.show_item_sel = 0;
-                                                this.show_quest_sel = 0;
+                                                talveliaCanvas.map_name_pha = 0;
+                                                talveliaCanvas.show_item_sel = 0;
+                                                talveliaCanvas.show_quest_sel = 0;
                                                 this.kitem_chk();
                                             }
-                                            else if (this.movKey == 0 && scr_flg[85] != 0 && (this.joyTrg & 10) != 0 && scr_flg[91] == 0)
+                                            else if (talveliaCanvas.movKey == 0 && scr_flg[85] != 0 && (talveliaCanvas.joyTrg & 10) != 0 && scr_flg[91] == 0)
                                             {
                                                 this.snd_req_sub(17, 1);
-                                                this.bk_gamPha = this.gamPha;
-                                                this.gamPha = 40;
-                                                this.sync_time = 90;
+                                                talveliaCanvas.bk_gamPha = talveliaCanvas.gamPha;
+                                                talveliaCanvas.gamPha = 40;
+                                                talveliaCanvas.sync_time = 90;
                                                 scr_flg[35] = -1;
                                             }
-                                            else if ((this.movKey == 0 && (this.joyTrg & 4194304) != 0) || (IApplication.DebugMode() && this.movKey == 0 && scr_flg[85] != 0 && (this.joyTrg & 8) != 0 && scr_flg[91] == 0))
+                                            else if ((talveliaCanvas.movKey == 0 && (talveliaCanvas.joyTrg & 4194304) != 0) || (IApplication.DebugMode() && talveliaCanvas.movKey == 0 && scr_flg[85] != 0 && (talveliaCanvas.joyTrg & 8) != 0 && scr_flg[91] == 0))
                                             {
-                                                if (scr_flg[15] == 0 && scr_hensu[230] == 0 && this.btl_jump == 0)
+                                                if (scr_flg[15] == 0 && scr_hensu[230] == 0 && talveliaCanvas.btl_jump == 0)
                                                 {
                                                     this.snd_req_sub(17, 1);
-                                                    this.bk_gamPha = this.gamPha;
-                                                    this.bk_bgm = this.bgm_no;
-                                                    this.gamPha = 24;
-                                                    this.selMnu = 7;
-                                                    this.title_jump = 1;
-                                                    this.selGrp = 0;
-                                                    this.selSys = 0;
-                                                    this.sync_time = 90;
+                                                    talveliaCanvas.bk_gamPha = talveliaCanvas.gamPha;
+                                                    talveliaCanvas.bk_bgm = talveliaCanvas.bgm_no;
+                                                    talveliaCanvas.gamPha = 24;
+                                                    talveliaCanvas.selMnu = 7;
+                                                    talveliaCanvas.title_jump = 1;
+                                                    talveliaCanvas.selGrp = 0;
+                                                    talveliaCanvas.selSys = 0;
+                                                    talveliaCanvas.sync_time = 90;
                                                     scr_hensu[7] = 1;
                                                     scr_hensu[500] = (int)this.gchr_object_x[0];
                                                     scr_hensu[501] = (int)this.gchr_object_y[0];
                                                     scr_hensu[609] = (int)this.gchr_muki[0];
-                                                    this.player_max = (byte)this.player_num_get();
+                                                    talveliaCanvas.player_max = (byte)this.player_num_get();
                                                     scr_hensu[286] = this.get_quest_num(0, 0);
                                                     scr_hensu[581] = this.get_quest_num(1, 0);
                                                 }
                                             }
-                                            else if ((this.joyTrg & 512) != 0)
+                                            else if ((talveliaCanvas.joyTrg & 512) != 0)
                                             {
                                                 this.snd_req_sub(17, 1);
-                                                this.sftKeyChg = 0;
-                                                this.sftKeyChg2 = 3;
-                                                this.cptDrw |= 2097152;
+                                                talveliaCanvas.sftKeyChg = 0;
+                                                talveliaCanvas.sftKeyChg2 = 3;
+                                                talveliaCanvas.cptDrw |= 2097152;
                                                 scr_flg[35] = -1;
                                             }
                                             else
@@ -701,15 +701,15 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 // 1048608 is 1048576 | 32. It includes the talk
                                                 // trigger set from touch above, so a tap and a
                                                 // button press take the same path.
-                                                if (this.movKey == 0 && ((this.joyTrg & 1048608) != 0 || this.magTrg != 0))
+                                                if (talveliaCanvas.movKey == 0 && ((talveliaCanvas.joyTrg & 1048608) != 0 || talveliaCanvas.magTrg != 0))
                                                 {
                                                     eventChr = -1;
                                                     scr_flg[35] = -1;
-                                                    if ((this.joyTrg & 1048608) != 0)
+                                                    if ((talveliaCanvas.joyTrg & 1048608) != 0)
                                                     {
                                                         eventChr = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 1);
                                                     }
-                                                    this.mini_map_wait = 0;
+                                                    talveliaCanvas.mini_map_wait = 0;
                                                     bool flag = false;
                                                     // With scr_flg[37] at 2, character 2 is never a talk
                                                     // target.
@@ -728,7 +728,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                         {
                                                             this.snd_req_sub(17, 1);
                                                         }
-                                                        this.keep_scr_name = string.Empty;
+                                                        talveliaCanvas.keep_scr_name = string.Empty;
                                                         scr_hensu[247] = 0;
                                                     }
                                                     else if (scr_hensu[260] == 0)
@@ -740,8 +740,8 @@ public partial class talveliaCanvas : MonoBehaviour
                                                             {
                                                                 scr_hensu[3] = 26;
                                                                 scr_hensu[0] = 1;
-                                                                this.air_ship_ofy = 0;
-                                                                this.air_ship_addy = 4;
+                                                                talveliaCanvas.air_ship_ofy = 0;
+                                                                talveliaCanvas.air_ship_addy = 4;
                                                                 this.snd_req_sub(17, 1);
                                                             }
                                                             else if (eventChr == 2 && scr_flg[65] != 0)
@@ -753,13 +753,13 @@ public partial class talveliaCanvas : MonoBehaviour
                                                         }
                                                         else if (scr_flg[37] == 1)
                                                         {
-                                                            this.air_ship_addy = -4;
+                                                            talveliaCanvas.air_ship_addy = -4;
                                                             this.snd_req_sub(17, 1);
                                                         }
                                                         else if (scr_flg[37] == 2)
                                                         {
                                                             int landAtr = this.hit_chk2(this.gchr_x[0], this.gchr_y[0], 0, 0);
-                                                            if (landAtr < (int)((short)this.map_hit_tbl[(int)this.map_png_tbl[0][0]][0]) && landAtr != 999)
+                                                            if (landAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && landAtr != 999)
                                                             {
                                                                 scr_hensu[3] = 38;
                                                                 scr_hensu[0] = 1;
@@ -772,18 +772,18 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 }
                                                 else if ((gchr_flg[0] & 3072) == 0)
                                                 {
-                                                    this.genFlg = 1;
+                                                    talveliaCanvas.genFlg = 1;
                                                     // The pending quick save is written only here, on a
                                                     // frame where the player is idle and free to act.
-                                                    if (this.q_save_flg)
+                                                    if (talveliaCanvas.q_save_flg)
                                                     {
                                                         this.q_save((int)this.gchr_x[0], (int)this.gchr_y[0], (int)this.gchr_muki[0]);
-                                                        this.q_save_flg = false;
+                                                        talveliaCanvas.q_save_flg = false;
                                                     }
                                                 }
                                             }
                                         }
-                                        if (this.genFlg == 1)
+                                        if (talveliaCanvas.genFlg == 1)
                                         {
                                             this.gchr_think_cnt[0] = 0;
                                             int moveDir = -1;
@@ -798,24 +798,24 @@ public partial class talveliaCanvas : MonoBehaviour
                                             {
                                                 moveSpeed = 4;
                                             }
-                                            if (this.worpWalk != 0)
+                                            if (talveliaCanvas.worpWalk != 0)
                                             {
                                                 moveDir = (int)this.gchr_muki[0];
                                             }
-                                            else if (holdWalk == 0 && this.movKey == 0)
+                                            else if (holdWalk == 0 && talveliaCanvas.movKey == 0)
                                             {
                                                 // newKeys holds only the bits pressed this frame.
                                                 // Each direction accepts two bits: 65552 = 65536|16,
                                                 // 262208 = 262144|64, 131076 = 131072|4 and 524544 =
                                                 // 524288|256.
-                                                int newKeys = (this.joy ^ this.mov_joy_old) & this.joy & 983380;
+                                                int newKeys = (talveliaCanvas.joy ^ talveliaCanvas.mov_joy_old) & talveliaCanvas.joy & 983380;
                                                 // If the same keys are still held and none are new,
                                                 // the previous direction is kept. This stops two
                                                 // held keys from switching between directions each
                                                 // frame because of the priority order below.
-                                                if ((newKeys & 983380) == 0 && (this.joy & 983380) != 0 && (this.mov_joy_old & 983380) == (this.joy & 983380))
+                                                if ((newKeys & 983380) == 0 && (talveliaCanvas.joy & 983380) != 0 && (talveliaCanvas.mov_joy_old & 983380) == (talveliaCanvas.joy & 983380))
                                                 {
-                                                    moveDir = (int)this.mov_vec;
+                                                    moveDir = (int)talveliaCanvas.mov_vec;
                                                 }
                                                 else
                                                 {
@@ -840,34 +840,34 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 // the direction, with priority order 2, 0, 1, 3.
                                                 if (moveDir == -1)
                                                 {
-                                                    if ((this.joy & 65552) != 0)
+                                                    if ((talveliaCanvas.joy & 65552) != 0)
                                                     {
                                                         moveDir = 2;
                                                     }
-                                                    else if ((this.joy & 262208) != 0)
+                                                    else if ((talveliaCanvas.joy & 262208) != 0)
                                                     {
                                                         moveDir = 0;
                                                     }
-                                                    else if ((this.joy & 131076) != 0)
+                                                    else if ((talveliaCanvas.joy & 131076) != 0)
                                                     {
                                                         moveDir = 1;
                                                     }
-                                                    else if ((this.joy & 524544) != 0)
+                                                    else if ((talveliaCanvas.joy & 524544) != 0)
                                                     {
                                                         moveDir = 3;
                                                     }
                                                 }
-                                                this.mov_joy_old = this.joy;
-                                                this.mov_vec = (int)((short)moveDir);
+                                                talveliaCanvas.mov_joy_old = talveliaCanvas.joy;
+                                                talveliaCanvas.mov_vec = (int)((short)moveDir);
                                             }
                                             if (moveDir >= 0)
                                             {
                                                 if (scr_flg[16] != 0)
                                                 {
-                                                    this.movKey = 1;
+                                                    talveliaCanvas.movKey = 1;
                                                 }
                                             }
-                                            else if (this.movKey == 1 || holdWalk != 0)
+                                            else if (talveliaCanvas.movKey == 1 || holdWalk != 0)
                                             {
                                                 gchr_flg[0] |= 192;
                                                 moveDir = (int)this.gchr_muki[0];
@@ -886,14 +886,14 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 {
                                                     moveSpeed = 10;
                                                 }
-                                                this.mini_map_wait = 8;
+                                                talveliaCanvas.mini_map_wait = 8;
                                                 if (scr_flg[17] != 0)
                                                 {
                                                     moveSpeed /= 2;
                                                 }
-                                                this.player_walk_end_flg = 1;
-                                                this.ply_old_x = (int)this.gchr_x[0];
-                                                this.ply_old_y = (int)this.gchr_y[0];
+                                                talveliaCanvas.player_walk_end_flg = 1;
+                                                talveliaCanvas.ply_old_x = (int)this.gchr_x[0];
+                                                talveliaCanvas.ply_old_y = (int)this.gchr_y[0];
                                                 if (scr_flg[37] == 1)
                                                 {
                                                     moveSpeed = 10;
@@ -925,7 +925,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     }
                                 }
                             }
-                            this.magTrg = 0;
+                            talveliaCanvas.magTrg = 0;
                         }
                     }
                 }
@@ -955,23 +955,23 @@ public partial class talveliaCanvas : MonoBehaviour
         // msg_game_ctrl returns non-zero.
         if (this.eveChrCnt != 0)
         {
-            if ((this.mnuFlg & 1048576) == 0)
+            if ((talveliaCanvas.mnuFlg & 1048576) == 0)
             {
                 this.v2_ctrl_draw();
             }
-            else if ((this.cptDrw & 1048576) == 0)
+            else if ((talveliaCanvas.cptDrw & 1048576) == 0)
             {
-                this.cptDrw |= 1048576;
+                talveliaCanvas.cptDrw |= 1048576;
             }
             if (this.msg_game_ctrl() != 0)
             {
                 this.cock_disp();
                 this.efe_control();
-                this.draw_3d_flg = false;
+                talveliaCanvas.draw_3d_flg = false;
                 this.draw_req_effect(0, 500);
                 this.draw_req_effect(3, 500);
-                this.i3d_flush();
-                this.draw_counter = 0;
+                talveliaCanvas.i3d_flush();
+                talveliaCanvas.draw_counter = 0;
             }
             else
             {
@@ -1068,9 +1068,9 @@ public partial class talveliaCanvas : MonoBehaviour
         }
         if (IApplication.DebugMode() && (this.debAtrFlg & 2) != 0)
         {
-            this.setColor(16777215);
-            this.reset_clip();
-            for (int l = 0; l < this.worp_chr_cnt; l++)
+            talveliaCanvas.setColor(16777215);
+            talveliaCanvas.reset_clip();
+            for (int l = 0; l < talveliaCanvas.worp_chr_cnt; l++)
             {
                 if (this.worp_flg[l] != 0)
                 {
@@ -1079,7 +1079,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     this.fillRectHalf_Map(rectX, rectY, 0, (int)this.worp_atr_size_x[l], (int)this.worp_atr_size_y[l], 16777215);
                 }
             }
-            this.i3d_flush();
+            talveliaCanvas.i3d_flush();
         }
     }
     /// <summary>
@@ -1091,24 +1091,24 @@ public partial class talveliaCanvas : MonoBehaviour
     {
         if (scr_hensu[230] == 0)
         {
-            this.q_save_flg = true;
+            talveliaCanvas.q_save_flg = true;
         }
         if (this.efe_wait_pha == 1)
         {
-            this.efe_wait_worp_x = (int)chipx;
-            this.efe_wait_worp_y = (int)chipy;
-            this.efe_wait_worp_muki = (int)muki;
+            this.efe_wait_worp_x = (short)chipx;
+            this.efe_wait_worp_y = (short)chipy;
+            this.efe_wait_worp_muki = (byte)muki;
         }
         else
         {
-            this.fukidasi_ctrl(-1);
+            talveliaCanvas.fukidasi_ctrl(-1);
             this.gchr_object_x[0] = (this.gchr_x[0] = chipx);
             this.gchr_object_y[0] = (this.gchr_y[0] = chipy);
             scr_x = (int)this.gchr_x[0];
             scr_y = (int)this.gchr_y[0];
             this.gchr_muki[0] = (this.gchr_move_muki[0] = muki);
             this.char_view_change(0);
-            this.player_walk_end_flg = 0;
+            talveliaCanvas.player_walk_end_flg = 0;
             this.map_rewrite_flg = 1;
             scr_flg[13] = 0;
             this.fairy_init();

@@ -2102,10 +2102,10 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				// While a shop dialog is open, the cursor timer is held at 0 for the stat panels
 				// so they stop blinking. The timer is restored afterwards.
-				int curTim = this.curTim;
+				int curTim = talveliaCanvas.curTim;
 				if (shop_sel_flg != 0)
 				{
-					this.curTim = 0;
+					talveliaCanvas.curTim = 0;
 				}
 				for (int i = 0; i < player_max; i++)
 				{
@@ -2126,7 +2126,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					soubi_para_draw(scr_hensu[262 + i], shop_item_list[menu_csr], SCREEN_OFS_X + 177 + i * 152, 518, num47);
 				}
-				this.curTim = curTim;
+				talveliaCanvas.curTim = curTim;
 				setColor(16777215);
 			}
 			if (shop_sel_flg != 0)

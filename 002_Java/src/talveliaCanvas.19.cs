@@ -188,7 +188,7 @@ public partial class talveliaCanvas : MonoBehaviour
 											short healVal = get_item_heal(have_item_list[itemIdx], 1);
 											if (scr_hensu[287 + chrNo] < maxVal && healVal > 0)
 											{
-												scr_hensu[287 + chrNo] = scr_hensu[287 + chrNo] + healVal;
+												scr_hensu[287 + chrNo] = (short)(scr_hensu[287 + chrNo] + healVal);
 												if (scr_hensu[287 + chrNo] > maxVal)
 												{
 													scr_hensu[287 + chrNo] = (short)maxVal;
@@ -203,7 +203,7 @@ public partial class talveliaCanvas : MonoBehaviour
 											healVal = get_item_heal(have_item_list[itemIdx], 2);
 											if (scr_hensu[295 + chrNo] < maxVal && healVal > 0)
 											{
-												scr_hensu[295 + chrNo] = scr_hensu[295 + chrNo] + healVal;
+												scr_hensu[295 + chrNo] = (short)(scr_hensu[295 + chrNo] + healVal);
 												if (scr_hensu[295 + chrNo] > maxVal)
 												{
 													scr_hensu[295 + chrNo] = (short)maxVal;
@@ -323,7 +323,7 @@ public partial class talveliaCanvas : MonoBehaviour
 								{
 									if ((scr_hensu[441 + chrNo] & 0x4000) == 0)
 									{
-										scr_hensu[441 + chrNo] |= 16384L;
+										scr_hensu[441 + chrNo] |= 16384;
 										scr_hensu[632 + chrNo] = 160;
 										cptDrw |= 2;
 										snd_req_sub(19, 1);
@@ -862,7 +862,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							{
 								if ((scr_hensu[441 + chrNo] & 0x4000) == 0)
 								{
-									scr_hensu[441 + chrNo] |= 16384L;
+									scr_hensu[441 + chrNo] |= 16384;
 									scr_hensu[632 + chrNo] = 160;
 									hitCount++;
 								}

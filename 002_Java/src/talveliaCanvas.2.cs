@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using UnityEngine;
+using Thread = System.Threading.Thread;
 using G = Java.Graphics;
 using Java;
 using IApplication = Java.IApplication;

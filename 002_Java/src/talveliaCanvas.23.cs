@@ -164,7 +164,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 {
                     draw_ptn(659 + (Int32)(chr_no) * 3, (Int32)(x_add + 465), (Int32)(y_add + 11 + ii * iy));
                     reset_clip();
-                    setColor((Int32)(Utility.RGB(255, 255, 255)));
+                    setColor((Int32)(Java.Graphics.getColorOfRGB(255, 255, 255)));
                     setHutiColor((Int32)(0));
                     drawString_sub(b, (Int32)(x_add + 108), (Int32)(y_add + 14 + ii * iy), (Int32)(5));
                     draw_ptn(143, (Int32)(x_add + 205), (Int32)(y_add + 20 + ii * iy));
@@ -226,7 +226,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     }
                     else
                     {
-                        setColor((Int32)(Utility.RGB(255, 255, 255)));
+                        setColor((Int32)(Java.Graphics.getColorOfRGB(255, 255, 255)));
                     }
                     drawString_sub(b, (Int32)(SCREEN_WIDTH - (Int32)(640)) / 2 + 78, (Int32)(468 + ii * iy), (Int32)(col));
                     draw_ptn((Int32)(660 + (Int32)(chr_no) * 3), (Int32)((SCREEN_WIDTH - (Int32)(640)) / 2 + (Int32)(160 + 160 + 160) - 16), (Int32)(468 + ii * iy));
@@ -266,7 +266,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     }
                     else
                     {
-                        setColor((Int32)(Utility.RGB(255, 255, 255)));
+                        setColor((Int32)(Java.Graphics.getColorOfRGB(255, 255, 255)));
                     }
                     drawString_sub(b, (Int32)(x_add + 108), (Int32)(y_add + 14 + ii * iy), (Int32)(col));
                     draw_ptn(143, (Int32)(x_add + 215), (Int32)(y_add + 20 + ii * iy));
@@ -314,7 +314,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     }
                     else
                     {
-                        setColor((Int32)(Utility.RGB(255, 255, 255)));
+                        setColor((Int32)(Java.Graphics.getColorOfRGB(255, 255, 255)));
                     }
                     drawString_sub(b, (Int32)(SCREEN_WIDTH - (Int32)(640)) / 2 + 78, (Int32)(468 + ii * iy), (Int32)(col));
                     draw_ptn((Int32)(660 + (Int32)(chr_no) * 3), (Int32)((SCREEN_WIDTH - (Int32)(640)) / 2 + (Int32)(160 + 160 + 160) - 16), (Int32)(468 + ii * iy));

@@ -169,12 +169,12 @@ public partial class talveliaCanvas : MonoBehaviour {
                 }
             }
         }
-        this.reset_clip();
-        this.setColor(0);
-        this.fillRect(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
-        this._drawImageNum(1, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
-        this._drawImageNum(36, 0, 0, 1f, false);
-        this._drawImageNum(36, (int)talveliaCanvas.SCREEN_WIDTH - 480, 0, 1f, true);
+        talveliaCanvas.reset_clip();
+        talveliaCanvas.setColor(0);
+        talveliaCanvas.fillRect(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+        talveliaCanvas._drawImageNum(1, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+        talveliaCanvas._drawImageNum(36, 0, 0, 1f, false);
+        talveliaCanvas._drawImageNum(36, (int)talveliaCanvas.SCREEN_WIDTH - 480, 0, 1f, true);
         Vector2 touchAreaOfsPos = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, 540);
         float font = Java.Graphics.GetGameFontSize();
         for (i = 0; i < (int)talveliaCanvas.have_item_list_max; i++)
@@ -182,7 +182,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             int num2 = (int)talveliaCanvas.have_item_list[i];
             k = (int)talveliaCanvas.SCREEN_OFS_X + (int)array[num2][0];
             l = (int)array[num2][1];
-            this.draw_ptn(250, k, l);
+            talveliaCanvas.draw_ptn(250, k, l);
             // The touch box is 64x64 and starts 15 px up-left of the marker. Taps are only taken
             // while no jump dialog is open.
             if ((int)talveliaCanvas.map_jump_flg == 0 && k - 15 <= touchAreaOfsPos.x && l - 15 <= touchAreaOfsPos.y && touchAreaOfsPos.x <= k - 15 + 64 && touchAreaOfsPos.y <= l - 15 + 64)
@@ -212,23 +212,23 @@ public partial class talveliaCanvas : MonoBehaviour {
                 k = (int)talveliaCanvas.SCREEN_OFS_X + 691 + 15;
             }
             l -= 24;
-            this.setHutiColor(3551021);
+            talveliaCanvas.setHutiColor(3551021);
             // Indexes have_item_list with itemIdx. This needs at least one district listed and
             // itemIdx within range.
             if (num2 == (int)talveliaCanvas.have_item_list[(int)talveliaCanvas.itemIdx])
             {
-                this.set_act_col();
+                talveliaCanvas.set_act_col();
                 Java.Graphics.SetGameFontSize(28f);
-                this.drawString_sub(array2[num2], k, l + 58, 4);
+                talveliaCanvas.drawString_sub(array2[num2], k, l + 58, 4);
             }
             else
             {
-                this.setColor(16777215);
+                talveliaCanvas.setColor(16777215);
                 Java.Graphics.SetGameFontSize(24f);
-                this.drawString_sub(array2[num2], k, l + 58, 4);
+                talveliaCanvas.drawString_sub(array2[num2], k, l + 58, 4);
             }
         }
-        this.setColor(16777215);
+        talveliaCanvas.setColor(16777215);
         Java.Graphics.SetGameFontSize(font);
         if ((int)talveliaCanvas.map_jump_flg == 0)
         {
@@ -260,33 +260,33 @@ public partial class talveliaCanvas : MonoBehaviour {
                 talveliaCanvas.map_jump_flg = 1;
             }
         }
-        this.draw_ptn_sub(283, 0, 0, 0, 100);
+        talveliaCanvas.draw_ptn_sub(283, 0, 0, 0, 100);
         // The middle edge strip is stretched so that three 80 px pieces span the screen width.
         // Scale is a percent of 80.
-        this.draw_ptn_sub(287, 80, 0, 0, ((int)talveliaCanvas.SCREEN_WIDTH - 160) * 100 / 80, 100);
-        this.draw_ptn_sub(285, (int)talveliaCanvas.SCREEN_WIDTH - 80, 0, 0, 100);
-        this.draw_ptn_sub(289, 0, 80, 0, 100, 600);
-        this.draw_ptn_sub(290, (int)talveliaCanvas.SCREEN_WIDTH - 80, 80, 0, 100, 600);
-        this.draw_ptn_sub(284, 0, 560, 0, 100);
-        this.draw_ptn_sub(288, 80, 560, 0, ((int)talveliaCanvas.SCREEN_WIDTH - 160) * 100 / 80, 100);
-        this.draw_ptn_sub(286, (int)talveliaCanvas.SCREEN_WIDTH - 80, 560, 0, 100);
+        talveliaCanvas.draw_ptn_sub(287, 80, 0, 0, ((int)talveliaCanvas.SCREEN_WIDTH - 160) * 100 / 80, 100);
+        talveliaCanvas.draw_ptn_sub(285, (int)talveliaCanvas.SCREEN_WIDTH - 80, 0, 0, 100);
+        talveliaCanvas.draw_ptn_sub(289, 0, 80, 0, 100, 600);
+        talveliaCanvas.draw_ptn_sub(290, (int)talveliaCanvas.SCREEN_WIDTH - 80, 80, 0, 100, 600);
+        talveliaCanvas.draw_ptn_sub(284, 0, 560, 0, 100);
+        talveliaCanvas.draw_ptn_sub(288, 80, 560, 0, ((int)talveliaCanvas.SCREEN_WIDTH - 160) * 100 / 80, 100);
+        talveliaCanvas.draw_ptn_sub(286, (int)talveliaCanvas.SCREEN_WIDTH - 80, 560, 0, 100);
         if ((int)talveliaCanvas.map_jump_flg == 0)
         {
-            this.window_draw(10, 540, (int)talveliaCanvas.SCREEN_WIDTH - 17, 60, 64);
-            this.drawStringCenter("移動先を選択してください", (int)talveliaCanvas.SCREEN_CTR_X, 556);
+            talveliaCanvas.window_draw(10, 540, (int)talveliaCanvas.SCREEN_WIDTH - 17, 60, 64);
+            talveliaCanvas.drawStringCenter("移動先を選択してください", (int)talveliaCanvas.SCREEN_CTR_X, 556);
             // Setting 12 and the device type decide whether the return button sits at the bottom
             // or the top. Its touch area is always tested at y 500.
             if (talveliaCanvas.sys_save[12] == 0 || talveliaCanvas.isXperiaPlay)
             {
-                this.draw_ptn_sub(276, (int)talveliaCanvas.SCREEN_WIDTH - 145, 498, 0, 100);
-                this.draw_ptn_sub(349, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + 36, 522, 0, 100);
-                this.draw_ptn_sub(385, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + (71 - (int)this.get_ptn_width(385) / 2), 579, 0, 100);
+                talveliaCanvas.draw_ptn_sub(276, (int)talveliaCanvas.SCREEN_WIDTH - 145, 498, 0, 100);
+                talveliaCanvas.draw_ptn_sub(349, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + 36, 522, 0, 100);
+                talveliaCanvas.draw_ptn_sub(385, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + (71 - (int)talveliaCanvas.get_ptn_width(385) / 2), 579, 0, 100);
             }
             else
             {
-                this.draw_ptn_sub(276, (int)talveliaCanvas.SCREEN_WIDTH - 145, 10, 0, 100);
-                this.draw_ptn_sub(349, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + 36, 34, 0, 100);
-                this.draw_ptn_sub(385, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + (71 - (int)this.get_ptn_width(385) / 2), 80, 0, 100);
+                talveliaCanvas.draw_ptn_sub(276, (int)talveliaCanvas.SCREEN_WIDTH - 145, 10, 0, 100);
+                talveliaCanvas.draw_ptn_sub(349, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + 36, 34, 0, 100);
+                talveliaCanvas.draw_ptn_sub(385, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + (71 - (int)talveliaCanvas.get_ptn_width(385) / 2), 80, 0, 100);
             }
             if (KeyPad.KeyPad.CheckTouchArea((int)talveliaCanvas.SCREEN_WIDTH - 145, 500, 135, 135, -1) || ((int)talveliaCanvas.sys_save[12] != 0 || talveliaCanvas.isXperiaPlay) && ((long)talveliaCanvas.joyTrg & 4194304L) != 0L)
             {
@@ -309,7 +309,7 @@ public partial class talveliaCanvas : MonoBehaviour {
         // A negative scr_hensu[227] means there is no return point, so its marker is skipped.
         if ((int)talveliaCanvas.scr_hensu[227] >= 0)
         {
-            this.draw_ptn(245, (int)talveliaCanvas.SCREEN_OFS_X + (int)array[(int)talveliaCanvas.scr_hensu[227]][0] + 17 + 12, (int)array[(int)talveliaCanvas.scr_hensu[227]][1] + 4);
+            talveliaCanvas.draw_ptn(245, (int)talveliaCanvas.SCREEN_OFS_X + (int)array[(int)talveliaCanvas.scr_hensu[227]][0] + 17 + 12, (int)array[(int)talveliaCanvas.scr_hensu[227]][1] + 4);
         }
         if ((int)talveliaCanvas.map_jump_flg == 1)
         {
@@ -479,10 +479,10 @@ public partial class talveliaCanvas : MonoBehaviour {
             }
             // srnd() % k needs k > 0. The clamp above only runs when encScl != 9999, so a 9999
             // scale with k == 0 would divide by zero.
-            talveliaCanvas.scr_hensu[586] = (short)(i + (int)this.srnd() % k);
+            talveliaCanvas.scr_hensu[586] = (short)(i + (int)talveliaCanvas.srnd() % k);
             // Upper bound of the encounter countdown is i + srnd() % k, so it lies in [i, i+k-1].
             // With no correction and district 0 that is 35..59 steps.
-            enc_rnd = (int)((long)this.srnd() % (long)(talveliaCanvas.scr_hensu[586] - j)) + j;
+            enc_rnd = (int)((long)talveliaCanvas.srnd() % (long)(talveliaCanvas.scr_hensu[586] - j)) + j;
             // scr_flg is stored as sbyte, so the value is capped at 125 to stay below 127 before
             // the cast.
             if (enc_rnd > 125)
@@ -534,8 +534,8 @@ public partial class talveliaCanvas : MonoBehaviour {
                     k
                 }));
             }
-            talveliaCanvas.scr_hensu[586] = (short)(i + (int)this.srnd() % k);
-            enc_rnd = (int)((long)this.srnd() % (long)(talveliaCanvas.scr_hensu[586] - j)) + j;
+            talveliaCanvas.scr_hensu[586] = (short)(i + (int)talveliaCanvas.srnd() % k);
+            enc_rnd = (int)((long)talveliaCanvas.srnd() % (long)(talveliaCanvas.scr_hensu[586] - j)) + j;
             if (enc_rnd > 125)
             {
                 enc_rnd = 125;
@@ -641,7 +641,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                                         Java.Log.debug("敵分布エリア=" + ((int)talveliaCanvas.map_emy_data[k][y] + 1));
                                     }
                                     enc_kyouka = (int)talveliaCanvas.map_emy_data[k][y];
-                                    btl_ini = (int)((long)this.srnd() % (long)talveliaCanvas.map_monster_group_tbl[enc_kyouka].Length);
+                                    btl_ini = (int)((long)talveliaCanvas.srnd() % (long)talveliaCanvas.map_monster_group_tbl[enc_kyouka].Length);
                                     talveliaCanvas.scr_hensu[484] = (short)talveliaCanvas.map_monster_group_tbl[enc_kyouka][btl_ini];
                                 }
                                 else
@@ -820,19 +820,19 @@ public partial class talveliaCanvas : MonoBehaviour {
     }
 
     private void map_name_draw(int idx, int x, int x2, int y) {
-        this.reset_clip();
+        talveliaCanvas.reset_clip();
         // Each half of the bar is drawn from the screen centre outward, so x is the full width.
         // Odd widths lose one pixel.
-        this.fillRectHalf((int)talveliaCanvas.SCREEN_WIDTH / 2 - x / 2, y, 0, x / 2, 50, 4952);
-        this.fillRectHalf((int)talveliaCanvas.SCREEN_WIDTH / 2, y, 0, x / 2, 50, 4952);
-        this.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2 - x / 2, y, x / 2, 4, 5148041, 16777215);
-        this.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2, y, x / 2, 4, 16777215, 5148041);
-        this.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2 - x / 2, y + 48, x / 2, 4, 5148041, 16777215);
-        this.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2, y + 48, x / 2, 4, 16777215, 5148041);
+        talveliaCanvas.fillRectHalf((int)talveliaCanvas.SCREEN_WIDTH / 2 - x / 2, y, 0, x / 2, 50, 4952);
+        talveliaCanvas.fillRectHalf((int)talveliaCanvas.SCREEN_WIDTH / 2, y, 0, x / 2, 50, 4952);
+        talveliaCanvas.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2 - x / 2, y, x / 2, 4, 5148041, 16777215);
+        talveliaCanvas.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2, y, x / 2, 4, 16777215, 5148041);
+        talveliaCanvas.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2 - x / 2, y + 48, x / 2, 4, 5148041, 16777215);
+        talveliaCanvas.gradationV((int)talveliaCanvas.SCREEN_WIDTH / 2, y + 48, x / 2, 4, 16777215, 5148041);
         if ((int)talveliaCanvas.map_name_cnt >= 1)
         {
-            this.setColor(talveliaCanvas.map_disp_col);
-            this.setHutiColor(0);
+            talveliaCanvas.setColor(talveliaCanvas.map_disp_col);
+            talveliaCanvas.setHutiColor(0);
             if ((int)talveliaCanvas.map_disp_col_time < 7)
             {
                 int i;
@@ -1064,7 +1064,7 @@ public partial class talveliaCanvas : MonoBehaviour {
         for (i = 0; i < skl_idx_tbl[chr + 1] - skl_idx_tbl[chr]; i++)
         {
             ssIdx = skl_idx_tbl[chr] + i;
-            if ((int)this.sint_bit_get(talveliaCanvas.scr_hensu, 361 + chr * 15, 15, ssIdx + 1) != 0)
+            if ((int)talveliaCanvas.sint_bit_get(talveliaCanvas.scr_hensu, 361 + chr * 15, 15, ssIdx + 1) != 0)
             {
                 // Each character has a 100-entry list at 977+chr*100, with its count at 973+chr.
                 talveliaCanvas.scr_hensu[977 + j + chr * 100] = (short)ssIdx;
@@ -1202,7 +1202,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             // becomes 60.
             rnd += rnd >> 1;
         }
-        if ((int)this.srnd() % 100 < rnd)
+        if ((int)talveliaCanvas.srnd() % 100 < rnd)
         {
             // Status 172 sets no flag; it only records that the attack hit.
             if (status_idx != 172)

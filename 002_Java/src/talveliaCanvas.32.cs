@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Text;
 using Java;
-using LibPngUnity;
 using KeyPad;
 
 public partial class talveliaCanvas : MonoBehaviour {

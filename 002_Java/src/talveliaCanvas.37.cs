@@ -125,35 +125,35 @@ public partial class talveliaCanvas : MonoBehaviour
                 // baseline y.
                 window_draw(SCREEN_OFS_X + 160, (y - 3) + ((i * 42) * 2), 640, 40, 2);
                 style = 1;
-                this.setColor(0xffffff);
+                talveliaCanvas.setColor(0xffffff);
                 if (i == selAsk)
                 {
                     window_draw(SCREEN_OFS_X + 160, (y - 3) + ((i * 42) * 2), 640, 40, 4);
-                    this.set_act_col();
+                    talveliaCanvas.set_act_col();
                     style |= 4;
                 }
-                this.drawString_sub(menuItems[i], SCREEN_WIDTH / 2, y + ((i * 42) * 2), style);
+                talveliaCanvas.drawString_sub(menuItems[i], SCREEN_WIDTH / 2, y + ((i * 42) * 2), style);
                 i++;
             }
         }
         else
         {
-            this.setColor(0xffffff);
+            talveliaCanvas.setColor(0xffffff);
             // selGrp runs from 1 to 4 here, so menuItems[selGrp - 1] is always in range.
-            this.drawStringCenter("『" + menuItems[selGrp - 1] + "』でよろしいですか？", SCREEN_WIDTH / 2, 180);
+            talveliaCanvas.drawStringCenter("『" + menuItems[selGrp - 1] + "』でよろしいですか？", SCREEN_WIDTH / 2, 180);
             i = 0;
             while (i < 2)
             {
                 window_draw(SCREEN_OFS_X + 160, 0xd9 + ((i * 42) * 2), 640, 40, 2);
-                this.setColor(0xffffff);
+                talveliaCanvas.setColor(0xffffff);
                 style = 1;
                 if (selAsk == i)
                 {
                     window_draw(SCREEN_OFS_X + 160, 0xd9 + ((i * 42) * 2), 640, 40, 4);
-                    this.set_act_col();
+                    talveliaCanvas.set_act_col();
                     style |= 4;
                 }
-                this.drawString_sub(ask_str[i], SCREEN_WIDTH / 2, 220 + ((i * 42) * 2), style);
+                talveliaCanvas.drawString_sub(ask_str[i], SCREEN_WIDTH / 2, 220 + ((i * 42) * 2), style);
                 i++;
             }
         }
@@ -193,7 +193,7 @@ public partial class talveliaCanvas : MonoBehaviour
         }
         gamPha = 49;
         scr_btl_field = mem_scr_btl_field;
-        this.bgm_stop();
+        talveliaCanvas.bgm_stop();
         btl_retry_flg = 1;
     }
 
@@ -341,7 +341,7 @@ public partial class talveliaCanvas : MonoBehaviour
         {
             trans_mode = 4;
         }
-        this.reset_clip();
+        talveliaCanvas.reset_clip();
         this.draw_ptn_Map(268, x + 3, y + 13);
         // The fairy's frame uses the hero's animation counter (gchr_ptn_cnt[0]), so fairies
         // animate in step with the hero.
@@ -461,17 +461,17 @@ public partial class talveliaCanvas : MonoBehaviour
             knobLen = 32;
         }
         int knobPos = (204 - knobLen) * row / rows;
-        this.draw_ptn(178, SCREEN_OFS_X + 870, 192);
-        this.draw_ptn(180, SCREEN_OFS_X + 876, 281);
-        this.draw_ptn_clip(180, SCREEN_OFS_X + 876, 238, SCREEN_OFS_X + 876, 238, 20, 156);
-        this.draw_ptn(179, SCREEN_OFS_X + 870, 462);
-        this.draw_ptn(260, SCREEN_OFS_X + 880, 243 + knobPos);
+        talveliaCanvas.draw_ptn(178, SCREEN_OFS_X + 870, 192);
+        talveliaCanvas.draw_ptn(180, SCREEN_OFS_X + 876, 281);
+        talveliaCanvas.draw_ptn_clip(180, SCREEN_OFS_X + 876, 238, SCREEN_OFS_X + 876, 238, 20, 156);
+        talveliaCanvas.draw_ptn(179, SCREEN_OFS_X + 870, 462);
+        talveliaCanvas.draw_ptn(260, SCREEN_OFS_X + 880, 243 + knobPos);
         // The knob middle is stretched as a percentage of a 16-pixel piece. For example, knobLen
         // 104 gives a scale of 550, so the middle is 88 pixels tall and the cap is drawn 88 pixels
         // lower.
         int scale = 100 * (knobLen - 16) / 16;
-        this.draw_ptn_sub(261, SCREEN_OFS_X + 880, 250 + knobPos, 0, 100, scale);
-        this.draw_ptn(262, SCREEN_OFS_X + 880, 250 + knobPos + scale * 16 / 100);
+        talveliaCanvas.draw_ptn_sub(261, SCREEN_OFS_X + 880, 250 + knobPos, 0, 100, scale);
+        talveliaCanvas.draw_ptn(262, SCREEN_OFS_X + 880, 250 + knobPos + scale * 16 / 100);
     }
 
     private void sbar_key_chk(ref int idx, int column, int disp_max, int max, bool anim_sw = true, int row_span = 80)
@@ -812,7 +812,7 @@ public partial class talveliaCanvas : MonoBehaviour
             {
                 // Adds 0 to 2 of random variation, assuming srnd() is not negative. Damage of
                 // 999999 or more returns 40 with no variation.
-                return entry[1] + this.srnd() % 3;
+                return entry[1] + talveliaCanvas.srnd() % 3;
             }
         }
         return powerTable[powerTable.Length - 1][1];
@@ -835,7 +835,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     if ((bd_flg[chr_idx][part] & 7) == 0 && ene_fly_wait == 0)
                     {
                         int power = this.get_dam_pow(bd_1gp_dam[chr_idx]);
-                        int angle = 120 + this.srnd() % 15;
+                        int angle = 120 + talveliaCanvas.srnd() % 15;
                         launched = true;
                         bd_flg[chr_idx][part] |= 1;
                         // The launch angle is 120 to 134 degrees, converted to 4096 units. Screen

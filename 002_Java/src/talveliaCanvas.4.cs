@@ -1,4 +1,3 @@
-using System.IO.Ports;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -94,15 +94,15 @@ public partial class talveliaCanvas : MonoBehaviour
 				{
 					// For buying, the limit is 99 minus what is already held, so a stack never
 					// goes above 99. For selling, the limit is the number held, and ids 50..189
-					// are read with sc: true.
+					// are read with flg 1, which leaves out worn gear.
 					int buy_limit = 99;
 					if (shop_mode == 0 || shop_mode == 2 || shop_mode == 4)
 					{
-						buy_limit -= get_have_item_num(shop_item_list[menu_csr]);
+						buy_limit -= get_have_item_num(shop_item_list[menu_csr], 0);
 					}
 					else
 					{
-						buy_limit = ((shop_item_list[menu_csr] < 50 || shop_item_list[menu_csr] >= 190) ? get_have_item_num(shop_item_list[menu_csr]) : get_have_item_num(shop_item_list[menu_csr], sc: true));
+						buy_limit = ((shop_item_list[menu_csr] < 50 || shop_item_list[menu_csr] >= 190) ? get_have_item_num(shop_item_list[menu_csr], 0) : get_have_item_num(shop_item_list[menu_csr], 1));
 					}
 					// A fresh tap steps once. A held touch repeats only after shop_item_sub_cnt
 					// goes above 5 frames, and any frame with no touch resets the counter.
@@ -500,7 +500,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						sftKeyChg2 = 30;
 					}
 				}
-				sbar_key_chk(ref menu_idx_start, 2, 8, mnuMax, smart_one: true, 80);
+				sbar_key_chk(ref menu_idx_start, 2, 8, mnuMax, anim_sw: true, 80);
 			}
 		}
 	}

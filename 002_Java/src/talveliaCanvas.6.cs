@@ -3,13 +3,11 @@ using UnityEngine;
 
 public partial class talveliaCanvas : MonoBehaviour { 
 
-	private static  Font font_now;
 	private static  int now_col , huti_col ;
 	private static  int offWidth, offHeight;
 	private static  int str_offHeight;
 	private static  int draw_tex_scale;
 	public static byte cut_cancel_flg;
-	private static Graphics3D off3d;
 	/// <summary>
 	/// Decides whether the draw paths in drawTex_base go to the drawTexPoly/drawTexHalf pair (0) or
 	/// the drawTexNorPoly/drawTexNorHalf pair (other values).
@@ -28,7 +26,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 	private short[] img_idx;
 
 	private static short SCREEN_WIDTH;
-	private static short SCREEN_HEIGHT;
+	private static short SCREEN_HEIGHT = 640;
 
 	private static int fonty;
 	private static Graphics off;
@@ -39,7 +37,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 	private static byte[] img_type_tbl;
 	private static byte[][] map_png_tbl;
 	private static int[] e_pos;
-	private static Texture[] _tex_tbl;	  /// テクスチャ管理用配列 (マルチBG用サブリソースとして定義)
+	private static Java.Texture[] _tex_tbl;	  /// テクスチャ管理用配列 (マルチBG用サブリソースとして定義)
 	private static short[] scr_hensu;
 
 
@@ -145,7 +143,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 		} catch (System.Exception) {
 		}
     }
-    private static void _drawImageNum(int idx, int x, int y, float scale = 1f, bool rev_sw = false) { _drawImageNum(idx, x, y, scale, scale, rev_sw); }
+    private static void _drawImageNum(int idx, int x, int y, float scale = 1f, bool flipX = false) { _drawImageNum(idx, x, y, scale, scale, flipX); }
     private static void _drawImageNum(int idx, int x, int y, float scale_x, float scale_y, bool rev_sw = false) { 
 	    // all_pat and img_type_tbl are indexed below 38; larger indices draw nothing.
 	    if( idx >= 38 ) {

@@ -1071,7 +1071,7 @@ public partial class talveliaCanvas : MonoBehaviour
     }
     private void TalveliaCanvas(IApplication app)
     {
-        talveliaCanvas.init_flg = 0;
+        init_flg = 0;
         talveliaCanvas.err_flg = 0;
         talveliaCanvas.offWidth = 0;
         talveliaCanvas.offHeight = 0;
@@ -1162,13 +1162,13 @@ public partial class talveliaCanvas : MonoBehaviour
         talveliaCanvas.map_reload_flg = 0;
         talveliaCanvas.draw_tex_scale = 100;
         talveliaCanvas.enco_chk_flg = 0;
-        talveliaCanvas.keep_data_chk_start = 0;
+        keep_data_chk_start = 0;
         talveliaCanvas.gage_disp_flg = 0;
         talveliaCanvas.sbar_u_on = (talveliaCanvas.sbar_d_on = false);
         talveliaCanvas.map_op_del_flg = false;
         talveliaCanvas.back_draw_cnt = 0;
         talveliaCanvas.opt_ver_draw_flg = 0;
-        talveliaCanvas.news_window_init();
+        news_window_init();
         talveliaCanvas.skip_soft = 0;
         talveliaCanvas.japan = true;
         // Only a system language of exactly "Japanese" keeps the japan flag set; every other
@@ -1300,7 +1300,7 @@ public partial class talveliaCanvas : MonoBehaviour
             }
             // The points granted are applied once, the plugin is closed, and the request resets to
             // idle, in that order. Painting can then resume on this same frame.
-            talveliaCanvas.kakin_point_set(Binding.user_priritec_point_add_get());
+            kakin_point_set(Binding.user_priritec_point_add_get());
             Binding.priritec_plugin_end();
             talveliaCanvas.kakin_req_flg = talveliaCanvas.KakinReqPhaNull;
         }
@@ -1445,7 +1445,7 @@ public partial class talveliaCanvas : MonoBehaviour
         if (talveliaCanvas.off == null || talveliaCanvas.pause_flg != 0)
         {
             talveliaCanvas.map_rewrite_flg = 1;
-            talveliaCanvas.btl_pause_flg = 1;
+            btl_pause_flg = 1;
             talveliaCanvas.ply_stat_draw_flg = 1;
             talveliaCanvas.joy_wait = 5;
             talveliaCanvas.key_pause_flg = 1;
@@ -1453,10 +1453,10 @@ public partial class talveliaCanvas : MonoBehaviour
             talveliaCanvas.jingle_num = 0;
             if (talveliaCanvas.gamPha != 46)
             {
-                talveliaCanvas.bgm_req(-1);
+                bgm_req(-1);
             }
             talveliaCanvas.pause_flg = 0;
-            talveliaCanvas.vib_time_set(talveliaCanvas.STATUS_KCHECK_NOCHECK);
+            vib_time_set(talveliaCanvas.STATUS_KCHECK_NOCHECK);
             // If the game is returning to the title, showing a gauge or showing a dialog, the
             // black fill is skipped. A title return is stepped to 2 so that paint_exec clears the
             // screen later.
@@ -1502,7 +1502,7 @@ public partial class talveliaCanvas : MonoBehaviour
         if (talveliaCanvas.paint_sub_flg == 0)
         {
             talveliaCanvas.paint_sub_flg = 1;
-            talveliaCanvas.paint_sub();
+            paint_sub();
             talveliaCanvas.paint_sub_flg = 0;
         }
     }

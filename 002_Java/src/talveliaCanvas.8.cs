@@ -11,8 +11,6 @@ public partial class talveliaCanvas : MonoBehaviour
 	//============================================================================
 	static int		touch_sel;				// タッチで選択された項目 (-1:なし)
 
-    static int gamPha;
-    static int joyTrg, joyCnt;
    	public  static int  sftKeyChg;			// 1:切り替え直後 2:切り替え後1度読み飛ばし
 
     static int nanido_num;
@@ -26,14 +24,10 @@ public partial class talveliaCanvas : MonoBehaviour
 	public static byte	title_jump;				// メインメニューにタイトルから飛んできた
 	public static byte	hikitugi_jump;			// 今までのデータを引き継ぐ
 
-    // 横の長さ
-	static short SCREEN_WIDTH  = ac.SCREEN_WIDTH;
-	// 縦の長さ
-	static short SCREEN_HEIGHT = ac.SCREEN_HEIGHT;
 	// 画面表示のXオフセット
-	static short SCREEN_OFS_X  = ac.SCREEN_OFS_X;
+	static short SCREEN_OFS_X;
 	// 画面中央のX座標
-    static short SCREEN_CTR_X  = ac.SCREEN_CTR_X;
+    static short SCREEN_CTR_X;
 
 	static string[] ask_str = { "はい", "いいえ" };
 

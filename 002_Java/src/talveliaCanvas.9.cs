@@ -30,19 +30,19 @@ public partial class talveliaCanvas : MonoBehaviour
 		// on the next frame.
 		if (this.init_flg == 0) {
 			this.init_flg = 1;
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			GC.Collect ();
 			return;
 		}
 		
 		// While back_draw_cnt is above zero, whole frames are blanked and skipped. KeyPad gets the
 		// remaining count so both sides count down together.
-		if (this.back_draw_cnt > 0) {
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.back_draw_cnt--;
-			KeyPad.KeyPad.SetBackDrawCnt (this.back_draw_cnt);
+		if (talveliaCanvas.back_draw_cnt > 0) {
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.back_draw_cnt--;
+			KeyPad.KeyPad.SetBackDrawCnt (talveliaCanvas.back_draw_cnt);
 			
 			return;
 		}
@@ -57,12 +57,12 @@ public partial class talveliaCanvas : MonoBehaviour
 		// the cursor is not left in a group the new input mode cannot reach.
 		if (this.isXperiaPlay != prevXperiaPlay && (int)this.sys_save [12] != 0) {
 			
-			if (this.gamPha == 18 || this.gamPha == 21 || this.gamPha == 25 || this.gamPha == 19) {
+			if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 				
-				if (this.selGrp != 0 || this.genCnt != 1) {
+				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.genCnt != 1) {
 					
-					this.selGrp = 1;
-					this.sftKeyChg2 = 0;
+					talveliaCanvas.selGrp = 1;
+					talveliaCanvas.sftKeyChg2 = 0;
 				}
 			}
 		}
@@ -71,29 +71,29 @@ public partial class talveliaCanvas : MonoBehaviour
 		
 		// A soft-key bit held in any of the three input words starts a 5-frame window. A second
 		// hit inside that window wipes all input, so one press cannot fire on two frames in a row.
-		if (((this.joyCnt | this.joy | this.joyTrg) & 6291968) != 0) {
-			if (this.skip_soft > 0) {
-				this.joy = (this.joyTrg = 0);
-				this.joyCnt = 0;
+		if (((talveliaCanvas.joyCnt | talveliaCanvas.joy | talveliaCanvas.joyTrg) & 6291968) != 0) {
+			if (talveliaCanvas.skip_soft > 0) {
+				talveliaCanvas.joy = (talveliaCanvas.joyTrg = 0);
+				talveliaCanvas.joyCnt = 0;
 			} else {
-				this.skip_soft = 5;
+				talveliaCanvas.skip_soft = 5;
 			}
 		}
-		if (this.skip_soft > 0) {
-			this.skip_soft--;
+		if (talveliaCanvas.skip_soft > 0) {
+			talveliaCanvas.skip_soft--;
 		}
 		if (this.isXperiaPlay) {
-			Vector2 touchAreaOfsPos = KeyPad.KeyPad.GetTouchAreaOfsPos (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, false);
+			Vector2 touchAreaOfsPos = KeyPad.KeyPad.GetTouchAreaOfsPos (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, false);
 			// With isXperiaPlay, pressing a key outside this mask switches to key mode
 			// (xperiaPlayMode 1). A touch outside the two soft-key corners switches back.
-			if ((this.joy & -6291457) != 0 && this.xperiaPlayMode == 0) {
+			if ((talveliaCanvas.joy & -6291457) != 0 && this.xperiaPlayMode == 0) {
 				
-				if (this.gamPha == 18 || this.gamPha == 21 || this.gamPha == 25 || this.gamPha == 19) {
+				if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 					
-					if (this.selGrp != 0 || this.genCnt != 1) {
+					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.genCnt != 1) {
 						
-						this.selGrp = 1;
-						this.sftKeyChg2 = 0;
+						talveliaCanvas.selGrp = 1;
+						talveliaCanvas.sftKeyChg2 = 0;
 					}
 				}
 				this.xperiaPlayMode = 1;
@@ -102,9 +102,9 @@ public partial class talveliaCanvas : MonoBehaviour
 				bool flag2;
 				// The two 136x136 corner squares belong to the soft keys. A touch there must not
 				// leave key mode, or tapping a soft key would clear the key input it just made.
-				if (this.sftKeyNum != 0 && touchAreaOfsPos.x >= 1f && touchAreaOfsPos.x <= 136f && touchAreaOfsPos.y >= 1f && touchAreaOfsPos.y <= 136f) {
+				if (talveliaCanvas.sftKeyNum != 0 && touchAreaOfsPos.x >= 1f && touchAreaOfsPos.x <= 136f && touchAreaOfsPos.y >= 1f && touchAreaOfsPos.y <= 136f) {
 					flag2 = false;
-				} else if (this.sftKeyNum2 != 0 && touchAreaOfsPos.x >= this.SCREEN_WIDTH - 1f - 135f && touchAreaOfsPos.x <= this.SCREEN_WIDTH - 1f && touchAreaOfsPos.y >= 1f && touchAreaOfsPos.y <= 136f) {
+				} else if (talveliaCanvas.sftKeyNum2 != 0 && touchAreaOfsPos.x >= talveliaCanvas.SCREEN_WIDTH - 1f - 135f && touchAreaOfsPos.x <= talveliaCanvas.SCREEN_WIDTH - 1f && touchAreaOfsPos.y >= 1f && touchAreaOfsPos.y <= 136f) {
 					flag2 = false;
 				} else {
 					flag2 = true;
@@ -113,9 +113,9 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.xperiaPlayMode = 0;
 					// Leaving key mode strips every non-soft-key bit, so a key still held does not
 					// act as a touch-mode command.
-					this.joyTrg &= -6291457;
-					this.joyCnt &= -6291457;
-					this.joy &= -6291457;
+					talveliaCanvas.joyTrg &= -6291457;
+					talveliaCanvas.joyCnt &= -6291457;
+					talveliaCanvas.joy &= -6291457;
 				}
 			}
 		}
@@ -129,165 +129,165 @@ public partial class talveliaCanvas : MonoBehaviour
 		// The quit dialog takes all input while it is open. Input is cleared at the end of this
 		// block so the phase code below sees nothing.
 		if (this.bAppEndDlg) {
-			this.touch_sel = this.TouchYesNo (0);
-			if (this.touch_sel != -1) {
+			talveliaCanvas.touch_sel = this.TouchYesNo (0);
+			if (talveliaCanvas.touch_sel != -1) {
 				// Touching the option that is not selected only moves the cursor. Touching the one
 				// already selected confirms it (0 = quit, 1 = stay).
-				if (this.touch_sel != this.iSelAppEnd) {
+				if (talveliaCanvas.touch_sel != this.iSelAppEnd) {
 					this.snd_req_sub (16, 1);
-					this.iSelAppEnd = this.touch_sel;
+					this.iSelAppEnd = talveliaCanvas.touch_sel;
 				} else {
 					this.snd_req_sub (17, 1);
 					if (this.iSelAppEnd == 0) {
-						this.snd_stop (0);
+						talveliaCanvas.snd_stop (0);
 						Application.Quit ();
 					} else {
 						this.bAppEndDlg = false;
 					}
 				}
-			} else if ((this.joyTrg & 1048608) != 0) {
+			} else if ((talveliaCanvas.joyTrg & 1048608) != 0) {
 				this.snd_req_sub (17, 1);
 				if (this.iSelAppEnd == 0) {
-					this.snd_stop (0);
+					talveliaCanvas.snd_stop (0);
 					Application.Quit ();
 				} else {
 					this.bAppEndDlg = false;
 				}
-			} else if ((this.joyTrg & 655620) != 0) {
+			} else if ((talveliaCanvas.joyTrg & 655620) != 0) {
 				this.snd_req_sub (16, 1);
 				this.iSelAppEnd = (this.iSelAppEnd + 1) % 2;
 			}
-			this.joyCnt = (this.joyTrg = (this.joy = 0));
+			talveliaCanvas.joyCnt = (talveliaCanvas.joyTrg = (talveliaCanvas.joy = 0));
 			KeyPad.KeyPad.DisableTouchArea ();
 		} else if (Input.GetKeyDown (KeyCode.Escape)) {
-			this.move_tag_x = -1;
-			this.move_tag_y = -1;
-			this.move_axis_change_cnt = 0;
-			this.btl_auto_flg = false;
+			talveliaCanvas.move_tag_x = -1;
+			talveliaCanvas.move_tag_y = -1;
+			talveliaCanvas.move_axis_change_cnt = 0;
+			talveliaCanvas.btl_auto_flg = false;
 			this.bAppEndDlg = true;
 			this.news_window_release ();
 		}
 		// While a dialog is open, its input is handled here and then all input is cleared, so the
 		// phase below draws but cannot act.
-		if (this.dialogFlg != 0) {
+		if (talveliaCanvas.dialogFlg != 0) {
 			flag = false;
 			// dialogFlg 5 is the two-choice dialog. Confirming choice 0 saves the return phase,
 			// music and player position into scr_hensu, then opens the save screen (phase 24) with
 			// kakin_jump_flg 4.
-			if (this.dialogFlg == 5) {
-				this.touch_sel = -1;
-				this.touch_sel = this.Touch (2, 1, (int)this.SCREEN_OFS_X + 297, 350, 368, 60, 0, 80, 0, 0);
-				if (this.touch_sel != -1 || (this.joyTrg & 1048608) != 0) {
-					if (this.selAsk == this.touch_sel || (this.joyTrg & 1048608) != 0) {
+			if (talveliaCanvas.dialogFlg == 5) {
+				talveliaCanvas.touch_sel = -1;
+				talveliaCanvas.touch_sel = this.Touch (2, 1, (int)talveliaCanvas.SCREEN_OFS_X + 297, 350, 368, 60, 0, 80, 0, 0);
+				if (talveliaCanvas.touch_sel != -1 || (talveliaCanvas.joyTrg & 1048608) != 0) {
+					if (talveliaCanvas.selAsk == talveliaCanvas.touch_sel || (talveliaCanvas.joyTrg & 1048608) != 0) {
 						this.snd_req_sub (17, 1);
-						if (this.selAsk == 0) {
-							this.bk_gamPha = this.gamPha;
-							this.bk_bgm = this.bgm_no;
-							this.gamPha = 24;
-							this.kakin_jump_flg = 4;
-							this.selSys = 0;
-							this.bk_selGrp = (this.selGrp = 0);
+						if (talveliaCanvas.selAsk == 0) {
+							talveliaCanvas.bk_gamPha = talveliaCanvas.gamPha;
+							talveliaCanvas.bk_bgm = talveliaCanvas.bgm_no;
+							talveliaCanvas.gamPha = 24;
+							talveliaCanvas.kakin_jump_flg = 4;
+							talveliaCanvas.selSys = 0;
+							talveliaCanvas.bk_selGrp = (talveliaCanvas.selGrp = 0);
 							this.not_flip_cnt = 2;
 							KeyPad.KeyPad.SetTouchUpWait ();
 							
-							this.scr_hensu [500] = this.gchr_object_x [0];
-							this.scr_hensu [501] = this.gchr_object_y [0];
-							this.scr_hensu [609] = this.gchr_muki [0];
-							this.scr_hensu [286] = this.get_quest_num (0, 0);
-							this.scr_hensu [581] = this.get_quest_num (1, 0);
+							talveliaCanvas.scr_hensu [500] = this.gchr_object_x [0];
+							talveliaCanvas.scr_hensu [501] = this.gchr_object_y [0];
+							talveliaCanvas.scr_hensu [609] = this.gchr_muki [0];
+							talveliaCanvas.scr_hensu [286] = this.get_quest_num (0, 0);
+							talveliaCanvas.scr_hensu [581] = this.get_quest_num (1, 0);
 						}
 						flag = true;
 					} else {
 						this.snd_req_sub (16, 1);
-						this.selAsk = this.touch_sel;
+						talveliaCanvas.selAsk = talveliaCanvas.touch_sel;
 					}
-				} else if ((this.joyTrg & 655620) != 0) {
+				} else if ((talveliaCanvas.joyTrg & 655620) != 0) {
 					this.snd_req_sub (16, 1);
 					// Two choices, so +1 then &1 toggles between 0 and 1.
-					this.selAsk = (byte)((this.selAsk + 1 & 1));
+					talveliaCanvas.selAsk = (byte)((talveliaCanvas.selAsk + 1 & 1));
 				}
 			}
 			
-			if ((this.dialogFlg == 5 && flag) || (this.dialogFlg != 5 && (this.TouchScreen () != -1 || (this.joyTrg & 1048608) != 0))) {
+			if ((talveliaCanvas.dialogFlg == 5 && flag) || (talveliaCanvas.dialogFlg != 5 && (this.TouchScreen () != -1 || (talveliaCanvas.joyTrg & 1048608) != 0))) {
 				// A queued follow-up message is shown in place of closing. Returning here keeps
 				// this frame's input from also dismissing the new dialog.
-				if (this.kokan_str != null) {
-					this.dialogFlg = 2;
-					this.dialog (this.kokan_str);
-					this.kokan_str = null;
+				if (talveliaCanvas.kokan_str != null) {
+					talveliaCanvas.dialogFlg = 2;
+					this.dialog (talveliaCanvas.kokan_str);
+					talveliaCanvas.kokan_str = null;
 					return;
 				}
-				if (this.gamPha == 13 || this.gamPha == 10)
+				if (talveliaCanvas.gamPha == 13 || talveliaCanvas.gamPha == 10)
 				{
 					this.not_flip_cnt = 2;
 				}
 				this.diaSubStr = string.Empty;
 				this.diaSubStr2 = string.Empty;
 				this.map_rewrite_flg = 1;
-				this.dialogFlg = 0;
+				talveliaCanvas.dialogFlg = 0;
 				// When this mnuFlg bit is set, the soft keys are forced to 21 and target selection
 				// reopens over all party members.
-				if ((this.mnuFlg & 524288) != 0) {
-					this.sftKeyChg = (int)this.sftKeyNum;
-					this.sftKeyNum = 0;
-					this.sftKeyChg2 = 21;
-					this.sftKeyNum2 = 21;
-					this.sel_ctrl_init (0, (int)this.selUse, (int)this.player_max);
+				if ((talveliaCanvas.mnuFlg & 524288) != 0) {
+					talveliaCanvas.sftKeyChg = (int)talveliaCanvas.sftKeyNum;
+					talveliaCanvas.sftKeyNum = 0;
+					talveliaCanvas.sftKeyChg2 = 21;
+					talveliaCanvas.sftKeyNum2 = 21;
+					talveliaCanvas.sel_ctrl_init (0, (int)talveliaCanvas.selUse, (int)talveliaCanvas.player_max);
 				} else {
-					this.sftKeyChg = (int)this.sftKeyNum;
-					this.sftKeyNum = 0;
-					this.sftKeyChg2 = (int)this.sftKeyNum2;
-					this.sftKeyNum2 = 0;
+					talveliaCanvas.sftKeyChg = (int)talveliaCanvas.sftKeyNum;
+					talveliaCanvas.sftKeyNum = 0;
+					talveliaCanvas.sftKeyChg2 = (int)talveliaCanvas.sftKeyNum2;
+					talveliaCanvas.sftKeyNum2 = 0;
 					this.snd_req_sub (17, 1);
 					// After an item or skill message, target selection reopens only while the item
 					// is still owned (modes 1 and 2) or the user still has enough of the resource
 					// the skill needs (modes 5 and 6). Modes 2 and 6 reopen with a single target.
 					// Otherwise every item-use field is reset.
-					if (this.item_use_mode != 0) {
+					if (talveliaCanvas.item_use_mode != 0) {
 						idx = 0;
-						if (this.item_use_mode == 1 || this.item_use_mode == 2) {
-							if (this.get_have_item_num ((int)this.use_item_num, 0) != 0) {
+						if (talveliaCanvas.item_use_mode == 1 || talveliaCanvas.item_use_mode == 2) {
+							if (this.get_have_item_num ((short)talveliaCanvas.use_item_num, 0) != 0) {
 								idx = 1;
-								if (this.item_use_mode == 2) {
-									this.sel_ctrl_init (0, (int)this.selUse, 1);
+								if (talveliaCanvas.item_use_mode == 2) {
+									talveliaCanvas.sel_ctrl_init (0, (int)talveliaCanvas.selUse, 1);
 								} else {
-									this.sel_ctrl_init (0, (int)this.selUse, (int)this.player_max);
+									talveliaCanvas.sel_ctrl_init (0, (int)talveliaCanvas.selUse, (int)talveliaCanvas.player_max);
 								}
 							}
-						} else if (this.item_use_mode == 5 || this.item_use_mode == 6) {
-							if ((int)this.scr_hensu [295 + (int)this.use_item_chr] >= (int)this.skill_data_tbl [(int)this.use_item_num] [0]) {
+						} else if (talveliaCanvas.item_use_mode == 5 || talveliaCanvas.item_use_mode == 6) {
+							if ((int)talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.use_item_chr] >= (int)this.skill_data_tbl [(int)talveliaCanvas.use_item_num] [0]) {
 								idx = 1;
-								if (this.item_use_mode == 6) {
-									this.sel_ctrl_init (0, (int)this.selUse, 1);
+								if (talveliaCanvas.item_use_mode == 6) {
+									talveliaCanvas.sel_ctrl_init (0, (int)talveliaCanvas.selUse, 1);
 								} else {
-									this.sel_ctrl_init (0, (int)this.selUse, (int)this.player_max);
+									talveliaCanvas.sel_ctrl_init (0, (int)talveliaCanvas.selUse, (int)talveliaCanvas.player_max);
 								}
 							}
 						}
 						if (idx == 0) {
 							// Clears the item-use menu bits so the menu does not stay in target
 							// mode with no item.
-							this.mnuFlg &= -8321;
-							this.use_item_num = -1;
-							this.use_item_time = 0;
-							this.use_item_chr = -1;
-							this.item_use_mode = 0;
+							talveliaCanvas.mnuFlg &= -8321;
+							talveliaCanvas.use_item_num = -1;
+							talveliaCanvas.use_item_time = 0;
+							talveliaCanvas.use_item_chr = -1;
+							talveliaCanvas.item_use_mode = 0;
 						}
 					}
 				}
 			}
-			this.joyCnt = (this.joyTrg = (this.joy = 0));
+			talveliaCanvas.joyCnt = (talveliaCanvas.joyTrg = (talveliaCanvas.joy = 0));
 			KeyPad.KeyPad.DisableTouchArea ();
 		}
 		
 		// Resource loading runs one step per frame from get_res_mode_tbl, with a loading screen
 		// drawn in between, so one long frame is split into many short ones. The table row must
 		// end with a 4, which ends the load.
-		if (this.get_res_mode != 0) {
-			switch (this.get_res_mode_tbl [(int)(this.get_res_mode - 1)] [(int)this.get_res_mode_idx]) {
+		if (talveliaCanvas.get_res_mode != 0) {
+			switch (this.get_res_mode_tbl [(int)(talveliaCanvas.get_res_mode - 1)] [(int)talveliaCanvas.get_res_mode_idx]) {
 			case 1:
 				this.draw_gage_len = 0;
-				this.reset_clip ();
+				talveliaCanvas.reset_clip ();
 				break;
 			case 2:
 				this.snd_init ();
@@ -316,52 +316,52 @@ public partial class talveliaCanvas : MonoBehaviour
 				// The map assets are rebuilt only when the field or place really changed.
 				// Otherwise only fonts are restored, and only if map_op_del_flg says they were
 				// dropped.
-				if ((int)this.fldNum != (int)this.scr_hensu [260] || (int)this.plaNum != (int)this.scr_hensu [261]) {
+				if ((int)talveliaCanvas.fldNum != (int)talveliaCanvas.scr_hensu [260] || (int)talveliaCanvas.plaNum != (int)talveliaCanvas.scr_hensu [261]) {
 					// Field 0 uses the small 12x12 grid with 20-pixel cells and a 24-pixel mini
 					// map. The other fields use the class sizes and a 48-pixel mini map.
-					if ((int)this.scr_hensu [260] == 0) {
-						this.map_put_size_x = 12;
-						this.map_put_size_y = 12;
-						this.map_cel_size = 20;
-						this.map_cel_line_x = 12;
-						this.mini_map_put_size_x = 24;
-						this.mini_map_put_size_y = 24;
+					if ((int)talveliaCanvas.scr_hensu [260] == 0) {
+						talveliaCanvas.map_put_size_x = 12;
+						talveliaCanvas.map_put_size_y = 12;
+						talveliaCanvas.map_cel_size = 20;
+						talveliaCanvas.map_cel_line_x = 12;
+						talveliaCanvas.mini_map_put_size_x = 24;
+						talveliaCanvas.mini_map_put_size_y = 24;
 					} else {
-						this.map_put_size_x = this.MAP_PUT_SIZE_X;
-						this.map_put_size_y = this.MAP_PUT_SIZE_Y;
-						this.map_cel_size = this.MAP_CEL_SIZE;
-						this.map_cel_line_x = 25;
-						this.mini_map_put_size_x = 48;
-						this.mini_map_put_size_y = 48;
+						talveliaCanvas.map_put_size_x = this.MAP_PUT_SIZE_X;
+						talveliaCanvas.map_put_size_y = this.MAP_PUT_SIZE_Y;
+						talveliaCanvas.map_cel_size = this.MAP_CEL_SIZE;
+						talveliaCanvas.map_cel_line_x = 25;
+						talveliaCanvas.mini_map_put_size_x = 48;
+						talveliaCanvas.mini_map_put_size_y = 48;
 					}
 					this.mov_yuka_chk_init ();
-					this.enco_chk_flg = 0;
-					if ((int)this.scr_hensu [260] != 0) {
-						this.map_png_set (this.map_png_tbl [(int)this.scr_hensu [260]] [(int)this.scr_hensu [261]]);
+					talveliaCanvas.enco_chk_flg = 0;
+					if ((int)talveliaCanvas.scr_hensu [260] != 0) {
+						this.map_png_set (talveliaCanvas.map_png_tbl [(int)talveliaCanvas.scr_hensu [260]] [(int)talveliaCanvas.scr_hensu [261]]);
 						// mini_map_cut_tbl and mini_map_png_tbl are indexed by field - 1, so this
 						// is reached only for field 1 and up, which the check above guarantees.
-						short[] miniPtn = {0, 0, (short)this.mini_map_cut_tbl[(int)(this.scr_hensu[260] - 1)][0], (short)this.mini_map_cut_tbl[(int)(this.scr_hensu[260]-1)][1]};
-						this.image_ptn_set2 ("set", 32, miniPtn, 783, (int)this.mini_map_png_tbl [(int)(this.scr_hensu [260] - 1)], 255);
+						short[] miniPtn = {0, 0, (short)this.mini_map_cut_tbl[(int)(talveliaCanvas.scr_hensu[260] - 1)][0], (short)this.mini_map_cut_tbl[(int)(talveliaCanvas.scr_hensu[260]-1)][1]};
+						this.image_ptn_set2 ("set", 32, miniPtn, 783, (int)this.mini_map_png_tbl [(int)(talveliaCanvas.scr_hensu [260] - 1)], 255);
 					}
-					this.map_emy_tbl_get ((int)this.scr_hensu [260], (int)this.scr_hensu [261]);
+					this.map_emy_tbl_get ((int)talveliaCanvas.scr_hensu [260], (int)talveliaCanvas.scr_hensu [261]);
 					// fldNum and plaNum are stored after loading so the check above can skip the
 					// reload next time.
-					this.fldNum = (sbyte)this.scr_hensu [260];
-					this.plaNum = (sbyte)this.scr_hensu [261];
-					if ((int)this.scr_hensu [260] == 0) {
+					talveliaCanvas.fldNum = (sbyte)talveliaCanvas.scr_hensu [260];
+					talveliaCanvas.plaNum = (sbyte)talveliaCanvas.scr_hensu [261];
+					if ((int)talveliaCanvas.scr_hensu [260] == 0) {
 						this.char_font_set (32);
 					} else {
 						this.char_font_set (64);
 					}
-					this.map_op_del_flg = false;
-				} else if (this.map_op_del_flg) {
-					if ((int)this.scr_hensu [260] == 0) {
+					talveliaCanvas.map_op_del_flg = false;
+				} else if (talveliaCanvas.map_op_del_flg) {
+					if ((int)talveliaCanvas.scr_hensu [260] == 0) {
 						this.char_font_set (32);
 					} else {
 						this.char_font_set (64);
 					}
 				}
-				this.map_chr_img_set ((int)this.scr_hensu [260]);
+				this.map_chr_img_set ((int)talveliaCanvas.scr_hensu [260]);
 				break;
 			case 9:
 				this.draw_gage_len = 180;
@@ -369,61 +369,61 @@ public partial class talveliaCanvas : MonoBehaviour
 			case 10:
 				break;
 			}
-			this.get_res_mode_idx += 1;
+			talveliaCanvas.get_res_mode_idx += 1;
 			// Mode 1 shows image 2 centred on a 1136-wide layout, for example (1280 - 1136) / 2 =
 			// 72. Every other mode draws a black screen with the loading text unless scr_flg[86]
 			// hides it.
-			if (this.get_res_mode == 1) {
-				this._drawImageNum (2, ((int)this.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+			if (talveliaCanvas.get_res_mode == 1) {
+				talveliaCanvas._drawImageNum (2, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
 			} else {
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 				if ((int)this.scr_flg [86] == 0) {
-					this.setColor (16777215);
-					this.drawStringCenter ("Now Loading...", this.SCREEN_CTR_X, 300);
+					talveliaCanvas.setColor (16777215);
+					talveliaCanvas.drawStringCenter ("Now Loading...", talveliaCanvas.SCREEN_CTR_X, 300);
 				}
 			}
-			if (this.get_res_mode_tbl [(int)(this.get_res_mode - 1)] [(int)this.get_res_mode_idx] == 4) {
-				this.get_res_mode = 0;
-				this.get_res_mode_idx = 0;
+			if (this.get_res_mode_tbl [(int)(talveliaCanvas.get_res_mode - 1)] [(int)talveliaCanvas.get_res_mode_idx] == 4) {
+				talveliaCanvas.get_res_mode = 0;
+				talveliaCanvas.get_res_mode_idx = 0;
 			}
 			return;
 		}
 		// curTim cycles 0,1,2 and is used as a small bob offset for the blinking cursor icons.
-		this.sysTim++;
-		this.curTim = this.sysTim % 3;
-		switch (this.gamPha) {
+		talveliaCanvas.sysTim++;
+		talveliaCanvas.curTim = talveliaCanvas.sysTim % 3;
+		switch (talveliaCanvas.gamPha) {
 		case 0:
-			this.sftKeyChg = -1;
-			this.sftKeyNum = 0;
-			this.sftKeyChg2 = -1;
-			this.sftKeyNum2 = 0;
+			talveliaCanvas.sftKeyChg = -1;
+			talveliaCanvas.sftKeyNum = 0;
+			talveliaCanvas.sftKeyChg2 = -1;
+			talveliaCanvas.sftKeyNum2 = 0;
 			// Mode 15 keeps its own soft-key icons. Every other boot mode blanks both keys.
-			if ((int)this.gamMod != 15) {
+			if ((int)talveliaCanvas.gamMod != 15) {
 				this.setSoftIcon (this.SOFT_KEY_1, -1);
-				this.sftKeyChg = -1;
-				this.sftKeyNum = 0;
+				talveliaCanvas.sftKeyChg = -1;
+				talveliaCanvas.sftKeyNum = 0;
 				this.setSoftIcon (this.SOFT_KEY_2, -1);
-				this.sftKeyChg2 = -1;
-				this.sftKeyNum2 = 0;
+				talveliaCanvas.sftKeyChg2 = -1;
+				talveliaCanvas.sftKeyNum2 = 0;
 			}
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			if ((int)this.gage_disp_flg != 0 && (int)this.gamMod > 0) {
-				this._drawImageNum (2, ((int)this.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			if ((int)talveliaCanvas.gage_disp_flg != 0 && (int)talveliaCanvas.gamMod > 0) {
+				talveliaCanvas._drawImageNum (2, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
 			}
-			this.setColor (16777215);
-			switch (this.gamMod) {
+			talveliaCanvas.setColor (16777215);
+			switch (talveliaCanvas.gamMod) {
 			case 0:
-				this.gamMod = 20;
+				talveliaCanvas.gamMod = 20;
 				this.image_ptn_set2 ("set", 2, null, -1, 169, 255);
 				break;
 			case 20:
 				// Boot runs 0 -> 20 -> 3 -> 1 -> 2, one step per frame. The record store must be
 				// ready before step 3 reads slot 1.
 				this.initRecordStore ();
-				this.gamMod = 3;
-				this.gage_disp_flg = 1;
+				talveliaCanvas.gamMod = 3;
+				talveliaCanvas.gage_disp_flg = 1;
 				break;
 			case 1:
 				// sys_save[0] marks that the game has started before. The first run goes through
@@ -436,16 +436,16 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.playFirstTime = false;
 				}
 				this.data_idx_save_int (this.spdIdWrt, 0, 0, 16);
-				this.gamMod = 2;
+				talveliaCanvas.gamMod = 2;
 				break;
 			case 2:
-				this.get_res_mode = 1;
-				this.get_res_mode_idx = 0;
+				talveliaCanvas.get_res_mode = 1;
+				talveliaCanvas.get_res_mode_idx = 0;
 				this.draw_gage_len = 0;
 				if (!this.playFirstTime) {
-					this.gamPha = 2;
+					talveliaCanvas.gamPha = 2;
 				} else {
-					this.gamPha = 1999;
+					talveliaCanvas.gamPha = 1999;
 				}
 				this.monster_group_set ();
 				this.monster_thk_set ();
@@ -459,11 +459,11 @@ public partial class talveliaCanvas : MonoBehaviour
 				this.skill_nam_set ();
 				this.name_tbl_ini ();
 				this.help_str_set ();
-				this.gage_disp_flg = 0;
-				if (!this.bTrial && this.gamIniFlg2) {
-					this.bk_gamPha = this.gamPha;
-					this.gamIniFlg2 = false;
-					this.kakin_req_flg = (int)this.KakinReqPhaPointChk;
+				talveliaCanvas.gage_disp_flg = 0;
+				if (!this.bTrial && talveliaCanvas.gamIniFlg2) {
+					talveliaCanvas.bk_gamPha = talveliaCanvas.gamPha;
+					talveliaCanvas.gamIniFlg2 = false;
+					talveliaCanvas.kakin_req_flg = (int)this.KakinReqPhaPointChk;
 					this.data_idx_load_short (ref this.kakin_hensu, 13);
 				}
 				break;
@@ -472,7 +472,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				// A fresh install or gamIniFlg wipes all story flags and variables and writes
 				// empty data to the five slots (7..11 and 2..6), the temp block and the
 				// paid-currency block, so every later load finds valid data.
-				if (this.gamIniFlg || (int)this.any_buff [0] == 0) {
+				if (talveliaCanvas.gamIniFlg || (int)this.any_buff [0] == 0) {
 					idx = 0;
 					while (idx < 901) {
 						this.scr_flg [idx] = 0;
@@ -480,7 +480,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					idx = 0;
 					while (idx < 1377) {
-						this.scr_hensu [idx] = 0;
+						talveliaCanvas.scr_hensu [idx] = 0;
 						idx++;
 					}
 					idx = 0;
@@ -499,7 +499,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					idx = 0;
 					while (idx < 5) {
 						this.data_idx_save (this.scr_flg, 7 + idx, 0, 901);
-						this.data_idx_save_short (this.scr_hensu, 2 + idx, 0, 1377);
+						talveliaCanvas.data_idx_save_short (talveliaCanvas.scr_hensu, 2 + idx, 0, 1377);
 						idx++;
 					}
 					this.data_idx_save_short (this.tmp_hensu, 12, 0, 410);
@@ -509,13 +509,13 @@ public partial class talveliaCanvas : MonoBehaviour
 					// Keypad alpha is stored as a percentage in sys_save[5], for example 60 ->
 					// 0.6.
 					KeyPad.KeyPad.SetKeypadAlpha ((float)this.sys_save [5] / 100f);
-					this.gamMod = 1;
+					talveliaCanvas.gamMod = 1;
 				} else {
 					this.data_idx_load (ref this.sys_save, 1);
 					KeyPad.KeyPad.SetKeypadAlpha ((float)this.sys_save [5] / 100f);
-					this.gamMod = 1;
+					talveliaCanvas.gamMod = 1;
 				}
-				this.gage_disp_flg = 1;
+				talveliaCanvas.gage_disp_flg = 1;
 				break;
 			case 15:
 				switch (this.STATUS_GAME) {
@@ -532,27 +532,27 @@ public partial class talveliaCanvas : MonoBehaviour
 				case 5:
 					// Any finished check result (2..5) goes on to boot. A new or wiped save starts
 					// at step 1 so the first-run flag is written.
-					if (this.gamIniFlg) {
-						this.gamIniFlg = false;
-						this.gamMod = 1;
+					if (talveliaCanvas.gamIniFlg) {
+						talveliaCanvas.gamIniFlg = false;
+						talveliaCanvas.gamMod = 1;
 						this.playFirstTime = true;
 					} else if ((int)this.sys_save [0] == 0) {
-						this.gamMod = 1;
+						talveliaCanvas.gamMod = 1;
 						this.playFirstTime = true;
 					} else {
-						this.gamMod = 2;
+						talveliaCanvas.gamMod = 2;
 						this.playFirstTime = false;
 					}
 					break;
 				case 6:
-					if ((this.joyTrg & 2097152) != 0) {
+					if ((talveliaCanvas.joyTrg & 2097152) != 0) {
 						Java.IApplication.getCurrentApp ().terminate ();
-					} else if ((this.joyTrg & 4194304) != 0) {
+					} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 						this.web_jump (1);
 					}
 					break;
 				case 7:
-					if ((this.joyTrg & 2097152) != 0) {
+					if ((talveliaCanvas.joyTrg & 2097152) != 0) {
 						Java.IApplication.getCurrentApp ().terminate ();
 					}
 					break;
@@ -564,42 +564,42 @@ public partial class talveliaCanvas : MonoBehaviour
 		case 2:
 			this.image_delete (2);
 			this.setSoftIcon (this.SOFT_KEY_1, -1);
-			this.sftKeyChg = -1;
-			this.sftKeyNum = 0;
-			this.logo_idx = 0;
-			this.fade_cnt = 0;
+			talveliaCanvas.sftKeyChg = -1;
+			talveliaCanvas.sftKeyNum = 0;
+			talveliaCanvas.logo_idx = 0;
+			talveliaCanvas.fade_cnt = 0;
 			// Phase 2 falls into 3. Each logo is loaded, then shown by phase 4 for
 			// logo_cnt_tim[logo_idx] frames.
 			goto case 3;
 		case 3:
-			this.image_ptn_set2 ("set", 1, null, -1, 170 + this.logo_idx, 255);
-			this.logo_cnt = this.logo_cnt_tim [this.logo_idx];
-			this.fade_cnt = 5;
-			this.gamPha = 4;
+			this.image_ptn_set2 ("set", 1, null, -1, 170 + talveliaCanvas.logo_idx, 255);
+			talveliaCanvas.logo_cnt = this.logo_cnt_tim [talveliaCanvas.logo_idx];
+			talveliaCanvas.fade_cnt = 5;
+			talveliaCanvas.gamPha = 4;
 			break;
 		case 4:
-			this._drawImageNum (1, ((int)this.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
-			this.reset_clip ();
+			talveliaCanvas._drawImageNum (1, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+			talveliaCanvas.reset_clip ();
 			// fade_cnt runs 0..5. The overlay brightness is 255 * fade_cnt / 5, for example 3 ->
 			// 153.
-			this.fillRectPolyAng (0, 0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, this.RGB (255 * this.fade_cnt / 5, 255 * this.fade_cnt / 5, 255 * this.fade_cnt / 5), 128, 0);
-			this.i3d_flush ();
+			talveliaCanvas.fillRectPolyAng (0, 0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, this.RGB (255 * talveliaCanvas.fade_cnt / 5, 255 * talveliaCanvas.fade_cnt / 5, 255 * talveliaCanvas.fade_cnt / 5), 128, 0);
+			talveliaCanvas.i3d_flush ();
 			if ((int)this.sys_save [12] != 0 && !this.isXperiaPlay) {
 				KeyPad.KeyPad.EnableTouchArea ();
 			}
 			// A tap skips the current logo. logo_pha_chg picks the next phase, so the number of
 			// logos is set by that table.
-			if (this.TouchScreen () != -1 || this.logo_cnt == 0) {
-				this.gamPha = this.logo_pha_chg [this.logo_idx];
-				this.logo_idx++;
+			if (this.TouchScreen () != -1 || talveliaCanvas.logo_cnt == 0) {
+				talveliaCanvas.gamPha = this.logo_pha_chg [talveliaCanvas.logo_idx];
+				talveliaCanvas.logo_idx++;
 			} else {
-				this.logo_cnt--;
+				talveliaCanvas.logo_cnt--;
 				// In the last 5 frames the fade goes back up, so each logo fades in from 5 and out
 				// toward its end.
-				if (this.logo_cnt < 5) {
-					this.fade_cnt++;
-				} else if (this.fade_cnt != 0) {
-					this.fade_cnt--;
+				if (talveliaCanvas.logo_cnt < 5) {
+					talveliaCanvas.fade_cnt++;
+				} else if (talveliaCanvas.fade_cnt != 0) {
+					talveliaCanvas.fade_cnt--;
 				}
 			}
 			if ((int)this.sys_save [12] != 0 && !this.isXperiaPlay) {
@@ -608,29 +608,29 @@ public partial class talveliaCanvas : MonoBehaviour
 			break;
 		case 5:
 			this.data_idx_load_short (ref this.kakin_hensu, 13);
-			this.joy_wait = 6;
-			this.joyTrg = 0;
-			this.selOpt = 0;
-			this.selOptSta = 0;
+			talveliaCanvas.joy_wait = 6;
+			talveliaCanvas.joyTrg = 0;
+			talveliaCanvas.selOpt = 0;
+			talveliaCanvas.selOptSta = 0;
 			// Clears the menu bits that may still be set from a game in progress before the title
 			// loads.
-			this.mnuFlg &= -8433;
+			talveliaCanvas.mnuFlg &= -8433;
 			this.scr_flg [59] = 0;
-			this.cptDrw = this.mnuFlg;
-			this.snd_stop (0);
+			talveliaCanvas.cptDrw = talveliaCanvas.mnuFlg;
+			talveliaCanvas.snd_stop (0);
 			this.ctl_img_free ();
 			this.btl_chr_img_init ();
 			this.map_chr_img_free ();
 			GC.Collect ();
-			this.sleep (-1);
-			if (this.btl_jump == 1) {
-				this.btl_jump = 0;
+			talveliaCanvas.sleep (-1);
+			if (talveliaCanvas.btl_jump == 1) {
+				talveliaCanvas.btl_jump = 0;
 			}
-			this.fldNum = -1;
-			this.plaNum = -1;
-			this.startGameTime = (this.suspendTime = 0L);
-			this.cur_col = 0;
-			this.clr_save_flg = 0;
+			talveliaCanvas.fldNum = -1;
+			talveliaCanvas.plaNum = -1;
+			talveliaCanvas.startGameTime = (talveliaCanvas.suspendTime = 0L);
+			talveliaCanvas.cur_col = 0;
+			talveliaCanvas.clr_save_flg = 0;
 			this.keep_data_chk_start = 0;
 			this.image_ptn_set2 ("set", 3, null, -1, 195, 255);
 			// The four bust images are set into image slots 4..7. The title exit paths delete
@@ -644,57 +644,57 @@ public partial class talveliaCanvas : MonoBehaviour
 			for (idx = 0; idx < 4; idx++) {
 				this.image_ptn_set2 ("set1", 4 + idx, bupPtn [idx], 618 + idx * 10, 1 + idx, 255);
 			}
-			this.taiken_save_flg = 0;
+			talveliaCanvas.taiken_save_flg = 0;
 			this.isEnding = false;
 			goto case 6;
 		case 6:
 			selInit = 0;
-			this.ttlDsp = 0;
-			this.continueFlg = 0;
-			this.continueSw = 1;
-			this.continueCnt = 0;
-			this.continueAlertCnt = 0;
-			this.worpWalk = 0;
-			this.mini_map_wait = 0;
-			this.mini_map_pos = 255;
+			talveliaCanvas.ttlDsp = 0;
+			talveliaCanvas.continueFlg = 0;
+			talveliaCanvas.continueSw = 1;
+			talveliaCanvas.continueCnt = 0;
+			talveliaCanvas.continueAlertCnt = 0;
+			talveliaCanvas.worpWalk = 0;
+			talveliaCanvas.mini_map_wait = 0;
+			talveliaCanvas.mini_map_pos = 255;
 			flg = 0;
 			this.save_item_make ();
 			// Title item 1 is enabled only if one of the four save slots is used. Slot 4 is the
 			// auto save that enables item 4 (continue).
 			for (idx = 0; idx < 4; idx++) {
-				if (this.sav_tmp_dat [idx] [0] != 0) {
+				if (talveliaCanvas.sav_tmp_dat [idx] [0] != 0) {
 					flg = 1;
 					break;
 				}
 			}
 			if (flg != 0) {
-				this.ttlDsp = 1;
+				talveliaCanvas.ttlDsp = 1;
 				selInit = 1;
 			}
-			if (this.sav_tmp_dat [4] [0] != 0) {
-				this.continueFlg = 1;
+			if (talveliaCanvas.sav_tmp_dat [4] [0] != 0) {
+				talveliaCanvas.continueFlg = 1;
 			}
-			this.sel_ctrl_init (0, selInit, 5);
-			this.endFlg = 0;
-			this.genFlg = 0;
-			this.genCnt = 0;
-			this.sftKeyChg = 1;
-			this.sftKeyChg2 = 7;
-			this.sftKeyChg2 = 7;
+			talveliaCanvas.sel_ctrl_init (0, selInit, 5);
+			talveliaCanvas.endFlg = 0;
+			talveliaCanvas.genFlg = 0;
+			talveliaCanvas.genCnt = 0;
+			talveliaCanvas.sftKeyChg = 1;
+			talveliaCanvas.sftKeyChg2 = 7;
+			talveliaCanvas.sftKeyChg2 = 7;
 			this.efe_wait_pha = 0;
 			this.efe_wait_worp_x = -1;
 			this.debComIdx = 0;
-			this.bk_bgm = 0;
-			this.bk_gamPha = 6;
-			this.gamPha = 7;
+			talveliaCanvas.bk_bgm = 0;
+			talveliaCanvas.bk_gamPha = 6;
+			talveliaCanvas.gamPha = 7;
 			this.keep_data_chk_start = 0;
-			this.selGrp = 0;
-			this.hikitugi_jump = 0;
+			talveliaCanvas.selGrp = 0;
+			talveliaCanvas.hikitugi_jump = 0;
 			// The campaign button is counted only once per start and only while the reward bit (2)
 			// is not yet set. The first start sets bit 4. The second sets bit 8 and shows the
 			// campaign. After that it shows every third start.
-			if (this.game_init_flg != 0) {
-				this.campaignFlg = 0;
+			if (talveliaCanvas.game_init_flg != 0) {
+				talveliaCanvas.campaignFlg = 0;
 				if ((this.sys_save [8] & 2) == 0) {
 					if ((this.sys_save [8] & 4) != 0) {
 						if ((this.sys_save [8] & 8) != 0) {
@@ -703,20 +703,20 @@ public partial class talveliaCanvas : MonoBehaviour
 							int campCnt = (this.sys_save [8] & 240) >> 4;
 							campCnt++;
 							if (campCnt == 3) {
-								this.campaignFlg = 1;
+								talveliaCanvas.campaignFlg = 1;
 								campCnt = 0;
 							}
 							this.sys_save [8] = (byte)(this.sys_save [8] & 15 | campCnt << 4 & 240);
 						} else {
 							this.sys_save [8] |= 8;
-							this.campaignFlg = 1;
+							talveliaCanvas.campaignFlg = 1;
 						}
 					} else {
 						this.sys_save [8] |= 4;
 					}
 					this.data_idx_save (this.sys_save, 1, 0, 35);
 				}
-				this.game_init_flg = 0;
+				talveliaCanvas.game_init_flg = 0;
 			}
 			KeyPad.KeyPad.ClearTouchArea ();
 			goto case 7;
@@ -724,81 +724,81 @@ public partial class talveliaCanvas : MonoBehaviour
 			if (!this.bAppEndDlg && (int)this.sys_save [12] != 0 && !this.isXperiaPlay) {
 				KeyPad.KeyPad.EnableTouchArea ();
 			}
-			this.kakin_jump_flg = 0;
-			this.zukan_jump_flg = 0;
-			this.title_jump = 0;
-			this.btl_jump = 0;
-			this.menu_act_time = 0;
-			this.sync_time = 90;
+			talveliaCanvas.kakin_jump_flg = 0;
+			talveliaCanvas.zukan_jump_flg = 0;
+			talveliaCanvas.title_jump = 0;
+			talveliaCanvas.btl_jump = 0;
+			talveliaCanvas.menu_act_time = 0;
+			talveliaCanvas.sync_time = 90;
 			this.bgm_req (0);
-			this.touchSel = -1;
+			talveliaCanvas.touchSel = -1;
 			// Five title buttons at x+628 from y 139, 80 pixels apart. The index is the item
 			// number 0..4.
-			this.touchSel = this.Touch (5, 1, (int)this.SCREEN_OFS_X + 628, 139, 308, 60, 0, 80, 0, 0);
-			if (this.touchSel != -1 && (int)this.selGrp == 0) {
+			talveliaCanvas.touchSel = this.Touch (5, 1, (int)talveliaCanvas.SCREEN_OFS_X + 628, 139, 308, 60, 0, 80, 0, 0);
+			if (talveliaCanvas.touchSel != -1 && (int)talveliaCanvas.selGrp == 0) {
 				// Input is taken only when the quit prompt is up, or the screen is idle, not
 				// fading, and not on the disabled Load item.
-				if ((int)this.endFlg != 0 || ((int)this.genCnt == 0 && ((int)this.selNum != 1 || (int)this.ttlDsp != 0) && (int)this.fade_cnt == 0)) {
+				if ((int)talveliaCanvas.endFlg != 0 || ((int)talveliaCanvas.genCnt == 0 && ((int)talveliaCanvas.selNum != 1 || (int)talveliaCanvas.ttlDsp != 0) && (int)talveliaCanvas.fade_cnt == 0)) {
 					this.news_window_release ();
 					this.setSoftIcon (this.SOFT_KEY_2, -1);
-					this.sftKeyChg2 = -1;
-					this.sftKeyNum2 = 0;
+					talveliaCanvas.sftKeyChg2 = -1;
+					talveliaCanvas.sftKeyNum2 = 0;
 					this.setSoftIcon (this.SOFT_KEY_1, -1);
-					this.sftKeyChg = -1;
-					this.sftKeyNum = 0;
-					this.joy_wait = 2;
-					if ((int)this.endFlg == 0) {
+					talveliaCanvas.sftKeyChg = -1;
+					talveliaCanvas.sftKeyNum = 0;
+					talveliaCanvas.joy_wait = 2;
+					if ((int)talveliaCanvas.endFlg == 0) {
 						this.snd_req_sub (17, 1);
 					}
-					this.continue_flg = 0;
-					this.worpFlg = 0;
-					this.efe_draw_flg = 0;
-					switch (this.touchSel) {
+					talveliaCanvas.continue_flg = 0;
+					talveliaCanvas.worpFlg = 0;
+					talveliaCanvas.efe_draw_flg = 0;
+					switch (talveliaCanvas.touchSel) {
 					case 0:
-						this.hikitugi_jump = 0;
-						this.bk_selGrp = (int)this.selGrp;
-						this.selGrp = 1;
-						this.nanido_pha = 0;
-						this.sftKeyChg = 3;
-						this.gamPha = 58;
+						talveliaCanvas.hikitugi_jump = 0;
+						talveliaCanvas.bk_selGrp = (int)talveliaCanvas.selGrp;
+						talveliaCanvas.selGrp = 1;
+						talveliaCanvas.nanido_pha = 0;
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.gamPha = 58;
 						break;
 					case 1:
-						if (this.ttlDsp == 1) {
-							this.gamPha = 20;
-							this.selMnu = 7;
-							this.title_jump = 1;
-							this.selSys = (this.selGrp = 1);
+						if (talveliaCanvas.ttlDsp == 1) {
+							talveliaCanvas.gamPha = 20;
+							talveliaCanvas.selMnu = 7;
+							talveliaCanvas.title_jump = 1;
+							talveliaCanvas.selSys = (talveliaCanvas.selGrp = 1);
 						}
 						break;
 					case 2:
-						this.sftKeyChg = 3;
-						this.selOpt = 0;
-						this.selOptSta = 0;
-						this.gamPha = 17;
-						this.selMnu = 7;
-						this.title_jump = 1;
-						this.selSys = (this.selGrp = 2);
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.selOpt = 0;
+						talveliaCanvas.selOptSta = 0;
+						talveliaCanvas.gamPha = 17;
+						talveliaCanvas.selMnu = 7;
+						talveliaCanvas.title_jump = 1;
+						talveliaCanvas.selSys = (talveliaCanvas.selGrp = 2);
 						break;
 					case 3:
-						this.help_idx = 255;
-						this.help_sub_idx = (sbyte)(this.help_idx_sta = 0);
-						this.sftKeyChg = 3;
-						this.selMnu = 7;
-						this.gamPha = 14;
-						this.title_jump = 1;
-						this.selSys = (this.selGrp = 3);
+						talveliaCanvas.help_idx = 255;
+						talveliaCanvas.help_sub_idx = (sbyte)(talveliaCanvas.help_idx_sta = 0);
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.selMnu = 7;
+						talveliaCanvas.gamPha = 14;
+						talveliaCanvas.title_jump = 1;
+						talveliaCanvas.selSys = (talveliaCanvas.selGrp = 3);
 						// The help background goes into slot 2 only if that slot is empty, so an
 						// image already there is not loaded twice.
-						if (this._tex_tbl [2] == null && this.all_pat [2] == null) {
+						if (talveliaCanvas._tex_tbl [2] == null && talveliaCanvas.all_pat [2] == null) {
 							this.image_ptn_set2 ("set", 2, this.help00_ptn, 747, 192, 255);
 						}
 						break;
 					case 4:
 						// Continue needs the auto save (continueFlg 1). It frees the title images,
 						// loads slot 11/6, and clears the message log before play.
-						if ((int)this.continueFlg == 1) {
-							this.sync_time = 55;
-							this.snd_stop (0);
+						if ((int)talveliaCanvas.continueFlg == 1) {
+							talveliaCanvas.sync_time = 55;
+							talveliaCanvas.snd_stop (0);
 							this.image_delete (1);
 							this.image_delete (2);
 							this.image_delete (3);
@@ -810,41 +810,41 @@ public partial class talveliaCanvas : MonoBehaviour
 							// paint_exec(1) shows a frame before the blocking load, so the screen
 							// is not left frozen on the title.
 							this.paint_exec (1);
-							this.sleep (-1);
+							talveliaCanvas.sleep (-1);
 							this.data_idx_load (ref this.scr_flg, 11);
-							this.data_idx_load_short (ref this.scr_hensu, 6);
+							talveliaCanvas.data_idx_load_short (ref talveliaCanvas.scr_hensu, 6);
 							this.kitem_chk ();
 							this.load_set (false, true);
 							for (idx = 0; idx < 15; idx++) {
 								this.scr_keep_msg [idx] = string.Empty;
 								this.scr_keep_name_idx [idx] = -1;
 							}
-							this.scr_keep_msg_idx = 0;
+							talveliaCanvas.scr_keep_msg_idx = 0;
 							this.not_flip_cnt = 2;
 						}
 						break;
 					}
 				}
 			}
-			if (KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + 692 + 137, 11, 112, 112, -1)) {
-				this.touchSel = 5;
-				this.gamPha = 2999;
+			if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + 692 + 137, 11, 112, 112, -1)) {
+				talveliaCanvas.touchSel = 5;
+				talveliaCanvas.gamPha = 2999;
 				this.news_window_release ();
 			}
 			// The campaign touch area exists only while the campaign button is drawn.
-			if (this.campaignFlg != 0 && KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + 607, 33, 197, 60, -1)) {
+			if (talveliaCanvas.campaignFlg != 0 && KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + 607, 33, 197, 60, -1)) {
 				this.news_window_release ();
-				this.touchSel = 6;
-				this.gamPha = 45;
-				this.snd_stop (0);
+				talveliaCanvas.touchSel = 6;
+				talveliaCanvas.gamPha = 45;
+				talveliaCanvas.snd_stop (0);
 				KeyPad.KeyPad.SetTouchUpWait ();
 			}
-			if (this.gamPha == 7 && (int)this.selGrp == 0 && (int)this.fade_cnt == 0 && !this.bAppEndDlg) {
+			if (talveliaCanvas.gamPha == 7 && (int)talveliaCanvas.selGrp == 0 && (int)talveliaCanvas.fade_cnt == 0 && !this.bAppEndDlg) {
 				this.news_window_ctrl ();
 			}
 			if (Java.IApplication.DebugMode () && KeyPad.KeyPad.CheckTouchArea (1, 184, 197, 60, -1)) {
 				this.news_window_release ();
-				this.snd_stop (0);
+				talveliaCanvas.snd_stop (0);
 				this.image_delete (1);
 				this.image_delete (2);
 				this.image_delete (3);
@@ -853,40 +853,40 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.image_delete (4 + idx);
 				}
 				GC.Collect ();
-				this.sleep (-1);
+				talveliaCanvas.sleep (-1);
 				this.game_data_init ();
 				this.scr_flg [60] = 0;
-				this.map_name_idx = (byte)this.scr_hensu [229];
-				this.map_name_cancel = 0;
-				this.battle_flg = false;
-				this.jskl_set_flg = false;
-				this.genCnt = 0;
-				this.genFlg = 0;
-				this.image_ptn [1] = (byte)(30 + (int)this.scr_hensu [262]);
-				this.startGameTime = System.Environment.TickCount;
-				this.suspendTime = 0L;
+				talveliaCanvas.map_name_idx = (byte)talveliaCanvas.scr_hensu [229];
+				talveliaCanvas.map_name_cancel = 0;
+				talveliaCanvas.battle_flg = false;
+				talveliaCanvas.jskl_set_flg = false;
+				talveliaCanvas.genCnt = 0;
+				talveliaCanvas.genFlg = 0;
+				this.image_ptn [1] = (byte)(30 + (int)talveliaCanvas.scr_hensu [262]);
+				talveliaCanvas.startGameTime = System.Environment.TickCount;
+				talveliaCanvas.suspendTime = 0L;
 				this.scr_flg [86] = 0;
 				for (idx = 0; idx < 15; idx++) {
 					this.scr_keep_msg [idx] = string.Empty;
 					this.scr_keep_name_idx [idx] = -1;
 				}
-				this.scr_keep_msg_idx = 0;
+				talveliaCanvas.scr_keep_msg_idx = 0;
 				this.scr_flg [35] = -1;
-				this.hikitugi_jump = 0;
+				talveliaCanvas.hikitugi_jump = 0;
 				this.snd_req_sub (17, 1);
-				this.bk_selGrp = (int)this.selGrp;
-				this.selGrp = 1;
-				this.nanido_pha = 0;
-				this.sftKeyChg = 3;
-				this.gamPha = 11;
-				this.scr_hensu [260] = 3;
-				this.scr_hensu [261] = 0;
-				this.scr_hensu [229] = 3;
-				this.set_map_pos ((int)this.scr_hensu [229]);
+				talveliaCanvas.bk_selGrp = (int)talveliaCanvas.selGrp;
+				talveliaCanvas.selGrp = 1;
+				talveliaCanvas.nanido_pha = 0;
+				talveliaCanvas.sftKeyChg = 3;
+				talveliaCanvas.gamPha = 11;
+				talveliaCanvas.scr_hensu [260] = 3;
+				talveliaCanvas.scr_hensu [261] = 0;
+				talveliaCanvas.scr_hensu [229] = 3;
+				this.set_map_pos ((int)talveliaCanvas.scr_hensu [229]);
 				this.debMapWorp = 1;
 				this.debMapX = 10;
 				this.debMapY = 5;
-				this.scr_hensu [20] = 5;
+				talveliaCanvas.scr_hensu [20] = 5;
 				this.scr_flg [230] = 1;
 				this.scr_flg [231] = 1;
 				this.scr_flg [180] = 1;
@@ -894,77 +894,77 @@ public partial class talveliaCanvas : MonoBehaviour
 			// selGrp 1 here is the prompt for transferring data or starting new. selAsk 0
 			// transfers (hikitugi_jump 1) and 1 starts fresh. Both lead to difficulty select
 			// (phase 58).
-			if (this.touchSel == -1 && (int)this.selGrp == 1) {
-				if ((this.joyTrg & 1048608) != 0) {
-					if ((int)this.selAsk == 0) {
-						this.hikitugi_jump = 1;
+			if (talveliaCanvas.touchSel == -1 && (int)talveliaCanvas.selGrp == 1) {
+				if ((talveliaCanvas.joyTrg & 1048608) != 0) {
+					if ((int)talveliaCanvas.selAsk == 0) {
+						talveliaCanvas.hikitugi_jump = 1;
 					} else {
-						this.hikitugi_jump = 0;
+						talveliaCanvas.hikitugi_jump = 0;
 					}
 					this.snd_req_sub (17, 1);
-					this.bk_selGrp = (int)this.selGrp;
-					this.selGrp = 1;
-					this.nanido_pha = 0;
-					this.sftKeyChg = 3;
-					this.gamPha = 58;
-				} else if ((this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0) {
+					talveliaCanvas.bk_selGrp = (int)talveliaCanvas.selGrp;
+					talveliaCanvas.selGrp = 1;
+					talveliaCanvas.nanido_pha = 0;
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.gamPha = 58;
+				} else if ((talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 					this.snd_req_sub (17, 1);
-					this.selGrp = 0;
-					this.joyTrg &= -2097153;
-					this.gamPha = 6;
-				} else if ((this.joyTrg & 655620) != 0) {
+					talveliaCanvas.selGrp = 0;
+					talveliaCanvas.joyTrg &= -2097153;
+					talveliaCanvas.gamPha = 6;
+				} else if ((talveliaCanvas.joyTrg & 655620) != 0) {
 					this.snd_req_sub (16, 1);
-					this.selAsk = (byte)((this.selAsk + 1 & 1));
+					talveliaCanvas.selAsk = (byte)((talveliaCanvas.selAsk + 1 & 1));
 				}
 			}
 			// Key confirm follows the same rules as touch. endFlg set means the quit prompt was
 			// confirmed, which exits the app.
-			if (this.touchSel == -1 && (int)this.selGrp == 0 && ((int)this.endFlg != 0 || ((int)this.genCnt == 0 && (this.joyTrg & 1048608) != 0 && ((int)this.selNum != 1 || (int)this.ttlDsp != 0) && (int)this.fade_cnt == 0))) {
+			if (talveliaCanvas.touchSel == -1 && (int)talveliaCanvas.selGrp == 0 && ((int)talveliaCanvas.endFlg != 0 || ((int)talveliaCanvas.genCnt == 0 && (talveliaCanvas.joyTrg & 1048608) != 0 && ((int)talveliaCanvas.selNum != 1 || (int)talveliaCanvas.ttlDsp != 0) && (int)talveliaCanvas.fade_cnt == 0))) {
 				this.news_window_release ();
 				this.setSoftIcon (this.SOFT_KEY_2, -1);
-				this.sftKeyChg2 = -1;
-				this.sftKeyNum2 = 0;
+				talveliaCanvas.sftKeyChg2 = -1;
+				talveliaCanvas.sftKeyNum2 = 0;
 				this.setSoftIcon (this.SOFT_KEY_1, -1);
-				this.sftKeyChg = -1;
-				this.sftKeyNum = 0;
-				this.joy_wait = 2;
-				if ((int)this.endFlg == 0) {
+				talveliaCanvas.sftKeyChg = -1;
+				talveliaCanvas.sftKeyNum = 0;
+				talveliaCanvas.joy_wait = 2;
+				if ((int)talveliaCanvas.endFlg == 0) {
 					this.snd_req_sub (17, 1);
 				}
-				this.continue_flg = 0;
-				this.worpFlg = 0;
-				this.efe_draw_flg = 0;
-				if ((int)this.endFlg != 0) {
-					this.snd_stop (0);
+				talveliaCanvas.continue_flg = 0;
+				talveliaCanvas.worpFlg = 0;
+				talveliaCanvas.efe_draw_flg = 0;
+				if ((int)talveliaCanvas.endFlg != 0) {
+					talveliaCanvas.snd_stop (0);
 					Java.IApplication.getCurrentApp ().terminate ();
-				} else if ((int)this.selNum == 2) {
-					this.sftKeyChg = 3;
-					this.selOpt = 0;
-					this.selOptSta = 0;
-					this.gamPha = 17;
-					this.selMnu = 7;
-					this.title_jump = 1;
-					this.selSys = (this.selGrp = 2);
-				} else if ((int)this.selNum == 3) {
-					this.help_idx = 255;
-					this.help_sub_idx = (sbyte)(this.help_idx_sta = 0);
-					this.sftKeyChg = 3;
-					this.selMnu = 7;
-					this.gamPha = 14;
-					this.title_jump = 1;
-					this.selSys = (this.selGrp = 3);
-					if (this._tex_tbl [2] == null && this.all_pat [2] == null) {
+				} else if ((int)talveliaCanvas.selNum == 2) {
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.selOpt = 0;
+					talveliaCanvas.selOptSta = 0;
+					talveliaCanvas.gamPha = 17;
+					talveliaCanvas.selMnu = 7;
+					talveliaCanvas.title_jump = 1;
+					talveliaCanvas.selSys = (talveliaCanvas.selGrp = 2);
+				} else if ((int)talveliaCanvas.selNum == 3) {
+					talveliaCanvas.help_idx = 255;
+					talveliaCanvas.help_sub_idx = (sbyte)(talveliaCanvas.help_idx_sta = 0);
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.selMnu = 7;
+					talveliaCanvas.gamPha = 14;
+					talveliaCanvas.title_jump = 1;
+					talveliaCanvas.selSys = (talveliaCanvas.selGrp = 3);
+					if (talveliaCanvas._tex_tbl [2] == null && talveliaCanvas.all_pat [2] == null) {
 						this.image_ptn_set2 ("set", 2, this.help00_ptn, 747, 192, 255);
 					}
-				} else if ((int)this.selNum == 1) {
-					this.gamPha = 20;
-					this.selMnu = 7;
-					this.title_jump = 1;
-					this.selSys = (this.selGrp = 1);
-				} else if ((int)this.selNum == 4) {
-					if ((int)this.continueFlg == 1) {
-						this.sync_time = 55;
-						this.snd_stop (0);
+				} else if ((int)talveliaCanvas.selNum == 1) {
+					talveliaCanvas.gamPha = 20;
+					talveliaCanvas.selMnu = 7;
+					talveliaCanvas.title_jump = 1;
+					talveliaCanvas.selSys = (talveliaCanvas.selGrp = 1);
+				} else if ((int)talveliaCanvas.selNum == 4) {
+					if ((int)talveliaCanvas.continueFlg == 1) {
+						talveliaCanvas.sync_time = 55;
+						talveliaCanvas.snd_stop (0);
 						this.image_delete (1);
 						this.image_delete (2);
 						this.image_delete (3);
@@ -974,135 +974,135 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 						GC.Collect ();
 						this.paint_exec (1);
-						this.sleep (-1);
+						talveliaCanvas.sleep (-1);
 						this.data_idx_load (ref this.scr_flg, 11);
-						this.data_idx_load_short (ref this.scr_hensu, 6);
+						talveliaCanvas.data_idx_load_short (ref talveliaCanvas.scr_hensu, 6);
 						this.kitem_chk ();
 						this.load_set (false, true);
 						for (idx = 0; idx < 15; idx++) {
 							this.scr_keep_msg [idx] = string.Empty;
 							this.scr_keep_name_idx [idx] = -1;
 						}
-						this.scr_keep_msg_idx = 0;
+						talveliaCanvas.scr_keep_msg_idx = 0;
 						this.not_flip_cnt = 2;
 					}
-				} else if ((int)this.selNum == 5) {
+				} else if ((int)talveliaCanvas.selNum == 5) {
 					this.news_window_release ();
-					this.touchSel = 6;
-					this.gamPha = 45;
-					this.snd_stop (0);
+					talveliaCanvas.touchSel = 6;
+					talveliaCanvas.gamPha = 45;
+					talveliaCanvas.snd_stop (0);
 					KeyPad.KeyPad.SetTouchUpWait ();
-				} else if ((int)this.selNum == 6) {
-					this.touchSel = 5;
-					this.gamPha = 2999;
+				} else if ((int)talveliaCanvas.selNum == 6) {
+					talveliaCanvas.touchSel = 5;
+					talveliaCanvas.gamPha = 2999;
 					this.news_window_release ();
 				} else {
-					this.hikitugi_jump = 0;
-					this.bk_selGrp = (int)this.selGrp;
-					this.selGrp = 1;
-					this.nanido_pha = 0;
-					this.sftKeyChg = 3;
-					this.gamPha = 58;
+					talveliaCanvas.hikitugi_jump = 0;
+					talveliaCanvas.bk_selGrp = (int)talveliaCanvas.selGrp;
+					talveliaCanvas.selGrp = 1;
+					talveliaCanvas.nanido_pha = 0;
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.gamPha = 58;
 				}
 			} else {
-				if ((int)this.fade_cnt == 0) {
-					if ((int)this.genCnt != 0) {
+				if ((int)talveliaCanvas.fade_cnt == 0) {
+					if ((int)talveliaCanvas.genCnt != 0) {
 						this.snd_on_off_chk ();
 						// The quit prompt takes input only after genCnt reaches 3, so the key that
 						// opened it does not also answer it.
-						if ((int)this.genCnt >= 3) {
-							if ((this.joyCnt & 655620) != 0) {
-								this.genFlg = (byte)(((int)this.genFlg + 1 & 1));
+						if ((int)talveliaCanvas.genCnt >= 3) {
+							if ((talveliaCanvas.joyCnt & 655620) != 0) {
+								talveliaCanvas.genFlg = (byte)(((int)talveliaCanvas.genFlg + 1 & 1));
 								this.snd_req_sub (16, 1);
-							} else if ((this.joyTrg & 1048608) != 0 || (this.joyTrg & 2097152) != 0) {
+							} else if ((talveliaCanvas.joyTrg & 1048608) != 0 || (talveliaCanvas.joyTrg & 2097152) != 0) {
 								this.snd_req_sub (17, 1);
-								if ((this.joyTrg & 1048608) != 0 && (int)this.genFlg == 0) {
-									this.endFlg = 1;
+								if ((talveliaCanvas.joyTrg & 1048608) != 0 && (int)talveliaCanvas.genFlg == 0) {
+									talveliaCanvas.endFlg = 1;
 								} else {
-									this.genCnt = 0;
-									this.sftKeyChg = 1;
-									this.sftKeyChg2 = 7;
+									talveliaCanvas.genCnt = 0;
+									talveliaCanvas.sftKeyChg = 1;
+									talveliaCanvas.sftKeyChg2 = 7;
 								}
 							}
 						}
-					} else if ((int)this.selGrp == 0) {
+					} else if ((int)talveliaCanvas.selGrp == 0) {
 						this.snd_on_off_chk ();
 						// Up and down go through 0..4, then the extra buttons: 5 (campaign, only
 						// if shown) and 6 (the top-right icon). Left and right jump between 5 and
 						// 6.
-						if ((this.joyCnt & 131072) != 0) {
+						if ((talveliaCanvas.joyCnt & 131072) != 0) {
 							this.snd_req_sub (16, 1);
-							if ((int)this.selNum > 0 && (int)this.selNum != 6) {
-								this.selNum -= 1;
-							} else if ((int)this.selNum == 6) {
-								this.selNum = 4;
-							} else if ((int)this.campaignFlg != 0) {
-								this.selNum = 5;
+							if ((int)talveliaCanvas.selNum > 0 && (int)talveliaCanvas.selNum != 6) {
+								talveliaCanvas.selNum -= 1;
+							} else if ((int)talveliaCanvas.selNum == 6) {
+								talveliaCanvas.selNum = 4;
+							} else if ((int)talveliaCanvas.campaignFlg != 0) {
+								talveliaCanvas.selNum = 5;
 							} else {
-								this.selNum = 6;
+								talveliaCanvas.selNum = 6;
 							}
-						} else if ((this.joyCnt & 524288) != 0) {
+						} else if ((talveliaCanvas.joyCnt & 524288) != 0) {
 							this.snd_req_sub (16, 1);
-							if (this.selNum < 4) {
-								this.selNum += 1;
-							} else if ((int)this.selNum == 4) {
-								if ((int)this.campaignFlg != 0) {
-									this.selNum = 5;
+							if (talveliaCanvas.selNum < 4) {
+								talveliaCanvas.selNum += 1;
+							} else if ((int)talveliaCanvas.selNum == 4) {
+								if ((int)talveliaCanvas.campaignFlg != 0) {
+									talveliaCanvas.selNum = 5;
 								} else {
-									this.selNum = 6;
+									talveliaCanvas.selNum = 6;
 								}
 							} else {
-								this.selNum = 0;
+								talveliaCanvas.selNum = 0;
 							}
-						} else if ((this.joyCnt & 65536) != 0 || (this.joyCnt & 262144) != 0) {
+						} else if ((talveliaCanvas.joyCnt & 65536) != 0 || (talveliaCanvas.joyCnt & 262144) != 0) {
 							this.snd_req_sub (16, 1);
-							if ((int)this.selNum == 5) {
-								this.selNum = 6;
-							} else if ((int)this.campaignFlg != 0) {
-								this.selNum = 5;
+							if ((int)talveliaCanvas.selNum == 5) {
+								talveliaCanvas.selNum = 6;
+							} else if ((int)talveliaCanvas.campaignFlg != 0) {
+								talveliaCanvas.selNum = 5;
 							}
 						}
 					}
 				}
-				this.reset_clip ();
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-				this._drawImageNum (3, ((int)this.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+				talveliaCanvas.reset_clip ();
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+				talveliaCanvas._drawImageNum (3, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
 				cnt = 5;
 				for (idx = 0; idx < cnt; idx++) {
-					this.reset_clip ();
-					if (idx == (int)this.selNum && this.isXperiaPlay) {
+					talveliaCanvas.reset_clip ();
+					if (idx == (int)talveliaCanvas.selNum && this.isXperiaPlay) {
 						// Row y = 80 * idx + 139, for example item 2 at 299, which matches the
 						// Touch grid above.
-						this.window_draw ((int)this.SCREEN_OFS_X + 628, 80 * idx + 174 - 15 - 20, 308, 60, 4);
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 628, 80 * idx + 174 - 15 - 20, 308, 60, 4);
 					} else {
-						this.window_draw ((int)this.SCREEN_OFS_X + 628, 80 * idx + 174 - 15 - 20, 308, 60, 2);
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 628, 80 * idx + 174 - 15 - 20, 308, 60, 2);
 					}
-					this.draw_ptn_center (308 + idx, (int)this.SCREEN_OFS_X + 784, 80 * idx + 184 - 15 - 20);
+					talveliaCanvas.draw_ptn_center (308 + idx, (int)talveliaCanvas.SCREEN_OFS_X + 784, 80 * idx + 184 - 15 - 20);
 				}
 				// Disabled items get a shaded overlay: Load when no slot is used, Continue when
 				// there is no auto save.
-				if ((int)this.ttlDsp != 1) {
-					this.window_draw ((int)this.SCREEN_OFS_X + 628, 219, 308, 60, 4096);
+				if ((int)talveliaCanvas.ttlDsp != 1) {
+					talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 628, 219, 308, 60, 4096);
 				}
-				if ((int)this.continueFlg != 1) {
-					this.window_draw ((int)this.SCREEN_OFS_X + 628, 459, 308, 60, 4096);
+				if ((int)talveliaCanvas.continueFlg != 1) {
+					talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 628, 459, 308, 60, 4096);
 				}
-				if ((int)this.selNum == 6 && this.isXperiaPlay) {
-					this.icon_draw (18, (int)this.SCREEN_OFS_X + 692 + 137, 11, 4, 80);
+				if ((int)talveliaCanvas.selNum == 6 && this.isXperiaPlay) {
+					talveliaCanvas.icon_draw (18, (int)talveliaCanvas.SCREEN_OFS_X + 692 + 137, 11, 4, 80);
 				} else {
-					this.icon_draw (18, (int)this.SCREEN_OFS_X + 692 + 137, 11, 2, 80);
+					talveliaCanvas.icon_draw (18, (int)talveliaCanvas.SCREEN_OFS_X + 692 + 137, 11, 2, 80);
 				}
-				if ((int)this.campaignFlg != 0) {
-					if ((int)this.selNum == 5 && this.isXperiaPlay) {
-						this.window_draw ((int)this.SCREEN_OFS_X + 607, 18, 197, 60, 4);
+				if ((int)talveliaCanvas.campaignFlg != 0) {
+					if ((int)talveliaCanvas.selNum == 5 && this.isXperiaPlay) {
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 607, 18, 197, 60, 4);
 					} else {
-						this.window_draw ((int)this.SCREEN_OFS_X + 607, 18, 197, 60, 2);
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 607, 18, 197, 60, 2);
 					}
-					this.setColor (16777215);
+					talveliaCanvas.setColor (16777215);
 					fontSize = Java.Graphics.GetGameFontSize ();
 					Java.Graphics.SetGameFontSize (24f);
-					this.drawString_sub ("キャンペーン！", (int)this.SCREEN_OFS_X + 607 + 98, 32, 1);
+					talveliaCanvas.drawString_sub ("キャンペーン！", (int)talveliaCanvas.SCREEN_OFS_X + 607 + 98, 32, 1);
 					Java.Graphics.SetGameFontSize (fontSize);
 				}
 				int legalX = 0;
@@ -1119,49 +1119,49 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				legalW = 280;
 				legalH = 40;
-				this.window_draw (legalX + legalPadX, legalY + legalPadY, legalW, legalH, 2);
-				this.setColor (16777215);
+				talveliaCanvas.window_draw (legalX + legalPadX, legalY + legalPadY, legalW, legalH, 2);
+				talveliaCanvas.setColor (16777215);
 				fontSize = Java.Graphics.GetGameFontSize ();
 				Java.Graphics.SetGameFontSize (20f);
-				this.drawString_sub ("特定商取引法に基づく表示 ", legalX + legalPadX + legalW / 2, legalY + legalPadY + 8, 1);
+				talveliaCanvas.drawString_sub ("特定商取引法に基づく表示 ", legalX + legalPadX + legalW / 2, legalY + legalPadY + 8, 1);
 				Java.Graphics.SetGameFontSize (fontSize);
-				this.setColor (16777215);
-				this.drawString_sub ("(c)2013-2014 PRIRITEC/EXE-CREATE", (int)this.SCREEN_OFS_X + 480, 596, 1);
+				talveliaCanvas.setColor (16777215);
+				talveliaCanvas.drawString_sub ("(c)2013-2014 PRIRITEC/EXE-CREATE", (int)talveliaCanvas.SCREEN_OFS_X + 480, 596, 1);
 				if (Java.IApplication.DebugMode ()) {
-					this.setColor (16711680);
-					this.drawString_sub ("-DEBUG MODE-", 1, 142, 8);
-					this.window_draw (1, 184, 197, 60, 2);
-					this.setColor (16777215);
+					talveliaCanvas.setColor (16711680);
+					talveliaCanvas.drawString_sub ("-DEBUG MODE-", 1, 142, 8);
+					talveliaCanvas.window_draw (1, 184, 197, 60, 2);
+					talveliaCanvas.setColor (16777215);
 					fontSize = Java.Graphics.GetGameFontSize ();
 					Java.Graphics.SetGameFontSize (24f);
-					this.drawString_sub ("DEB NEW GAME", (int)this.STATUS_KCHECK_NOCHECK, 199, 1);
+					talveliaCanvas.drawString_sub ("DEB NEW GAME", (int)talveliaCanvas.STATUS_KCHECK_NOCHECK, 199, 1);
 					Java.Graphics.SetGameFontSize (fontSize);
 				}
-				if (this.touchSel == -1 && (int)this.selGrp == 1) {
+				if (talveliaCanvas.touchSel == -1 && (int)talveliaCanvas.selGrp == 1) {
 					string[] startTbl = new string[] {"データの引継ぎ", "はじめから"};
-					this.window_draw ((int)this.SCREEN_CTR_X - 120, (int)this.SCREEN_HEIGHT / 2 - 30, 240, 69, 1);
-					this.setColor (16777215);
-					this.drawStringCenter ("どちらで始めますか？", this.SCREEN_CTR_X, (int)this.SCREEN_HEIGHT / 2 - 30 + 11 - 2);
+					talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_CTR_X - 120, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - 30, 240, 69, 1);
+					talveliaCanvas.setColor (16777215);
+					talveliaCanvas.drawStringCenter ("どちらで始めますか？", talveliaCanvas.SCREEN_CTR_X, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - 30 + 11 - 2);
 					for (idx = 0; idx < 2; idx++) {
-						this.window_draw (50, (int)this.SCREEN_HEIGHT / 2 - 30 + 5 + (idx + 1) * 19, 140, 18, 2);
-						this.setColor (16777215);
+						talveliaCanvas.window_draw (50, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - 30 + 5 + (idx + 1) * 19, 140, 18, 2);
+						talveliaCanvas.setColor (16777215);
 						work = 1;
-						if (idx == (int)this.selAsk) {
-							this.window_draw (50, (int)this.SCREEN_HEIGHT / 2 - 30 + 5 + (idx + 1) * 19, 140, 18, 4);
-							this.setColor (16776960);
-							this.setHutiColor (0);
+						if (idx == (int)talveliaCanvas.selAsk) {
+							talveliaCanvas.window_draw (50, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - 30 + 5 + (idx + 1) * 19, 140, 18, 4);
+							talveliaCanvas.setColor (16776960);
+							talveliaCanvas.setHutiColor (0);
 							work |= 4;
 						}
-						this.drawString_sub (startTbl [idx], this.SCREEN_CTR_X, (int)this.SCREEN_HEIGHT / 2 - 30 + 9 + (idx + 1) * 19, work);
+						talveliaCanvas.drawString_sub (startTbl [idx], talveliaCanvas.SCREEN_CTR_X, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - 30 + 9 + (idx + 1) * 19, work);
 					}
 				}
-				if ((int)this.fade_cnt != 0) {
-					this.reset_clip ();
+				if ((int)talveliaCanvas.fade_cnt != 0) {
+					talveliaCanvas.reset_clip ();
 					// The title fades out by lowering fade_cnt one step a frame, with the same
 					// brightness formula as the logos.
-					this.fillRectPolyAng (0, 0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, this.RGB (255 * (int)this.fade_cnt / 5, 255 * (int)this.fade_cnt / 5, 255 * (int)this.fade_cnt / 5), 128, 0);
-					this.i3d_flush ();
-					this.fade_cnt -= 1;
+					talveliaCanvas.fillRectPolyAng (0, 0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, this.RGB (255 * (int)talveliaCanvas.fade_cnt / 5, 255 * (int)talveliaCanvas.fade_cnt / 5, 255 * (int)talveliaCanvas.fade_cnt / 5), 128, 0);
+					talveliaCanvas.i3d_flush ();
+					talveliaCanvas.fade_cnt -= 1;
 				}
 			}
 			if ((int)this.sys_save [12] != 0 && !this.isXperiaPlay) {
@@ -1172,168 +1172,168 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.nanido_draw ();
 			break;
 		case 42:
-			this.gamPha = 43;
-			this.proPha = 1;
+			talveliaCanvas.gamPha = 43;
+			talveliaCanvas.proPha = 1;
 			goto case 43;
 		case 43:
 			this.snd_on_off_chk ();
-			this.gradation (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, 3409485, 7881771);
+			talveliaCanvas.gradation (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, 3409485, 7881771);
 			// Holding a touch or confirm makes the intro run 8 times faster.
-			if (KeyPad.KeyPad.CheckTouchArea (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, -1, false) || (this.joy & 1048608) != 0) {
-				this.genCnt += 8;
+			if (KeyPad.KeyPad.CheckTouchArea (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, -1, false) || (talveliaCanvas.joy & 1048608) != 0) {
+				talveliaCanvas.genCnt += 8;
 			} else {
-				this.genCnt++;
+				talveliaCanvas.genCnt++;
 			}
 			// Skip jumps straight to the clean-up step 8. It is blocked in step 1 so the music
 			// start in step 1 always runs.
-			if (this.proPha > 1 && (this.joyTrg & 2097152) != 0) {
+			if (talveliaCanvas.proPha > 1 && (talveliaCanvas.joyTrg & 2097152) != 0) {
 				KeyPad.KeyPad.ClearTouchArea ();
-				this.proPha = 8;
+				talveliaCanvas.proPha = 8;
 			}
-			switch (this.proPha) {
+			switch (talveliaCanvas.proPha) {
 			case 1:
 				this.bgm_req (7);
-				this.proPha = 2;
-				this.sftKeyChg = 37;
+				talveliaCanvas.proPha = 2;
+				talveliaCanvas.sftKeyChg = 37;
 				goto case 2;
 			case 2:
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, this.pro_fill_ht);
-				this.fillRect (0, (int)this.SCREEN_HEIGHT - this.pro_fill_ht, (int)this.SCREEN_WIDTH, this.pro_fill_ht);
-				if (this.genCnt > 10) {
-					this.setColor (16777215);
-					this.drawString_sub ("ファナティック アース", this.SCREEN_CTR_X, (int)this.SCREEN_HEIGHT / 2 - this.font.getHeight () / 2, 1);
-					if (this.genCnt >= 30) {
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
+				talveliaCanvas.fillRect (0, (int)talveliaCanvas.SCREEN_HEIGHT - talveliaCanvas.pro_fill_ht, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
+				if (talveliaCanvas.genCnt > 10) {
+					talveliaCanvas.setColor (16777215);
+					this.drawString_sub ("ファナティック アース", talveliaCanvas.SCREEN_CTR_X, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - this.font.getHeight () / 2, 1);
+					if (talveliaCanvas.genCnt >= 30) {
 						// After 30 frames the black bars close from half the screen height down to
 						// 40 pixels, one pixel a frame, then scrolling starts.
-						this.pro_fill_ht = (short)((int)this.SCREEN_HEIGHT / 2 - (this.genCnt - 30));
-						if (this.pro_fill_ht < 40) {
-							this.pro_fill_ht = 40;
-							this.genCnt = 0;
-							this.pro_str_idx = -9;
-							this.proPha = 3;
+						talveliaCanvas.pro_fill_ht = (short)((int)talveliaCanvas.SCREEN_HEIGHT / 2 - (talveliaCanvas.genCnt - 30));
+						if (talveliaCanvas.pro_fill_ht < 40) {
+							talveliaCanvas.pro_fill_ht = 40;
+							talveliaCanvas.genCnt = 0;
+							talveliaCanvas.pro_str_idx = -9;
+							talveliaCanvas.proPha = 3;
 						}
 					}
 				}
 				break;
 			case 3:
-				this.reset_clip ();
-				this.setColor (16777215);
+				talveliaCanvas.reset_clip ();
+				talveliaCanvas.setColor (16777215);
 				// Each line takes 36 units. pro_str_idx starts at -9, so the text comes in from
 				// below. Lines outside the array are skipped.
-				if (this.genCnt >= (this.pro_str_idx + 10) * 36) {
-					this.pro_str_idx++;
+				if (talveliaCanvas.genCnt >= (talveliaCanvas.pro_str_idx + 10) * 36) {
+					talveliaCanvas.pro_str_idx++;
 				}
 				for (idx = 0; idx < 9; idx++) {
-					if (idx + this.pro_str_idx < 0 || idx + this.pro_str_idx >= this.prologue_str.Length) {
+					if (idx + talveliaCanvas.pro_str_idx < 0 || idx + talveliaCanvas.pro_str_idx >= this.prologue_str.Length) {
 						continue;
 					}
-					this.drawString_sub (this.prologue_str [idx + this.pro_str_idx], this.SCREEN_CTR_X, 170 + idx * 36 - this.genCnt % 36, 1);
+					this.drawString_sub (this.prologue_str [idx + talveliaCanvas.pro_str_idx], talveliaCanvas.SCREEN_CTR_X, 170 + idx * 36 - talveliaCanvas.genCnt % 36, 1);
 				}
 				// The scroll ends once genCnt passes (lines + 8) * 32 + 30. For example 20 lines
 				// -> 926.
-				if (this.genCnt > (this.prologue_str.Length + 8) * 32 + 30) {
-					this.proPha = 4;
-					this.reset_clip ();
+				if (talveliaCanvas.genCnt > (this.prologue_str.Length + 8) * 32 + 30) {
+					talveliaCanvas.proPha = 4;
+					talveliaCanvas.reset_clip ();
 					this.efe_set (14, 10, 2, 0, 0);
 				}
 				// Gradient bands above 166 and below 457 cover the scrolling text so it shows only
 				// inside the middle window.
-				this.gradation (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, 3409485, 7881771, 0, 166);
-				this.gradation (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, 3409485, 7881771, 457, (int)this.SCREEN_HEIGHT);
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, this.pro_fill_ht);
-				this.fillRect (0, (int)this.SCREEN_HEIGHT - this.pro_fill_ht, (int)this.SCREEN_WIDTH, this.pro_fill_ht);
+				talveliaCanvas.gradation (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, 3409485, 7881771, 0, 166);
+				talveliaCanvas.gradation (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, 3409485, 7881771, 457, (int)talveliaCanvas.SCREEN_HEIGHT);
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
+				talveliaCanvas.fillRect (0, (int)talveliaCanvas.SCREEN_HEIGHT - talveliaCanvas.pro_fill_ht, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
 				break;
 			case 4:
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, this.pro_fill_ht);
-				this.fillRect (0, (int)this.SCREEN_HEIGHT - this.pro_fill_ht, (int)this.SCREEN_WIDTH, this.pro_fill_ht);
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
+				talveliaCanvas.fillRect (0, (int)talveliaCanvas.SCREEN_HEIGHT - talveliaCanvas.pro_fill_ht, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
 				this.disp_efe_ctrl ();
 				// Bit 128 of efe_draw_flg marks that the effect has finished. Only then does the
 				// game load the map (phase 11).
-				if ((this.efe_draw_flg & 128) != 0) {
-					this.setColor (0);
-					this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				if ((talveliaCanvas.efe_draw_flg & 128) != 0) {
+					talveliaCanvas.setColor (0);
+					talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 					this.image_delete (1);
-					this.gamPha = 11;
-					this.efe_draw_flg = 0;
-					this.reset_clip ();
-					this.snd_stop (0);
-					this.sftKeyChg = 0;
+					talveliaCanvas.gamPha = 11;
+					talveliaCanvas.efe_draw_flg = 0;
+					talveliaCanvas.reset_clip ();
+					talveliaCanvas.snd_stop (0);
+					talveliaCanvas.sftKeyChg = 0;
 				} else {
 					this.efe_draw ();
 				}
 				break;
 			case 8:
-				this.reset_clip ();
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				talveliaCanvas.reset_clip ();
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 				this.image_delete (1);
-				this.gamPha = 11;
-				this.efe_draw_flg = 0;
-				this.snd_stop (0);
-				this.sftKeyChg = 0;
+				talveliaCanvas.gamPha = 11;
+				talveliaCanvas.efe_draw_flg = 0;
+				talveliaCanvas.snd_stop (0);
+				talveliaCanvas.sftKeyChg = 0;
 				KeyPad.KeyPad.ClearTouchArea ();
 				break;
 			}
 			break;
 		case 44:
 			this.snd_on_off_chk ();
-			if (this.TouchScreen () != -1 || (this.joyTrg & 1048608) != 0) {
+			if (this.TouchScreen () != -1 || (talveliaCanvas.joyTrg & 1048608) != 0) {
 				this.snd_req_sub (17, 1);
-				this.gamPha = 24;
-				this.selMnu = 7;
-				this.title_jump = 1;
-				this.selSys = (this.selGrp = 0);
-				this.sftKeyChg = 9;
-				this.sftKeyChg2 = 0;
+				talveliaCanvas.gamPha = 24;
+				talveliaCanvas.selMnu = 7;
+				talveliaCanvas.title_jump = 1;
+				talveliaCanvas.selSys = (talveliaCanvas.selGrp = 0);
+				talveliaCanvas.sftKeyChg = 9;
+				talveliaCanvas.sftKeyChg2 = 0;
 				// The clear save opens the save screen with clr_save_flg set, and sys_save[6]
 				// records that the game was cleared.
-				this.clr_save_flg = 1;
-				this.taiken_save_flg = 0;
+				talveliaCanvas.clr_save_flg = 1;
+				talveliaCanvas.taiken_save_flg = 0;
 				this.sys_save [6] = 1;
 				this.data_idx_save (this.sys_save, 1, 0, 35);
 			}
-			this.reset_clip ();
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.window_draw (0, 180, (int)this.SCREEN_WIDTH, 80, 64);
-			this.setColor (16777215);
-			this.drawStringCenter ("クリアデータをセーブします｡", this.SCREEN_CTR_X, 200);
-			this.draw_ptn (133, (int)this.SCREEN_OFS_X + 800, 220 + this.curTim);
+			talveliaCanvas.reset_clip ();
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.window_draw (0, 180, (int)talveliaCanvas.SCREEN_WIDTH, 80, 64);
+			talveliaCanvas.setColor (16777215);
+			talveliaCanvas.drawStringCenter ("クリアデータをセーブします｡", talveliaCanvas.SCREEN_CTR_X, 200);
+			talveliaCanvas.draw_ptn (133, (int)talveliaCanvas.SCREEN_OFS_X + 800, 220 + talveliaCanvas.curTim);
 			break;
 		case 20:
-			this.sftKeyChg = 3;
-			this.bk_selNum = (int)this.selNum;
-			this.bk_selVec = (int)this.selVec;
-			this.bk_selMax = (int)this.selMax;
-			this.bk_selXlen = (int)this.selXlen;
-			this.bk_selLoopMode = (int)this.selLoopMode;
-			this.menu_csr = (int)this.sys_save [3];
+			talveliaCanvas.sftKeyChg = 3;
+			talveliaCanvas.bk_selNum = (int)talveliaCanvas.selNum;
+			talveliaCanvas.bk_selVec = (int)talveliaCanvas.selVec;
+			talveliaCanvas.bk_selMax = (int)talveliaCanvas.selMax;
+			talveliaCanvas.bk_selXlen = (int)talveliaCanvas.selXlen;
+			talveliaCanvas.bk_selLoopMode = (int)talveliaCanvas.selLoopMode;
+			talveliaCanvas.menu_csr = (int)this.sys_save [3];
 			// A saved cursor outside 0..3 falls back to the newest slot.
-			if (this.menu_csr < 0 || this.menu_csr >= 4) {
+			if (talveliaCanvas.menu_csr < 0 || talveliaCanvas.menu_csr >= 4) {
 				int loadNewest = 0;
-				this.menu_csr = 0;
+				talveliaCanvas.menu_csr = 0;
 				for (idx = 0; idx < 4; idx++) {
 					// Play time in seconds is h*3600 + m*60 + s, for example 1:02:03 -> 3723. On a
 					// tie the lower slot wins. If every slot is empty, slot 0 is used.
-					int loadTime = (int)this.sav_tmp_dat [idx] [2] * 60 * 60 + (int)this.sav_tmp_dat [idx] [3] * 60 + (int)this.sav_tmp_dat [idx] [4];
+					int loadTime = (int)talveliaCanvas.sav_tmp_dat [idx] [2] * 60 * 60 + (int)talveliaCanvas.sav_tmp_dat [idx] [3] * 60 + (int)talveliaCanvas.sav_tmp_dat [idx] [4];
 					if (loadNewest < loadTime) {
-						this.menu_csr = idx;
+						talveliaCanvas.menu_csr = idx;
 						loadNewest = loadTime;
 					}
 				}
 			}
-			this.menu_idx_start = 0;
+			talveliaCanvas.menu_idx_start = 0;
 			this.save_item_make ();
-			this.gamPha = 21;
-			this.genCnt = 0;
-			this.genFlg = 0;
-			this.delFlg = 0;
-			this.selGrp = 0;
-			if ((int)this.title_jump != 0) {
-				this.sftKeyChg2 = 0;
+			talveliaCanvas.gamPha = 21;
+			talveliaCanvas.genCnt = 0;
+			talveliaCanvas.genFlg = 0;
+			talveliaCanvas.delFlg = 0;
+			talveliaCanvas.selGrp = 0;
+			if ((int)talveliaCanvas.title_jump != 0) {
+				talveliaCanvas.sftKeyChg2 = 0;
 			}
 			goto case 21;
 		case 21:
@@ -1341,76 +1341,76 @@ public partial class talveliaCanvas : MonoBehaviour
 		case 23:
 			flg = 0;
 			this.snd_on_off_chk ();
-			if (this.gamPha == 21) {
-				if (this.selGrp != 0) {
+			if (talveliaCanvas.gamPha == 21) {
+				if (talveliaCanvas.selGrp != 0) {
 					// Touch-only input (no keys and not in key mode) never keeps the cursor group
 					// active.
 					if ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-						this.selGrp = 0;
+						talveliaCanvas.selGrp = 0;
 					}
 				}
-				if ((int)this.genCnt == 0 && ((int)this.selGrp != 0 || (int)this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)))) {
-					this.menu_sel = this.menu_proc (this.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, this.cur_col, -1, 64, 3, 2);
+				if ((int)talveliaCanvas.genCnt == 0 && ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)))) {
+					talveliaCanvas.menu_sel = this.menu_proc (this.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, talveliaCanvas.cur_col, -1, 64, 3, 2);
 				} else {
-					this.menu_sel = -1;
+					talveliaCanvas.menu_sel = -1;
 				}
-				this.save_load_menu (this.menu_csr);
-				if ((int)this.selGrp == 0 && (int)this.title_jump == 0) {
+				this.save_load_menu (talveliaCanvas.menu_csr);
+				if ((int)talveliaCanvas.selGrp == 0 && (int)talveliaCanvas.title_jump == 0) {
 					if (this.ret_title_proc ()) {
 						break;
 					}
 					this.system_key_con ();
 				}
-				if ((int)this.selGrp != 0 || (int)this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0))) {
-					this.touch_sel = -1;
-					this.touch_sel = this.Touch (4, 2, (int)this.SCREEN_OFS_X + 106, 212, 368, 90, 380, 104, 0, 0);
-					if (this.touch_sel != -1) {
-						if ((int)this.menu_csr != this.touch_sel) {
+				if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0))) {
+					talveliaCanvas.touch_sel = -1;
+					talveliaCanvas.touch_sel = this.Touch (4, 2, (int)talveliaCanvas.SCREEN_OFS_X + 106, 212, 368, 90, 380, 104, 0, 0);
+					if (talveliaCanvas.touch_sel != -1) {
+						if ((int)talveliaCanvas.menu_csr != talveliaCanvas.touch_sel) {
 							this.snd_req_sub (16, 1);
-							this.menu_csr = this.touch_sel;
+							talveliaCanvas.menu_csr = talveliaCanvas.touch_sel;
 						} else {
 							this.snd_req_sub (17, 1);
-							this.menu_sel = this.touch_sel;
+							talveliaCanvas.menu_sel = talveliaCanvas.touch_sel;
 							// An empty slot cannot be loaded. On a data transfer, only slots with
 							// bit 2 or bit 4 set in their first byte are accepted.
-							if ((int)this.sav_tmp_dat [this.menu_sel] [0] != 0) {
-								if ((int)this.hikitugi_jump == 0 || ((int)this.sav_tmp_dat [this.menu_csr] [0] & 6) != 0) {
-									this.sel_ctrl_init (0, 1, 2);
-									this.gamPha = 22;
-									this.sftKeyChg2 = 0;
+							if ((int)talveliaCanvas.sav_tmp_dat [talveliaCanvas.menu_sel] [0] != 0) {
+								if ((int)talveliaCanvas.hikitugi_jump == 0 || ((int)talveliaCanvas.sav_tmp_dat [talveliaCanvas.menu_csr] [0] & 6) != 0) {
+									talveliaCanvas.sel_ctrl_init (0, 1, 2);
+									talveliaCanvas.gamPha = 22;
+									talveliaCanvas.sftKeyChg2 = 0;
 								} else {
 									this.dialog ("☆付きデータを選択して下さい");
 								}
 							}
 						}
-					} else if (this.menu_sel != -1 && (this.joyTrg & 6291456) == 0 && (int)this.sav_tmp_dat [this.menu_sel] [0] != 0) {
-						if ((int)this.hikitugi_jump == 0 || ((int)this.sav_tmp_dat [this.menu_csr] [0] & 6) != 0) {
-							this.sel_ctrl_init (0, 1, 2);
-							this.gamPha = 22;
-							this.sftKeyChg2 = 0;
+					} else if (talveliaCanvas.menu_sel != -1 && (talveliaCanvas.joyTrg & 6291456) == 0 && (int)talveliaCanvas.sav_tmp_dat [talveliaCanvas.menu_sel] [0] != 0) {
+						if ((int)talveliaCanvas.hikitugi_jump == 0 || ((int)talveliaCanvas.sav_tmp_dat [talveliaCanvas.menu_csr] [0] & 6) != 0) {
+							talveliaCanvas.sel_ctrl_init (0, 1, 2);
+							talveliaCanvas.gamPha = 22;
+							talveliaCanvas.sftKeyChg2 = 0;
 						} else {
 							this.dialog ("☆付きデータを選択して下さい");
 						}
 					}
 				}
-			} else if (this.gamPha == 22) {
-				this.save_load_menu (this.menu_csr);
+			} else if (talveliaCanvas.gamPha == 22) {
+				this.save_load_menu (talveliaCanvas.menu_csr);
 				ans = (int)this.sel_ctrl ();
-				this.touch_sel = this.TouchYesNo (0);
-				if ((int)this.hikitugi_jump == 0) {
+				talveliaCanvas.touch_sel = this.TouchYesNo (0);
+				if ((int)talveliaCanvas.hikitugi_jump == 0) {
 					// ans 0 = yes and 1 = no, matching sel_ctrl_init(0, 1, 2), which starts on No.
-					this.draw_yes_no_dlg ("No." + (this.menu_sel + 1) + "をロードしますか?", ans);
+					this.draw_yes_no_dlg ("No." + (talveliaCanvas.menu_sel + 1) + "をロードしますか?", ans);
 				} else {
-					this.draw_yes_no_dlg ("No." + (this.menu_sel + 1) + "から引継ぎますか?", ans);
+					this.draw_yes_no_dlg ("No." + (talveliaCanvas.menu_sel + 1) + "から引継ぎますか?", ans);
 				}
-				if ((this.joyTrg & 1048608) != 0) {
+				if ((talveliaCanvas.joyTrg & 1048608) != 0) {
 					if (ans == 1) {
 						this.snd_req_sub (17, 1);
-						this.gamPha = 21;
-						this.sftKeyChg2 = 0;
+						talveliaCanvas.gamPha = 21;
+						talveliaCanvas.sftKeyChg2 = 0;
 					} else {
-						this.sync_time = 55;
-						this.snd_stop (0);
+						talveliaCanvas.sync_time = 55;
+						talveliaCanvas.snd_stop (0);
 						this.image_delete (1);
 						this.image_delete (2);
 						this.image_delete (3);
@@ -1420,12 +1420,12 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 						GC.Collect ();
 						this.paint_exec (1);
-						this.sleep (-1);
+						talveliaCanvas.sleep (-1);
 						// A data transfer does not load the slot here. Only a normal load reads
 						// slots 7+n and 2+n.
-						if ((int)this.hikitugi_jump == 0) {
-							this.data_idx_load (ref this.scr_flg, 7 + (int)this.menu_sel);
-							this.data_idx_load_short (ref this.scr_hensu, 2 + (int)this.menu_sel);
+						if ((int)talveliaCanvas.hikitugi_jump == 0) {
+							this.data_idx_load (ref this.scr_flg, 7 + (int)talveliaCanvas.menu_sel);
+							talveliaCanvas.data_idx_load_short (ref talveliaCanvas.scr_hensu, 2 + (int)talveliaCanvas.menu_sel);
 							this.kitem_chk ();
 							this.load_set (false, false);
 						}
@@ -1433,27 +1433,27 @@ public partial class talveliaCanvas : MonoBehaviour
 							this.scr_keep_msg [idx] = string.Empty;
 							this.scr_keep_name_idx [idx] = -1;
 						}
-						this.scr_keep_msg_idx = 0;
+						talveliaCanvas.scr_keep_msg_idx = 0;
 						// flg blocks the back-key handling below for the rest of this frame, so
 						// one press does not confirm and go back at once.
 						flg = 1;
 					}
-				} else if ((this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0) {
+				} else if ((talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 					this.snd_req_sub (17, 1);
-					this.gamPha = 21;
+					talveliaCanvas.gamPha = 21;
 					flg = 1;
-					this.sftKeyChg2 = 0;
-				} else if (this.touch_sel != -1) {
-					if (ans != this.touch_sel) {
+					talveliaCanvas.sftKeyChg2 = 0;
+				} else if (talveliaCanvas.touch_sel != -1) {
+					if (ans != talveliaCanvas.touch_sel) {
 						this.snd_req_sub (16, 1);
-						this.selNum = (byte)this.touch_sel;
+						talveliaCanvas.selNum = (byte)talveliaCanvas.touch_sel;
 					} else if (ans == 1) {
 						this.snd_req_sub (17, 1);
-						this.gamPha = 21;
-						this.sftKeyChg2 = 0;
+						talveliaCanvas.gamPha = 21;
+						talveliaCanvas.sftKeyChg2 = 0;
 					} else {
-						this.sync_time = 55;
-						this.snd_stop (0);
+						talveliaCanvas.sync_time = 55;
+						talveliaCanvas.snd_stop (0);
 						this.image_delete (1);
 						this.image_delete (2);
 						this.image_delete (3);
@@ -1463,10 +1463,10 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 						GC.Collect ();
 						this.paint_exec (1);
-						this.sleep (-1);
-						if ((int)this.hikitugi_jump == 0) {
-							this.data_idx_load (ref this.scr_flg, 7 + (int)this.menu_sel);
-							this.data_idx_load_short (ref this.scr_hensu, 2 + (int)this.menu_sel);
+						talveliaCanvas.sleep (-1);
+						if ((int)talveliaCanvas.hikitugi_jump == 0) {
+							this.data_idx_load (ref this.scr_flg, 7 + (int)talveliaCanvas.menu_sel);
+							talveliaCanvas.data_idx_load_short (ref talveliaCanvas.scr_hensu, 2 + (int)talveliaCanvas.menu_sel);
 							this.kitem_chk ();
 							this.load_set (false, false);
 						}
@@ -1474,94 +1474,94 @@ public partial class talveliaCanvas : MonoBehaviour
 							this.scr_keep_msg [idx] = string.Empty;
 							this.scr_keep_name_idx [idx] = -1;
 						}
-						this.scr_keep_msg_idx = 0;
+						talveliaCanvas.scr_keep_msg_idx = 0;
 						flg = 1;
 					}
 				}
 			}
 			// Back from the slot list restores the selector state saved on entry and returns to
 			// bk_gamPha. From the title it reopens difficulty select when a transfer was started.
-			if (flg == 0 && (int)this.genCnt == 0 && (this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0) {
+			if (flg == 0 && (int)talveliaCanvas.genCnt == 0 && (talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 				this.snd_req_sub (17, 1);
-				if (this.selGrp != 0) {
-					this.selGrp = 0;
-					this.sftKeyChg2 = 9;
+				if (talveliaCanvas.selGrp != 0) {
+					talveliaCanvas.selGrp = 0;
+					talveliaCanvas.sftKeyChg2 = 9;
 				} else {
-					this.selNum = (byte)this.bk_selNum;
-					this.selVec = (byte)this.bk_selVec;
-					this.selMax = (byte)this.bk_selMax;
-					this.selXlen = (byte)this.bk_selXlen;
-					this.selLoopMode = (byte)this.bk_selLoopMode;
-					this.gamPha = this.bk_gamPha;
-					this.bgm_req ((int)this.bk_bgm);
-					this.sel_ctrl_sub_init (2, (int)this.selMnu, 8, 4, 1);
-					this.sftKeyChg = 3;
-					this.sftKeyChg2 = 44;
-					if ((int)this.title_jump != 0) {
-						this.mnuFlg &= -17;
-						this.sftKeyChg2 = 0;
-						this.sftKeyChg2 = 7;
-						if ((int)this.hikitugi_jump != 0) {
-							this.sftKeyChg = 3;
-							this.sftKeyChg2 = 0;
-							this.nanido_pha = 0;
-							this.selGrp = this.nanido_num;
-							this.gamPha = 58;
+					talveliaCanvas.selNum = (byte)talveliaCanvas.bk_selNum;
+					talveliaCanvas.selVec = (byte)talveliaCanvas.bk_selVec;
+					talveliaCanvas.selMax = (byte)talveliaCanvas.bk_selMax;
+					talveliaCanvas.selXlen = (byte)talveliaCanvas.bk_selXlen;
+					talveliaCanvas.selLoopMode = (byte)talveliaCanvas.bk_selLoopMode;
+					talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
+					this.bgm_req ((int)talveliaCanvas.bk_bgm);
+					talveliaCanvas.sel_ctrl_sub_init (2, (int)talveliaCanvas.selMnu, 8, 4, 1);
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.sftKeyChg2 = 44;
+					if ((int)talveliaCanvas.title_jump != 0) {
+						talveliaCanvas.mnuFlg &= -17;
+						talveliaCanvas.sftKeyChg2 = 0;
+						talveliaCanvas.sftKeyChg2 = 7;
+						if ((int)talveliaCanvas.hikitugi_jump != 0) {
+							talveliaCanvas.sftKeyChg = 3;
+							talveliaCanvas.sftKeyChg2 = 0;
+							talveliaCanvas.nanido_pha = 0;
+							talveliaCanvas.selGrp = talveliaCanvas.nanido_num;
+							talveliaCanvas.gamPha = 58;
 						}
 					}
-					if ((int)this.btl_jump != 0) {
-						this.mnuFlg &= -33;
-						this.sftKeyChg = 2;
-						this.sftKeyChg2 = 6;
-						this.scr_hensu [7] = 0;
-						this.joyTrg &= -2097153;
+					if ((int)talveliaCanvas.btl_jump != 0) {
+						talveliaCanvas.mnuFlg &= -33;
+						talveliaCanvas.sftKeyChg = 2;
+						talveliaCanvas.sftKeyChg2 = 6;
+						talveliaCanvas.scr_hensu [7] = 0;
+						talveliaCanvas.joyTrg &= -2097153;
 						this.btl_cur_init ();
-						this.sync_time = 78;
+						talveliaCanvas.sync_time = 78;
 					}
 					this.map_rewrite_flg = 1;
-					this.btl_jump = 0;
-					this.title_jump = 0;
+					talveliaCanvas.btl_jump = 0;
+					talveliaCanvas.title_jump = 0;
 				}
 			}
 			break;
 		case 24:
-			this.sftKeyChg = 3;
-			this.bk_selNum = (int)this.selNum;
-			this.bk_selVec = (int)this.selVec;
-			this.bk_selMax = (int)this.selMax;
-			this.bk_selXlen = (int)this.selXlen;
-			this.bk_selLoopMode = (int)this.selLoopMode;
+			talveliaCanvas.sftKeyChg = 3;
+			talveliaCanvas.bk_selNum = (int)talveliaCanvas.selNum;
+			talveliaCanvas.bk_selVec = (int)talveliaCanvas.selVec;
+			talveliaCanvas.bk_selMax = (int)talveliaCanvas.selMax;
+			talveliaCanvas.bk_selXlen = (int)talveliaCanvas.selXlen;
+			talveliaCanvas.bk_selLoopMode = (int)talveliaCanvas.selLoopMode;
 			this.scr_flg [35] = -1;
-			this.menu_csr = (int)this.sys_save [3];
+			talveliaCanvas.menu_csr = (int)this.sys_save [3];
 			// Same newest-slot fallback as the load screen.
-			if (this.menu_csr < 0 || this.menu_csr >= 4) {
+			if (talveliaCanvas.menu_csr < 0 || talveliaCanvas.menu_csr >= 4) {
 				int saveNewest = 0;
-				this.menu_csr = 0;
+				talveliaCanvas.menu_csr = 0;
 				for (idx = 0; idx < 4; idx++) {
-					int saveTime = (int)this.sav_tmp_dat [idx] [2] * 60 * 60 + (int)this.sav_tmp_dat [idx] [3] * 60 + (int)this.sav_tmp_dat [idx] [4];
+					int saveTime = (int)talveliaCanvas.sav_tmp_dat [idx] [2] * 60 * 60 + (int)talveliaCanvas.sav_tmp_dat [idx] [3] * 60 + (int)talveliaCanvas.sav_tmp_dat [idx] [4];
 					if (saveNewest < saveTime) {
-						this.menu_csr = idx;
+						talveliaCanvas.menu_csr = idx;
 						saveNewest = saveTime;
 					}
 				}
 			}
-			this.menu_idx_start = 0;
+			talveliaCanvas.menu_idx_start = 0;
 			this.save_item_make ();
-			this.gamPha = 25;
-			if ((int)this.title_jump == 1) {
-				this.sftKeyChg2 = 0;
+			talveliaCanvas.gamPha = 25;
+			if ((int)talveliaCanvas.title_jump == 1) {
+				talveliaCanvas.sftKeyChg2 = 0;
 			}
-			if ((int)this.clr_save_flg != 0) {
-				this.sftKeyChg = 9;
-				this.sftKeyChg2 = 0;
+			if ((int)talveliaCanvas.clr_save_flg != 0) {
+				talveliaCanvas.sftKeyChg = 9;
+				talveliaCanvas.sftKeyChg2 = 0;
 			}
-			if ((int)this.taiken_save_flg != 0) {
-				this.sftKeyChg2 = 9;
+			if ((int)talveliaCanvas.taiken_save_flg != 0) {
+				talveliaCanvas.sftKeyChg2 = 9;
 			}
-			this.genCnt = 0;
-			this.genFlg = 0;
-			this.delFlg = 0;
-			this.selGrp = 0;
+			talveliaCanvas.genCnt = 0;
+			talveliaCanvas.genFlg = 0;
+			talveliaCanvas.delFlg = 0;
+			talveliaCanvas.selGrp = 0;
 			this.isEnding = false;
 			goto case 25;
 		case 25:
@@ -1569,261 +1569,261 @@ public partial class talveliaCanvas : MonoBehaviour
 		case 27:
 			flg = 0;
 			this.snd_on_off_chk ();
-			if (this.gamPha == 25) {
-				if (this.selGrp != 0) {
+			if (talveliaCanvas.gamPha == 25) {
+				if (talveliaCanvas.selGrp != 0) {
 					if ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-						this.selGrp = 0;
+						talveliaCanvas.selGrp = 0;
 					}
 				}
-				if ((int)this.genCnt == 0) {
+				if ((int)talveliaCanvas.genCnt == 0) {
 					// In battle (btl_jump) with touch-only input, the slot list does not react to
 					// keys.
-					if ((int)this.selGrp != 0 || (int)this.title_jump != 0 || (int)this.kakin_jump_flg != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay && this.btl_jump == 0 || this.isXperiaPlay && this.xperiaPlayMode == 0 && this.btl_jump == 0)) {
-						this.menu_sel = this.menu_proc (this.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, this.cur_col, -1, 64, 3, 2);
-						if (this.menu_sel == -1) {
-							this.touch_sel = -1;
-							this.touch_sel = this.Touch (4, 2, (int)this.SCREEN_OFS_X + 106, 212, 368, 90, 380, 104, 0, 0);
-							if (this.touch_sel != -1) {
-								if ((int)this.menu_csr != this.touch_sel) {
+					if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || (int)talveliaCanvas.kakin_jump_flg != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay && talveliaCanvas.btl_jump == 0 || this.isXperiaPlay && this.xperiaPlayMode == 0 && talveliaCanvas.btl_jump == 0)) {
+						talveliaCanvas.menu_sel = this.menu_proc (this.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, talveliaCanvas.cur_col, -1, 64, 3, 2);
+						if (talveliaCanvas.menu_sel == -1) {
+							talveliaCanvas.touch_sel = -1;
+							talveliaCanvas.touch_sel = this.Touch (4, 2, (int)talveliaCanvas.SCREEN_OFS_X + 106, 212, 368, 90, 380, 104, 0, 0);
+							if (talveliaCanvas.touch_sel != -1) {
+								if ((int)talveliaCanvas.menu_csr != talveliaCanvas.touch_sel) {
 									this.snd_req_sub (16, 1);
-									this.menu_csr = this.touch_sel;
+									talveliaCanvas.menu_csr = talveliaCanvas.touch_sel;
 								} else {
 									this.snd_req_sub (17, 1);
-									this.menu_sel = this.menu_csr;
-									this.sel_ctrl_init (0, 1, 2);
-									this.gamPha = 26;
-									this.sftKeyChg = 3;
-									this.sftKeyChg2 = 0;
+									talveliaCanvas.menu_sel = talveliaCanvas.menu_csr;
+									talveliaCanvas.sel_ctrl_init (0, 1, 2);
+									talveliaCanvas.gamPha = 26;
+									talveliaCanvas.sftKeyChg = 3;
+									talveliaCanvas.sftKeyChg2 = 0;
 								}
 							}
 						} else {
-							this.sel_ctrl_init (0, 1, 2);
-							this.gamPha = 26;
-							this.sftKeyChg = 3;
-							this.sftKeyChg2 = 0;
+							talveliaCanvas.sel_ctrl_init (0, 1, 2);
+							talveliaCanvas.gamPha = 26;
+							talveliaCanvas.sftKeyChg = 3;
+							talveliaCanvas.sftKeyChg2 = 0;
 						}
 					}
 				}
-				this.save_load_menu (this.menu_csr);
-				if ((int)this.selGrp == 0 && (int)this.title_jump == 0 && (int)this.kakin_jump_flg == 0) {
+				this.save_load_menu (talveliaCanvas.menu_csr);
+				if ((int)talveliaCanvas.selGrp == 0 && (int)talveliaCanvas.title_jump == 0 && (int)talveliaCanvas.kakin_jump_flg == 0) {
 					if (this.ret_title_proc ()) {
 						break;
 					}
 					this.system_key_con ();
-				} else if ((int)this.clr_save_flg != 0 && this.ret_title_proc ()) {
+				} else if ((int)talveliaCanvas.clr_save_flg != 0 && this.ret_title_proc ()) {
 					break;
 				}
-				if ((int)this.selGrp != 0 || (int)this.title_jump != 0 || (int)this.kakin_jump_flg != 0 || (int)this.clr_save_flg != 0 || (int)this.genCnt != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0))) {
+				if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || (int)talveliaCanvas.kakin_jump_flg != 0 || (int)talveliaCanvas.clr_save_flg != 0 || (int)talveliaCanvas.genCnt != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0))) {
 					// In trial-save mode, this soft key skips saving and opens the quit prompt
 					// (genCnt and genFlg 1).
-					if ((this.joyTrg & 4194304) != 0 && (int)this.genCnt == 0 && (int)this.taiken_save_flg != 0) {
-						this.genCnt = 1;
-						this.genFlg = 1;
-						this.sftKeyChg = 3;
-						this.sftKeyChg2 = 0;
+					if ((talveliaCanvas.joyTrg & 4194304) != 0 && (int)talveliaCanvas.genCnt == 0 && (int)talveliaCanvas.taiken_save_flg != 0) {
+						talveliaCanvas.genCnt = 1;
+						talveliaCanvas.genFlg = 1;
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.sftKeyChg2 = 0;
 						this.snd_req_sub (17, 1);
 						this.not_flip_cnt = 2;
 					}
 				}
-			} else if (this.gamPha == 26) {
-				this.save_load_menu (this.menu_csr);
+			} else if (talveliaCanvas.gamPha == 26) {
+				this.save_load_menu (talveliaCanvas.menu_csr);
 				ans = (int)this.sel_ctrl ();
-				this.draw_yes_no_dlg ("No." + (this.menu_sel + 1) + "にセーブしますか?", ans);
-				this.touch_sel = this.TouchYesNo (0);
-				if ((this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0) {
+				this.draw_yes_no_dlg ("No." + (talveliaCanvas.menu_sel + 1) + "にセーブしますか?", ans);
+				talveliaCanvas.touch_sel = this.TouchYesNo (0);
+				if ((talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 					this.snd_req_sub (17, 1);
-					this.gamPha = 25;
+					talveliaCanvas.gamPha = 25;
 					flg = 1;
-					this.sftKeyChg2 = 0;
-					if ((int)this.clr_save_flg != 0) {
-						this.sftKeyChg = 9;
-					} else if ((int)this.taiken_save_flg != 0) {
-						this.sftKeyChg = 3;
-						this.sftKeyChg2 = 9;
+					talveliaCanvas.sftKeyChg2 = 0;
+					if ((int)talveliaCanvas.clr_save_flg != 0) {
+						talveliaCanvas.sftKeyChg = 9;
+					} else if ((int)talveliaCanvas.taiken_save_flg != 0) {
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.sftKeyChg2 = 9;
 					}
-				} else if (this.touch_sel != -1) {
-					if (ans != this.touch_sel) {
+				} else if (talveliaCanvas.touch_sel != -1) {
+					if (ans != talveliaCanvas.touch_sel) {
 						this.snd_req_sub (16, 1);
-						this.selNum = (byte)this.touch_sel;
+						talveliaCanvas.selNum = (byte)talveliaCanvas.touch_sel;
 					} else {
 						this.snd_req_sub (17, 1);
-						if ((int)this.clr_save_flg != 0) {
-							this.sftKeyChg = 9;
+						if ((int)talveliaCanvas.clr_save_flg != 0) {
+							talveliaCanvas.sftKeyChg = 9;
 						}
-						if (this.touch_sel == 1) {
-							this.sftKeyChg2 = 0;
-							if ((int)this.taiken_save_flg != 0) {
-								this.sftKeyChg = 3;
-								this.sftKeyChg2 = 9;
+						if (talveliaCanvas.touch_sel == 1) {
+							talveliaCanvas.sftKeyChg2 = 0;
+							if ((int)talveliaCanvas.taiken_save_flg != 0) {
+								talveliaCanvas.sftKeyChg = 3;
+								talveliaCanvas.sftKeyChg2 = 9;
 							}
-							this.gamPha = 25;
+							talveliaCanvas.gamPha = 25;
 						} else {
-							this.sftKeyChg = 0;
+							talveliaCanvas.sftKeyChg = 0;
 							flg = 1;
 							// set_save_data writes the slot, then save_item_make rebuilds the list
 							// so the new play time is shown.
 							this.set_save_data ();
 							this.save_item_make ();
-							this.gamPha = 27;
+							talveliaCanvas.gamPha = 27;
 						}
 					}
-				} else if ((this.joyTrg & 1048608) != 0) {
-					this.gamPha = 25;
+				} else if ((talveliaCanvas.joyTrg & 1048608) != 0) {
+					talveliaCanvas.gamPha = 25;
 					this.snd_req_sub (17, 1);
-					if ((int)this.clr_save_flg != 0) {
-						this.sftKeyChg = 9;
+					if ((int)talveliaCanvas.clr_save_flg != 0) {
+						talveliaCanvas.sftKeyChg = 9;
 					}
 					if (ans == 0) {
-						this.sftKeyChg = 0;
+						talveliaCanvas.sftKeyChg = 0;
 						flg = 1;
 						this.set_save_data ();
 						this.save_item_make ();
-						this.gamPha = 27;
+						talveliaCanvas.gamPha = 27;
 					} else {
-						this.sftKeyChg2 = 0;
-						if ((int)this.taiken_save_flg != 0) {
-							this.sftKeyChg = 3;
-							this.sftKeyChg2 = 9;
+						talveliaCanvas.sftKeyChg2 = 0;
+						if ((int)talveliaCanvas.taiken_save_flg != 0) {
+							talveliaCanvas.sftKeyChg = 3;
+							talveliaCanvas.sftKeyChg2 = 9;
 						}
 					}
 				}
 			} else {
 				flg = 1;
-				this.save_load_menu (this.menu_csr);
-				this.draw_dlg ("No." + (this.menu_sel + 1) + "にセーブしました");
-				if (this.TouchScreen () != -1 || (this.joyTrg & 1048608) != 0) {
+				this.save_load_menu (talveliaCanvas.menu_csr);
+				this.draw_dlg ("No." + (talveliaCanvas.menu_sel + 1) + "にセーブしました");
+				if (this.TouchScreen () != -1 || (talveliaCanvas.joyTrg & 1048608) != 0) {
 					this.snd_req_sub (17, 1);
-					if ((int)this.clr_save_flg == 0) {
-						this.sftKeyChg = 3;
+					if ((int)talveliaCanvas.clr_save_flg == 0) {
+						talveliaCanvas.sftKeyChg = 3;
 					} else {
-						this.sftKeyChg = 9;
+						talveliaCanvas.sftKeyChg = 9;
 					}
-					this.genCnt = 0;
-					this.sftKeyChg2 = 0;
-					if ((int)this.taiken_save_flg != 0) {
-						this.sftKeyChg = 3;
-						this.sftKeyChg2 = 9;
+					talveliaCanvas.genCnt = 0;
+					talveliaCanvas.sftKeyChg2 = 0;
+					if ((int)talveliaCanvas.taiken_save_flg != 0) {
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.sftKeyChg2 = 9;
 					}
-					this.gamPha = 25;
+					talveliaCanvas.gamPha = 25;
 					// After a save started from the shop path, the menu state is restored.
 					// kakin_jump_flg 1 or 2 requests a purchase screen. 4 opens the store page and
 					// sets reward bit 1.
-					if ((int)this.kakin_jump_flg != 0) {
-						if ((int)this.kakin_jump_flg < 3) {
+					if ((int)talveliaCanvas.kakin_jump_flg != 0) {
+						if ((int)talveliaCanvas.kakin_jump_flg < 3) {
 							this.bgm_pause (1, 5);
-							this.pause_bgm_wait_cnt = 0;
+							talveliaCanvas.pause_bgm_wait_cnt = 0;
 							// Turns the jump flag into a purchase request number counted from
 							// KakinReqPhaPointBuy, for example flag 2 -> base + 1.
-							this.kakin_req_flg = (int)this.kakin_jump_flg + ((int)this.KakinReqPhaPointBuy - 1);
-							this.back_draw_cnt = 5;
+							talveliaCanvas.kakin_req_flg = (int)talveliaCanvas.kakin_jump_flg + ((int)this.KakinReqPhaPointBuy - 1);
+							talveliaCanvas.back_draw_cnt = 5;
 						}
-						this.selSys = 0;
-						this.selGrp = 0;
-						this.sftKeyChg = 0;
-						this.sftKeyChg2 = 0;
-						if (this.kakin_jump_flg == 4) {
+						talveliaCanvas.selSys = 0;
+						talveliaCanvas.selGrp = 0;
+						talveliaCanvas.sftKeyChg = 0;
+						talveliaCanvas.sftKeyChg2 = 0;
+						if (talveliaCanvas.kakin_jump_flg == 4) {
 							Application.OpenURL ("market://details?id=com.example.game");
 							this.sys_save [8] |= 1;
 							this.data_idx_save (this.sys_save, 1, 0, 35);
-							this.back_draw_cnt = 5;
+							talveliaCanvas.back_draw_cnt = 5;
 						}
 						this.not_flip_cnt = 2;
-						this.selNum = (byte)this.bk_selNum;
-						this.selVec = (byte)this.bk_selVec;
-						this.selMax = (byte)this.bk_selMax;
-						this.selXlen = (byte)this.bk_selXlen;
-						this.selLoopMode = (byte)this.bk_selLoopMode;
-						this.gamPha = this.bk_gamPha;
-						this.bgm_req ((int)this.bk_bgm);
-						this.selSys = 0;
-						this.sftKeyChg = 4;
-						this.sftKeyChg2 = 0;
+						talveliaCanvas.selNum = (byte)talveliaCanvas.bk_selNum;
+						talveliaCanvas.selVec = (byte)talveliaCanvas.bk_selVec;
+						talveliaCanvas.selMax = (byte)talveliaCanvas.bk_selMax;
+						talveliaCanvas.selXlen = (byte)talveliaCanvas.bk_selXlen;
+						talveliaCanvas.selLoopMode = (byte)talveliaCanvas.bk_selLoopMode;
+						talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
+						this.bgm_req ((int)talveliaCanvas.bk_bgm);
+						talveliaCanvas.selSys = 0;
+						talveliaCanvas.sftKeyChg = 4;
+						talveliaCanvas.sftKeyChg2 = 0;
 						if (Java.IApplication.PriritecTeikoku ())
 						{
-							this.sel_ctrl_init (0, 0, 3);
+							talveliaCanvas.sel_ctrl_init (0, 0, 3);
 						}
 						else
 						{
-							this.sel_ctrl_init (0, 0, 4);
+							talveliaCanvas.sel_ctrl_init (0, 0, 4);
 						}
 						
 						// Restores the three scr_hensu values held in keep_msg_game before the
 						// jump.
-						this.scr_hensu [246] = this.keep_msg_game [0];
-						this.scr_hensu [247] = this.keep_msg_game [1];
-						this.scr_hensu [7] = this.keep_msg_game [2];
-						this.kakin_jump_flg = 0;
-						this.title_jump = 0;
+						talveliaCanvas.scr_hensu [246] = this.keep_msg_game [0];
+						talveliaCanvas.scr_hensu [247] = this.keep_msg_game [1];
+						talveliaCanvas.scr_hensu [7] = this.keep_msg_game [2];
+						talveliaCanvas.kakin_jump_flg = 0;
+						talveliaCanvas.title_jump = 0;
 					}
 				}
 			}
-			if (flg == 0 && (int)this.genCnt == 0 && (this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0) {
+			if (flg == 0 && (int)talveliaCanvas.genCnt == 0 && (talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 				this.snd_req_sub (17, 1);
-				if (this.selGrp != 0 && (this.title_jump == 0 || !this.isXperiaPlay)) {
-					this.selGrp = 0;
-					this.sftKeyChg2 = 9;
-				} else if ((int)this.taiken_save_flg != 0) {
+				if (talveliaCanvas.selGrp != 0 && (talveliaCanvas.title_jump == 0 || !this.isXperiaPlay)) {
+					talveliaCanvas.selGrp = 0;
+					talveliaCanvas.sftKeyChg2 = 9;
+				} else if ((int)talveliaCanvas.taiken_save_flg != 0) {
 					// In trial mode, back goes to the end prompt. taiken_save_flg 2 returns to
 					// phase 994 and 1 returns to 996.
-					this.gamPha = 996;
-					if ((int)this.taiken_save_flg == 2) {
-						this.gamPha = 994;
+					talveliaCanvas.gamPha = 996;
+					if ((int)talveliaCanvas.taiken_save_flg == 2) {
+						talveliaCanvas.gamPha = 994;
 					}
-					this.taiken_save_flg = 0;
-					this.title_jump = 0;
-				} else if ((int)this.clr_save_flg == 0) {
-					this.selNum = (byte)this.bk_selNum;
-					this.selVec = (byte)this.bk_selVec;
-					this.selMax = (byte)this.bk_selMax;
-					this.selXlen = (byte)this.bk_selXlen;
-					this.selLoopMode = (byte)this.bk_selLoopMode;
-					this.gamPha = this.bk_gamPha;
-					this.bgm_req ((int)this.bk_bgm);
-					this.sftKeyChg = 3;
-					this.sftKeyChg2 = 0;
-					if ((int)this.kakin_jump_flg == 0) {
-						this.sel_ctrl_sub_init (2, this.selMnu, 8, 4, 1);
-						this.sftKeyChg2 = 44;
-					} else if ((int)this.kakin_jump_flg != 3) {
-						this.sftKeyChg = 4;
-						this.sftKeyChg2 = 0;
+					talveliaCanvas.taiken_save_flg = 0;
+					talveliaCanvas.title_jump = 0;
+				} else if ((int)talveliaCanvas.clr_save_flg == 0) {
+					talveliaCanvas.selNum = (byte)talveliaCanvas.bk_selNum;
+					talveliaCanvas.selVec = (byte)talveliaCanvas.bk_selVec;
+					talveliaCanvas.selMax = (byte)talveliaCanvas.bk_selMax;
+					talveliaCanvas.selXlen = (byte)talveliaCanvas.bk_selXlen;
+					talveliaCanvas.selLoopMode = (byte)talveliaCanvas.bk_selLoopMode;
+					talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
+					this.bgm_req ((int)talveliaCanvas.bk_bgm);
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.sftKeyChg2 = 0;
+					if ((int)talveliaCanvas.kakin_jump_flg == 0) {
+						talveliaCanvas.sel_ctrl_sub_init (2, talveliaCanvas.selMnu, 8, 4, 1);
+						talveliaCanvas.sftKeyChg2 = 44;
+					} else if ((int)talveliaCanvas.kakin_jump_flg != 3) {
+						talveliaCanvas.sftKeyChg = 4;
+						talveliaCanvas.sftKeyChg2 = 0;
 						if (Java.IApplication.PriritecTeikoku ())
 						{
-							this.sel_ctrl_init (0, 0, 3);
+							talveliaCanvas.sel_ctrl_init (0, 0, 3);
 						}
 						else
 						{
-							this.sel_ctrl_init (0, 0, 4);
+							talveliaCanvas.sel_ctrl_init (0, 0, 4);
 						}
 					} else {
-						this.sftKeyChg = 0;
-						this.selSys = 1;
-						this.selGrp = 0;
+						talveliaCanvas.sftKeyChg = 0;
+						talveliaCanvas.selSys = 1;
+						talveliaCanvas.selGrp = 0;
 					}
-					if ((int)this.title_jump != 0) {
-						this.sftKeyChg2 = 20;
-						this.sync_time = 55;
-						this.mnuFlg &= -49;
+					if ((int)talveliaCanvas.title_jump != 0) {
+						talveliaCanvas.sftKeyChg2 = 20;
+						talveliaCanvas.sync_time = 55;
+						talveliaCanvas.mnuFlg &= -49;
 						this.map_rewrite_flg = 1;
-						this.scr_hensu [7] = 0;
+						talveliaCanvas.scr_hensu [7] = 0;
 					}
-					if ((int)this.btl_jump != 0) {
-						this.mnuFlg &= -33;
-						this.sftKeyChg = 2;
-						this.sftKeyChg2 = 6;
-						this.scr_hensu [7] = 0;
-						this.joyTrg &= -2097153;
+					if ((int)talveliaCanvas.btl_jump != 0) {
+						talveliaCanvas.mnuFlg &= -33;
+						talveliaCanvas.sftKeyChg = 2;
+						talveliaCanvas.sftKeyChg2 = 6;
+						talveliaCanvas.scr_hensu [7] = 0;
+						talveliaCanvas.joyTrg &= -2097153;
 						this.btl_cur_init ();
-						this.sync_time = 78;
+						talveliaCanvas.sync_time = 78;
 					}
-					this.btl_jump = 0;
-					this.title_jump = 0;
-					this.kakin_jump_flg = 0;
+					talveliaCanvas.btl_jump = 0;
+					talveliaCanvas.title_jump = 0;
+					talveliaCanvas.kakin_jump_flg = 0;
 				} else {
-					this.genCnt = 1;
-					this.genFlg = 1;
-					this.sftKeyChg = 3;
-					this.sftKeyChg2 = 0;
+					talveliaCanvas.genCnt = 1;
+					talveliaCanvas.genFlg = 1;
+					talveliaCanvas.sftKeyChg = 3;
+					talveliaCanvas.sftKeyChg2 = 0;
 				}
 			}
 			break;
@@ -1832,76 +1832,76 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.btl_chr_img_init ();
 			this.map_chr_img_free ();
 			GC.Collect ();
-			this.sleep (-1);
-			if (this.btl_jump == 1) {
-				this.btl_jump = 0;
+			talveliaCanvas.sleep (-1);
+			if (talveliaCanvas.btl_jump == 1) {
+				talveliaCanvas.btl_jump = 0;
 			}
-			if (this.continue_flg != 0) {
-				this.worpWalk = 0;
+			if (talveliaCanvas.continue_flg != 0) {
+				talveliaCanvas.worpWalk = 0;
 				this.efe_wait_pha = 2;
 			}
 			// The map is loaded through the resource steps of table 2, then phase 12 sets it up.
-			this.get_res_mode = 2;
-			this.get_res_mode_idx = 0;
+			talveliaCanvas.get_res_mode = 2;
+			talveliaCanvas.get_res_mode_idx = 0;
 			this.draw_gage_len = 0;
-			this.gamPha = 12;
-			this.sftKeyChg = 0;
+			talveliaCanvas.gamPha = 12;
+			talveliaCanvas.sftKeyChg = 0;
 			break;
 		case 12:
 			// mapNum packs field and place as field*4 + place, for example 3,1 -> 13. Place must
 			// be below 4.
-			this.mapNum = (byte)(((int)this.scr_hensu [260] << 2) + (int)this.scr_hensu [261]);
+			talveliaCanvas.mapNum = (byte)(((int)talveliaCanvas.scr_hensu [260] << 2) + (int)talveliaCanvas.scr_hensu [261]);
 			this.gchr_init ();
 			this.scr_init (0);
-			this.scr_hensu [0] = 3;
+			talveliaCanvas.scr_hensu [0] = 3;
 			this.effect_work_init ();
 			this.map_bgm_req_set ();
-			this.air_ship_ofy = 0;
-			this.air_ship_addy = 0;
-			if ((int)this.scr_flg [62] != 0 && (int)this.scr_hensu [260] == 0) {
-				this.air_ship_ofy = 32;
+			talveliaCanvas.air_ship_ofy = 0;
+			talveliaCanvas.air_ship_addy = 0;
+			if ((int)this.scr_flg [62] != 0 && (int)talveliaCanvas.scr_hensu [260] == 0) {
+				talveliaCanvas.air_ship_ofy = 32;
 				this.scr_flg [62] = 0;
 				this.scr_flg [37] = 1;
 				this.scr_flg [58] = 0;
 				if ((int)this.scr_flg [53] == 3) {
-					this.efe_set (11, 4, (int)this.SCREEN_WIDTH / 2, (int)this.SCREEN_HEIGHT / 2, 0);
+					this.efe_set (11, 4, (int)talveliaCanvas.SCREEN_WIDTH / 2, (int)talveliaCanvas.SCREEN_HEIGHT / 2, 0);
 					this.scr_flg [53] = 0;
 				}
 			}
-			if ((int)this.continue_flg != 0 && (int)this.scr_flg [37] == 1) {
-				this.air_ship_ofy = 32;
+			if ((int)talveliaCanvas.continue_flg != 0 && (int)this.scr_flg [37] == 1) {
+				talveliaCanvas.air_ship_ofy = 32;
 			}
 			// A new map entry clears variables 100..119 and the encounter state. Continuing keeps
 			// them and may roll a 1..4 value into scr_hensu[580] when it and [593] are zero.
-			if ((int)this.continue_flg == 0) {
+			if ((int)talveliaCanvas.continue_flg == 0) {
 				for (idx = 0; idx < 20; idx++) {
-					this.scr_hensu [100 + idx] = 0;
+					talveliaCanvas.scr_hensu [100 + idx] = 0;
 				}
 				this.encounter_init ();
-			} else if ((int)this.scr_hensu [580] == 0 && (int)this.scr_hensu [593] == 0 && this.scr_flg [870] >= 0 && (int)this.scr_flg [870] + 1 < 5) {
-				this.scr_hensu [580] = (short)(this.srnd () % 4 + 1);
+			} else if ((int)talveliaCanvas.scr_hensu [580] == 0 && (int)talveliaCanvas.scr_hensu [593] == 0 && this.scr_flg [870] >= 0 && (int)this.scr_flg [870] + 1 < 5) {
+				talveliaCanvas.scr_hensu [580] = (short)(talveliaCanvas.srnd () % 4 + 1);
 			}
-			this.scr_hensu [230] = (short)0;
+			talveliaCanvas.scr_hensu [230] = (short)0;
 			GC.Collect ();
-			this.sleep (-1);
-			this.mnuFlg = 0;
-			this.selMnu = 0;
+			talveliaCanvas.sleep (-1);
+			talveliaCanvas.mnuFlg = 0;
+			talveliaCanvas.selMnu = 0;
 			this.map_rewrite_flg = 1;
-			this.gamPha = 13;
-			this.joy_wait = 8;
-			this.map_effect_mode = 0;
-			if ((int)this.scr_hensu [260] != 0) {
-				this.map_ptn_tbl_get ((int)this.scr_hensu [260], (int)this.scr_hensu [261]);
-				this.map_ex_ptn_tbl_get ((int)this.scr_hensu [260], (int)this.scr_hensu [261]);
-				this.scr_loop_flg = 0;
-				if ((int)this.scr_hensu [260] == 0) {
-					this.scr_loop_flg = 1;
+			talveliaCanvas.gamPha = 13;
+			talveliaCanvas.joy_wait = 8;
+			talveliaCanvas.map_effect_mode = 0;
+			if ((int)talveliaCanvas.scr_hensu [260] != 0) {
+				this.map_ptn_tbl_get ((int)talveliaCanvas.scr_hensu [260], (int)talveliaCanvas.scr_hensu [261]);
+				this.map_ex_ptn_tbl_get ((int)talveliaCanvas.scr_hensu [260], (int)talveliaCanvas.scr_hensu [261]);
+				talveliaCanvas.scr_loop_flg = 0;
+				if ((int)talveliaCanvas.scr_hensu [260] == 0) {
+					talveliaCanvas.scr_loop_flg = 1;
 				}
-				this.v2_scr_data_set (0, 0, 0, 0, (int)this.map_put_size_x, (int)this.map_put_size_y);
-				this.v2_scr_push (0);
-				this.v2_scr_stop_set (0, (int)this.scr_min_x, (int)this.scr_min_y, (int)this.scr_max_x, (int)this.scr_max_y);
-				this.map_stop_get ((int)this.scr_hensu [260], (int)this.scr_hensu [261]);
-				this.map_worp_get ((int)this.scr_hensu [260], (int)this.scr_hensu [261]);
+				talveliaCanvas.v2_scr_data_set (0, 0, 0, 0, (int)talveliaCanvas.map_put_size_x, (int)talveliaCanvas.map_put_size_y);
+				talveliaCanvas.v2_scr_push (0);
+				talveliaCanvas.v2_scr_stop_set (0, (int)talveliaCanvas.scr_min_x, (int)talveliaCanvas.scr_min_y, (int)talveliaCanvas.scr_max_x, (int)talveliaCanvas.scr_max_y);
+				this.map_stop_get ((int)talveliaCanvas.scr_hensu [260], (int)talveliaCanvas.scr_hensu [261]);
+				this.map_worp_get ((int)talveliaCanvas.scr_hensu [260], (int)talveliaCanvas.scr_hensu [261]);
 			}
 			// scr_flg[60] is a one-shot request. It becomes scr_flg[59] for this map and is then
 			// cleared.
@@ -1911,18 +1911,18 @@ public partial class talveliaCanvas : MonoBehaviour
 				this.scr_flg [59] = 1;
 				this.scr_flg [60] = 0;
 			}
-			this.scr_btl_field = -1;
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.map_name_chk ((int)this.scr_hensu [229]);
+			talveliaCanvas.scr_btl_field = -1;
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			this.map_name_chk ((int)talveliaCanvas.scr_hensu [229]);
 			if ((int)this.scr_flg [53] >= 2) {
-				this.efe_set (11, 4, (int)this.SCREEN_WIDTH / 2, (int)this.SCREEN_HEIGHT / 2, 0);
+				this.efe_set (11, 4, (int)talveliaCanvas.SCREEN_WIDTH / 2, (int)talveliaCanvas.SCREEN_HEIGHT / 2, 0);
 				this.scr_flg [53] = 0;
 			}
 			// 9999 in map_escape_tbl marks maps that keep scr_hensu[237]. Every other map resets
 			// it.
-			if ((int)this.map_escape_tbl [(int)this.scr_hensu [229]] [0] != 9999) {
-				this.scr_hensu [237] = 0;
+			if ((int)this.map_escape_tbl [(int)talveliaCanvas.scr_hensu [229]] [0] != 9999) {
+				talveliaCanvas.scr_hensu [237] = 0;
 			}
 			break;
 		case 32:
@@ -1932,8 +1932,8 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.scr_flg [35] = -1;
 			// scr_hensu[230] 2 marks a battle started here. Phase 37 clears it back to 0
 			// afterwards.
-			if ((int)this.scr_hensu [230] == 0) {
-				this.scr_hensu [230] = 2;
+			if ((int)talveliaCanvas.scr_hensu [230] == 0) {
+				talveliaCanvas.scr_hensu [230] = 2;
 			}
 			this.scr_flg [59] = 0;
 			this.btl_pause_flg = 0;
@@ -1941,74 +1941,74 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.map_chr_img_free ();
 			this.image_delete (6);
 			GC.Collect ();
-			this.sleep (-1);
-			this.gamPha = 33;
-			this.sftKeyChg = 0;
-			this.ply_stat_draw_flg = 1;
+			talveliaCanvas.sleep (-1);
+			talveliaCanvas.gamPha = 33;
+			talveliaCanvas.sftKeyChg = 0;
+			talveliaCanvas.ply_stat_draw_flg = 1;
 			goto case 33;
 		case 33:
 			this.run_cnt = 10;
-			this.sftKeyChg2 = 6;
+			talveliaCanvas.sftKeyChg2 = 6;
 			idx = 30;
 			// scr_btl_field >= 0 is a one-shot forced background. Otherwise the field default
 			// applies, unless the player tile is inside a btl_btbg2_tbl rectangle (field, x0, y0,
 			// x1, y1, bg), with the upper edges excluded.
-			if (this.scr_btl_field < 0) {
-				if ((int)this.scr_hensu [260] != 0) {
-					idx = this.btl_btbg_tbl [this.scr_hensu [260] - 1];
+			if (talveliaCanvas.scr_btl_field < 0) {
+				if ((int)talveliaCanvas.scr_hensu [260] != 0) {
+					idx = this.btl_btbg_tbl [talveliaCanvas.scr_hensu [260] - 1];
 					// Tiles are 20 pixels, so pixel 130 -> tile 6.
 					mapX = this.gchr_x [0] / 20;
 					mapY = this.gchr_y [0] / 20;
 					for (int bgIdx = 0; bgIdx < this.btl_btbg2_tbl.Length; bgIdx++) {
-						if (this.scr_hensu [260] == this.btl_btbg2_tbl [bgIdx] [0] && mapX >= this.btl_btbg2_tbl [bgIdx] [1] && mapX < this.btl_btbg2_tbl [bgIdx] [3] && mapY >= this.btl_btbg2_tbl [bgIdx] [2] && mapY < this.btl_btbg2_tbl [bgIdx] [4]) {
+						if (talveliaCanvas.scr_hensu [260] == this.btl_btbg2_tbl [bgIdx] [0] && mapX >= this.btl_btbg2_tbl [bgIdx] [1] && mapX < this.btl_btbg2_tbl [bgIdx] [3] && mapY >= this.btl_btbg2_tbl [bgIdx] [2] && mapY < this.btl_btbg2_tbl [bgIdx] [4]) {
 							idx = this.btl_btbg2_tbl [bgIdx] [5];
 							break;
 						}
 					}
 				}
 			} else {
-				idx = this.scr_btl_field;
-				this.scr_btl_field = -1;
+				idx = talveliaCanvas.scr_btl_field;
+				talveliaCanvas.scr_btl_field = -1;
 			}
 			this.btl_chr_img_init ();
-			this.btl_back_img_no = (short)idx;
+			talveliaCanvas.btl_back_img_no = (short)idx;
 			work = this.btl_bgm_bos_tbl.Length;
 			for (idx = 0; idx < work; idx++) {
-				if (this.btl_bgm_bos_tbl [idx] == this.scr_hensu [484]) {
+				if (this.btl_bgm_bos_tbl [idx] == talveliaCanvas.scr_hensu [484]) {
 					break;
 				}
 			}
 			// Groups listed in btl_bgm_bos_tbl use music 2. A few fixed groups use 8. All others
 			// use 1.
 			if (idx < work) {
-				this.keep_bgm_no = 2;
-			} else if (this.scr_hensu [484] == 999 || this.scr_hensu [484] == 107 || this.scr_hensu [484] == 999) {
-				this.keep_bgm_no = 8;
+				talveliaCanvas.keep_bgm_no = 2;
+			} else if (talveliaCanvas.scr_hensu [484] == 999 || talveliaCanvas.scr_hensu [484] == 107 || talveliaCanvas.scr_hensu [484] == 999) {
+				talveliaCanvas.keep_bgm_no = 8;
 			} else {
-				this.keep_bgm_no = 1;
+				talveliaCanvas.keep_bgm_no = 1;
 			}
-			this.mnuFlg = 0;
-			this.selMnu = 0;
-			this.selBtl = 0;
+			talveliaCanvas.mnuFlg = 0;
+			talveliaCanvas.selMnu = 0;
+			talveliaCanvas.selBtl = 0;
 			this.map_rewrite_flg = 1;
-			this.gamPha = 34;
-			this.btl_pha = 0;
-			this.joy_wait = 6;
-			this.btl_mst_max = 0;
-			this.efe_draw_flg = 0;
-			this.worpWalk = 0;
-			this.player_max = (byte)this.player_num_get ();
+			talveliaCanvas.gamPha = 34;
+			talveliaCanvas.btl_pha = 0;
+			talveliaCanvas.joy_wait = 6;
+			talveliaCanvas.btl_mst_max = 0;
+			talveliaCanvas.efe_draw_flg = 0;
+			talveliaCanvas.worpWalk = 0;
+			talveliaCanvas.player_max = (byte)this.player_num_get ();
 			this.btl_init ();
-			this.btl_esc_flg = false;
+			talveliaCanvas.btl_esc_flg = false;
 			// btl_esc_flg is set when scr_hensu[246] is 0 or scr_hensu[247] is neither 0 nor 2.
-			if (this.scr_hensu [246] == 0 || this.scr_hensu [247] != 0 && this.scr_hensu [247] != 2) {
-				this.btl_esc_flg = true;
+			if (talveliaCanvas.scr_hensu [246] == 0 || talveliaCanvas.scr_hensu [247] != 0 && talveliaCanvas.scr_hensu [247] != 2) {
+				talveliaCanvas.btl_esc_flg = true;
 			}
 			this.nor_3d_init (0);
 			if (Java.IApplication.DebugMode ()) {
-				Java.Log.debug ("グループ=" + this.scr_hensu [484]);
+				Java.Log.debug ("グループ=" + talveliaCanvas.scr_hensu [484]);
 			}
-			this.mosnter_set (this.scr_hensu [484], 0);
+			this.mosnter_set (talveliaCanvas.scr_hensu [484], 0);
 			work = 0;
 			cnt = 0;
 			for (sub = 0; sub < this.mon_grp_tbl.Length; sub++) {
@@ -2017,7 +2017,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 			}
 			sub = 0;
-			this.btl_short_cut_num = 0;
+			talveliaCanvas.btl_short_cut_num = 0;
 			for (idx = 0; idx < 6; idx++) {
 				if (this.mon_grp_tbl [idx] >= 0) {
 					// The six group entries map to areas 6 + {0,1,3,4}. Only the first four
@@ -2027,20 +2027,20 @@ public partial class talveliaCanvas : MonoBehaviour
 					tmp = 6 + areaOfsTbl [idx];
 					// The first sighting of a group sets its bit in both bit fields (646 and 676)
 					// and raises scr_hensu[691].
-					if (this.sint_bit_get (this.scr_hensu, 646, 15, this.mon_grp_tbl [idx] + 1) == 0) {
-						this.sint_bit_set (ref this.scr_hensu, 646, 15, this.mon_grp_tbl [idx] + 1, 1);
-						this.sint_bit_set (ref this.scr_hensu, 676, 15, this.mon_grp_tbl [idx] + 1, 1);
-						this.scr_hensu [691] = 1;
+					if (this.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, this.mon_grp_tbl [idx] + 1) == 0) {
+						this.sint_bit_set (ref talveliaCanvas.scr_hensu, 646, 15, this.mon_grp_tbl [idx] + 1, 1);
+						this.sint_bit_set (ref talveliaCanvas.scr_hensu, 676, 15, this.mon_grp_tbl [idx] + 1, 1);
+						talveliaCanvas.scr_hensu [691] = 1;
 					}
 					this.mon_set_area_tbl [idx] = (short)tmp;
 					this.area_emy_idx_set (tmp, work + 4, this.monster_dat_tbl [monIdx] [1]);
-					if (!escSkip && this.btl_esc_flg && this.scr_hensu [20] >= 155) {
+					if (!escSkip && talveliaCanvas.btl_esc_flg && talveliaCanvas.scr_hensu [20] >= 155) {
 						int bossMark = 0;
 						if ((this.monster_dat_tbl [monIdx] [19] & 256) != 0 || this.wep_soubi_mon_chk (this.mon_grp_tbl [idx]) != 0) {
 							bossMark = -1;
 						}
-						this.btl_ply_max = (short)this.player_num_get ();
-						this.btl_ply_max = 0;
+						talveliaCanvas.btl_ply_max = (short)this.player_num_get ();
+						talveliaCanvas.btl_ply_max = 0;
 					}
 					if (sub < this.btl_emy_lv [work]) {
 						sub = this.btl_emy_lv [work];
@@ -2050,52 +2050,52 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			// The skip count starts at party size minus enemy count, then adds the party's average
 			// level minus the top enemy level scaled by difficulty. 10 or more skips the battle.
-			this.btl_short_cut_num += (byte)(this.player_max - work);
+			talveliaCanvas.btl_short_cut_num += (byte)(talveliaCanvas.player_max - work);
 			work = 0;
 			for (idx = 0; idx < 4; idx++) {
-				if (idx == this.player_max) {
+				if (idx == talveliaCanvas.player_max) {
 					break;
 				}
-				work += this.scr_hensu [282 + this.scr_hensu [262 + idx]];
+				work += talveliaCanvas.scr_hensu [282 + talveliaCanvas.scr_hensu [262 + idx]];
 			}
 			// battle_flg is cleared while reading equipment, presumably so the check reads field
 			// values.
-			this.battle_flg = false;
+			talveliaCanvas.battle_flg = false;
 			int shortCutAce = this.all_ace_soubi_chk (359);
-			this.battle_flg = true;
-			if (this.btl_esc_flg && shortCutAce != 0) {
+			talveliaCanvas.battle_flg = true;
+			if (talveliaCanvas.btl_esc_flg && shortCutAce != 0) {
 				int[] lvRateTbl = new int[] {75, 100, 125, 150};
 				// For example, average level 50, enemy level 30 and rate 100 (difficulty 1) gives
 				// 50 - 30 = 20.
-				this.btl_short_cut_num += (byte)(work / this.player_max - sub * lvRateTbl [(int)this.scr_hensu [612]] / 100);
+				talveliaCanvas.btl_short_cut_num += (byte)(work / talveliaCanvas.player_max - sub * lvRateTbl [(int)talveliaCanvas.scr_hensu [612]] / 100);
 			} else {
-				this.btl_short_cut_num = 0;
+				talveliaCanvas.btl_short_cut_num = 0;
 			}
-			if (this.btl_short_cut_num < 10) {
-				this.btl_bg_set (this.btl_back_img_no, 0);
+			if (talveliaCanvas.btl_short_cut_num < 10) {
+				this.btl_bg_set (talveliaCanvas.btl_back_img_no, 0);
 				this.char_font_set (16);
-				this.bgm_req (this.keep_bgm_no);
+				this.bgm_req (talveliaCanvas.keep_bgm_no);
 			}
-			this.battle_flg = false;
+			talveliaCanvas.battle_flg = false;
 			for (idx = 0; idx < 4; idx++) {
-				if (idx == this.player_max) {
+				if (idx == talveliaCanvas.player_max) {
 					break;
 				}
-				tmp = this.scr_hensu [262 + idx];
+				tmp = talveliaCanvas.scr_hensu [262 + idx];
 				// Attack is the sum of four stat pieces. The 359 equipment adds defence to attack
 				// and sets defence to 1.
-				int statAtkBase = this.scr_hensu [303 + tmp] + this.scr_hensu [343 + tmp] + this.scr_hensu [425 + tmp] + this.scr_hensu [449 + tmp];
+				int statAtkBase = talveliaCanvas.scr_hensu [303 + tmp] + talveliaCanvas.scr_hensu [343 + tmp] + talveliaCanvas.scr_hensu [425 + tmp] + talveliaCanvas.scr_hensu [449 + tmp];
 				int statAtk = statAtkBase;
-				int statInt = this.scr_hensu [315 + tmp] + this.scr_hensu [355 + tmp] + this.scr_hensu [437 + tmp];
+				int statInt = talveliaCanvas.scr_hensu [315 + tmp] + talveliaCanvas.scr_hensu [355 + tmp] + talveliaCanvas.scr_hensu [437 + tmp];
 				int statDef;
 				int statDefBase;
 				if (this.ace_soubi_chk (idx, 359) != 0) {
-					statAtk += this.scr_hensu [311 + tmp] + this.scr_hensu [347 + tmp] + this.scr_hensu [429 + tmp] + this.scr_hensu [453 + tmp];
+					statAtk += talveliaCanvas.scr_hensu [311 + tmp] + talveliaCanvas.scr_hensu [347 + tmp] + talveliaCanvas.scr_hensu [429 + tmp] + talveliaCanvas.scr_hensu [453 + tmp];
 					statDef = statDefBase = 1;
 				} else {
-					statDef = statDefBase = this.scr_hensu [311 + tmp] + this.scr_hensu [347 + tmp] + this.scr_hensu [429 + tmp] + this.scr_hensu [453 + tmp];
+					statDef = statDefBase = talveliaCanvas.scr_hensu [311 + tmp] + talveliaCanvas.scr_hensu [347 + tmp] + talveliaCanvas.scr_hensu [429 + tmp] + talveliaCanvas.scr_hensu [453 + tmp];
 				}
-				int statAgl = this.scr_hensu [319 + tmp] + this.scr_hensu [351 + tmp] + this.scr_hensu [433 + tmp];
+				int statAgl = talveliaCanvas.scr_hensu [319 + tmp] + talveliaCanvas.scr_hensu [351 + tmp] + talveliaCanvas.scr_hensu [433 + tmp];
 				// Attack and defence are capped at 9999 before the weapon and armour bonuses, so
 				// the bonuses can push past the cap.
 				if (statAtk > 9999) {
@@ -2104,28 +2104,28 @@ public partial class talveliaCanvas : MonoBehaviour
 				if (statDef > 9999) {
 					statDef = 9999;
 				}
-				if (this.scr_hensu [323 + tmp] >= 50) {
-					statAtk += this.wep_atk_chg_chk (tmp, this.scr_hensu [323 + tmp]);
+				if (talveliaCanvas.scr_hensu [323 + tmp] >= 50) {
+					statAtk += this.wep_atk_chg_chk (tmp, talveliaCanvas.scr_hensu [323 + tmp]);
 				}
-				if (this.scr_hensu [327 + tmp] >= 110) {
+				if (talveliaCanvas.scr_hensu [327 + tmp] >= 110) {
 					if (this.ace_soubi_chk (idx, 359) != 0) {
-						statAtk += this.amr_def_tbl [this.scr_hensu [327 + tmp] - 110];
+						statAtk += this.amr_def_tbl [talveliaCanvas.scr_hensu [327 + tmp] - 110];
 					} else {
-						statDef += this.amr_def_tbl [this.scr_hensu [327 + tmp] - 110];
+						statDef += this.amr_def_tbl [talveliaCanvas.scr_hensu [327 + tmp] - 110];
 					}
 				}
-				int maxSp = this.scr_hensu [291 + tmp] + this.scr_hensu [335 + tmp] + this.scr_hensu [274 + tmp];
-				int curSp = this.scr_hensu [287 + tmp];
-				int maxHp = this.scr_hensu [299 + tmp] + this.scr_hensu [339 + tmp] + this.scr_hensu [278 + tmp];
-				int curHp = this.scr_hensu [295 + tmp];
+				int maxSp = talveliaCanvas.scr_hensu [291 + tmp] + talveliaCanvas.scr_hensu [335 + tmp] + talveliaCanvas.scr_hensu [274 + tmp];
+				int curSp = talveliaCanvas.scr_hensu [287 + tmp];
+				int maxHp = talveliaCanvas.scr_hensu [299 + tmp] + talveliaCanvas.scr_hensu [339 + tmp] + talveliaCanvas.scr_hensu [278 + tmp];
+				int curHp = talveliaCanvas.scr_hensu [295 + tmp];
 				// The 359 and 159 equipment swap the HP and SP pools for battle. An SP of zero
 				// becomes 1 so the character does not start at zero. Phase 37 swaps the values
 				// back.
 				if (this.ace_soubi_chk (idx, 359) != 0 || this.ace_soubi_chk (idx, 159) != 0) {
-					maxHp = this.scr_hensu [291 + tmp] + this.scr_hensu [335 + tmp] + this.scr_hensu [274 + tmp];
-					curHp = this.scr_hensu [287 + tmp];
-					maxSp = this.scr_hensu [299 + tmp] + this.scr_hensu [339 + tmp] + this.scr_hensu [278 + tmp];
-					curSp = this.scr_hensu [295 + tmp];
+					maxHp = talveliaCanvas.scr_hensu [291 + tmp] + talveliaCanvas.scr_hensu [335 + tmp] + talveliaCanvas.scr_hensu [274 + tmp];
+					curHp = talveliaCanvas.scr_hensu [287 + tmp];
+					maxSp = talveliaCanvas.scr_hensu [299 + tmp] + talveliaCanvas.scr_hensu [339 + tmp] + talveliaCanvas.scr_hensu [278 + tmp];
+					curSp = talveliaCanvas.scr_hensu [295 + tmp];
 					if (curSp <= 0) {
 						curSp = 1;
 					}
@@ -2136,14 +2136,14 @@ public partial class talveliaCanvas : MonoBehaviour
 					int atkDiff = statAtk - statAtkBase;
 					maxHp = statAtkBase;
 					curHp = statAtkBase;
-					statAtkBase = this.scr_hensu [295 + tmp];
+					statAtkBase = talveliaCanvas.scr_hensu [295 + tmp];
 					statAtk = statAtkBase + atkDiff;
 				}
 				if (this.ace_soubi_chk (idx, 186) != 0) {
 					statAtk += statDef;
 					statDef = 1;
 				}
-				this.btl_chr_make (0, maxSp, curSp, maxHp, curHp, statAtk, statAtkBase, statDef, statDefBase, statInt, statInt, statAgl, -(1 + tmp), this.btl_ptn_start [tmp], this.scr_hensu [441 + tmp], 1, idx);
+				this.btl_chr_make (0, maxSp, curSp, maxHp, curHp, statAtk, statAtkBase, statDef, statDefBase, statInt, statInt, statAgl, -(1 + tmp), this.btl_ptn_start [tmp], talveliaCanvas.scr_hensu [441 + tmp], 1, idx);
 				this.jskill_chk (idx);
 				int orbCnt = this.ace_soubi_chk (idx, 177);
 				this.rerays_orb_cnt [idx] += (byte)orbCnt;
@@ -2176,21 +2176,21 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.kyoutuu_stat_set (idx, 10, 0, 200, 0, 0);
 				}
 			}
-			this.battle_flg = true;
-			work = this.scr_hensu [484];
+			talveliaCanvas.battle_flg = true;
+			work = talveliaCanvas.scr_hensu [484];
 			tmp = 0;
-			this.takara_num = 0;
-			if (this.btl_short_cut_num < 10) {
+			talveliaCanvas.takara_num = 0;
+			if (talveliaCanvas.btl_short_cut_num < 10) {
 				this.btl_mon_name_get (work, 0);
 			}
 			this.area_data_del (-1);
 			GC.Collect ();
-			this.sleep (-1);
+			talveliaCanvas.sleep (-1);
 			for (idx = 0; idx < 6; idx++) {
 				if (this.mon_grp_tbl [idx] >= 0 && this.mon_set_area_tbl [idx] >= 0) {
 					// btl_chr_max grows with each btl_chr_make, so this index is the next free
 					// enemy slot.
-					monIdx = this.btl_chr_max - this.btl_ply_max;
+					monIdx = talveliaCanvas.btl_chr_max - talveliaCanvas.btl_ply_max;
 					monHp = this.monster_dat_tbl [monIdx] [5];
 					monSp = this.monster_dat_tbl [monIdx] [6];
 					tmp = this.mon_set_area_tbl [idx];
@@ -2218,17 +2218,17 @@ public partial class talveliaCanvas : MonoBehaviour
 					sub = this.monster_dat_tbl [monIdx] [1];
 					// With escape allowed, flag 4194304 makes a strong small boss (200% strength,
 					// 300% HP). The other flag in the mask makes a fast, weak enemy.
-					if (this.btl_esc_flg && (this.btl_chr_flg2 [monIdx + this.btl_ply_max] & 20971520) != 0) {
-						if ((this.btl_chr_flg2 [monIdx + this.btl_ply_max] & 4194304) != 0) {
+					if (talveliaCanvas.btl_esc_flg && (this.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 20971520) != 0) {
+						if ((this.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 4194304) != 0) {
 							rateStr = 200;
 							rateAgl = 75;
-							if (this.btl_ply_max == 4) {
+							if (talveliaCanvas.btl_ply_max == 4) {
 								rateAgl = 75;
 							}
 							rateHp = 300;
 							rateDef = 180;
 							sub = 5;
-							this.zako_boss_flg = true;
+							talveliaCanvas.zako_boss_flg = true;
 						} else {
 							rateDef = 75;
 							rateAgl = 200;
@@ -2239,10 +2239,10 @@ public partial class talveliaCanvas : MonoBehaviour
 					int[] aglRateTbl = new int[] {75, 100, 120, 150};
 					// Difficulty scr_hensu[612] must be 0..3. For example, strength rate 200 on
 					// difficulty 2 gives 200 * 150 / 100 = 300%.
-					rateStr = rateStr * strRateTbl [(int)this.scr_hensu [612]] / 100;
-					rateAgl = rateAgl * aglRateTbl [(int)this.scr_hensu [612]] / 100;
-					rateHp = rateHp * strRateTbl [(int)this.scr_hensu [612]] / 100;
-					rateDef = rateDef * defRateTbl [(int)this.scr_hensu [612]] / 100;
+					rateStr = rateStr * strRateTbl [(int)talveliaCanvas.scr_hensu [612]] / 100;
+					rateAgl = rateAgl * aglRateTbl [(int)talveliaCanvas.scr_hensu [612]] / 100;
+					rateHp = rateHp * strRateTbl [(int)talveliaCanvas.scr_hensu [612]] / 100;
+					rateDef = rateDef * defRateTbl [(int)talveliaCanvas.scr_hensu [612]] / 100;
 					rateDef = rateDef * 100 / 100;
 					// Arena battles (scr_flg[94]) ignore difficulty and use fixed rates with
 					// double HP.
@@ -2255,14 +2255,14 @@ public partial class talveliaCanvas : MonoBehaviour
 					} else if (this.monster_dat_tbl [monIdx] [8] == -1) {
 						rateDef = 100;
 					}
-					if (this.crack_flg != 0 && this.scr_hensu [484] == 61 && this.scr_hensu [20] == 55) {
+					if (talveliaCanvas.crack_flg != 0 && talveliaCanvas.scr_hensu [484] == 61 && talveliaCanvas.scr_hensu [20] == 55) {
 						rateStr = 1000000;
 						rateAgl = 1000000;
 						rateHp = 2000000;
 						rateDef = 10000;
 					}
 					this.btl_chr_make (1, monHp * rateHp / 100, monHp * rateHp / 100, monSp * rateStr / 100, monSp * rateStr / 100, this.monster_dat_tbl [monIdx] [7] * rateStr / 100, this.monster_dat_tbl [monIdx] [7] * rateStr / 100, this.monster_dat_tbl [monIdx] [8] * rateDef / 100, 0, this.monster_dat_tbl [monIdx] [9] * rateStr / 100, this.monster_dat_tbl [monIdx] [10] * rateStr / 100, this.monster_dat_tbl [monIdx] [11] * rateAgl / 100, this.monster_dat_tbl [monIdx] [0], 0, 0, sub, tmp);
-					this.area_emy_idx_set (tmp, this.btl_chr_max - 1, this.monster_dat_tbl [monIdx] [1]);
+					this.area_emy_idx_set (tmp, talveliaCanvas.btl_chr_max - 1, this.monster_dat_tbl [monIdx] [1]);
 					this.btl_emy_no [monIdx] = this.mon_grp_tbl [idx];
 					sub = this.monster_dat_tbl [monIdx] [18] - 1;
 					if (this.monster_dat_tbl [monIdx] [18] != 0) {
@@ -2272,14 +2272,14 @@ public partial class talveliaCanvas : MonoBehaviour
 					// Flag 256 marks a chest enemy. Its width is cut to a third, it gets loot, and
 					// it has agility 0, with the real speed kept in takara_spd.
 					if ((this.monster_dat_tbl [monIdx] [19] & 256) != 0) {
-						this.btl_chr_width [this.btl_chr_max - 1] = (short)(this.btl_chr_width [this.btl_chr_max - 1] / 3);
-						this.all_ptn [this.btl_chr_ptn [this.btl_chr_max - 1] * 4 + 2] = this.btl_chr_width [this.btl_chr_max - 1];
+						this.btl_chr_width [talveliaCanvas.btl_chr_max - 1] = (short)(this.btl_chr_width [talveliaCanvas.btl_chr_max - 1] / 3);
+						talveliaCanvas.all_ptn [this.btl_chr_ptn [talveliaCanvas.btl_chr_max - 1] * 4 + 2] = this.btl_chr_width [talveliaCanvas.btl_chr_max - 1];
 						if (this.btl_emy_no [monIdx] < 999) {
 							this.get_kibako_item_set (monIdx);
 						}
-						this.takara_spd = this.btl_chr_agl [this.btl_chr_max - 1];
-						this.btl_chr_agl [this.btl_chr_max - 1] = 0;
-						this.takara_num++;
+						talveliaCanvas.takara_spd = this.btl_chr_agl [talveliaCanvas.btl_chr_max - 1];
+						this.btl_chr_agl [talveliaCanvas.btl_chr_max - 1] = 0;
+						talveliaCanvas.takara_num++;
 					}
 					this.btl_mst_thk [monIdx] = this.monster_dat_tbl [monIdx] [17];
 					sub = 0;
@@ -2288,49 +2288,49 @@ public partial class talveliaCanvas : MonoBehaviour
 					// roll can beat.
 					while (true) {
 						int thkRate = this.btl_mon_tag_thk_tbl [(int)this.btl_mon_thk_tbl [(int)this.btl_mst_thk [monIdx]] [0]] [sub];
-						if ((int)(this.srnd () % 100) < thkRate) {
+						if ((int)(talveliaCanvas.srnd () % 100) < thkRate) {
 							break;
 						}
 						sub += 2;
 					}
 					this.btl_mst_tag_thk [monIdx] = this.btl_mon_tag_thk_tbl [(int)this.btl_mon_thk_tbl [(int)this.btl_mst_thk [monIdx]] [0]] [sub + 1];
 					this.btl_mst_zoku [monIdx] = (byte)this.monster_dat_tbl [monIdx] [12];
-					this.jskill_chk (monIdx + this.btl_ply_max);
-					if ((this.btl_chr_flg2 [monIdx + this.btl_ply_max] & 268435456) != 0) {
-						this.btl_chr_flg [monIdx + this.btl_ply_max] |= 33554432;
+					this.jskill_chk (monIdx + talveliaCanvas.btl_ply_max);
+					if ((this.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 268435456) != 0) {
+						this.btl_chr_flg [monIdx + talveliaCanvas.btl_ply_max] |= 33554432;
 					}
-					this.btl_mst_max++;
+					talveliaCanvas.btl_mst_max++;
 				}
 			}
-			this.btl_keep_ecnt = this.btl_mst_max;
+			talveliaCanvas.btl_keep_ecnt = talveliaCanvas.btl_mst_max;
 			this.btl_chr_pos_set ();
-			this.que_tbl_fset (0, 0, this.btl_chr_max);
+			this.que_tbl_fset (0, 0, talveliaCanvas.btl_chr_max);
 			// The base turn time is the mean agility of the first and last characters in the
 			// queue, for example (40 + 60) / 2 = 50 -> counters start at 1000.
-			this.btl_act_stn_time = (short)((this.btl_chr_agl [(int)this.btl_act_que_tbl [0]] + this.btl_chr_agl [(int)this.btl_act_que_tbl [this.btl_chr_max - 1]]) / 2);
-			for (idx = 0; idx < this.btl_chr_max; idx++) {
-				this.btl_act_que_time_cnt [idx] = this.btl_act_stn_time * 20;
+			talveliaCanvas.btl_act_stn_time = (short)((this.btl_chr_agl [(int)this.btl_act_que_tbl [0]] + this.btl_chr_agl [(int)this.btl_act_que_tbl [talveliaCanvas.btl_chr_max - 1]]) / 2);
+			for (idx = 0; idx < talveliaCanvas.btl_chr_max; idx++) {
+				this.btl_act_que_time_cnt [idx] = talveliaCanvas.btl_act_stn_time * 20;
 			}
 			// A first strike needs a roll below 10 when escape is allowed and the battle is not
 			// skipped. Otherwise work is -200, so no roll can hit. Rolls of work or work + 1 mean
 			// an ambush.
-			if (this.btl_esc_flg && this.btl_short_cut_num < 10) {
+			if (talveliaCanvas.btl_esc_flg && talveliaCanvas.btl_short_cut_num < 10) {
 				work = 10;
 			} else {
 				work = -200;
 			}
 			// These two rolls only advance the random sequence before the real roll.
-			this.srnd ();
-			this.srnd ();
-			idx = (int)(this.srnd () % 100);
-			if (this.all_amr_soubi_chk (359) != 0 && (int)(this.srnd () % 100) < 20) {
+			talveliaCanvas.srnd ();
+			talveliaCanvas.srnd ();
+			idx = (int)(talveliaCanvas.srnd () % 100);
+			if (this.all_amr_soubi_chk (359) != 0 && (int)(talveliaCanvas.srnd () % 100) < 20) {
 				idx = work + 1;
 			}
-			if (this.all_wep_soubi_chk (87) != 0 && (int)(this.srnd () % 100) < 20 || (this.all_amr_soubi_chk (126) != 0 && (int)(this.srnd () % 100) < 20 || this.all_ace_soubi_chk (161) != 0 && (int)(this.srnd () % 100) < 20)) {
+			if (this.all_wep_soubi_chk (87) != 0 && (int)(talveliaCanvas.srnd () % 100) < 20 || (this.all_amr_soubi_chk (126) != 0 && (int)(talveliaCanvas.srnd () % 100) < 20 || this.all_ace_soubi_chk (161) != 0 && (int)(talveliaCanvas.srnd () % 100) < 20)) {
 				idx = work - 1;
 			}
 			// A retry reuses the stored roll, so the same battle opens the same way.
-			if (this.btl_retry_flg == 0) {
+			if (talveliaCanvas.btl_retry_flg == 0) {
 				this.retry_i = idx;
 				this.retry_j = work;
 			} else {
@@ -2340,142 +2340,142 @@ public partial class talveliaCanvas : MonoBehaviour
 			if (idx < work) {
 				this.btl_que_tbl_set (1);
 				this.btl_msg_log_set (string.Empty, "先制攻撃！", 8);
-				this.sensei_flg = true;
+				talveliaCanvas.sensei_flg = true;
 			} else if (idx < work + 2) {
 				this.btl_que_tbl_set (2);
 				this.btl_msg_log_set (string.Empty, "不意をつかれた！", 8);
-				this.fuiuchi_flg = true;
+				talveliaCanvas.fuiuchi_flg = true;
 			} else {
 				this.btl_que_tbl_set (0);
 			}
 			work = 5;
 			if (this.scr_flg [94] != 0) {
-				int arenaType = this.tougijyou_num_get (this.scr_hensu [18], this.scr_hensu [19]);
+				int arenaType = this.tougijyou_num_get (talveliaCanvas.scr_hensu [18], talveliaCanvas.scr_hensu [19]);
 				if (Java.IApplication.DebugMode ()) {
 					Java.Log.debug ("闘技場 tnum=" + arenaType);
 				}
 				if (arenaType == 1 || arenaType == 4) {
-					for (idx = this.btl_ply_max; idx < this.btl_chr_max; idx++) {
+					for (idx = talveliaCanvas.btl_ply_max; idx < talveliaCanvas.btl_chr_max; idx++) {
 						this.para_all_up_set (idx, 20, 0);
 					}
-					for (idx = 0; idx < this.btl_ply_max; idx++) {
+					for (idx = 0; idx < talveliaCanvas.btl_ply_max; idx++) {
 						this.para_all_down_set (idx, 20, 100, 0, 2);
 					}
 				} else if (arenaType == 2 || arenaType == 5) {
-					for (idx = 0; idx < this.btl_chr_max; idx++) {
+					for (idx = 0; idx < talveliaCanvas.btl_chr_max; idx++) {
 						this.kyoutuu_stat_set (idx, 10, 0, 200, 0, 0);
 					}
 				} else if (arenaType == 7) {
-					for (idx = 0; idx < this.btl_ply_max; idx++) {
+					for (idx = 0; idx < talveliaCanvas.btl_ply_max; idx++) {
 						this.kyoutuu_stat_set (idx, 13, 0, 200, 0, 0);
 					}
 				}
 			} else {
-				this.scr_hensu [721] = 0;
-				this.scr_hensu [19] = 0;
-				this.scr_hensu [18] = 0;
+				talveliaCanvas.scr_hensu [721] = 0;
+				talveliaCanvas.scr_hensu [19] = 0;
+				talveliaCanvas.scr_hensu [18] = 0;
 			}
-			if (this.btl_short_cut_num < 10) {
-				for (idx = 0; idx < this.btl_ply_max; idx++) {
+			if (talveliaCanvas.btl_short_cut_num < 10) {
+				for (idx = 0; idx < talveliaCanvas.btl_ply_max; idx++) {
 					// Each party member starts to the right by 80 pixels per place left of 2, then
 					// walks in.
-					this.btl_chr_move_x [idx] = (short)((int)this.SCREEN_WIDTH / 2 + (2 - this.btl_chr_pos [idx]) * 20 * 4);
+					this.btl_chr_move_x [idx] = (short)((int)talveliaCanvas.SCREEN_WIDTH / 2 + (2 - this.btl_chr_pos [idx]) * 20 * 4);
 					this.chr_move_req (idx, 0, 0, idx + 1, 4, 0, 0);
 				}
 			}
-			this.btl_pha = 0;
+			talveliaCanvas.btl_pha = 0;
 			// A skipped battle kills every enemy at once and goes straight to the result phase 5.
-			if (this.btl_short_cut_num >= 10) {
+			if (talveliaCanvas.btl_short_cut_num >= 10) {
 				this.btl_data_ini ();
-				for (idx = this.btl_ply_max; idx < this.btl_chr_max; idx++) {
+				for (idx = talveliaCanvas.btl_ply_max; idx < talveliaCanvas.btl_chr_max; idx++) {
 					this.btl_death_set (idx, 1);
 					this.btl_chr_flg [idx] &= -33;
 				}
-				this.btldeathTime = 0;
-				this.btl_scr_ofs_x = 0;
-				this.btl_scr_ofs_spd = 0;
-				this.btl_pha = 5;
+				talveliaCanvas.btldeathTime = 0;
+				talveliaCanvas.btl_scr_ofs_x = 0;
+				talveliaCanvas.btl_scr_ofs_spd = 0;
+				talveliaCanvas.btl_pha = 5;
 				this.btl_msg_log_clear ();
-				this.kibako_set_flg = false;
-				this.kibako_open_flg = false;
-				this.takara_num = 0;
-				this.sftKeyChg2 = 0;
+				talveliaCanvas.kibako_set_flg = false;
+				talveliaCanvas.kibako_open_flg = false;
+				talveliaCanvas.takara_num = 0;
+				talveliaCanvas.sftKeyChg2 = 0;
 			}
-			this.btl_scr_ofs_x2 = 0;
-			this.btl_scr_ofs_x3 = 0;
-			this.result_start_flg = false;
-			this.sync_time = 78;
+			talveliaCanvas.btl_scr_ofs_x2 = 0;
+			talveliaCanvas.btl_scr_ofs_x3 = 0;
+			talveliaCanvas.result_start_flg = false;
+			talveliaCanvas.sync_time = 78;
 			goto case 34;
 		case 34:
 			if (!this.bAppEndDlg) {
 				this.snd_on_off_chk ();
-				this.set_setClipRect3D (0, 0, (int)this.SCREEN_WIDTH, 450);
-				this.cptDrw |= 2;
+				talveliaCanvas.set_setClipRect3D (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, 450);
+				talveliaCanvas.cptDrw |= 2;
 				// The battle logic is paused while bit 4 or 8 of btl_moji_flg is set.
-				if ((this.btl_moji_flg & 12) == 0) {
-					this.srnd ();
+				if ((talveliaCanvas.btl_moji_flg & 12) == 0) {
+					talveliaCanvas.srnd ();
 					this.btl_main ();
 				}
-				if (this.btl_jump != 1) {
-					if (this.gamPha != 47) {
-						if (!this.back_draw || this.btl_pause_flg == 1 || this.win_ret_ani_flg) {
-							if ((this.other_flg & 512) != 0 && this.atk_btl_wait == 0) {
-								this.reset_clip ();
-								this.setColor (16777215);
-								this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-								this.other_flg &= -513;
+				if (talveliaCanvas.btl_jump != 1) {
+					if (talveliaCanvas.gamPha != 47) {
+						if (!talveliaCanvas.back_draw || this.btl_pause_flg == 1 || talveliaCanvas.win_ret_ani_flg) {
+							if ((talveliaCanvas.other_flg & 512) != 0 && talveliaCanvas.atk_btl_wait == 0) {
+								talveliaCanvas.reset_clip ();
+								talveliaCanvas.setColor (16777215);
+								talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+								talveliaCanvas.other_flg &= -513;
 							} else {
-								this.set_setClipRect3D (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+								talveliaCanvas.set_setClipRect3D (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 								// A positive scroll shows the left edge, so one extra 80-pixel
 								// column is drawn at -80. A negative scroll draws one at 240.
-								if (this.btl_scr_ofs_x + this.btl_scr_ofs_x2 + this.btl_scr_ofs_x3 > 0) {
+								if (talveliaCanvas.btl_scr_ofs_x + talveliaCanvas.btl_scr_ofs_x2 + talveliaCanvas.btl_scr_ofs_x3 > 0) {
 									this.btl_map_draw (-80);
 								}
 								for (sub = 0; sub < 4; sub++) {
 									this.btl_map_draw (sub * 80);
 								}
-								if (this.btl_scr_ofs_x + this.btl_scr_ofs_x2 + this.btl_scr_ofs_x3 < 0) {
+								if (talveliaCanvas.btl_scr_ofs_x + talveliaCanvas.btl_scr_ofs_x2 + talveliaCanvas.btl_scr_ofs_x3 < 0) {
 									this.btl_map_draw (240);
 								}
-								if (this.flash_after_flg > 0) {
-									this.flash_after_flg--;
+								if (talveliaCanvas.flash_after_flg > 0) {
+									talveliaCanvas.flash_after_flg--;
 								}
-								this.i3d_flush ();
+								talveliaCanvas.i3d_flush ();
 								if (this.btl_evt_flg) {
-									this.btl_bill_bg_draw ();
+									talveliaCanvas.btl_bill_bg_draw ();
 								}
 							}
-							this._drawImageNum (36, 0, 0, 1f, false);
-							this._drawImageNum (36, (int)this.SCREEN_WIDTH - 480, 0, 1f, true);
+							talveliaCanvas._drawImageNum (36, 0, 0, 1f, false);
+							talveliaCanvas._drawImageNum (36, (int)talveliaCanvas.SCREEN_WIDTH - 480, 0, 1f, true);
 						}
 						this.efe_control ();
-						if (this.gamPha != 47 && this.btl_short_cut_num < 10) {
+						if (talveliaCanvas.gamPha != 47 && talveliaCanvas.btl_short_cut_num < 10) {
 							this.btl_char_disp ();
 						}
 						this.dam_bef_stat_draw ();
-						if (this.skl_combo_draw_num_sub > this.skl_combo_draw_num) {
-							this.skl_combo_draw_num++;
-							if (this.skl_combo_draw_num_sub > this.skl_combo_draw_num) {
-								this.skl_combo_draw_num++;
+						if (talveliaCanvas.skl_combo_draw_num_sub > talveliaCanvas.skl_combo_draw_num) {
+							talveliaCanvas.skl_combo_draw_num++;
+							if (talveliaCanvas.skl_combo_draw_num_sub > talveliaCanvas.skl_combo_draw_num) {
+								talveliaCanvas.skl_combo_draw_num++;
 							}
 						}
 						this.btl_cock_draw ();
 					}
-					if (this.btl_pha == 28) {
+					if (talveliaCanvas.btl_pha == 28) {
 						this.btl_moji_disp ();
 					}
 				}
 				this.cock_disp ();
-				if (this.btl_pha != 28) {
+				if (talveliaCanvas.btl_pha != 28) {
 					this.btl_moji_disp ();
 				}
-				if (this.end_efe_time != 0) {
+				if (talveliaCanvas.end_efe_time != 0) {
 					// Wipe width grows 30 units per frame: end_efe_time 16 -> 0, 15 -> 30. Even
 					// rows draw from the left and odd rows from the right, four lines per step for
 					// a 4x scale.
-					int wipe = (16 - this.end_efe_time) * 30;
-					this.reset_clip ();
-					this.setColor (0);
+					int wipe = (16 - talveliaCanvas.end_efe_time) * 30;
+					talveliaCanvas.reset_clip ();
+					talveliaCanvas.setColor (0);
 					for (idx = 0; idx < 30; idx++) {
 						if (idx % 2 == 0) {
 							for (work = 0; work < 8; work++) {
@@ -2484,10 +2484,10 @@ public partial class talveliaCanvas : MonoBehaviour
 									lineLen = this.SCREEN_WIDTH_OLD;
 								}
 								if (lineLen > 0) {
-									this.drawLine (-4, (0 + work + (idx << 3)) * 4, lineLen * 4, (0 + work + (idx << 3)) * 4);
-									this.drawLine (-4, (0 + work + (idx << 3)) * 4 + 1, lineLen * 4 + 1, (0 + work + (idx << 3)) * 4 + 1);
-									this.drawLine (-4, (0 + work + (idx << 3)) * 4 + 2, lineLen * 4 + 2, (0 + work + (idx << 3)) * 4 + 2);
-									this.drawLine (-4, (0 + work + (idx << 3)) * 4 + 3, lineLen * 4 + 3, (0 + work + (idx << 3)) * 4 + 3);
+									talveliaCanvas.drawLine (-4, (0 + work + (idx << 3)) * 4, lineLen * 4, (0 + work + (idx << 3)) * 4);
+									talveliaCanvas.drawLine (-4, (0 + work + (idx << 3)) * 4 + 1, lineLen * 4 + 1, (0 + work + (idx << 3)) * 4 + 1);
+									talveliaCanvas.drawLine (-4, (0 + work + (idx << 3)) * 4 + 2, lineLen * 4 + 2, (0 + work + (idx << 3)) * 4 + 2);
+									talveliaCanvas.drawLine (-4, (0 + work + (idx << 3)) * 4 + 3, lineLen * 4 + 3, (0 + work + (idx << 3)) * 4 + 3);
 								}
 							}
 						} else {
@@ -2505,26 +2505,26 @@ public partial class talveliaCanvas : MonoBehaviour
 							}
 						}
 					}
-					this.end_efe_time--;
+					talveliaCanvas.end_efe_time--;
 				}
-				if (this.gamPha != 47) {
+				if (talveliaCanvas.gamPha != 47) {
 					this.rnd_mov_chk ();
 					this.btl_chr_ptn_chg_chk ();
 					this.chr_move_set ();
 					this.snd_req_chk ();
 					this.dam_sound_set ();
 					this.camera_move ();
-				} else if (this.gamPha == 47) {
-					this.reset_clip ();
-					this.setColor (0);
-					this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				} else if (talveliaCanvas.gamPha == 47) {
+					talveliaCanvas.reset_clip ();
+					talveliaCanvas.setColor (0);
+					talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 				}
 				this.game_end_chk ();
 				this.btl_pause_flg = 0;
 				// Debug only: the key saves the phase and opens the debug window.
-				if (Java.IApplication.DebugMode () && (this.joyTrg & 2048) != 0) {
+				if (Java.IApplication.DebugMode () && (talveliaCanvas.joyTrg & 2048) != 0) {
 					this.gamPhaMem = 34;
-					this.gamPha = (int)this.STATUS_KCHECK_NOCHECK;
+					talveliaCanvas.gamPha = (int)talveliaCanvas.STATUS_KCHECK_NOCHECK;
 					this.deb_window_init ();
 				}
 			} else {
@@ -2532,18 +2532,18 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.btl_map_draw (sub * 80);
 				}
 				if (this.btl_evt_flg) {
-					this.btl_bill_bg_draw ();
+					talveliaCanvas.btl_bill_bg_draw ();
 				}
-				this._drawImageNum (36, 0, 0, 1f, false);
-				this._drawImageNum (36, (int)this.SCREEN_WIDTH - 480, 0, 1f, true);
+				talveliaCanvas._drawImageNum (36, 0, 0, 1f, false);
+				talveliaCanvas._drawImageNum (36, (int)talveliaCanvas.SCREEN_WIDTH - 480, 0, 1f, true);
 				this.btl_char_disp ();
-				if (this.btl_result_flg) {
+				if (talveliaCanvas.btl_result_flg) {
 					this.cock_wrt (2048);
 				} else {
 					this.party_stat_draw (3, -1, -1);
 				}
 			}
-			if (this.btl_jump != 1 && this.gamPha != 47) {
+			if (talveliaCanvas.btl_jump != 1 && talveliaCanvas.gamPha != 47) {
 				this.dam_draw ();
 			}
 			break;
@@ -2554,14 +2554,14 @@ public partial class talveliaCanvas : MonoBehaviour
 				if (Java.IApplication.DebugMode () && this.debBtlNum >= 0)
 				{
 					this.efe_set (5, 6, 0, 0, 0);
-					this.scr_hensu [484] = (short)this.debBtlNum;
-					this.map_effect_mode = 1;
+					talveliaCanvas.scr_hensu [484] = (short)this.debBtlNum;
+					talveliaCanvas.map_effect_mode = 1;
 					this.debBtlNum = -1;
 				}
-				this.sync_time = 55;
+				talveliaCanvas.sync_time = 55;
 				// While this cptDrw bit is set, only the control layer and the message history are
 				// drawn. The map script does not run.
-				if ((this.cptDrw & 2097152) != 0)
+				if ((talveliaCanvas.cptDrw & 2097152) != 0)
 				{
 					this.v2_ctrl_draw ();
 					this.rireki_draw ();
@@ -2569,70 +2569,70 @@ public partial class talveliaCanvas : MonoBehaviour
 				else
 				{
 					this.run_scr ();
-					if (!this.mov_next_chk && !this.mov_next_flg)
+					if (!talveliaCanvas.mov_next_chk && !talveliaCanvas.mov_next_flg)
 					{
 						// Frame pacing: menus 90, script lock or message wait 72, free walking 55.
-						if ((int)this.mnuFlg != 0 || (this.cptDrw & 5128) != 0)
+						if ((int)talveliaCanvas.mnuFlg != 0 || (talveliaCanvas.cptDrw & 5128) != 0)
 						{
-							this.sync_time = 90;
+							talveliaCanvas.sync_time = 90;
 						}
-						else if (this.Scr_lock_chk () || (int)this.scr_msg_wait != 0)
+						else if (talveliaCanvas.Scr_lock_chk () || (int)talveliaCanvas.scr_msg_wait != 0)
 						{
-							this.sync_time = 72;
+							talveliaCanvas.sync_time = 72;
 						}
 					}
-					if ((this.cptDrw & 2097152) == 0)
+					if ((talveliaCanvas.cptDrw & 2097152) == 0)
 					{
 						this.paint_scr ();
-						if ((int)this.continueCnt > 0)
+						if ((int)talveliaCanvas.continueCnt > 0)
 						{
-							this.continueCnt -= 1;
+							talveliaCanvas.continueCnt -= 1;
 						}
 						// The auto save runs only when the map is fully idle: no menu, lock,
 						// message, or flag 269.
-						if ((int)this.continueCnt == 0 && (int)this.continueSw == 1 && (int)this.mnuFlg == 0 && (this.cptDrw & 5128) == 0 && !this.Scr_lock_chk () && (int)this.scr_msg_wait == 0 && (int)this.scr_hensu [269] == 0)
+						if ((int)talveliaCanvas.continueCnt == 0 && (int)talveliaCanvas.continueSw == 1 && (int)talveliaCanvas.mnuFlg == 0 && (talveliaCanvas.cptDrw & 5128) == 0 && !talveliaCanvas.Scr_lock_chk () && (int)talveliaCanvas.scr_msg_wait == 0 && (int)talveliaCanvas.scr_hensu [269] == 0)
 						{
 							this.continue_save ();
 						}
-						if (((int)this.sys_save [12] == 0 || (this.isXperiaPlay && this.xperiaPlayMode == 0)) && (int)this.mnuFlg == 0 && !this.Scr_lock_chk () && (int)this.scr_msg_wait == 0 && (this.cptDrw & 4096) == 0 && (int)this.efe_draw_flg == 0)
+						if (((int)this.sys_save [12] == 0 || (this.isXperiaPlay && this.xperiaPlayMode == 0)) && (int)talveliaCanvas.mnuFlg == 0 && !talveliaCanvas.Scr_lock_chk () && (int)talveliaCanvas.scr_msg_wait == 0 && (talveliaCanvas.cptDrw & 4096) == 0 && (int)talveliaCanvas.efe_draw_flg == 0)
 						{
-							if ((int)this.move_tag_x != -1 && (int)this.move_tag_y != -1)
+							if ((int)talveliaCanvas.move_tag_x != -1 && (int)talveliaCanvas.move_tag_y != -1)
 							{
 								// The tap target in tiles becomes pixels at a scale of 2.8 (140 *
 								// 2 / 100), with a 3-frame animation that changes every 5 ticks.
-								this.draw_ptn_sub (269, (int)this.MAP_OFS_X + ((int)this.move_tag_x + 10 - (int)this.scr_x + (int)this.scr_ofs_x) * 140 * 2 / 100 - 24, ((int)this.move_tag_y + 10 - (int)this.scr_y - (int)this.gchr_z [0] / 32 + (int)this.scr_ofs_y) * 140 * 2 / 100, (int)(this.sysTim / 5 % 3), 100);
+								this.draw_ptn_sub (269, (int)this.MAP_OFS_X + ((int)talveliaCanvas.move_tag_x + 10 - (int)talveliaCanvas.scr_x + (int)talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 - 24, ((int)talveliaCanvas.move_tag_y + 10 - (int)talveliaCanvas.scr_y - (int)this.gchr_z [0] / 32 + (int)talveliaCanvas.scr_ofs_y) * 140 * 2 / 100, (int)(talveliaCanvas.sysTim / 5 % 3), 100);
 							}
 						}
 						else
 						{
-							this.move_tag_x = -1;
-							this.move_tag_y = -1;
+							talveliaCanvas.move_tag_x = -1;
+							talveliaCanvas.move_tag_y = -1;
 						}
 					}
 				}
 				this.game_end_chk ();
 				if (Java.IApplication.DebugMode ())
 				{
-					if ((int)this.mnuFlg == 0)
+					if ((int)talveliaCanvas.mnuFlg == 0)
 					{
 						if ((int)this.sys_save [12] != 0 && !this.isXperiaPlay) {
 							KeyPad.KeyPad.EnableTouchArea ();
 						}
-						if (KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [1] [0], (int)this.debug_btn_pos_tbl [1] [1], (int)this.debug_btn_pos_tbl [1] [2], (int)this.debug_btn_pos_tbl [1] [3], -1) || (this.joyTrg & 1) != 0)
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [1] [0], (int)this.debug_btn_pos_tbl [1] [1], (int)this.debug_btn_pos_tbl [1] [2], (int)this.debug_btn_pos_tbl [1] [3], -1) || (talveliaCanvas.joyTrg & 1) != 0)
 						{
 							this.efe_set (5, 6, 0, 0, 0);
-							this.map_effect_mode = 1;
+							talveliaCanvas.map_effect_mode = 1;
 						}
-						if (KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [2] [0], (int)this.debug_btn_pos_tbl [2] [1], (int)this.debug_btn_pos_tbl [2] [2], (int)this.debug_btn_pos_tbl [2] [3], -1) || (this.joyTrg & 2048) != 0)
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [2] [0], (int)this.debug_btn_pos_tbl [2] [1], (int)this.debug_btn_pos_tbl [2] [2], (int)this.debug_btn_pos_tbl [2] [3], -1) || (talveliaCanvas.joyTrg & 2048) != 0)
 						{
 							this.gamPhaMem = 13;
-							this.gamPha = (int)this.STATUS_KCHECK_NOCHECK;
+							talveliaCanvas.gamPha = (int)talveliaCanvas.STATUS_KCHECK_NOCHECK;
 							this.deb_window_init ();
 						}
-						if (KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [3] [0], (int)this.debug_btn_pos_tbl [3] [1], (int)this.debug_btn_pos_tbl [3] [2], (int)this.debug_btn_pos_tbl [3] [3], -1))
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [3] [0], (int)this.debug_btn_pos_tbl [3] [1], (int)this.debug_btn_pos_tbl [3] [2], (int)this.debug_btn_pos_tbl [3] [3], -1))
 						{
 							this.gamPhaMem = 13;
-							this.gamPha = 97;
+							talveliaCanvas.gamPha = 97;
 							this.deb_map_window_init ();
 						}
 						if ((int)this.sys_save [12] != 0 && !this.isXperiaPlay) {
@@ -2640,188 +2640,188 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 					}
 				}
-				if ((int)this.sftKeyChg == 2 && (int)this.scr_flg [91] != 0)
+				if ((int)talveliaCanvas.sftKeyChg == 2 && (int)this.scr_flg [91] != 0)
 				{
-					this.sftKeyChg = 0;
+					talveliaCanvas.sftKeyChg = 0;
 				}
-			} else if (this.efe_draw_flg == 0) {
-				if ((this.mnuFlg & 1048576) != 0) {
+			} else if (talveliaCanvas.efe_draw_flg == 0) {
+				if ((talveliaCanvas.mnuFlg & 1048576) != 0) {
 					this.world_map_show ();
 				} else {
 					this.v2_ctrl_draw ();
-					if (this.bup_bg_flg) {
-						this.setColor (0);
-						this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-						if ((int)this.btl_bg_no == 40) {
-							this._drawImageNum (3, ((int)this.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+					if (talveliaCanvas.bup_bg_flg) {
+						talveliaCanvas.setColor (0);
+						talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+						if ((int)talveliaCanvas.btl_bg_no == 40) {
+							talveliaCanvas._drawImageNum (3, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
 						} else {
 							for (sub = 0; sub < 4; sub++) {
-								this._drawImageNum (3, sub * 320, 0, 1f, false);
+								talveliaCanvas._drawImageNum (3, sub * 320, 0, 1f, false);
 							}
 						}
 					}
 				}
 			} else {
-				this.setColor (0);
-				this.reset_clip ();
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.reset_clip ();
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			}
 			break;
 		case 47:
-			this.gamPha = 37;
-			this.setColor (0);
-			this.reset_clip ();
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+			talveliaCanvas.gamPha = 37;
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.reset_clip ();
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			goto case 37;
 		case 37:
-			this.sync_time = 55;
-			this.snd_stop (0);
-			this.result_start_flg = false;
+			talveliaCanvas.sync_time = 55;
+			talveliaCanvas.snd_stop (0);
+			talveliaCanvas.result_start_flg = false;
 			// A normal battle restores map controls and auto-saves. An event battle marks
 			// scr_hensu[246] as 1 and stops the music.
-			if (this.scr_hensu [246] == 0) {
-				this.sftKeyChg = 2;
-				this.sftKeyChg2 = 0;
-				if (this.scr_flg [15] == 0 && this.scr_hensu [230] == 0 && (int)this.btl_jump == 0) {
-					this.sftKeyChg2 = 20;
+			if (talveliaCanvas.scr_hensu [246] == 0) {
+				talveliaCanvas.sftKeyChg = 2;
+				talveliaCanvas.sftKeyChg2 = 0;
+				if (this.scr_flg [15] == 0 && talveliaCanvas.scr_hensu [230] == 0 && (int)talveliaCanvas.btl_jump == 0) {
+					talveliaCanvas.sftKeyChg2 = 20;
 				}
 				this.continue_save ();
 				this.map_bgm_req_set ();
-				this.joy_wait = 6;
+				talveliaCanvas.joy_wait = 6;
 			} else {
-				this.scr_hensu [246] = 1;
-				this.bgm_stop ();
+				talveliaCanvas.scr_hensu [246] = 1;
+				talveliaCanvas.bgm_stop ();
 			}
-			for (idx = 0; idx < (int)this.btl_ply_max; idx++) {
+			for (idx = 0; idx < (int)talveliaCanvas.btl_ply_max; idx++) {
 				// Undoes the HP and SP swap from battle setup, at least 1 HP, capped at the
 				// maximum.
 				if (this.ace_soubi_chk (idx, 359) != 0 || this.ace_soubi_chk (idx, 159) != 0) {
 					if (this.btl_chr_hp [idx] <= 0) {
 						this.btl_chr_hp [idx] = 1;
 					}
-					this.scr_hensu [287 + (int)this.scr_hensu [262 + idx]] = (short)this.btl_chr_sp [idx];
-					this.scr_hensu [295 + (int)this.scr_hensu [262 + idx]] = (short)this.btl_chr_hp [idx];
-					if ((int)this.scr_hensu [287 + (int)this.scr_hensu [262 + idx]] > (int)this.scr_hensu [291 + (int)this.scr_hensu [262 + idx]]) {
-						this.scr_hensu [287 + (int)this.scr_hensu [262 + idx]] = this.scr_hensu [291 + (int)this.scr_hensu [262 + idx]];
+					talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = (short)this.btl_chr_sp [idx];
+					talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = (short)this.btl_chr_hp [idx];
+					if ((int)talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] > (int)talveliaCanvas.scr_hensu [291 + (int)talveliaCanvas.scr_hensu [262 + idx]]) {
+						talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = talveliaCanvas.scr_hensu [291 + (int)talveliaCanvas.scr_hensu [262 + idx]];
 					}
-					if ((int)this.scr_hensu [295 + (int)this.scr_hensu [262 + idx]] > (int)this.scr_hensu [299 + (int)this.scr_hensu [262 + idx]]) {
-						this.scr_hensu [295 + (int)this.scr_hensu [262 + idx]] = this.scr_hensu [299 + (int)this.scr_hensu [262 + idx]];
+					if ((int)talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] > (int)talveliaCanvas.scr_hensu [299 + (int)talveliaCanvas.scr_hensu [262 + idx]]) {
+						talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = talveliaCanvas.scr_hensu [299 + (int)talveliaCanvas.scr_hensu [262 + idx]];
 					}
 				}
 				if (this.ace_soubi_chk (idx, 180) != 0) {
-					this.scr_hensu [295 + (int)this.scr_hensu [262 + idx]] = this.btl_chr_str [idx];
-					if ((int)this.scr_hensu [295 + (int)this.scr_hensu [262 + idx]] > (int)this.scr_hensu [299 + (int)this.scr_hensu [262 + idx]]) {
-						this.scr_hensu [295 + (int)this.scr_hensu [262 + idx]] = this.scr_hensu [299 + (int)this.scr_hensu [262 + idx]];
+					talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = this.btl_chr_str [idx];
+					if ((int)talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] > (int)talveliaCanvas.scr_hensu [299 + (int)talveliaCanvas.scr_hensu [262 + idx]]) {
+						talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = talveliaCanvas.scr_hensu [299 + (int)talveliaCanvas.scr_hensu [262 + idx]];
 					}
 				}
-				if ((int)this.scr_hensu [287 + (int)this.scr_hensu [262 + idx]] <= 0) {
-					this.scr_hensu [287 + (int)this.scr_hensu [262 + idx]] = 1;
+				if ((int)talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] <= 0) {
+					talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = 1;
 				}
 				// Restores the party order kept before the battle.
-				this.scr_hensu [262 + idx] = (short)this.keep_chr_narabi [idx];
+				talveliaCanvas.scr_hensu [262 + idx] = (short)this.keep_chr_narabi [idx];
 			}
 			this.btl_chr_img_init ();
 			GC.Collect ();
-			this.sleep (-1);
-			this.map_chr_img_set ((int)this.scr_hensu [260]);
-			if (this.map_op_del_flg) {
-				if ((int)this.scr_hensu [260] == 0) {
+			talveliaCanvas.sleep (-1);
+			this.map_chr_img_set ((int)talveliaCanvas.scr_hensu [260]);
+			if (talveliaCanvas.map_op_del_flg) {
+				if ((int)talveliaCanvas.scr_hensu [260] == 0) {
 					this.char_font_set (32);
 				} else {
 					this.char_font_set (64);
 				}
 			}
-			if ((int)this.scr_hensu [230] == 2) {
-				this.scr_hensu [230] = (short)0;
+			if ((int)talveliaCanvas.scr_hensu [230] == 2) {
+				talveliaCanvas.scr_hensu [230] = (short)0;
 			}
 			// scr_hensu[359] counts down once per battle. While it is not zero, the difficulty
 			// option is locked.
-			if ((int)this.scr_hensu [359] != 0) {
-				this.scr_hensu [359] -= 1;
+			if ((int)talveliaCanvas.scr_hensu [359] != 0) {
+				talveliaCanvas.scr_hensu [359] -= 1;
 			}
-			this.mnuFlg = 0;
-			this.selMnu = 0;
+			talveliaCanvas.mnuFlg = 0;
+			talveliaCanvas.selMnu = 0;
 			this.map_rewrite_flg = 1;
-			this.gamPha = 13;
-			this.bk_gamPha = 13;
+			talveliaCanvas.gamPha = 13;
+			talveliaCanvas.bk_gamPha = 13;
 			break;
 		case 38:
-			this.gamPha = 39;
-			this.genCnt = 0;
-			this.selGrp = 0;
-			this.sftKeyChg = 0;
-			this.sftKeyChg2 = 0;
-			this.q_active = 0;
+			talveliaCanvas.gamPha = 39;
+			talveliaCanvas.genCnt = 0;
+			talveliaCanvas.selGrp = 0;
+			talveliaCanvas.sftKeyChg = 0;
+			talveliaCanvas.sftKeyChg2 = 0;
+			talveliaCanvas.q_active = 0;
 			goto case 39;
 		case 39:
 			this.snd_on_off_chk ();
-			this.genCnt++;
+			talveliaCanvas.genCnt++;
 			// The prompt waits 5 frames so the key that opened it is not read as an answer.
-			if (this.q_active == 0 && this.genCnt > 5) {
-				this.q_active = 1;
-				this.selAsk = 0;
-				this.sftKeyChg2 = 9;
+			if (talveliaCanvas.q_active == 0 && talveliaCanvas.genCnt > 5) {
+				talveliaCanvas.q_active = 1;
+				talveliaCanvas.selAsk = 0;
+				talveliaCanvas.sftKeyChg2 = 9;
 			}
-			this.setColor (0);
-			this.reset_clip ();
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.setColor (16777215);
-			if (this.q_active == 1) {
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.reset_clip ();
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (16777215);
+			if (talveliaCanvas.q_active == 1) {
 				this.q_select ();
 			}
 			break;
 		case 40:
-			this.gamPha = 41;
-			this.sftKeyChg = 0;
-			this.map_name_pha = 0;
-			this.sftKeyChg2 = 0;
-			this.player_max = (byte)this.player_num_get ();
-			this.show_chr = (sbyte)(this.selCurPos = 0);
+			talveliaCanvas.gamPha = 41;
+			talveliaCanvas.sftKeyChg = 0;
+			talveliaCanvas.map_name_pha = 0;
+			talveliaCanvas.sftKeyChg2 = 0;
+			talveliaCanvas.player_max = (byte)this.player_num_get ();
+			talveliaCanvas.show_chr = (sbyte)(talveliaCanvas.selCurPos = 0);
 			this.world_map_show_init ();
 			goto case 41;
 		case 41:
-			this.sync_time = 90;
+			talveliaCanvas.sync_time = 90;
 			this.snd_on_off_chk ();
-			if (this.map_jump_flg != 4) {
+			if (talveliaCanvas.map_jump_flg != 4) {
 				this.world_map_show ();
 			}
-			if (this.efe_draw_flg == 0 && (int)this.map_jump_flg == 0) {
-				if ((this.joyTrg & 2097162) != 0) {
+			if (talveliaCanvas.efe_draw_flg == 0 && (int)talveliaCanvas.map_jump_flg == 0) {
+				if ((talveliaCanvas.joyTrg & 2097162) != 0) {
 					this.snd_req_sub (17, 1);
 					this.image_delete (1);
 					GC.Collect ();
-					this.sleep (-1);
+					talveliaCanvas.sleep (-1);
 					// Coming from the monster book, the list is rebuilt: seen entries, and entries
 					// below -1, keep their id. Unseen entries stay -1 so they show as blank.
-					if ((int)this.zukan_jump_flg == 1) {
-						this.selCurPos = -1;
-						this.itemIdx = this.itemIdxKeep;
-						this.itemIdxSta = this.itemIdxStaKeep;
-						this.gamPha = 16;
-						this.zukan_jump_flg = 0;
-						this.sftKeyChg2 = 40;
-						this.alpha_mode = 0;
+					if ((int)talveliaCanvas.zukan_jump_flg == 1) {
+						talveliaCanvas.selCurPos = -1;
+						talveliaCanvas.itemIdx = talveliaCanvas.itemIdxKeep;
+						talveliaCanvas.itemIdxSta = talveliaCanvas.itemIdxStaKeep;
+						talveliaCanvas.gamPha = 16;
+						talveliaCanvas.zukan_jump_flg = 0;
+						talveliaCanvas.sftKeyChg2 = 40;
+						talveliaCanvas.alpha_mode = 0;
 						work = this.mon_zukan_narabi_tbl.Length;
-						this.have_item_list_max = 0;
+						talveliaCanvas.have_item_list_max = 0;
 						for (idx = 0; idx < work; idx++) {
-							this.have_item_list [(int)this.have_item_list_max] = -1;
-							if (this.mon_zukan_narabi_tbl [idx] < -1 || this.sint_bit_get (this.scr_hensu, 646, 15, (int)this.mon_zukan_narabi_tbl [idx] + 1) != 0) {
-								this.have_item_list [(int)this.have_item_list_max] = (int)this.mon_zukan_narabi_tbl [idx];
+							this.have_item_list [(int)talveliaCanvas.have_item_list_max] = -1;
+							if (this.mon_zukan_narabi_tbl [idx] < -1 || this.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, (int)this.mon_zukan_narabi_tbl [idx] + 1) != 0) {
+								this.have_item_list [(int)talveliaCanvas.have_item_list_max] = (int)this.mon_zukan_narabi_tbl [idx];
 							}
-							this.have_item_list_max += 1;
+							talveliaCanvas.have_item_list_max += 1;
 						}
 					} else {
-						this.gamPha = (int)this.bk_gamPha;
-						this.sync_time = 55;
+						talveliaCanvas.gamPha = (int)talveliaCanvas.bk_gamPha;
+						talveliaCanvas.sync_time = 55;
 					}
 				} else {
-					this.item_csr_ctrl (6, (int)this.have_item_list_max, 1);
-					this.sbar_key_chk (ref this.itemIdxSta, 2, 6, (int)this.have_item_list_max, true, 80);
+					this.item_csr_ctrl (6, (int)talveliaCanvas.have_item_list_max, 1);
+					this.sbar_key_chk (ref talveliaCanvas.itemIdxSta, 2, 6, (int)talveliaCanvas.have_item_list_max, true, 80);
 				}
 			}
-			if (Java.IApplication.DebugMode () && (this.joyTrg & 2048) != 0) {
+			if (Java.IApplication.DebugMode () && (talveliaCanvas.joyTrg & 2048) != 0) {
 				this.gamPhaMem = 41;
-				this.gamPha = (int)this.STATUS_KCHECK_NOCHECK;
+				talveliaCanvas.gamPha = (int)talveliaCanvas.STATUS_KCHECK_NOCHECK;
 				this.deb_window_init ();
 			}
 			break;
@@ -2842,51 +2842,51 @@ public partial class talveliaCanvas : MonoBehaviour
 				"NormalEndをみる事が出来ます｡"
 			};
 			this.cock_bg (588);
-			this.draw_ptn (133, (int)this.SCREEN_OFS_X + 800, 600 + this.curTim);
-			this.setColor (16777215);
-			if ((int)this.selGrp == 0) {
+			talveliaCanvas.draw_ptn (133, (int)talveliaCanvas.SCREEN_OFS_X + 800, 600 + talveliaCanvas.curTim);
+			talveliaCanvas.setColor (16777215);
+			if ((int)talveliaCanvas.selGrp == 0) {
 				for (idx = 0; idx < clearInfo.Length; idx++) {
-					this.drawStringCenter (clearInfo [idx], this.SCREEN_CTR_X, 130 + idx * 36);
+					talveliaCanvas.drawStringCenter (clearInfo [idx], talveliaCanvas.SCREEN_CTR_X, 130 + idx * 36);
 				}
 			}
-			if (this.TouchScreen () != -1 || (this.joyTrg & 2097152) != 0 || (this.joyTrg & 1048608) != 0) {
+			if (this.TouchScreen () != -1 || (talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 1048608) != 0) {
 				this.snd_req_sub (17, 1);
-				this.gamPha = 44;
-				this.selGrp = 0;
-				this.sftKeyChg = -1;
-				this.sftKeyNum = 0;
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				talveliaCanvas.gamPha = 44;
+				talveliaCanvas.selGrp = 0;
+				talveliaCanvas.sftKeyChg = -1;
+				talveliaCanvas.sftKeyNum = 0;
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			}
 			break;
 		case 16:
 			break;
 		case 14:
-			this.gamPha = 18;
-			this.sftKeyChg = 3;
-			this.sftKeyChg2 = 0;
-			this.help_idx_sta = 0;
-			if ((int)this.title_jump == 0) {
-				this.selGrp = 0;
+			talveliaCanvas.gamPha = 18;
+			talveliaCanvas.sftKeyChg = 3;
+			talveliaCanvas.sftKeyChg2 = 0;
+			talveliaCanvas.help_idx_sta = 0;
+			if ((int)talveliaCanvas.title_jump == 0) {
+				talveliaCanvas.selGrp = 0;
 			} else {
-				this.selGrp = 1;
+				talveliaCanvas.selGrp = 1;
 			}
 			goto case 18;
 		case 18:
 			flg = 0;
 			this.snd_on_off_chk ();
-			if (this.title_jump == 1) {
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			} else if (this.btl_jump != 0) {
+			if (talveliaCanvas.title_jump == 1) {
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			} else if (talveliaCanvas.btl_jump != 0) {
 				for (sub = 0; sub < 4; sub++) {
 					this.btl_map_draw (sub * 80);
 				}
 				if (this.btl_evt_flg) {
-					this.btl_bill_bg_draw ();
+					talveliaCanvas.btl_bill_bg_draw ();
 				}
-				this._drawImageNum (36, 0, 0, 1f, false);
-				this._drawImageNum (36, (int)this.SCREEN_WIDTH - 480, 0, 1f, true);
+				talveliaCanvas._drawImageNum (36, 0, 0, 1f, false);
+				talveliaCanvas._drawImageNum (36, (int)talveliaCanvas.SCREEN_WIDTH - 480, 0, 1f, true);
 				this.btl_char_disp ();
 			} else {
 				this.v2_ctrl_draw ();
@@ -2952,172 +2952,172 @@ public partial class talveliaCanvas : MonoBehaviour
 				new int[] {-1, -1},
 				new int[] {-1, -1}
 			};
-			int helpX = (int)this.SCREEN_OFS_X + 238;
+			int helpX = (int)talveliaCanvas.SCREEN_OFS_X + 238;
 			int helpY = 158;
 			int helpOfs = 0;
 			int[] helpColTbl = new int[] {16773632, 16225309, 65280, 65535};
 			int keepSubIdx;
-			if (this.help_idx == 255) {
+			if (talveliaCanvas.help_idx == 255) {
 				this.sys_top ();
 				for (int menuIdx = 0; menuIdx < helpTitle.Length; menuIdx++) {
 					// Help items are in 3 columns, 250 pixels apart and 80 pixels per row. Items 9
 					// and 10 are moved right by 125 so the last short row is centred.
-					if ((this.selGrp != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) && this.help_sub_idx == menuIdx) {
-						this.window_draw ((int)this.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125, 240 + 80 * (menuIdx / 3), 240, 54, 4);
+					if ((talveliaCanvas.selGrp != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) && talveliaCanvas.help_sub_idx == menuIdx) {
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125, 240 + 80 * (menuIdx / 3), 240, 54, 4);
 					} else {
-						this.window_draw ((int)this.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125, 240 + 80 * (menuIdx / 3), 240, 54, 2);
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125, 240 + 80 * (menuIdx / 3), 240, 54, 2);
 					}
-					this.setColor (16777215);
-					if (this.selGrp != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-						if (this.help_sub_idx == menuIdx) {
-							this.set_act_col ();
+					talveliaCanvas.setColor (16777215);
+					if (talveliaCanvas.selGrp != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+						if (talveliaCanvas.help_sub_idx == menuIdx) {
+							talveliaCanvas.set_act_col ();
 							flg = 4;
 						}
 					}
 					// The text is centred on 32-pixel glyphs, for example 4 chars -> (240 - 128) /
 					// 2 = 56.
-					this.drawString_sub (helpTitle [menuIdx], (int)this.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125 + (240 - helpTitle [menuIdx].Length * 32) / 2, 242 + 80 * (menuIdx / 3) + 8, flg);
+					talveliaCanvas.drawString_sub (helpTitle [menuIdx], (int)talveliaCanvas.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125 + (240 - helpTitle [menuIdx].Length * 32) / 2, 242 + 80 * (menuIdx / 3) + 8, flg);
 					flg = 0;
 				}
-				keepSubIdx = this.help_sub_idx;
+				keepSubIdx = talveliaCanvas.help_sub_idx;
 				// helpOpenTbl gives the variable and level needed to open each page. -1 means
 				// always open.
-				if (helpOpenTbl [this.help_sub_idx] [0] < 0 || this.scr_hensu [helpOpenTbl [this.help_sub_idx] [0]] >= helpOpenTbl [this.help_sub_idx] [1]) {
-					this.help_sub_idx = (sbyte)keepSubIdx;
-					if (this.selGrp == 1) {
+				if (helpOpenTbl [talveliaCanvas.help_sub_idx] [0] < 0 || talveliaCanvas.scr_hensu [helpOpenTbl [talveliaCanvas.help_sub_idx] [0]] >= helpOpenTbl [talveliaCanvas.help_sub_idx] [1]) {
+					talveliaCanvas.help_sub_idx = (sbyte)keepSubIdx;
+					if (talveliaCanvas.selGrp == 1) {
 						if ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0) {
-							this.selGrp = 0;
+							talveliaCanvas.selGrp = 0;
 						}
 					}
-					if (this.selGrp == 1 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-						this.touch_sel = -1;
+					if (talveliaCanvas.selGrp == 1 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+						talveliaCanvas.touch_sel = -1;
 						for (int hitIdx = 0; hitIdx < helpTitle.Length; hitIdx++) {
-							if (KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + 105 + hitIdx % 3 * 250 + hitIdx / 9 * 125, 240 + 80 * (hitIdx / 3), 240, 54, -1)) {
-								this.touch_sel = hitIdx;
+							if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + 105 + hitIdx % 3 * 250 + hitIdx / 9 * 125, 240 + 80 * (hitIdx / 3), 240, 54, -1)) {
+								talveliaCanvas.touch_sel = hitIdx;
 								break;
 							}
 						}
-						if (this.genCnt == 0) {
-							if (this.touch_sel != -1) {
-								if (this.help_sub_idx != this.touch_sel) {
+						if (talveliaCanvas.genCnt == 0) {
+							if (talveliaCanvas.touch_sel != -1) {
+								if (talveliaCanvas.help_sub_idx != talveliaCanvas.touch_sel) {
 									this.snd_req_sub (16, 1);
-									this.help_sub_idx = (sbyte)this.touch_sel;
+									talveliaCanvas.help_sub_idx = (sbyte)talveliaCanvas.touch_sel;
 								} else {
 									this.snd_req_sub (17, 1);
-									this.help_idx = 0;
-									this.help_sub_idx = (sbyte)this.touch_sel;
-									this.sftKeyChg2 = 31;
+									talveliaCanvas.help_idx = 0;
+									talveliaCanvas.help_sub_idx = (sbyte)talveliaCanvas.touch_sel;
+									talveliaCanvas.sftKeyChg2 = 31;
 									// Pages shorter than 14 lines fit on one screen and get no
 									// scroll key.
-									if (this.help [this.help_sub_idx].Length < 14) {
-										this.sftKeyChg2 = 0;
+									if (this.help [talveliaCanvas.help_sub_idx].Length < 14) {
+										talveliaCanvas.sftKeyChg2 = 0;
 									}
-									this.help_idx_sta = 0;
-									this.selGrp = 2;
+									talveliaCanvas.help_idx_sta = 0;
+									talveliaCanvas.selGrp = 2;
 								}
-							} else if ((this.joyTrg & 1048608) != 0) {
+							} else if ((talveliaCanvas.joyTrg & 1048608) != 0) {
 								this.snd_req_sub (17, 1);
-								this.help_idx = 0;
-								this.sftKeyChg2 = 31;
-								if (this.help [this.help_sub_idx].Length < 14) {
-									this.sftKeyChg2 = 0;
+								talveliaCanvas.help_idx = 0;
+								talveliaCanvas.sftKeyChg2 = 31;
+								if (this.help [talveliaCanvas.help_sub_idx].Length < 14) {
+									talveliaCanvas.sftKeyChg2 = 0;
 								}
-								this.help_idx_sta = 0;
-								this.selGrp = 2;
-							} else if ((this.joyCnt & 65552) != 0) {
+								talveliaCanvas.help_idx_sta = 0;
+								talveliaCanvas.selGrp = 2;
+							} else if ((talveliaCanvas.joyCnt & 65552) != 0) {
 								// Left and right wrap within a row of 3. Index 11 does not exist,
 								// so it becomes 10 or 9.
 								this.snd_req_sub (16, 1);
-								if (this.help_sub_idx % 3 > 0) {
-									this.help_sub_idx--;
+								if (talveliaCanvas.help_sub_idx % 3 > 0) {
+									talveliaCanvas.help_sub_idx--;
 								} else {
-									this.help_sub_idx += 2;
-									if (this.help_sub_idx == 11) {
-										this.help_sub_idx = 10;
+									talveliaCanvas.help_sub_idx += 2;
+									if (talveliaCanvas.help_sub_idx == 11) {
+										talveliaCanvas.help_sub_idx = 10;
 									}
 								}
-							} else if ((this.joyCnt & 262208) != 0) {
+							} else if ((talveliaCanvas.joyCnt & 262208) != 0) {
 								this.snd_req_sub (16, 1);
-								if (this.help_sub_idx % 3 < 2) {
-									this.help_sub_idx++;
+								if (talveliaCanvas.help_sub_idx % 3 < 2) {
+									talveliaCanvas.help_sub_idx++;
 								} else {
-									this.help_sub_idx -= 2;
+									talveliaCanvas.help_sub_idx -= 2;
 								}
-								if (this.help_sub_idx == 11) {
-									this.help_sub_idx = 9;
+								if (talveliaCanvas.help_sub_idx == 11) {
+									talveliaCanvas.help_sub_idx = 9;
 								}
-							} else if ((this.joyCnt & 131076) != 0) {
+							} else if ((talveliaCanvas.joyCnt & 131076) != 0) {
 								// Up from the top row goes to the bottom row (+9). Down from the
 								// bottom row goes back to the top (-9).
 								this.snd_req_sub (16, 1);
-								if (this.help_sub_idx > 2) {
-									this.help_sub_idx -= 3;
+								if (talveliaCanvas.help_sub_idx > 2) {
+									talveliaCanvas.help_sub_idx -= 3;
 								} else {
-									this.help_sub_idx += 9;
-									if (this.help_sub_idx == 11) {
-										this.help_sub_idx = 10;
+									talveliaCanvas.help_sub_idx += 9;
+									if (talveliaCanvas.help_sub_idx == 11) {
+										talveliaCanvas.help_sub_idx = 10;
 									}
 								}
-							} else if ((this.joyCnt & 524544) != 0) {
+							} else if ((talveliaCanvas.joyCnt & 524544) != 0) {
 								this.snd_req_sub (16, 1);
-								if (this.help_sub_idx < 9) {
-									this.help_sub_idx += 3;
-									if (this.help_sub_idx == 11) {
-										this.help_sub_idx = 10;
+								if (talveliaCanvas.help_sub_idx < 9) {
+									talveliaCanvas.help_sub_idx += 3;
+									if (talveliaCanvas.help_sub_idx == 11) {
+										talveliaCanvas.help_sub_idx = 10;
 									}
 								} else {
-									this.help_sub_idx -= 9;
+									talveliaCanvas.help_sub_idx -= 9;
 								}
 							}
 						}
 					}
 				}
-				if (this.selGrp == 0 && this.title_jump == 0) {
+				if (talveliaCanvas.selGrp == 0 && talveliaCanvas.title_jump == 0) {
 					if (this.ret_title_proc ()) {
 						break;
 					}
 					this.system_key_con ();
 				}
 			} else {
-				keepSubIdx = this.help_sub_idx;
-				if (this.selGrp != 0 || this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-					if (helpOpenTbl [this.help_sub_idx] [0] < 0 || this.scr_hensu [helpOpenTbl [this.help_sub_idx] [0]] >= helpOpenTbl [this.help_sub_idx] [1]) {
-						if ((this.joyCnt & 131076) != 0) {
+				keepSubIdx = talveliaCanvas.help_sub_idx;
+				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+					if (helpOpenTbl [talveliaCanvas.help_sub_idx] [0] < 0 || talveliaCanvas.scr_hensu [helpOpenTbl [talveliaCanvas.help_sub_idx] [0]] >= helpOpenTbl [talveliaCanvas.help_sub_idx] [1]) {
+						if ((talveliaCanvas.joyCnt & 131076) != 0) {
 							// Scrolling past the top goes to the last page and past the bottom
 							// back to the first, with 14 lines per screen.
-							if (this.help_idx_sta - 1 >= 0) {
-								this.help_idx_sta--;
+							if (talveliaCanvas.help_idx_sta - 1 >= 0) {
+								talveliaCanvas.help_idx_sta--;
 								this.snd_req_sub (16, 1);
 								this.sbar_vec = -1;
 							} else {
-								this.help_idx_sta = (sbyte)(this.help [this.help_sub_idx].Length - 14);
-								if (this.help_idx_sta < 0) {
-									this.help_idx_sta = 0;
+								talveliaCanvas.help_idx_sta = (sbyte)(this.help [talveliaCanvas.help_sub_idx].Length - 14);
+								if (talveliaCanvas.help_idx_sta < 0) {
+									talveliaCanvas.help_idx_sta = 0;
 								}
 							}
-						} else if ((this.joyCnt & 524544) != 0) {
-							if (this.help_idx_sta + 14 + 1 <= this.help [this.help_sub_idx].Length) {
-								this.help_idx_sta++;
+						} else if ((talveliaCanvas.joyCnt & 524544) != 0) {
+							if (talveliaCanvas.help_idx_sta + 14 + 1 <= this.help [talveliaCanvas.help_sub_idx].Length) {
+								talveliaCanvas.help_idx_sta++;
 								this.snd_req_sub (16, 1);
 								this.sbar_vec = 1;
 							} else {
-								this.help_idx_sta = 0;
+								talveliaCanvas.help_idx_sta = 0;
 							}
 						} else {
-							this.sbar_key_chk (ref this.help_idx_sta, 1, 14, this.help [this.help_sub_idx].Length, false, 32);
+							this.sbar_key_chk (ref talveliaCanvas.help_idx_sta, 1, 14, this.help [talveliaCanvas.help_sub_idx].Length, false, 32);
 						}
 					}
-					if ((this.joyCnt & 4194304) != 0 && this.help_idx_sta + 14 < this.help [this.help_sub_idx].Length) {
+					if ((talveliaCanvas.joyCnt & 4194304) != 0 && talveliaCanvas.help_idx_sta + 14 < this.help [talveliaCanvas.help_sub_idx].Length) {
 						this.snd_req_sub (17, 1);
 						// Page-down moves 12 lines but stops at the end, for example 30 lines at
 						// 10 -> 22 -> 16.
-						this.help_idx_sta += 12;
-						if (this.help_idx_sta + 14 >= this.help [this.help_sub_idx].Length) {
-							this.help_idx_sta -= (sbyte)(this.help_idx_sta + 14 - this.help [this.help_sub_idx].Length);
+						talveliaCanvas.help_idx_sta += 12;
+						if (talveliaCanvas.help_idx_sta + 14 >= this.help [talveliaCanvas.help_sub_idx].Length) {
+							talveliaCanvas.help_idx_sta -= (sbyte)(talveliaCanvas.help_idx_sta + 14 - this.help [talveliaCanvas.help_sub_idx].Length);
 						}
 					}
 				}
-				if (helpOpenTbl [this.help_sub_idx] [0] < 0 || this.scr_hensu [helpOpenTbl [this.help_sub_idx] [0]] >= helpOpenTbl [this.help_sub_idx] [1]) {
+				if (helpOpenTbl [talveliaCanvas.help_sub_idx] [0] < 0 || talveliaCanvas.scr_hensu [helpOpenTbl [talveliaCanvas.help_sub_idx] [0]] >= helpOpenTbl [talveliaCanvas.help_sub_idx] [1]) {
 					// When scrolling down, the lines are drawn bottom-up from row 13, so the
 					// moving list stays aligned.
 					if (this.sbar_vec > 0) {
@@ -3127,13 +3127,13 @@ public partial class talveliaCanvas : MonoBehaviour
 						idx = 0;
 					}
 					while (true) {
-						if (idx + helpOfs + this.help_idx_sta >= this.help [this.help_sub_idx].Length) {
+						if (idx + helpOfs + talveliaCanvas.help_idx_sta >= this.help [talveliaCanvas.help_sub_idx].Length) {
 							break;
 						}
 						work = 0;
-						string helpLine = this.help [this.help_sub_idx] [idx + helpOfs + this.help_idx_sta];
+						string helpLine = this.help [talveliaCanvas.help_sub_idx] [idx + helpOfs + talveliaCanvas.help_idx_sta];
 						if (helpLine != string.Empty) {
-							this.setColor (16777215);
+							talveliaCanvas.setColor (16777215);
 							// Line markup: each "#NN" draws help pattern NN (always two digits),
 							// "@D" sets colour D (0..3), and a leading "*" centres the line. The
 							// markup must not end the line.
@@ -3142,22 +3142,22 @@ public partial class talveliaCanvas : MonoBehaviour
 								// Patterns 271..356 are drawn at 30% scale. All others are drawn
 								// at full size.
 								if (helpPtnTbl [tmp] [0] < 271 || helpPtnTbl [tmp] [0] >= 357) {
-									this.draw_ptn (helpPtnTbl [tmp] [0], helpX - 115 + helpPtnTbl [tmp] [1], helpY + helpPtnTbl [tmp] [2]);
+									talveliaCanvas.draw_ptn (helpPtnTbl [tmp] [0], helpX - 115 + helpPtnTbl [tmp] [1], helpY + helpPtnTbl [tmp] [2]);
 								} else {
-									this.draw_ptn_sub (helpPtnTbl [tmp] [0], helpX + helpPtnTbl [tmp] [1], helpY + helpPtnTbl [tmp] [2], 0, 30);
+									talveliaCanvas.draw_ptn_sub (helpPtnTbl [tmp] [0], helpX + helpPtnTbl [tmp] [1], helpY + helpPtnTbl [tmp] [2], 0, 30);
 								}
-								this.reset_clip ();
+								talveliaCanvas.reset_clip ();
 								work += 3;
 							}
 							if (helpLine [work] == '@') {
-								this.setColor (helpColTbl [int.Parse (helpLine.Substring (work + 1, 1))]);
+								talveliaCanvas.setColor (helpColTbl [int.Parse (helpLine.Substring (work + 1, 1))]);
 								work += 2;
 							}
 							if (helpLine [work] == '*') {
-								this.drawStringCenter (this.get_pname_chg (helpLine.Substring (work + 1)), this.SCREEN_CTR_X, helpY);
+								talveliaCanvas.drawStringCenter (this.get_pname_chg (helpLine.Substring (work + 1)), talveliaCanvas.SCREEN_CTR_X, helpY);
 							} else {
 								Java.Graphics.SetGameFontSize (24f);
-								this.drawString (this.get_pname_chg (helpLine.Substring (work)), helpX + 32, helpY);
+								talveliaCanvas.drawString (this.get_pname_chg (helpLine.Substring (work)), helpX + 32, helpY);
 								Java.Graphics.SetGameFontSize (32f);
 							}
 						}
@@ -3176,55 +3176,55 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 					}
 				} else {
-					this.drawStringCenter ("閲覧条件を満たしていません｡", this.SCREEN_CTR_X, 288);
-					this.drawStringCenter ("物語を進めると開放されます｡", this.SCREEN_CTR_X, 320);
+					talveliaCanvas.drawStringCenter ("閲覧条件を満たしていません｡", talveliaCanvas.SCREEN_CTR_X, 288);
+					talveliaCanvas.drawStringCenter ("物語を進めると開放されます｡", talveliaCanvas.SCREEN_CTR_X, 320);
 				}
-				this.draw_item_bar_sub (this.help_idx_sta, 14, this.help [this.help_sub_idx].Length, 1);
-				this.reset_clip ();
-				this.setColor (16777215);
-				this.drawString_sub (this.get_pname_chg (helpTitle [this.help_sub_idx]), this.SCREEN_CTR_X, 94, 1);
-				this.ac_bar ((int)this.SCREEN_OFS_X + 166, 132, 626);
+				this.draw_item_bar_sub (talveliaCanvas.help_idx_sta, 14, this.help [talveliaCanvas.help_sub_idx].Length, 1);
+				talveliaCanvas.reset_clip ();
+				talveliaCanvas.setColor (16777215);
+				talveliaCanvas.drawString_sub (this.get_pname_chg (helpTitle [talveliaCanvas.help_sub_idx]), talveliaCanvas.SCREEN_CTR_X, 94, 1);
+				talveliaCanvas.ac_bar ((int)talveliaCanvas.SCREEN_OFS_X + 166, 132, 626);
 			}
-			if ((this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0) {
+			if ((talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 				if (flg == 0) {
 					this.snd_req_sub (17, 1);
 					// Back goes up one group. At the top, or from the title, it restores the
 					// previous screen and frees help image slot 2.
-					if (this.selGrp != 0 && (this.selGrp != 1 || this.title_jump == 0)) {
-						this.selGrp--;
-						if (this.selGrp == 1) {
-							this.help_idx = 255;
+					if (talveliaCanvas.selGrp != 0 && (talveliaCanvas.selGrp != 1 || talveliaCanvas.title_jump == 0)) {
+						talveliaCanvas.selGrp--;
+						if (talveliaCanvas.selGrp == 1) {
+							talveliaCanvas.help_idx = 255;
 						}
-						this.sftKeyChg2 = 0;
+						talveliaCanvas.sftKeyChg2 = 0;
 					} else {
-						this.selNum = (byte)this.bk_selNum;
-						this.selVec = (byte)this.bk_selVec;
-						this.selMax = (byte)this.bk_selMax;
-						this.selXlen = (byte)this.bk_selXlen;
-						this.selLoopMode = (byte)this.bk_selLoopMode;
-						this.gamPha = this.bk_gamPha;
-						this.bgm_req ((int)this.bk_bgm);
-						this.sel_ctrl_sub_init (2, (int)this.selMnu, 8, 4, 1);
-						this.sftKeyChg = 3;
-						this.sftKeyChg2 = 44;
+						talveliaCanvas.selNum = (byte)talveliaCanvas.bk_selNum;
+						talveliaCanvas.selVec = (byte)talveliaCanvas.bk_selVec;
+						talveliaCanvas.selMax = (byte)talveliaCanvas.bk_selMax;
+						talveliaCanvas.selXlen = (byte)talveliaCanvas.bk_selXlen;
+						talveliaCanvas.selLoopMode = (byte)talveliaCanvas.bk_selLoopMode;
+						talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
+						this.bgm_req ((int)talveliaCanvas.bk_bgm);
+						talveliaCanvas.sel_ctrl_sub_init (2, (int)talveliaCanvas.selMnu, 8, 4, 1);
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.sftKeyChg2 = 44;
 						this.not_flip_cnt = 1;
-						if ((int)this.title_jump != 0) {
-							this.mnuFlg &= -17;
-							this.sftKeyChg2 = 0;
-							this.sftKeyChg2 = 7;
+						if ((int)talveliaCanvas.title_jump != 0) {
+							talveliaCanvas.mnuFlg &= -17;
+							talveliaCanvas.sftKeyChg2 = 0;
+							talveliaCanvas.sftKeyChg2 = 7;
 						}
-						if ((int)this.btl_jump != 0) {
-							this.mnuFlg &= -33;
-							this.sftKeyChg = 2;
-							this.sftKeyChg2 = 6;
-							this.scr_hensu [7] = 0;
-							this.joyTrg &= -2097153;
+						if ((int)talveliaCanvas.btl_jump != 0) {
+							talveliaCanvas.mnuFlg &= -33;
+							talveliaCanvas.sftKeyChg = 2;
+							talveliaCanvas.sftKeyChg2 = 6;
+							talveliaCanvas.scr_hensu [7] = 0;
+							talveliaCanvas.joyTrg &= -2097153;
 							this.btl_cur_init ();
-							this.sync_time = 78;
+							talveliaCanvas.sync_time = 78;
 						}
-						this.btl_jump = 0;
-						this.title_jump = 0;
-						if (this._tex_tbl [2] != null || this.all_pat [2] != null) {
+						talveliaCanvas.btl_jump = 0;
+						talveliaCanvas.title_jump = 0;
+						if (talveliaCanvas._tex_tbl [2] != null || talveliaCanvas.all_pat [2] != null) {
 							this.image_delete (2);
 						}
 					}
@@ -3232,14 +3232,14 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			break;
 		case 17:
-			this.selOptSta = 0;
-			this.gamPha = 19;
-			this.sftKeyChg = 3;
-			this.genFlg = 0;
-			this.genCnt = 0;
-			this.selGrp = 0;
-			if ((int)this.title_jump == 1) {
-				this.sftKeyChg2 = 0;
+			talveliaCanvas.selOptSta = 0;
+			talveliaCanvas.gamPha = 19;
+			talveliaCanvas.sftKeyChg = 3;
+			talveliaCanvas.genFlg = 0;
+			talveliaCanvas.genCnt = 0;
+			talveliaCanvas.selGrp = 0;
+			if ((int)talveliaCanvas.title_jump == 1) {
+				talveliaCanvas.sftKeyChg2 = 0;
 			}
 			// Older saves may hold 5 or more in this option. It is capped to 4 before the list
 			// reads it.
@@ -3250,19 +3250,19 @@ public partial class talveliaCanvas : MonoBehaviour
 		case 19:
 			int optMax = 9;
 			// From the title, the last option (difficulty) is hidden: 8 rows instead of 9.
-			if (this.title_jump == 1) {
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+			if (talveliaCanvas.title_jump == 1) {
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 				optMax = 8;
-			} else if (this.btl_jump != 0) {
+			} else if (talveliaCanvas.btl_jump != 0) {
 				for (sub = 0; sub < 4; sub++) {
 					this.btl_map_draw (sub * 80);
 				}
 				if (this.btl_evt_flg) {
-					this.btl_bill_bg_draw ();
+					talveliaCanvas.btl_bill_bg_draw ();
 				}
-				this._drawImageNum (36, 0, 0, 1f, false);
-				this._drawImageNum (36, (int)this.SCREEN_WIDTH - 480, 0, 1f, true);
+				talveliaCanvas._drawImageNum (36, 0, 0, 1f, false);
+				talveliaCanvas._drawImageNum (36, (int)talveliaCanvas.SCREEN_WIDTH - 480, 0, 1f, true);
 				this.btl_char_disp ();
 			} else {
 				this.v2_ctrl_draw ();
@@ -3282,27 +3282,27 @@ public partial class talveliaCanvas : MonoBehaviour
 			};
 			this.cock_bg (588);
 			this.menu_top ("システム", 1);
-			this.window_draw ((int)this.SCREEN_OFS_X + 353, 3, 454, 48, 2);
+			talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 353, 3, 454, 48, 2);
 			this.ver_draw ();
-			this.setColor (16777215);
-			if (this.selGrp != 0) {
+			talveliaCanvas.setColor (16777215);
+			if (talveliaCanvas.selGrp != 0) {
 				if ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0) {
-					this.selGrp = 0;
+					talveliaCanvas.selGrp = 0;
 				}
 			}
 			int optVal;
-			if (this.selGrp != 0 || this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-				if (this.vib_time_cnt == 0) {
+			if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+				if (talveliaCanvas.vib_time_cnt == 0) {
 					int optPitch = 80;
-					if (this.selOpt == 0 || this.selOpt == 6) {
+					if (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6) {
 						// Volume (0) and pad alpha (6) also take a sideways drag, 1 point per drag
 						// unit, clamped to 0..100 and saved at once.
-						if (KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + 540, 240 + (this.selOpt - this.selOptSta) * 80 + 15 - 37 + 10, 240, 74, -1, false) && KeyPad.KeyPad.IsDrag ()) {
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + 540, 240 + (talveliaCanvas.selOpt - talveliaCanvas.selOptSta) * 80 + 15 - 37 + 10, 240, 74, -1, false) && KeyPad.KeyPad.IsDrag ()) {
 							Vector2 drag = KeyPad.KeyPad.GetDrag ();
-							if ((int)drag.x != 0 && this.selOpt == 0) {
-								this.snd_stop (0);
+							if ((int)drag.x != 0 && talveliaCanvas.selOpt == 0) {
+								talveliaCanvas.snd_stop (0);
 							}
-							int dragVal = this.sys_save [(int)this.sys_sav_tbl [this.selOpt]];
+							int dragVal = this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 							dragVal += (int)drag.x;
 							if (dragVal < 0) {
 								dragVal = 0;
@@ -3310,82 +3310,82 @@ public partial class talveliaCanvas : MonoBehaviour
 							if (dragVal > 100) {
 								dragVal = 100;
 							}
-							this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)dragVal;
+							this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)dragVal;
 							this.data_idx_save (this.sys_save, 1, 0, 35);
-							if (this.selOpt == 6) {
+							if (talveliaCanvas.selOpt == 6) {
 								KeyPad.KeyPad.SetKeypadAlpha (dragVal / 100f);
 							}
 						}
 					}
-					this.touch_sel = -1;
-					this.touch_sel = this.Touch (4, 1, (int)this.SCREEN_OFS_X + 540, 240, 240, 48, 0, optPitch, this.selOptSta, 0);
-					if (this.touch_sel != -1 && this.genCnt == 0) {
-						if (this.selOpt != this.touch_sel) {
+					talveliaCanvas.touch_sel = -1;
+					talveliaCanvas.touch_sel = this.Touch (4, 1, (int)talveliaCanvas.SCREEN_OFS_X + 540, 240, 240, 48, 0, optPitch, talveliaCanvas.selOptSta, 0);
+					if (talveliaCanvas.touch_sel != -1 && talveliaCanvas.genCnt == 0) {
+						if (talveliaCanvas.selOpt != talveliaCanvas.touch_sel) {
 							this.snd_req_sub (16, 1);
-							this.selOpt = this.touch_sel;
-						} else if (this.selOpt != 0) {
-							optVal = this.sys_save [(int)this.sys_sav_tbl [this.selOpt]];
+							talveliaCanvas.selOpt = talveliaCanvas.touch_sel;
+						} else if (talveliaCanvas.selOpt != 0) {
+							optVal = this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 							// Volume stores 0..100 but its count includes 10 extra steps, hence
 							// the -10. Other options cycle 0..count-1, and a tap past the end
 							// wraps to 0.
-							if (this.selOpt == 0 && optVal < this.get_opt_idx_cnt (this.selOpt) - 10 || this.selOpt != 0 && optVal < this.get_opt_idx_cnt (this.selOpt) - 1) {
-								if (this.selOpt != 0) {
+							if (talveliaCanvas.selOpt == 0 && optVal < this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 10 || talveliaCanvas.selOpt != 0 && optVal < this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 1) {
+								if (talveliaCanvas.selOpt != 0) {
 									// Difficulty (option 8) is locked in battle and while
 									// scr_hensu[359] is counting down.
-									if (this.selOpt != 8 || this.scr_hensu [359] == 0 && this.btl_jump == 0) {
+									if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
 										optVal++;
 									}
 								}
 								// Turning on the sys_save[12] mode on a menu screen moves
 								// selection to group 1, so the cursor stays reachable.
-								if (this.sys_sav_tbl [this.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
-									if (this.gamPha == 18 || this.gamPha == 21 || this.gamPha == 25 || this.gamPha == 19) {
-										if (this.title_jump == 0) {
-											this.selGrp = 1;
+								if (this.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
+									if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
+										if (talveliaCanvas.title_jump == 0) {
+											talveliaCanvas.selGrp = 1;
 										}
-										this.sftKeyChg2 = 0;
+										talveliaCanvas.sftKeyChg2 = 0;
 									}
 								}
-								if (this.selOpt < 1) {
-									this.snd_stop (0);
-								} else if (this.selOpt == 1) {
-									this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
+								if (talveliaCanvas.selOpt < 1) {
+									talveliaCanvas.snd_stop (0);
+								} else if (talveliaCanvas.selOpt == 1) {
+									this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 									this.vib_time_set (3);
-								} else if (this.selOpt == 6) {
+								} else if (talveliaCanvas.selOpt == 6) {
 									KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 								}
-							} else if (this.selOpt != 8 || this.scr_hensu [359] == 0 && this.btl_jump == 0) {
+							} else if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
 								optVal = 0;
-								if (this.selOpt < 1) {
-									this.snd_stop (0);
-								} else if (this.selOpt == 1) {
-									this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
-									this.vib_time_set (this.STATUS_KCHECK_NOCHECK);
-								} else if (this.selOpt == 6) {
+								if (talveliaCanvas.selOpt < 1) {
+									talveliaCanvas.snd_stop (0);
+								} else if (talveliaCanvas.selOpt == 1) {
+									this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+									this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
+								} else if (talveliaCanvas.selOpt == 6) {
 									KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 								}
 							}
-							this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
+							this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 							this.data_idx_save (this.sys_save, 1, 0, 35);
 						}
 					}
-					if ((this.joyCnt & 655620) != 0) {
-						if (this.genCnt == 0) {
+					if ((talveliaCanvas.joyCnt & 655620) != 0) {
+						if (talveliaCanvas.genCnt == 0) {
 							this.opt_csr_ctrl (4, optMax);
 						}
-					} else if (this.genCnt == 0) {
-						if ((this.joyTrg & 262208) != 0 || (this.joyCnt & 262208) != 0 && (this.selOpt == 0 || this.selOpt == 6)) {
+					} else if (talveliaCanvas.genCnt == 0) {
+						if ((talveliaCanvas.joyTrg & 262208) != 0 || (talveliaCanvas.joyCnt & 262208) != 0 && (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6)) {
 							this.snd_req_sub (16, 1);
-							if (this.selOpt != 8 || this.scr_hensu [359] == 0 && this.btl_jump == 0) {
+							if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
 								// Any change to volume first clears sys_save[7] and sets the
 								// volume to 0.
-								if (this.selOpt == 0 && this.sys_save [7] != 0) {
+								if (talveliaCanvas.selOpt == 0 && this.sys_save [7] != 0) {
 									this.sys_save [7] = 0;
-									this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = 0;
+									this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = 0;
 								}
-								optVal = this.sys_save [(int)this.sys_sav_tbl [this.selOpt]];
-								if (this.selOpt == 0 && optVal < this.get_opt_idx_cnt (this.selOpt) - 10 || this.selOpt != 0 && optVal < this.get_opt_idx_cnt (this.selOpt) - 1) {
-									if (this.selOpt == 0 || this.selOpt == 6) {
+								optVal = this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
+								if (talveliaCanvas.selOpt == 0 && optVal < this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 10 || talveliaCanvas.selOpt != 0 && optVal < this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 1) {
+									if (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6) {
 										// Volume and alpha step by 5, capped at 100. Other options
 										// step by 1.
 										optVal += 5;
@@ -3395,50 +3395,50 @@ public partial class talveliaCanvas : MonoBehaviour
 									} else {
 										optVal++;
 									}
-									if (this.selOpt < 1) {
-										this.snd_stop (0);
-									} else if (this.selOpt == 1) {
-										this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
+									if (talveliaCanvas.selOpt < 1) {
+										talveliaCanvas.snd_stop (0);
+									} else if (talveliaCanvas.selOpt == 1) {
+										this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 										this.vib_time_set (3);
-									} else if (this.selOpt == 6) {
+									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
-									if (this.sys_sav_tbl [this.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
-										if (this.gamPha == 18 || this.gamPha == 21 || this.gamPha == 25 || this.gamPha == 19) {
-											if (this.title_jump == 0) {
-												this.selGrp = 1;
+									if (this.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
+										if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
+											if (talveliaCanvas.title_jump == 0) {
+												talveliaCanvas.selGrp = 1;
 											}
-											this.sftKeyChg2 = 0;
+											talveliaCanvas.sftKeyChg2 = 0;
 										}
 									}
 								} else {
 									optVal = 0;
-									if (this.selOpt < 1) {
-										this.snd_stop (0);
-									} else if (this.selOpt == 1) {
-										this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
-										this.vib_time_set (this.STATUS_KCHECK_NOCHECK);
-									} else if (this.selOpt == 6) {
+									if (talveliaCanvas.selOpt < 1) {
+										talveliaCanvas.snd_stop (0);
+									} else if (talveliaCanvas.selOpt == 1) {
+										this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+										this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
+									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
 								}
-								this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
+								this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 								this.data_idx_save (this.sys_save, 1, 0, 35);
 							}
-						} else if ((this.joyTrg & 65552) != 0 || (this.joyCnt & 65552) != 0 && (this.selOpt == 0 || this.selOpt == 6)) {
+						} else if ((talveliaCanvas.joyTrg & 65552) != 0 || (talveliaCanvas.joyCnt & 65552) != 0 && (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6)) {
 							this.snd_req_sub (16, 1);
-							if (this.selOpt != 8 || this.scr_hensu [359] == 0 && this.btl_jump == 0) {
-								if (this.selOpt == 0 && this.sys_save [7] != 0) {
+							if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
+								if (talveliaCanvas.selOpt == 0 && this.sys_save [7] != 0) {
 									this.sys_save [7] = 0;
-									this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = 0;
+									this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = 0;
 								}
-								optVal = this.sys_save [(int)this.sys_sav_tbl [this.selOpt]];
+								optVal = this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 								if (optVal > 0) {
 									// Option 2 can hold the count itself, so stepping down from
 									// there skips two.
-									if (this.selOpt == 2 && optVal == this.get_opt_idx_cnt (2)) {
+									if (talveliaCanvas.selOpt == 2 && optVal == this.get_opt_idx_cnt (2)) {
 										optVal -= 2;
-									} else if (this.selOpt == 0 || this.selOpt == 6) {
+									} else if (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6) {
 										if (optVal < 5) {
 											optVal = 0;
 										} else {
@@ -3447,56 +3447,56 @@ public partial class talveliaCanvas : MonoBehaviour
 									} else {
 										optVal--;
 									}
-									if (this.selOpt < 1) {
-										this.snd_stop (0);
-									} else if (this.selOpt == 1) {
-										this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
-										this.vib_time_set (this.STATUS_KCHECK_NOCHECK);
-									} else if (this.selOpt == 6) {
+									if (talveliaCanvas.selOpt < 1) {
+										talveliaCanvas.snd_stop (0);
+									} else if (talveliaCanvas.selOpt == 1) {
+										this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+										this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
+									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
 								} else {
-									if (this.selOpt == 0) {
-										optVal = (byte)(this.get_opt_idx_cnt (this.selOpt) - 10);
+									if (talveliaCanvas.selOpt == 0) {
+										optVal = (byte)(this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 10);
 									} else {
-										optVal = (byte)(this.get_opt_idx_cnt (this.selOpt) - 1);
+										optVal = (byte)(this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 1);
 									}
-									if (this.sys_sav_tbl [this.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
-										if (this.gamPha == 18 || this.gamPha == 21 || this.gamPha == 25 || this.gamPha == 19) {
-											if (this.title_jump == 0) {
-												this.selGrp = 1;
+									if (this.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
+										if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
+											if (talveliaCanvas.title_jump == 0) {
+												talveliaCanvas.selGrp = 1;
 											}
-											this.sftKeyChg2 = 0;
+											talveliaCanvas.sftKeyChg2 = 0;
 										}
 									}
-									if (this.selOpt < 1) {
-										this.snd_stop (0);
-									} else if (this.selOpt == 1) {
-										this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
+									if (talveliaCanvas.selOpt < 1) {
+										talveliaCanvas.snd_stop (0);
+									} else if (talveliaCanvas.selOpt == 1) {
+										this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 										this.vib_time_set (3);
-									} else if (this.selOpt == 6) {
+									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
 								}
-								this.sys_save [(int)this.sys_sav_tbl [this.selOpt]] = (byte)optVal;
+								this.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 								this.data_idx_save (this.sys_save, 1, 0, 35);
 							}
 						}
 					}
-					if (this.genCnt == 0) {
-						this.sbar_key_chk (ref this.selOptSta, 1, 4, optMax, true, 80);
+					if (talveliaCanvas.genCnt == 0) {
+						this.sbar_key_chk (ref talveliaCanvas.selOptSta, 1, 4, optMax, true, 80);
 					}
 				} else {
 					// While vibration is running, the clock is held back so the cursor does not
 					// move.
-					this.sysTim--;
-					this.curTim = this.sysTim % 3;
+					talveliaCanvas.sysTim--;
+					talveliaCanvas.curTim = talveliaCanvas.sysTim % 3;
 				}
 			}
-			this.bgm_req ((int)this.bk_bgm);
+			this.bgm_req ((int)talveliaCanvas.bk_bgm);
 			int rowMax = 4;
 			int rowOfs = 0;
-			sub = this.selOptSta;
+			sub = talveliaCanvas.selOptSta;
 			// sbar_list_ofs_cnt counts thirds of a row while scrolling, so one extra row is drawn.
 			// For example, cnt 1 and vec 1 move rows up by 80 / 3 = 26.
 			if (this.sbar_list_ofs_cnt % 3 > 0) {
@@ -3521,29 +3521,29 @@ public partial class talveliaCanvas : MonoBehaviour
 					continue;
 				}
 				work = 0;
-				if (this.selOpt == sub) {
-					if (this.selGrp != 0 || this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-						this.window_draw ((int)this.SCREEN_OFS_X + 540, rowY, 240, 48, 4);
+				if (talveliaCanvas.selOpt == sub) {
+					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 540, rowY, 240, 48, 4);
 					} else {
-						this.window_draw ((int)this.SCREEN_OFS_X + 540, rowY, 240, 48, 2);
+						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 540, rowY, 240, 48, 2);
 					}
-					if (this.selGrp != 0 || this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						work |= 4;
-						this.set_act_col ();
+						talveliaCanvas.set_act_col ();
 					}
 				} else {
-					this.window_draw ((int)this.SCREEN_OFS_X + 540, rowY, 240, 48, 2);
-					this.reset_clip ();
-					this.setColor (16777215);
+					talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 540, rowY, 240, 48, 2);
+					talveliaCanvas.reset_clip ();
+					talveliaCanvas.setColor (16777215);
 				}
-				this.drawString_sub (this.opt_idx_str [sub], (int)this.SCREEN_OFS_X + 160, rowY, work);
+				this.drawString_sub (this.opt_idx_str [sub], (int)talveliaCanvas.SCREEN_OFS_X + 160, rowY, work);
 				tmp = sub;
-				if (this.selGrp != 0 || this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
-					if (this.selOpt == sub && this.genCnt == 0) {
-						if (this.selOpt != 8 || this.scr_hensu [359] == 0 && this.btl_jump == 0) {
-							this.draw_ptn (135, (int)this.SCREEN_OFS_X + 540 - 40 + this.curTim, rowY + 7 + 2);
-							this.draw_ptn (136, (int)this.SCREEN_OFS_X + 540 + 240 + 3 - this.curTim, rowY + 7 + 2);
-							this.reset_clip ();
+				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+					if (talveliaCanvas.selOpt == sub && talveliaCanvas.genCnt == 0) {
+						if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
+							talveliaCanvas.draw_ptn (135, (int)talveliaCanvas.SCREEN_OFS_X + 540 - 40 + talveliaCanvas.curTim, rowY + 7 + 2);
+							talveliaCanvas.draw_ptn (136, (int)talveliaCanvas.SCREEN_OFS_X + 540 + 240 + 3 - talveliaCanvas.curTim, rowY + 7 + 2);
+							talveliaCanvas.reset_clip ();
 						}
 					}
 				}
@@ -3564,136 +3564,136 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				work |= 1;
 				if (tmp != 0 && tmp != 6) {
-					this.drawString_sub (this.opt_dat_str [tmp] [valIdx], (int)this.SCREEN_OFS_X + 540 + 120, rowY + 6, work);
+					this.drawString_sub (this.opt_dat_str [tmp] [valIdx], (int)talveliaCanvas.SCREEN_OFS_X + 540 + 120, rowY + 6, work);
 				}
 				// The volume gauge is drawn only while row 0 is on screen, and the alpha gauge
 				// only while row 6 is.
-				if (this.selOptSta == 0 || this.selOptSta == 1 && this.sbar_list_ofs_cnt % 3 > 0) {
+				if (talveliaCanvas.selOptSta == 0 || talveliaCanvas.selOptSta == 1 && this.sbar_list_ofs_cnt % 3 > 0) {
 					if (sub == 0) {
-						this.vol_gage_draw (this.sys_save [1], 100, (int)this.SCREEN_OFS_X + 540 + 20 + 10 + 5, rowY + 15, 53);
+						this.vol_gage_draw (this.sys_save [1], 100, (int)talveliaCanvas.SCREEN_OFS_X + 540 + 20 + 10 + 5, rowY + 15, 53);
 					}
 				}
-				if (this.selOptSta >= 2 || this.selOptSta == 1 && this.sbar_list_ofs_cnt % 3 > 0) {
+				if (talveliaCanvas.selOptSta >= 2 || talveliaCanvas.selOptSta == 1 && this.sbar_list_ofs_cnt % 3 > 0) {
 					if (sub == 6) {
-						this.vol_gage_draw (this.sys_save [5], 100, (int)this.SCREEN_OFS_X + 540 + 20 + 10 + 5, rowY + 15, 53);
+						this.vol_gage_draw (this.sys_save [5], 100, (int)talveliaCanvas.SCREEN_OFS_X + 540 + 20 + 10 + 5, rowY + 15, 53);
 					}
 				}
 			}
-			this.draw_item_bar_sub (this.selOptSta, 4, optMax, 1);
-			this.draw_ptn_sub (315, (int)this.SCREEN_OFS_X + 50, 15, 0, 100, 180);
-			this.ac_bar ((int)this.SCREEN_OFS_X + 103, 208, 752);
-			this.draw_ptn (315, (int)this.SCREEN_OFS_X + 51, 512);
-			this.ac_bar ((int)this.SCREEN_OFS_X + 103, 552, 752);
-			this.setColor (16777215);
+			this.draw_item_bar_sub (talveliaCanvas.selOptSta, 4, optMax, 1);
+			talveliaCanvas.draw_ptn_sub (315, (int)talveliaCanvas.SCREEN_OFS_X + 50, 15, 0, 100, 180);
+			talveliaCanvas.ac_bar ((int)talveliaCanvas.SCREEN_OFS_X + 103, 208, 752);
+			talveliaCanvas.draw_ptn (315, (int)talveliaCanvas.SCREEN_OFS_X + 51, 512);
+			talveliaCanvas.ac_bar ((int)talveliaCanvas.SCREEN_OFS_X + 103, 552, 752);
+			talveliaCanvas.setColor (16777215);
 			fontSize = Java.Graphics.GetGameFontSize ();
-			if (this.selGrp != 0 || this.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
+			if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)this.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 				Java.Graphics.SetGameFontSize (24f);
-				this.drawString_sub (optHelp [this.selOpt], this.SCREEN_CTR_X, 576, 1);
+				talveliaCanvas.drawString_sub (optHelp [talveliaCanvas.selOpt], talveliaCanvas.SCREEN_CTR_X, 576, 1);
 				Java.Graphics.SetGameFontSize (fontSize);
 			}
 			this.sys_top ();
-			if (this.selGrp == 0 && this.title_jump == 0) {
+			if (talveliaCanvas.selGrp == 0 && talveliaCanvas.title_jump == 0) {
 				if (this.ret_title_proc ()) {
 					break;
 				}
 				this.system_key_con ();
 			}
 			// genCnt 2 closes the screen as if back had been pressed.
-			if ((this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0 || this.genCnt == 2) {
+			if ((talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0 || talveliaCanvas.genCnt == 2) {
 				KeyPad.KeyPad.SetTouchUpWait ();
-				if (this.genCnt != 2) {
+				if (talveliaCanvas.genCnt != 2) {
 					this.snd_req_sub (17, 1);
 				} else {
-					this.genCnt = 0;
+					talveliaCanvas.genCnt = 0;
 				}
-				if (this.genCnt == 0 && flg == 0) {
+				if (talveliaCanvas.genCnt == 0 && flg == 0) {
 					this.snd_req_sub (17, 1);
-					if (this.selGrp != 0 && (this.selGrp != 1 || this.clr_save_flg == 0)) {
-						this.selGrp = 0;
-						this.sftKeyChg2 = 9;
+					if (talveliaCanvas.selGrp != 0 && (talveliaCanvas.selGrp != 1 || talveliaCanvas.clr_save_flg == 0)) {
+						talveliaCanvas.selGrp = 0;
+						talveliaCanvas.sftKeyChg2 = 9;
 						// The difficulty in play is reloaded from sys_save[13] on every exit.
-						this.scr_hensu [612] = this.sys_save [13];
+						talveliaCanvas.scr_hensu [612] = this.sys_save [13];
 					} else {
-						this.scr_hensu [612] = this.sys_save [13];
-						this.selNum = (byte)this.bk_selNum;
-						this.selVec = (byte)this.bk_selVec;
-						this.selMax = (byte)this.bk_selMax;
-						this.selXlen = (byte)this.bk_selXlen;
-						this.selLoopMode = (byte)this.bk_selLoopMode;
-						this.gamPha = this.bk_gamPha;
-						this.bgm_req ((int)this.bk_bgm);
-						this.sel_ctrl_sub_init (2, (int)this.selMnu, 8, 4, 1);
-						this.sftKeyChg = 3;
-						this.sftKeyChg2 = 44;
-						if ((int)this.title_jump != 0) {
-							this.mnuFlg &= -17;
-							this.sftKeyChg2 = 0;
-							this.sftKeyChg2 = 7;
+						talveliaCanvas.scr_hensu [612] = this.sys_save [13];
+						talveliaCanvas.selNum = (byte)talveliaCanvas.bk_selNum;
+						talveliaCanvas.selVec = (byte)talveliaCanvas.bk_selVec;
+						talveliaCanvas.selMax = (byte)talveliaCanvas.bk_selMax;
+						talveliaCanvas.selXlen = (byte)talveliaCanvas.bk_selXlen;
+						talveliaCanvas.selLoopMode = (byte)talveliaCanvas.bk_selLoopMode;
+						talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
+						this.bgm_req ((int)talveliaCanvas.bk_bgm);
+						talveliaCanvas.sel_ctrl_sub_init (2, (int)talveliaCanvas.selMnu, 8, 4, 1);
+						talveliaCanvas.sftKeyChg = 3;
+						talveliaCanvas.sftKeyChg2 = 44;
+						if ((int)talveliaCanvas.title_jump != 0) {
+							talveliaCanvas.mnuFlg &= -17;
+							talveliaCanvas.sftKeyChg2 = 0;
+							talveliaCanvas.sftKeyChg2 = 7;
 						}
-						if ((int)this.btl_jump != 0) {
-							this.mnuFlg &= -33;
-							this.sftKeyChg = 2;
-							this.sftKeyChg2 = 6;
-							this.scr_hensu [7] = 0;
-							this.joyTrg &= -2097153;
+						if ((int)talveliaCanvas.btl_jump != 0) {
+							talveliaCanvas.mnuFlg &= -33;
+							talveliaCanvas.sftKeyChg = 2;
+							talveliaCanvas.sftKeyChg2 = 6;
+							talveliaCanvas.scr_hensu [7] = 0;
+							talveliaCanvas.joyTrg &= -2097153;
 							this.btl_cur_init ();
-							this.sync_time = 78;
+							talveliaCanvas.sync_time = 78;
 						}
-						this.vib_time_set (this.STATUS_KCHECK_NOCHECK);
-						this.scr_hensu [612] = this.sys_save [13];
-						this.btl_jump = 0;
-						this.title_jump = 0;
+						this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
+						talveliaCanvas.scr_hensu [612] = this.sys_save [13];
+						talveliaCanvas.btl_jump = 0;
+						talveliaCanvas.title_jump = 0;
 					}
 				} else {
-					this.genCnt = 0;
+					talveliaCanvas.genCnt = 0;
 				}
 			}
 			break;
 		case 45:
-			this.sftKeyChg = 3;
-			this.sftKeyChg2 = 8;
-			this.gamPha = 46;
+			talveliaCanvas.sftKeyChg = 3;
+			talveliaCanvas.sftKeyChg2 = 8;
+			talveliaCanvas.gamPha = 46;
 			goto case 46;
 		case 46:
-			if ((this.joyTrg & 2097152) != 0 || (this.joyTrg & 8388608) != 0)
+			if ((talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0)
 			{
 				this.snd_req_sub (17, 1);
-				this.gamPha = this.bk_gamPha;
+				talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
 			}
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			this.cock_bg (588);
-			this.setColor (16777215);
-			if (this.japan)
+			talveliaCanvas.setColor (16777215);
+			if (talveliaCanvas.japan)
 			{
-				this.drawStringCenter ("KEMCOのFacebookページを「いいね！」して", this.SCREEN_CTR_X, 204);
-				this.drawStringCenter ("最新情報やセール情報をゲット！", this.SCREEN_CTR_X, 240);
+				talveliaCanvas.drawStringCenter ("KEMCOのFacebookページを「いいね！」して", talveliaCanvas.SCREEN_CTR_X, 204);
+				talveliaCanvas.drawStringCenter ("最新情報やセール情報をゲット！", talveliaCanvas.SCREEN_CTR_X, 240);
 			}
 			else
 			{
-				this.drawStringCenter ("Like our Facebook page!", this.SCREEN_CTR_X, 168);
-				this.drawStringCenter ("You can also find the latest news", this.SCREEN_CTR_X, 204);
-				this.drawStringCenter ("on PRIRITEC about deals and sales!", this.SCREEN_CTR_X, 240);
+				talveliaCanvas.drawStringCenter ("Like our Facebook page!", talveliaCanvas.SCREEN_CTR_X, 168);
+				talveliaCanvas.drawStringCenter ("You can also find the latest news", talveliaCanvas.SCREEN_CTR_X, 204);
+				talveliaCanvas.drawStringCenter ("on PRIRITEC about deals and sales!", talveliaCanvas.SCREEN_CTR_X, 240);
 			}
-			this.window_draw ((int)this.SCREEN_OFS_X + 200, 330, 560, 120, 4);
-			this.set_act_col ();
+			talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 200, 330, 560, 120, 4);
+			talveliaCanvas.set_act_col ();
 			int[] fbIconPtn = new int[] {2, 695, 45, 45};
-			int fbIconX = (int)this.SCREEN_CTR_X - 256;
+			int fbIconX = (int)talveliaCanvas.SCREEN_CTR_X - 256;
 			int fbIconY = 369;
-			this._drawImageNum (9, fbIconX, fbIconY, fbIconPtn [0], fbIconPtn [1], fbIconPtn [2], fbIconPtn [3], 1f);
-			if (this.japan)
+			talveliaCanvas._drawImageNum (9, fbIconX, fbIconY, fbIconPtn [0], fbIconPtn [1], fbIconPtn [2], fbIconPtn [3], 1f);
+			if (talveliaCanvas.japan)
 			{
 				Java.Graphics.SetGameFontSize (30f);
-				this.drawStringCenter ("   Facebookページにアクセスすると", this.SCREEN_CTR_X, 356);
-				this.drawStringCenter ("５０FEPプレゼント！", this.SCREEN_CTR_X, 392);
+				talveliaCanvas.drawStringCenter ("   Facebookページにアクセスすると", talveliaCanvas.SCREEN_CTR_X, 356);
+				talveliaCanvas.drawStringCenter ("５０FEPプレゼント！", talveliaCanvas.SCREEN_CTR_X, 392);
 				Java.Graphics.SetGameFontSize (32f);
 			}
 			else
 			{
-				this.drawStringCenter ("Access our Facebook page", this.SCREEN_CTR_X, 356);
-				this.drawStringCenter ("and get 50 FEP", this.SCREEN_CTR_X, 392);
+				talveliaCanvas.drawStringCenter ("Access our Facebook page", talveliaCanvas.SCREEN_CTR_X, 356);
+				talveliaCanvas.drawStringCenter ("and get 50 FEP", talveliaCanvas.SCREEN_CTR_X, 392);
 			}
-			if ((this.joyTrg & 1048608) != 0 || KeyPad.KeyPad.CheckTouchArea ((int)this.SCREEN_OFS_X + 200, 330, 560, 120, -1))
+			if ((talveliaCanvas.joyTrg & 1048608) != 0 || KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + 200, 330, 560, 120, -1))
 			{
 				this.snd_req_sub (17, 1);
 				// The reward of 50 is added only once (bit 2). Setting it also stops the campaign
@@ -3703,11 +3703,11 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.sint_add (ref this.kakin_hensu, 0, 50);
 					this.data_idx_save_short (this.kakin_hensu, 13, 0, 2);
 					this.sys_save [8] |= 2;
-					this.game_init_flg = 1;
+					talveliaCanvas.game_init_flg = 1;
 					this.data_idx_save (this.sys_save, 1, 0, 35);
 				}
-				this.gamPha = this.bk_gamPha;
-				if (this.japan)
+				talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
+				if (talveliaCanvas.japan)
 				{
 					string url = "fb://profile/100000000000001";
 					string url2 = "http://www.facebook.com/publisher.example.jp";
@@ -3724,75 +3724,75 @@ public partial class talveliaCanvas : MonoBehaviour
 		case 990:
 			this.setSoftIcon (this.SOFT_KEY_1, 1);
 			this.setSoftIcon (this.SOFT_KEY_2, 11);
-			this.gamPha = 991;
+			talveliaCanvas.gamPha = 991;
 			goto case 991;
 		case 991:
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			this.cock_bg (588);
-			this.setColor (16777215);
-			if ((this.joyTrg & 2097152) != 0) {
-				this.gamPha = this.bk_gamPha;
+			talveliaCanvas.setColor (16777215);
+			if ((talveliaCanvas.joyTrg & 2097152) != 0) {
+				talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
 				this.setSoftIcon (this.SOFT_KEY_1, -1);
 				this.setSoftIcon (this.SOFT_KEY_2, 11);
 				this.snd_req_sub (17, 1);
-			} else if ((this.joyTrg & 4194304) != 0) {
+			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
 			}
 			break;
 		case 992:
 			this.setSoftIcon (this.SOFT_KEY_1, 0);
 			this.setSoftIcon (this.SOFT_KEY_2, -1);
-			this.gamPha = 993;
+			talveliaCanvas.gamPha = 993;
 			goto case 993;
 		case 993:
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.setColor (16777215);
-			if ((this.joyTrg & 2097152) != 0) {
-				this.gamPha = this.bk_gamPha;
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (16777215);
+			if ((talveliaCanvas.joyTrg & 2097152) != 0) {
+				talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
 				this.setSoftIcon (this.SOFT_KEY_1, -1);
 				this.setSoftIcon (this.SOFT_KEY_2, -1);
 				this.snd_req_sub (17, 1);
-			} else if ((this.joyTrg & 4194304) != 0) {
+			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
 			}
 			break;
 		case 994:
-			this.sftKeyChg = 20;
-			this.sftKeyChg2 = 42;
-			this.gamPha = 995;
+			talveliaCanvas.sftKeyChg = 20;
+			talveliaCanvas.sftKeyChg2 = 42;
+			talveliaCanvas.gamPha = 995;
 			goto case 995;
 		case 995:
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.setColor (16777215);
-			if ((this.joyTrg & 2097152) != 0) {
-				this.taiken_save_flg = 2;
-				this.gamPha = 24;
-				this.selMnu = 7;
-				this.title_jump = 1;
-				this.selSys = (this.selGrp = 0);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (16777215);
+			if ((talveliaCanvas.joyTrg & 2097152) != 0) {
+				talveliaCanvas.taiken_save_flg = 2;
+				talveliaCanvas.gamPha = 24;
+				talveliaCanvas.selMnu = 7;
+				talveliaCanvas.title_jump = 1;
+				talveliaCanvas.selSys = (talveliaCanvas.selGrp = 0);
 				this.snd_req_sub (17, 1);
-			} else if ((this.joyTrg & 4194304) != 0) {
+			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
 			}
 			break;
 		case 996:
-			this.sftKeyChg = 20;
-			this.sftKeyChg2 = 41;
-			this.gamPha = 997;
+			talveliaCanvas.sftKeyChg = 20;
+			talveliaCanvas.sftKeyChg2 = 41;
+			talveliaCanvas.gamPha = 997;
 			goto case 997;
 		case 997:
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.setColor (16777215);
-			if ((this.joyTrg & 2097152) != 0) {
-				this.taiken_save_flg = 1;
-				this.gamPha = 24;
-				this.selMnu = 7;
-				this.title_jump = 1;
-				this.selSys = (this.selGrp = 0);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (16777215);
+			if ((talveliaCanvas.joyTrg & 2097152) != 0) {
+				talveliaCanvas.taiken_save_flg = 1;
+				talveliaCanvas.gamPha = 24;
+				talveliaCanvas.selMnu = 7;
+				talveliaCanvas.title_jump = 1;
+				talveliaCanvas.selSys = (talveliaCanvas.selGrp = 0);
 				this.snd_req_sub (17, 1);
 				// Leaving the trial copies the stored flags and variables back before the save
 				// screen.
@@ -3800,111 +3800,111 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.scr_flg [idx] = (sbyte)this.mem_flg [idx];
 				}
 				for (idx = 0; idx < 1377; idx++) {
-					this.scr_hensu [idx] = this.mem_hensu [idx];
+					talveliaCanvas.scr_hensu [idx] = this.mem_hensu [idx];
 				}
-			} else if ((this.joyTrg & 4194304) != 0) {
+			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
 			}
 			break;
 		case 50:
-			this.gamPha = 51;
-			this.sftKeyChg = 0;
-			this.sftKeyChg2 = 0;
-			this.sftKeyNum = 0;
-			this.sftKeyNum2 = 0;
-			this.credit_timer = -6;
-			this.credit_img_idx = 0;
-			this.credit_img_idx2 = 0;
-			this.credit_idx = 0;
-			this.genCnt = 0;
-			this.pro_str_idx = -19;
-			this.reset_clip ();
+			talveliaCanvas.gamPha = 51;
+			talveliaCanvas.sftKeyChg = 0;
+			talveliaCanvas.sftKeyChg2 = 0;
+			talveliaCanvas.sftKeyNum = 0;
+			talveliaCanvas.sftKeyNum2 = 0;
+			talveliaCanvas.credit_timer = -6;
+			talveliaCanvas.credit_img_idx = 0;
+			talveliaCanvas.credit_img_idx2 = 0;
+			talveliaCanvas.credit_idx = 0;
+			talveliaCanvas.genCnt = 0;
+			talveliaCanvas.pro_str_idx = -19;
+			talveliaCanvas.reset_clip ();
 			GC.Collect ();
 			this.bgm_req (0);
 			this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [0]);
-			this.sftKeyNum2 = 0;
-			this.sftKeyChg2 = -1;
+			talveliaCanvas.sftKeyNum2 = 0;
+			talveliaCanvas.sftKeyChg2 = -1;
 			goto case 51;
 		case 51:
 			this.snd_on_off_chk ();
-			this.reset_clip ();
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.setHutiColor (0);
+			talveliaCanvas.reset_clip ();
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.setHutiColor (0);
 			// Credits use 36-pixel lines, 19 on screen. Each entry is (colour index, text).
 			// pro_str_idx starts at -19, so the text enters from below.
-			if ((int)this.genCnt >= (this.pro_str_idx + 18 + 1) * 36)
+			if ((int)talveliaCanvas.genCnt >= (talveliaCanvas.pro_str_idx + 18 + 1) * 36)
 			{
-				this.pro_str_idx += 1;
+				talveliaCanvas.pro_str_idx += 1;
 			}
 			for (idx = 0; idx < 19; idx++)
 			{
-				if (idx + (int)this.pro_str_idx < 0 || idx + (int)this.pro_str_idx >= this.prologue2_str.Length)
+				if (idx + (int)talveliaCanvas.pro_str_idx < 0 || idx + (int)talveliaCanvas.pro_str_idx >= this.prologue2_str.Length)
 				{
 					continue;
 				}
-				this.setColor (this.col_tbl [int.Parse (this.prologue2_str [idx + (int)this.pro_str_idx] [0])]);
-				this.drawString_sub (this.prologue2_str [idx + (int)this.pro_str_idx] [1], (int)this.SCREEN_CTR_X, 0 + idx * 36 - (int)this.genCnt % 36, 1);
+				this.setColor (this.col_tbl [int.Parse (this.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [0])]);
+				this.drawString_sub (this.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [1], (int)talveliaCanvas.SCREEN_CTR_X, 0 + idx * 36 - (int)talveliaCanvas.genCnt % 36, 1);
 			}
 			// The credits end once genCnt passes (entries + 18) * 32 + 350. Holding a touch or key
 			// runs them 5 times faster.
-			if ((int)this.genCnt > (this.prologue2_str.Length + 18) * 32 + 30 + 320)
+			if ((int)talveliaCanvas.genCnt > (this.prologue2_str.Length + 18) * 32 + 30 + 320)
 			{
-				this.gamPha = 48;
-				this.selGrp = 0;
-				this.sftKeyChg = 0;
-				this.reset_clip ();
+				talveliaCanvas.gamPha = 48;
+				talveliaCanvas.selGrp = 0;
+				talveliaCanvas.sftKeyChg = 0;
+				talveliaCanvas.reset_clip ();
 			}
-			if (KeyPad.KeyPad.CheckTouchArea (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT, -1, false) || (this.joy & 34603040) != 0)
+			if (KeyPad.KeyPad.CheckTouchArea (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, -1, false) || (talveliaCanvas.joy & 34603040) != 0)
 			{
-				this.genCnt += 5;
+				talveliaCanvas.genCnt += 5;
 			}
 			else
 			{
-				this.genCnt++;
+				talveliaCanvas.genCnt++;
 			}
 			break;
 		case 2999:
-			this.gamPha = 2998;
+			talveliaCanvas.gamPha = 2998;
 			goto case 2998;
 		case 2998:
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 			this.otoiawase_req ();
-			this.gamPha = 5;
+			talveliaCanvas.gamPha = 5;
 			break;
 		case 1999:
 			this.image_delete (2);
 			this.image_ptn_set2 ("set", 2, null, -1, 193, 255);
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.gamPha = 1998;
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.gamPha = 1998;
 			break;
 		case 1998:
-			this._drawImageNum (2, ((int)this.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
+			talveliaCanvas._drawImageNum (2, ((int)talveliaCanvas.SCREEN_WIDTH - 1136) / 2, 0, 1f, false);
 			float gameFontSize = Java.Graphics.GetGameFontSize ();
-			this.window_draw ((int)this.SCREEN_OFS_X + 146, 138, 664, 364, 1024);
+			talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 146, 138, 664, 364, 1024);
 			Java.Graphics.SetGameFontSize (36f);
-			this.setColor (16777215);
-			this.drawStringCenter ("※　はじめに　※", this.SCREEN_CTR_X, 196);
-			this.ac_bar ((int)this.SCREEN_OFS_X + 277, 236, 404);
+			talveliaCanvas.setColor (16777215);
+			talveliaCanvas.drawStringCenter ("※　はじめに　※", talveliaCanvas.SCREEN_CTR_X, 196);
+			talveliaCanvas.ac_bar ((int)talveliaCanvas.SCREEN_OFS_X + 277, 236, 404);
 			Java.Graphics.SetGameFontSize (24f);
-			this.drawStringCenter ("このアプリには追加課金要素が含まれておりますが、", this.SCREEN_CTR_X, 266);
-			this.drawStringCenter ("追加課金なしでも本編を", this.SCREEN_CTR_X, 302);
-			this.drawStringCenter ("最後までプレイすることができます。", this.SCREEN_CTR_X, 338);
-			this.drawStringCenter ("追加課金では、便利アイテムや", this.SCREEN_CTR_X, 374);
-			this.drawStringCenter ("特別なダンジョンなどお楽しみいただけます。", this.SCREEN_CTR_X, 410);
-			this.draw_ptn (133, (int)this.SCREEN_OFS_X + 780, 454 + this.curTim);
-			if (this.TouchScreen () != -1 || (this.joyTrg & 1048608) != 0) {
-				this.gamPha = 2;
+			talveliaCanvas.drawStringCenter ("このアプリには追加課金要素が含まれておりますが、", talveliaCanvas.SCREEN_CTR_X, 266);
+			talveliaCanvas.drawStringCenter ("追加課金なしでも本編を", talveliaCanvas.SCREEN_CTR_X, 302);
+			talveliaCanvas.drawStringCenter ("最後までプレイすることができます。", talveliaCanvas.SCREEN_CTR_X, 338);
+			talveliaCanvas.drawStringCenter ("追加課金では、便利アイテムや", talveliaCanvas.SCREEN_CTR_X, 374);
+			talveliaCanvas.drawStringCenter ("特別なダンジョンなどお楽しみいただけます。", talveliaCanvas.SCREEN_CTR_X, 410);
+			talveliaCanvas.draw_ptn (133, (int)talveliaCanvas.SCREEN_OFS_X + 780, 454 + talveliaCanvas.curTim);
+			if (this.TouchScreen () != -1 || (talveliaCanvas.joyTrg & 1048608) != 0) {
+				talveliaCanvas.gamPha = 2;
 			}
 			Java.Graphics.SetGameFontSize (gameFontSize);
 			break;
 		case 97:
 			if (Java.IApplication.DebugMode ()) {
-				this.gamPha = 98;
-				this.debMapNum = (short)this.scr_hensu [229];
-				this.debPlaNum = (short)this.scr_hensu [261];
+				talveliaCanvas.gamPha = 98;
+				this.debMapNum = (short)talveliaCanvas.scr_hensu [229];
+				this.debPlaNum = (short)talveliaCanvas.scr_hensu [261];
 				this.debMapX = (short)((int)this.gchr_x [0] / 20);
 				this.debMapY = (short)((int)this.gchr_y [0] / 20);
 				this.scr_flg [35] = -1;
@@ -3912,28 +3912,28 @@ public partial class talveliaCanvas : MonoBehaviour
 			break;
 		case 98:
 			if (Java.IApplication.DebugMode ()) {
-				this.reset_clip ();
-				this.setColor (0);
-				this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+				talveliaCanvas.reset_clip ();
+				talveliaCanvas.setColor (0);
+				talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 				this.deb_map_sel_draw ();
 			}
 			break;
 		case 99:
-			this.sync_time = 90;
-			this.reset_clip ();
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
-			this.setColor (16777215);
+			talveliaCanvas.sync_time = 90;
+			talveliaCanvas.reset_clip ();
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
+			talveliaCanvas.setColor (16777215);
 			this.deb_window ();
 			break;
 		default:
 			break;
 		}
 		// The screen is blanked again after drawing, so nothing shows during the blank frames.
-		if (this.back_draw_cnt > 0) {
-			this.reset_clip ();
-			this.setColor (0);
-			this.fillRect (0, 0, (int)this.SCREEN_WIDTH, (int)this.SCREEN_HEIGHT);
+		if (talveliaCanvas.back_draw_cnt > 0) {
+			talveliaCanvas.reset_clip ();
+			talveliaCanvas.setColor (0);
+			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 		}
 		if (this.soft_all_chg_chk () != 0) {
 			this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [0]);
@@ -3941,22 +3941,22 @@ public partial class talveliaCanvas : MonoBehaviour
 		}
 		// A soft-key change is a one-frame request. The icon is set only if it differs, then the
 		// request is cleared to -1.
-		if (this.sftKeyChg != -1) {
-			if ((int)this.sftKeyNum != this.sftKeyChg) {
-				this.setSoftIcon (this.SOFT_KEY_1, (int)this.sftIconTbl [this.sftKeyChg]);
-				this.sftKeyNum = (sbyte)this.sftKeyChg;
+		if (talveliaCanvas.sftKeyChg != -1) {
+			if ((int)talveliaCanvas.sftKeyNum != talveliaCanvas.sftKeyChg) {
+				this.setSoftIcon (this.SOFT_KEY_1, (int)this.sftIconTbl [talveliaCanvas.sftKeyChg]);
+				talveliaCanvas.sftKeyNum = (sbyte)talveliaCanvas.sftKeyChg;
 			}
-			this.sftKeyChg = -1;
+			talveliaCanvas.sftKeyChg = -1;
 		}
-		if (this.sftKeyChg2 != -1) {
-			if ((int)this.sftKeyNum2 != this.sftKeyChg2) {
-				this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [this.sftKeyChg2]);
-				this.sftKeyNum2 = (sbyte)this.sftKeyChg2;
+		if (talveliaCanvas.sftKeyChg2 != -1) {
+			if ((int)talveliaCanvas.sftKeyNum2 != talveliaCanvas.sftKeyChg2) {
+				this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [talveliaCanvas.sftKeyChg2]);
+				talveliaCanvas.sftKeyNum2 = (sbyte)talveliaCanvas.sftKeyChg2;
 			}
-			this.sftKeyChg2 = -1;
+			talveliaCanvas.sftKeyChg2 = -1;
 		}
-		if (this.vib_time_cnt > 0) {
-			this.vib_time_cnt--;
+		if (talveliaCanvas.vib_time_cnt > 0) {
+			talveliaCanvas.vib_time_cnt--;
 		}
 		if ((int)this.keep_data_chk_start != 0) {
 			this.ijyou_soubi_chk ();
@@ -3966,17 +3966,17 @@ public partial class talveliaCanvas : MonoBehaviour
 		}
 		// The scr_flg[142] review request is handled only on the map. It is cleared after it
 		// opens.
-		if (this.scr_flg [142] != 0 && this.gamPha == 13 && !Java.IApplication.PriritecTeikoku ()) {
-			this.selAsk = 0;
+		if (this.scr_flg [142] != 0 && talveliaCanvas.gamPha == 13 && !Java.IApplication.PriritecTeikoku ()) {
+			talveliaCanvas.selAsk = 0;
 			this.reviewDialog ();
 			this.scr_flg [142] = 0;
 		}
-		if (this.fade_cnt == 0 && this.gamPha != 50 && this.gamPha != 51) {
+		if (talveliaCanvas.fade_cnt == 0 && talveliaCanvas.gamPha != 50 && talveliaCanvas.gamPha != 51) {
 			this.dispSoftIcon ();
 		}
 		// Dialogs are drawn last so they sit on top of the phase, but not over the quit dialog.
-		if (this.dialogFlg != 0 && !this.bAppEndDlg) {
-			if (this.dialogFlg == 5) {
+		if (talveliaCanvas.dialogFlg != 0 && !this.bAppEndDlg) {
+			if (talveliaCanvas.dialogFlg == 5) {
 				this.reviewDialog ();
 			} else {
 				this.dialog ("rewrite");

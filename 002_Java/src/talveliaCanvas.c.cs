@@ -281,7 +281,7 @@ public partial class talveliaCanvas : MonoBehaviour
 		if (news_flg == 0)
 		{
 			int px = view_x + 4;
-			int py = (int)(camera.pixelHeight - 96f);
+			int py = (int)(Camera.main.pixelHeight - 96f);
 			news_flg = 1;
 			Binding.priritec_plugin_reset();
 			Binding.news_req(px, py);

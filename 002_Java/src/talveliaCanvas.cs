@@ -81,7 +81,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static int move_tag_y = 0;
 	private static int move_axis_sw = 0;
 	private static int move_axis_change_cnt = 0;
-	private static int touch_sel = 0;
 	private static int pause_bgm_wait_cnt;
 
 	/// <summary>
@@ -228,7 +227,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	/// </summary>
 	private int STATUS_KCHECK;
 	private static byte taiken_save_flg;
-	public static int sftKeyChg;
 	public static int sftKeyNum;
 	public static int sftKeyChg2;
 	public static int sftKeyNum2;
@@ -243,7 +241,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	public static byte campaignFlg;
 	public static short cut_cen_idx;
 	public static bool cut_cen_data_flg;
-	public static byte cut_cancel_flg;
 	public static bool map_op_del_flg;
 	public int btl_pause_flg = 0;
 
@@ -289,8 +286,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static int help_sub_idx;
 	private static int help_idx_sta;
 	private string[][] help;
-	private static int nanido_num;
-	private static int nanido_pha;
 	private static short[][] sav_tmp_dat;
 	private static string[][] sav_tmp_dat_name;
 	private static byte clr_save_flg;
@@ -332,11 +327,8 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static string ver_str;
 	private static bool japan;
 	private static Java.Graphics3D off3d;
-	private static int tex_draw_mode;
 	private static int efe_cam_idx;
 	private static int efe_cam_time;
-	private static short[][] _tex_size;
-	private static short trans_mode;
 	private static int nearest_mode;
 	private static byte color_kye_mode;
 	private static short draw_counter;
@@ -366,7 +358,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static int map_write_cnt;
 	private static int btl_bg_no;
 	private bool btl_evt_flg;
-	private static int flash_after_flg;
 	private static int player_walk_end_flg;
 	private static short pshChr;
 	private static short scr_btl_field;
@@ -398,11 +389,8 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static int tmp_cnt;
 	private static int k_now_col;
 	private static int k_huti_col;
-	private static int now_col;
-	private static int huti_col;
 	private static bool now_not_flip_flg;
 
-	private static int draw_tex_scale;
 	private static int fb_jmp_cnt;
 
 	private static int dialogFlg;
@@ -429,12 +417,9 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static int bgm_flg;
 	private static int vib_time_cnt;
 	private static Java.Thread thread;
-	private static int offWidth;
-	private static int offHeight;
 	private static int fontHeight;
 	private static int msg_ofs_x;
 	private static int msg_ofs_y;
-	private static int str_offHeight;
 	private static int font_idx;
 	/// <summary>
 	/// Times are long so that large elapsed-time values do not overflow as an int would.
@@ -520,7 +505,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static byte keep_ev_no;
 	private static byte keep_ev_chr;
 	private static byte result_phase;
-	private static byte alpha_mode;
 	private static sbyte ran_move_tag_tbl_idx;
 	private static byte ran_move_mode;
 	private static byte btl_move_wait;
@@ -706,18 +690,13 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	public static int cptDrw;
 	public static int mnuFlg;
 	public static short msgFlg;
-	public static int selMnu;
 	public static int selItm;
 	public static int selUse;
-	public static int selSys;
-	public static int selAsk;
 	public static int selBtl;
 	public static int selBtlBk;
 	public static int selEqu;
 	public static int selOdr;
 	public static int selSubMnu;
-	public static int selGrp;
-	public static int bk_selGrp;
 	public static byte sub_menu_flg;
 	public static byte omakase_menu_flg;
 	public static short map_ply_x;
@@ -729,10 +708,8 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	public static short map_rikka_x;
 	public static short map_rikka_y;
 	public static byte map_jump_flg;
-	public static byte title_jump;
 	public static byte btl_jump;
 	public static byte menu_act_time;
-	public static byte hikitugi_jump;
 	public static byte zukan_jump_flg;
 	public static byte circle_size;
 	public static byte kakin_jump_flg;
@@ -1100,7 +1077,6 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static short ply_li_len;
 	private static bool non_draw_flg;
 	private static bool roll_bun_data_flg;
-	private static bool draw_3d_flg;
 	private static bool non_chr_mode_flg;
 	private static short efe_act_que_idx;
 	private static short btl_act_save;

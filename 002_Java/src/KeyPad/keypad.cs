@@ -1530,7 +1530,7 @@ namespace KeyPad
 		}
 		
 		private static bool touch_disable = false;
-		public static bool CheckTouchArea( int x, int y, int w, int h ,int idx,bool bTrg ){
+		public static bool CheckTouchArea( int x, int y, int w, int h ,int idx,bool is_double ){
 			if(touch_disable){
 				return false;
 			}
@@ -1545,7 +1545,7 @@ namespace KeyPad
 			idx = SetTouchArea(  x,  y,  w,  h , idx,true);
 			
 			Status touch = m_status[0];
-			if(bTrg==false){
+			if(is_double==false){
 				if(touch.m_type == Status.Type.NONE){
 					return false;
 				}
@@ -1553,7 +1553,7 @@ namespace KeyPad
 					return false;
 				}
 			}else{
-				// With bTrg the area answers only on the touch-down frame. Without it, it answers
+				// With is_double the area answers only on the touch-down frame. Without it, it answers
 				// on every held frame.
 				if(touch.m_type != Status.Type.TOUCH_DOWN){
 					return false;
