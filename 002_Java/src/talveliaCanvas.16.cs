@@ -17,14 +17,14 @@ public partial class talveliaCanvas : MonoBehaviour
         // Touch steering only runs when sys_save[12] is 0, or on the Xperia Play path with
         // xperiaPlayMode 0. It is also skipped while a menu, a script lock, a message wait, cptDrw
         // bit 4096 or an effect is active, so a tap cannot move the player during those states.
-        if (this.sys_save[12] == 0 || (this.isXperiaPlay && this.xperiaPlayMode == 0))
+        if (talveliaCanvas.sys_save[12] == 0 || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0))
         {
             if (talveliaCanvas.mnuFlg == 0 && !Scr_lock_chk() && talveliaCanvas.scr_msg_wait == 0 && (talveliaCanvas.cptDrw & 4096) == 0 && talveliaCanvas.efe_draw_flg == 0)
             {
                 Vector2 touchPosOfsLength = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
                 if (touchPosOfsLength.x != -1f && touchPosOfsLength.y != -1f)
                 {
-                    int talkIdx = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 1);
+                    int talkIdx = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 1);
                     if (talkIdx != -1)
                     {
                         int ofsX = (int)touchPosOfsLength.x;
@@ -33,28 +33,28 @@ public partial class talveliaCanvas : MonoBehaviour
                         // one 20-unit tile is 56 pixels wide. Subtracting 28 more (half a tile)
                         // measures the tap from the centre of the player's tile instead of its
                         // corner. gchr_z/32 lifts the sprite by its height.
-                        ofsX -= this.MAP_OFS_X + (this.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 + 28;
-                        ofsY -= (this.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100 + 28;
+                        ofsX -= talveliaCanvas.MAP_OFS_X + (talveliaCanvas.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 + 28;
+                        ofsY -= (talveliaCanvas.gchr_y[0] - scr_y - talveliaCanvas.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100 + 28;
                         // This is the inverse scale, 100/280. A tap 56 pixels right of centre
                         // gives 56*100/280 = 20 units, exactly one tile. Integer division means
                         // anything under 2.8 pixels rounds to zero.
-                        int tapX = this.gchr_x[0] + ofsX * 100 / 280;
-                        int tapY = this.gchr_y[0] + ofsY * 100 / 280;
+                        int tapX = talveliaCanvas.gchr_x[0] + ofsX * 100 / 280;
+                        int tapY = talveliaCanvas.gchr_y[0] + ofsY * 100 / 280;
                         // A tap counts as "talk" only when it lies in a straight line from the
                         // player in the direction already faced. For example, with muki 1 the tap
                         // must be above (smaller y) in the same column. It then raises the same
                         // joyTrg bit 1048576 that the talk test further down checks through mask
                         // 1048608 (1048576 | 32).
-                        if (tapX - this.gchr_x[0] == 0)
+                        if (tapX - talveliaCanvas.gchr_x[0] == 0)
                         {
-                            if ((tapY < this.gchr_y[0] && this.gchr_muki[0] == 1) || (tapY > this.gchr_y[0] && this.gchr_muki[0] == 3))
+                            if ((tapY < talveliaCanvas.gchr_y[0] && talveliaCanvas.gchr_muki[0] == 1) || (tapY > talveliaCanvas.gchr_y[0] && talveliaCanvas.gchr_muki[0] == 3))
                             {
                                 talveliaCanvas.joyTrg |= 1048576;
                             }
                         }
-                        else if (tapY - this.gchr_y[0] == 0)
+                        else if (tapY - talveliaCanvas.gchr_y[0] == 0)
                         {
-                            if ((tapX < this.gchr_x[0] && this.gchr_muki[0] == 2) || (tapX > this.gchr_x[0] && this.gchr_muki[0] == 0))
+                            if ((tapX < talveliaCanvas.gchr_x[0] && talveliaCanvas.gchr_muki[0] == 2) || (tapX > talveliaCanvas.gchr_x[0] && talveliaCanvas.gchr_muki[0] == 0))
                             {
                                 talveliaCanvas.joyTrg |= 1048576;
                             }
@@ -76,44 +76,44 @@ public partial class talveliaCanvas : MonoBehaviour
                     }
                     if (touchPosOfsLength.x != -1f && touchPosOfsLength.y != -1f)
                     {
-                        this.move_touch_pos2 = touchPosOfsLength;
-                        this.move_touch_pos.x = touchPosOfsLength.x;
-                        this.move_touch_pos.y = touchPosOfsLength.y;
-                        int touchX = (int)this.move_touch_pos.x;
-                        int touchY = (int)this.move_touch_pos.y;
-                        touchX -= this.MAP_OFS_X + (this.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100;
-                        touchY -= (this.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100;
+                        talveliaCanvas.move_touch_pos2 = touchPosOfsLength;
+                        talveliaCanvas.move_touch_pos.x = touchPosOfsLength.x;
+                        talveliaCanvas.move_touch_pos.y = touchPosOfsLength.y;
+                        int touchX = (int)talveliaCanvas.move_touch_pos.x;
+                        int touchY = (int)talveliaCanvas.move_touch_pos.y;
+                        touchX -= talveliaCanvas.MAP_OFS_X + (talveliaCanvas.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100;
+                        touchY -= (talveliaCanvas.gchr_y[0] - scr_y - talveliaCanvas.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100;
                         // move_tag_x/y is the tap in map units, snapped to the 20-unit tile grid.
                         // C# % keeps the sign of the dividend, so a negative value truncates
                         // toward zero: 47 -> 40, but -47 -> -40. Targets left of or above the
                         // origin therefore snap differently from those on the positive side.
-                        talveliaCanvas.move_tag_x = this.gchr_x[0] + touchX * 100 / 280;
+                        talveliaCanvas.move_tag_x = talveliaCanvas.gchr_x[0] + touchX * 100 / 280;
                         talveliaCanvas.move_tag_x -= talveliaCanvas.move_tag_x % 20;
-                        talveliaCanvas.move_tag_y = this.gchr_y[0] + touchY * 100 / 280;
+                        talveliaCanvas.move_tag_y = talveliaCanvas.gchr_y[0] + touchY * 100 / 280;
                         talveliaCanvas.move_tag_y -= talveliaCanvas.move_tag_y % 20;
                         // Facing changes immediately only when the target is on the same row or
                         // column as the player. A diagonal target leaves the facing to whichever
                         // axis the player walks first.
-                        if (talveliaCanvas.move_tag_x - this.gchr_x[0] == 0)
+                        if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] == 0)
                         {
-                            if (talveliaCanvas.move_tag_y < this.gchr_y[0])
+                            if (talveliaCanvas.move_tag_y < talveliaCanvas.gchr_y[0])
                             {
-                                this.gchr_muki[0] = 1;
+                                talveliaCanvas.gchr_muki[0] = 1;
                             }
-                            else if (talveliaCanvas.move_tag_y > this.gchr_y[0])
+                            else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0])
                             {
-                                this.gchr_muki[0] = 3;
+                                talveliaCanvas.gchr_muki[0] = 3;
                             }
                         }
-                        else if (talveliaCanvas.move_tag_y - this.gchr_y[0] == 0)
+                        else if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] == 0)
                         {
-                            if (talveliaCanvas.move_tag_x < this.gchr_x[0])
+                            if (talveliaCanvas.move_tag_x < talveliaCanvas.gchr_x[0])
                             {
-                                this.gchr_muki[0] = 2;
+                                talveliaCanvas.gchr_muki[0] = 2;
                             }
-                            else if (talveliaCanvas.move_tag_x > this.gchr_x[0])
+                            else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0])
                             {
-                                this.gchr_muki[0] = 0;
+                                talveliaCanvas.gchr_muki[0] = 0;
                             }
                         }
                         // move_axis_sw picks which axis to walk first: 0 is horizontal, 1 is
@@ -121,7 +121,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         // It is also chosen when |dx| > |dy| and dy is not zero, so the shorter
                         // leg is walked first and the longer straight run is kept for last.
                         talveliaCanvas.move_axis_sw = 0;
-                        if (((talveliaCanvas.move_tag_x - this.gchr_x[0]) * (talveliaCanvas.move_tag_x - this.gchr_x[0]) > (talveliaCanvas.move_tag_y - this.gchr_y[0]) * (talveliaCanvas.move_tag_y - this.gchr_y[0]) && talveliaCanvas.move_tag_y - this.gchr_y[0] != 0) || talveliaCanvas.move_tag_x - this.gchr_x[0] == 0)
+                        if (((talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0]) * (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0]) > (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0]) * (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0]) && talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] != 0) || talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] == 0)
                         {
                             talveliaCanvas.move_axis_sw = 1;
                         }
@@ -130,26 +130,26 @@ public partial class talveliaCanvas : MonoBehaviour
                         // go around the obstacle.
                         if (talveliaCanvas.move_axis_sw == 0)
                         {
-                            if (talveliaCanvas.move_tag_x < this.gchr_x[0])
+                            if (talveliaCanvas.move_tag_x < talveliaCanvas.gchr_x[0])
                             {
-                                if (this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] - 20), this.gchr_y[0], 0, 0), 0) != 0)
+                                if (this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0) != 0)
                                 {
                                     talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                                 }
                             }
-                            else if (talveliaCanvas.move_tag_x > this.gchr_x[0] && this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0) != 0)
+                            else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0] && this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0) != 0)
                             {
                                 talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                             }
                         }
-                        else if (talveliaCanvas.move_tag_y < this.gchr_y[0])
+                        else if (talveliaCanvas.move_tag_y < talveliaCanvas.gchr_y[0])
                         {
-                            if (this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] - 20), 0, 0), 0) != 0)
+                            if (this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0) != 0)
                             {
                                 talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                             }
                         }
-                        else if (talveliaCanvas.move_tag_y > this.gchr_y[0] && this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0) != 0)
+                        else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0] && this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0) != 0)
                         {
                             talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                         }
@@ -163,11 +163,11 @@ public partial class talveliaCanvas : MonoBehaviour
                     if (talveliaCanvas.move_axis_change_cnt < 4 && talveliaCanvas.move_tag_x != -1 && talveliaCanvas.move_tag_y != -1)
                     {
                         int atr = 0;
-                        if ((talveliaCanvas.move_axis_sw == 0 || talveliaCanvas.move_tag_y - this.gchr_y[0] == 0) && talveliaCanvas.move_tag_x - this.gchr_x[0] != 0)
+                        if ((talveliaCanvas.move_axis_sw == 0 || talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] == 0) && talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] != 0)
                         {
-                            if (talveliaCanvas.move_tag_x < this.gchr_x[0])
+                            if (talveliaCanvas.move_tag_x < talveliaCanvas.gchr_x[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] - 20), this.gchr_y[0], 0, 0), 0);
+                                atr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
                                 // Attributes 1, 5, 10 and 15 block the step, so the axis is
                                 // flipped and the flip counter goes up. Any other attribute lets
                                 // the direction bit into joy and clears the counter. Blocked on
@@ -192,9 +192,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                         break;
                                 }
                             }
-                            else if (talveliaCanvas.move_tag_x > this.gchr_x[0])
+                            else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0);
+                                atr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
                                 switch (atr)
                                 {
                                     case 1:
@@ -211,11 +211,11 @@ public partial class talveliaCanvas : MonoBehaviour
                                 }
                             }
                         }
-                        else if (talveliaCanvas.move_tag_y - this.gchr_y[0] != 0)
+                        else if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] != 0)
                         {
-                            if (talveliaCanvas.move_tag_y < this.gchr_y[0])
+                            if (talveliaCanvas.move_tag_y < talveliaCanvas.gchr_y[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] - 20), 0, 0), 0);
+                                atr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0);
                                 switch (atr)
                                 {
                                     case 1:
@@ -231,9 +231,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                         break;
                                 }
                             }
-                            else if (talveliaCanvas.move_tag_y > this.gchr_y[0])
+                            else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0);
+                                atr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0);
                                 switch (atr)
                                 {
                                     case 1:
@@ -262,89 +262,89 @@ public partial class talveliaCanvas : MonoBehaviour
                         // tile in front.
                         if (talveliaCanvas.move_tag_x != -1 && talveliaCanvas.move_tag_y != -1)
                         {
-                            if (talveliaCanvas.move_tag_x - this.gchr_x[0] == 0)
+                            if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] == 0)
                             {
-                                if (talveliaCanvas.move_tag_y < this.gchr_y[0])
+                                if (talveliaCanvas.move_tag_y < talveliaCanvas.gchr_y[0])
                                 {
-                                    this.gchr_muki[0] = 1;
+                                    talveliaCanvas.gchr_muki[0] = 1;
                                 }
-                                else if (talveliaCanvas.move_tag_y > this.gchr_y[0])
+                                else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0])
                                 {
-                                    this.gchr_muki[0] = 3;
+                                    talveliaCanvas.gchr_muki[0] = 3;
                                 }
                             }
-                            else if (talveliaCanvas.move_tag_y - this.gchr_y[0] >= -5 && 5 >= talveliaCanvas.move_tag_y - this.gchr_y[0])
+                            else if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] >= -5 && 5 >= talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0])
                             {
-                                if (talveliaCanvas.move_tag_x < this.gchr_x[0])
+                                if (talveliaCanvas.move_tag_x < talveliaCanvas.gchr_x[0])
                                 {
-                                    this.gchr_muki[0] = 2;
+                                    talveliaCanvas.gchr_muki[0] = 2;
                                 }
-                                else if (talveliaCanvas.move_tag_x > this.gchr_x[0])
+                                else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0])
                                 {
-                                    this.gchr_muki[0] = 0;
+                                    talveliaCanvas.gchr_muki[0] = 0;
                                 }
                             }
                             int frontAtr = 0;
-                            if (this.gchr_muki[0] == 1)
+                            if (talveliaCanvas.gchr_muki[0] == 1)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] - 20), 0, 0), 0);
+                                frontAtr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0);
                                 // If the target is within 8 units of the facing line, the front
                                 // tile produces a talk trigger. For attribute 10 the target must
                                 // be no more than 30 units away (about one and a half tiles). For
                                 // attribute 15 it can be up to 50 units away. This lets a tap just
                                 // past a blocking object interact with it.
-                                if (talveliaCanvas.move_tag_x - this.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - this.gchr_x[0])
+                                if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0])
                                 {
-                                    if (this.gchr_y[0] - talveliaCanvas.move_tag_y <= 30 && frontAtr == 10)
+                                    if (talveliaCanvas.gchr_y[0] - talveliaCanvas.move_tag_y <= 30 && frontAtr == 10)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (this.gchr_y[0] - talveliaCanvas.move_tag_y <= 50 && frontAtr == 15)
+                                    if (talveliaCanvas.gchr_y[0] - talveliaCanvas.move_tag_y <= 50 && frontAtr == 15)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
-                            else if (this.gchr_muki[0] == 3)
+                            else if (talveliaCanvas.gchr_muki[0] == 3)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk(this.gchr_x[0], (short)((int)this.gchr_y[0] + 20), 0, 0), 0);
-                                if (talveliaCanvas.move_tag_x - this.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - this.gchr_x[0])
+                                frontAtr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0);
+                                if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0])
                                 {
-                                    if (talveliaCanvas.move_tag_y - this.gchr_y[0] <= 30 && frontAtr == 10)
+                                    if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] <= 30 && frontAtr == 10)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (talveliaCanvas.move_tag_y - this.gchr_y[0] <= 50 && frontAtr == 15)
+                                    if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] <= 50 && frontAtr == 15)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
-                            else if (this.gchr_muki[0] == 2)
+                            else if (talveliaCanvas.gchr_muki[0] == 2)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] - 20), this.gchr_y[0], 0, 0), 0);
-                                if (talveliaCanvas.move_tag_y - this.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - this.gchr_y[0])
+                                frontAtr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
+                                if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0])
                                 {
-                                    if (this.gchr_x[0] - talveliaCanvas.move_tag_x <= 30 && frontAtr == 10)
+                                    if (talveliaCanvas.gchr_x[0] - talveliaCanvas.move_tag_x <= 30 && frontAtr == 10)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (this.gchr_x[0] - talveliaCanvas.move_tag_x <= 50 && frontAtr == 15)
+                                    if (talveliaCanvas.gchr_x[0] - talveliaCanvas.move_tag_x <= 50 && frontAtr == 15)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
                                 }
                             }
-                            else if (this.gchr_muki[0] == 0)
+                            else if (talveliaCanvas.gchr_muki[0] == 0)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk((short)((int)this.gchr_x[0] + 20), this.gchr_y[0], 0, 0), 0);
-                                if (talveliaCanvas.move_tag_y - this.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - this.gchr_y[0])
+                                frontAtr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
+                                if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0])
                                 {
-                                    if (talveliaCanvas.move_tag_x - this.gchr_x[0] <= 30 && frontAtr == 10)
+                                    if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] <= 30 && frontAtr == 10)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
-                                    if (talveliaCanvas.move_tag_x - this.gchr_x[0] <= 50 && frontAtr == 15)
+                                    if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] <= 50 && frontAtr == 15)
                                     {
                                         talveliaCanvas.joyTrg |= 1048576;
                                     }
@@ -376,7 +376,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 talveliaCanvas.continueSw = 1;
             }
         }
-        this.map_rewrite_flg = 1;
+        talveliaCanvas.map_rewrite_flg = 1;
         // Queued entries in eat_keep_data are handled one per frame, starting from the last
         // (eat_keep_max - 1). That makes the queue last-in-first-out. Each entry starts script 36
         // through scr_hensu[3] and scr_hensu[0].
@@ -388,13 +388,13 @@ public partial class talveliaCanvas : MonoBehaviour
             // A non-negative index must be valid for ply_name_tbl and item_nam_tbl.
             if (talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1] >= 0)
             {
-                this.code_put_work_str[0] = this.ply_name_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][0]];
-                this.code_put_work_str[1] = this.item_nam_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1]];
+                talveliaCanvas.code_put_work_str[0] = talveliaCanvas.ply_name_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][0]];
+                talveliaCanvas.code_put_work_str[1] = this.item_nam_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1]];
             }
             else
             {
-                this.code_put_work_str[0] = string.Empty;
-                this.code_put_work_str[1] = string.Empty;
+                talveliaCanvas.code_put_work_str[0] = string.Empty;
+                talveliaCanvas.code_put_work_str[1] = string.Empty;
                 scr_hensu[273] = 1;
             }
             scr_hensu[3] = 36;
@@ -409,7 +409,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 // so that standing on that same event does not start it again each step.
                 if (talveliaCanvas.ply_atr_now_eve_set_flg)
                 {
-                    talveliaCanvas.ply_atr_now_eve = (int)this.chr_idx_search(0, this.gchr_x[0], this.gchr_y[0], 4);
+                    talveliaCanvas.ply_atr_now_eve = (int)this.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 4);
                     talveliaCanvas.ply_atr_now_eve_set_flg = false;
                 }
                 // A non-zero air_ship_addy means the airship is moving vertically. air_ship_ofy
@@ -422,7 +422,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     talveliaCanvas.sftKeyChg2 = 0;
                     if (talveliaCanvas.air_ship_ofy <= 0)
                     {
-                        int chrIdx = (int)this.chr_idx_search(0, this.gchr_x[0], this.gchr_y[0], 0);
+                        int chrIdx = (int)this.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0);
                         int landOk = 0;
                         // Landing is refused if another character stands on the spot. The floor
                         // attribute must also be 999 or above but below the map's hit-table limit,
@@ -430,8 +430,8 @@ public partial class talveliaCanvas : MonoBehaviour
                         // landing sends the ship back up (addy +4).
                         if (chrIdx < 0)
                         {
-                            int hitAtr = this.hit_chk2(this.gchr_x[0], this.gchr_y[0], 0, 0);
-                            if (hitAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
+                            int hitAtr = this.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
+                            if (hitAtr < (int)((short)talveliaCanvas.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
                             {
                                 if (hitAtr < 25 || hitAtr > 28)
                                 {
@@ -455,8 +455,8 @@ public partial class talveliaCanvas : MonoBehaviour
                             scr_hensu[0] = 1;
                             // A successful landing runs script 27. It also places character 1 on
                             // the player's tile and copies that position into scr_hensu[93]/[94].
-                            scr_hensu[93] = (int)(this.gchr_x[1] = this.gchr_x[0]);
-                            scr_hensu[94] = (int)(this.gchr_y[1] = this.gchr_y[0]);
+                            scr_hensu[93] = (int)(talveliaCanvas.gchr_x[1] = talveliaCanvas.gchr_x[0]);
+                            scr_hensu[94] = (int)(talveliaCanvas.gchr_y[1] = talveliaCanvas.gchr_y[0]);
                         }
                     }
                     else if (talveliaCanvas.air_ship_ofy >= 32)
@@ -488,8 +488,8 @@ public partial class talveliaCanvas : MonoBehaviour
                         // scr_hensu[260] is 0.
                         if (scr_hensu[260] == 0)
                         {
-                            scr_hensu[220] = (int)this.gchr_x[0];
-                            scr_hensu[221] = (int)this.gchr_y[0];
+                            scr_hensu[220] = (int)talveliaCanvas.gchr_x[0];
+                            scr_hensu[221] = (int)talveliaCanvas.gchr_y[0];
                         }
                         // -129 is ~128, so this clears only bit 128 of the player's flags.
                         gchr_flg[0] &= -129;
@@ -513,10 +513,10 @@ public partial class talveliaCanvas : MonoBehaviour
                         }
                         else
                         {
-                            if (this.quick_save_flg != 0)
+                            if (talveliaCanvas.quick_save_flg != 0)
                             {
-                                this.quick_save_flg = 0;
-                                this.quick_save_cansel = 0;
+                                talveliaCanvas.quick_save_flg = 0;
+                                talveliaCanvas.quick_save_cansel = 0;
                             }
                             // Step-end work runs once per completed step: no push target, and bit
                             // 4 of player_walk_end_flg set. worpWalk counts down forced steps
@@ -528,7 +528,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     talveliaCanvas.worpWalk--;
                                     if (talveliaCanvas.worpWalk == 0)
                                     {
-                                        this.quick_save_flg = 1;
+                                        talveliaCanvas.quick_save_flg = 1;
                                     }
                                 }
                                 talveliaCanvas.player_walk_end_flg = 0;
@@ -540,21 +540,21 @@ public partial class talveliaCanvas : MonoBehaviour
                                 }
                                 if (talveliaCanvas.worpWalk == 0)
                                 {
-                                    eventChr = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 0);
+                                    eventChr = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 0);
                                     // Which events may start depends on scr_flg[37]. When it is 1,
                                     // only character type 11 is accepted. When it is 2, type 11 is
                                     // refused as well, and only value 2 lets type 15 through.
                                     if (eventChr != -1)
                                     {
-                                        if (scr_flg[37] != 1 && this.gchr_char_type[eventChr] == 11)
+                                        if (scr_flg[37] != 1 && talveliaCanvas.gchr_char_type[eventChr] == 11)
                                         {
                                             eventChr = -1;
                                         }
-                                        else if (scr_flg[37] != 2 && this.gchr_char_type[eventChr] == 15)
+                                        else if (scr_flg[37] != 2 && talveliaCanvas.gchr_char_type[eventChr] == 15)
                                         {
                                             eventChr = -1;
                                         }
-                                        else if (scr_flg[37] == 1 && this.gchr_char_type[eventChr] != 11)
+                                        else if (scr_flg[37] == 1 && talveliaCanvas.gchr_char_type[eventChr] != 11)
                                         {
                                             eventChr = -1;
                                         }
@@ -570,19 +570,19 @@ public partial class talveliaCanvas : MonoBehaviour
                                     if (talveliaCanvas.ply_atr_now_eve != eventChr && this.Scr_event_go_chk((byte)eventChr))
                                     {
                                         scr_flg[34] = 0;
-                                        if ((int)this.gchr_muki[0] == (int)this.gchr_muki[eventChr])
+                                        if ((int)talveliaCanvas.gchr_muki[0] == (int)talveliaCanvas.gchr_muki[eventChr])
                                         {
                                             scr_flg[34] = 1;
                                         }
-                                        if (this.quick_save_flg != 0)
+                                        if (talveliaCanvas.quick_save_flg != 0)
                                         {
-                                            this.quick_save_flg = 2;
+                                            talveliaCanvas.quick_save_flg = 2;
                                         }
                                         talveliaCanvas.mini_map_wait = 0;
                                         talveliaCanvas.ply_atr_now_eve = eventChr;
                                         scr_flg[35] = -1;
                                     }
-                                    else if (this.gchr_char_type[eventChr] != 9)
+                                    else if (talveliaCanvas.gchr_char_type[eventChr] != 9)
                                     {
                                         if (talveliaCanvas.ply_atr_now_eve != eventChr)
                                         {
@@ -598,9 +598,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                     // Floor damage applies when the floor attribute is inside the
                                     // atrWlk[0] range, scr_hensu[491] is 0 and party_dmg reports a
                                     // hit. With debug mode on, a non-zero wlkTrw turns it off.
-                                    if (!IApplication.DebugMode() || this.wlkTrw == 0)
+                                    if (!IApplication.DebugMode() || talveliaCanvas.wlkTrw == 0)
                                     {
-                                        int floorAtr = this.hit_chk2(this.gchr_x[0], this.gchr_y[0], 0, 0);
+                                        int floorAtr = this.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
                                         if (talveliaCanvas.atrWlk[0][0] != -1 && floorAtr >= talveliaCanvas.atrWlk[0][0] && floorAtr <= talveliaCanvas.atrWlk[0][1] && scr_hensu[491] == 0 && this.party_dmg(-1, 3) != 0)
                                         {
                                             this.snd_req_sub(15, 1);
@@ -615,7 +615,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                 {
                                     // Input is read only when the player's think counter is 0, or
                                     // tnk_act_chk allows it and nothing is being pushed.
-                                    if (this.gchr_think_cnt[0] == 0 || (tnk_act_chk(0) && talveliaCanvas.pshChr == -1))
+                                    if (talveliaCanvas.gchr_think_cnt[0] == 0 || (tnk_act_chk(0) && talveliaCanvas.pshChr == -1))
                                     {
                                         talveliaCanvas.genFlg = 1;
                                         if (holdWalk == 0 && talveliaCanvas.worpWalk == 0)
@@ -637,9 +637,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 scr_hensu[7] = 1;
                                                 talveliaCanvas.selMnu = 0;
                                                 talveliaCanvas.sel_ctrl_sub_init(2, talveliaCanvas.selMnu, 8, 4, 1);
-                                                scr_hensu[500] = (int)this.gchr_object_x[0];
-                                                scr_hensu[501] = (int)this.gchr_object_y[0];
-                                                scr_hensu[609] = (int)this.gchr_muki[0];
+                                                scr_hensu[500] = (int)talveliaCanvas.gchr_object_x[0];
+                                                scr_hensu[501] = (int)talveliaCanvas.gchr_object_y[0];
+                                                scr_hensu[609] = (int)talveliaCanvas.gchr_muki[0];
                                                 scr_flg[35] = -1;
                                                 talveliaCanvas.cur_col = 0;
                                                 talveliaCanvas.show_stat_sel = 0;
@@ -680,9 +680,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     talveliaCanvas.selSys = 0;
                                                     talveliaCanvas.sync_time = 90;
                                                     scr_hensu[7] = 1;
-                                                    scr_hensu[500] = (int)this.gchr_object_x[0];
-                                                    scr_hensu[501] = (int)this.gchr_object_y[0];
-                                                    scr_hensu[609] = (int)this.gchr_muki[0];
+                                                    scr_hensu[500] = (int)talveliaCanvas.gchr_object_x[0];
+                                                    scr_hensu[501] = (int)talveliaCanvas.gchr_object_y[0];
+                                                    scr_hensu[609] = (int)talveliaCanvas.gchr_muki[0];
                                                     talveliaCanvas.player_max = (byte)this.player_num_get();
                                                     scr_hensu[286] = this.get_quest_num(0, 0);
                                                     scr_hensu[581] = this.get_quest_num(1, 0);
@@ -707,22 +707,22 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     scr_flg[35] = -1;
                                                     if ((talveliaCanvas.joyTrg & 1048608) != 0)
                                                     {
-                                                        eventChr = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 1);
+                                                        eventChr = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 1);
                                                     }
                                                     talveliaCanvas.mini_map_wait = 0;
                                                     bool flag = false;
                                                     // With scr_flg[37] at 2, character 2 is never a talk
                                                     // target.
-                                                    if ((scr_flg[37] == 0 && eventChr != -1 && this.gchr_char_type[eventChr] == 8) || (scr_flg[37] == 2 && eventChr != -1 && this.gchr_char_type[eventChr] == 8 && eventChr != 2))
+                                                    if ((scr_flg[37] == 0 && eventChr != -1 && talveliaCanvas.gchr_char_type[eventChr] == 8) || (scr_flg[37] == 2 && eventChr != -1 && talveliaCanvas.gchr_char_type[eventChr] == 8 && eventChr != 2))
                                                     {
                                                         flag = this.Scr_event_go_chk((byte)eventChr);
                                                         // Characters with an image number from 2 to 28 and
                                                         // neither bit of 192 set are turned to face the
                                                         // player. (muki + 2) & 3 is the opposite direction,
                                                         // for example 1 -> 3 and 2 -> 0.
-                                                        if (flag && (gchr_flg[eventChr] & 192) == 0 && this.gchr_image_num[eventChr] >= 2 && this.gchr_image_num[eventChr] <= 28)
+                                                        if (flag && (gchr_flg[eventChr] & 192) == 0 && talveliaCanvas.gchr_image_num[eventChr] >= 2 && talveliaCanvas.gchr_image_num[eventChr] <= 28)
                                                         {
-                                                            this.gchr_muki[eventChr] = (byte)((int)(this.gchr_muki[0] + 2) & 3);
+                                                            talveliaCanvas.gchr_muki[eventChr] = (byte)((int)(talveliaCanvas.gchr_muki[0] + 2) & 3);
                                                         }
                                                         if ((gchr_flg[eventChr] & 536870912) == 0)
                                                         {
@@ -735,7 +735,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     {
                                                         if (scr_flg[37] == 0)
                                                         {
-                                                            eventChr = this.talk_chk(this.gchr_x[0], this.gchr_y[0], this.gchr_muki[0], 3);
+                                                            eventChr = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 3);
                                                             if (eventChr == 1 && scr_flg[58] != 0)
                                                             {
                                                                 scr_hensu[3] = 26;
@@ -758,13 +758,13 @@ public partial class talveliaCanvas : MonoBehaviour
                                                         }
                                                         else if (scr_flg[37] == 2)
                                                         {
-                                                            int landAtr = this.hit_chk2(this.gchr_x[0], this.gchr_y[0], 0, 0);
-                                                            if (landAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && landAtr != 999)
+                                                            int landAtr = this.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
+                                                            if (landAtr < (int)((short)talveliaCanvas.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && landAtr != 999)
                                                             {
                                                                 scr_hensu[3] = 38;
                                                                 scr_hensu[0] = 1;
-                                                                this.gchr_x[2] = (short)(scr_hensu[95] = (int)this.gchr_x[0]);
-                                                                this.gchr_y[2] = (short)(scr_hensu[96] = (int)this.gchr_y[0]);
+                                                                talveliaCanvas.gchr_x[2] = (short)(scr_hensu[95] = (int)talveliaCanvas.gchr_x[0]);
+                                                                talveliaCanvas.gchr_y[2] = (short)(scr_hensu[96] = (int)talveliaCanvas.gchr_y[0]);
                                                                 this.snd_req_sub(17, 1);
                                                             }
                                                         }
@@ -777,7 +777,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     // frame where the player is idle and free to act.
                                                     if (talveliaCanvas.q_save_flg)
                                                     {
-                                                        this.q_save((int)this.gchr_x[0], (int)this.gchr_y[0], (int)this.gchr_muki[0]);
+                                                        this.q_save((int)talveliaCanvas.gchr_x[0], (int)talveliaCanvas.gchr_y[0], (int)talveliaCanvas.gchr_muki[0]);
                                                         talveliaCanvas.q_save_flg = false;
                                                     }
                                                 }
@@ -785,7 +785,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                         }
                                         if (talveliaCanvas.genFlg == 1)
                                         {
-                                            this.gchr_think_cnt[0] = 0;
+                                            talveliaCanvas.gchr_think_cnt[0] = 0;
                                             int moveDir = -1;
                                             // The base walk speed is 5, or 4 when scr_hensu[260]
                                             // is 0. The order of the changes below matters.
@@ -800,7 +800,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             }
                                             if (talveliaCanvas.worpWalk != 0)
                                             {
-                                                moveDir = (int)this.gchr_muki[0];
+                                                moveDir = (int)talveliaCanvas.gchr_muki[0];
                                             }
                                             else if (holdWalk == 0 && talveliaCanvas.movKey == 0)
                                             {
@@ -870,19 +870,19 @@ public partial class talveliaCanvas : MonoBehaviour
                                             else if (talveliaCanvas.movKey == 1 || holdWalk != 0)
                                             {
                                                 gchr_flg[0] |= 192;
-                                                moveDir = (int)this.gchr_muki[0];
+                                                moveDir = (int)talveliaCanvas.gchr_muki[0];
                                                 moveSpeed *= 2;
                                             }
                                             if (moveDir >= 0)
                                             {
                                                 scr_flg[35] = (sbyte)moveDir;
-                                                this.debComIdx = 0;
+                                                talveliaCanvas.debComIdx = 0;
                                                 int moveDist = 20;
-                                                if (this.sys_save[11] == 2 && this.get_opt_idx_cnt(2) == 3)
+                                                if (talveliaCanvas.sys_save[11] == 2 && this.get_opt_idx_cnt(2) == 3)
                                                 {
                                                     moveSpeed = 20;
                                                 }
-                                                else if (this.sys_save[11] != 0)
+                                                else if (talveliaCanvas.sys_save[11] != 0)
                                                 {
                                                     moveSpeed = 10;
                                                 }
@@ -892,12 +892,12 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     moveSpeed /= 2;
                                                 }
                                                 talveliaCanvas.player_walk_end_flg = 1;
-                                                talveliaCanvas.ply_old_x = (int)this.gchr_x[0];
-                                                talveliaCanvas.ply_old_y = (int)this.gchr_y[0];
+                                                talveliaCanvas.ply_old_x = (int)talveliaCanvas.gchr_x[0];
+                                                talveliaCanvas.ply_old_y = (int)talveliaCanvas.gchr_y[0];
                                                 if (scr_flg[37] == 1)
                                                 {
                                                     moveSpeed = 10;
-                                                    if (this.sys_save[11] != 0)
+                                                    if (talveliaCanvas.sys_save[11] != 0)
                                                     {
                                                         moveSpeed = 20;
                                                     }
@@ -907,15 +907,15 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 // was blocked. Then the ladder facing is set and
                                                 // scr_flg[35] goes back to -1, so scripts do not see
                                                 // a move that did not happen.
-                                                int oldObjX = (int)this.gchr_object_x[0];
-                                                int oldObjY = (int)this.gchr_object_y[0];
+                                                int oldObjX = (int)talveliaCanvas.gchr_object_x[0];
+                                                int oldObjY = (int)talveliaCanvas.gchr_object_y[0];
                                                 this.gchr_move(0, (sbyte)moveDir, (short)moveDist, 0, moveSpeed, 1);
-                                                if (oldObjX == (int)this.gchr_object_x[0] && oldObjY == (int)this.gchr_object_y[0])
+                                                if (oldObjX == (int)talveliaCanvas.gchr_object_x[0] && oldObjY == (int)talveliaCanvas.gchr_object_y[0])
                                                 {
                                                     this.chk_ladder_muki_set();
                                                 }
-                                                scr_hensu[92] = (int)this.gchr_muki[0];
-                                                if (oldObjX == (int)this.gchr_object_x[0] && oldObjY == (int)this.gchr_object_y[0])
+                                                scr_hensu[92] = (int)talveliaCanvas.gchr_muki[0];
+                                                if (oldObjX == (int)talveliaCanvas.gchr_object_x[0] && oldObjY == (int)talveliaCanvas.gchr_object_y[0])
                                                 {
                                                     scr_flg[35] = -1;
                                                 }
@@ -953,7 +953,7 @@ public partial class talveliaCanvas : MonoBehaviour
     {
         // Nothing is drawn until eveChrCnt is non-zero. Effects are flushed only when
         // msg_game_ctrl returns non-zero.
-        if (this.eveChrCnt != 0)
+        if (talveliaCanvas.eveChrCnt != 0)
         {
             if ((talveliaCanvas.mnuFlg & 1048576) == 0)
             {
@@ -990,12 +990,12 @@ public partial class talveliaCanvas : MonoBehaviour
         // fit.
         short[] drawIdx = new short[113];
         int count = 0;
-        int idx = (int)(this.eveChrCnt - 1);
+        int idx = (int)(talveliaCanvas.eveChrCnt - 1);
         while (idx >= 0)
         {
-            if (this.gchr_chk_life(idx) && chk_scr_area(idx, (int)this.gchr_x[idx], (int)this.gchr_y[idx], 0))
+            if (this.gchr_chk_life(idx) && chk_scr_area(idx, (int)talveliaCanvas.gchr_x[idx], (int)talveliaCanvas.gchr_y[idx], 0))
             {
-                if ((int)gchr_atr_size_x[idx] / 20 == 1 && (int)this.gchr_char_type[idx] != 2 && (int)this.gchr_char_type[idx] != 12)
+                if ((int)gchr_atr_size_x[idx] / 20 == 1 && (int)talveliaCanvas.gchr_char_type[idx] != 2 && (int)talveliaCanvas.gchr_char_type[idx] != 12)
                 {
                     if (idx == 0 && scr_flg[72] != 0)
                     {
@@ -1030,20 +1030,20 @@ public partial class talveliaCanvas : MonoBehaviour
                 int curY;
                 if (drawIdx[j] >= 9999)
                 {
-                    curY = (int)this.fairy_y[drawIdx[j] - 9999];
+                    curY = (int)talveliaCanvas.fairy_y[drawIdx[j] - 9999];
                 }
                 else
                 {
-                    curY = (int)this.gchr_y[(int)drawIdx[j]];
+                    curY = (int)talveliaCanvas.gchr_y[(int)drawIdx[j]];
                 }
                 int prevY;
                 if (drawIdx[j - 1] >= 9999)
                 {
-                    prevY = (int)this.fairy_y[drawIdx[j - 1] - 9999];
+                    prevY = (int)talveliaCanvas.fairy_y[drawIdx[j - 1] - 9999];
                 }
                 else
                 {
-                    prevY = (int)this.gchr_y[(int)drawIdx[j - 1]];
+                    prevY = (int)talveliaCanvas.gchr_y[(int)drawIdx[j - 1]];
                 }
                 if (curY < prevY)
                 {
@@ -1066,17 +1066,17 @@ public partial class talveliaCanvas : MonoBehaviour
                 this.gchr_disp(drawIdx[k]);
             }
         }
-        if (IApplication.DebugMode() && (this.debAtrFlg & 2) != 0)
+        if (IApplication.DebugMode() && (talveliaCanvas.debAtrFlg & 2) != 0)
         {
             talveliaCanvas.setColor(16777215);
             talveliaCanvas.reset_clip();
             for (int l = 0; l < talveliaCanvas.worp_chr_cnt; l++)
             {
-                if (this.worp_flg[l] != 0)
+                if (talveliaCanvas.worp_flg[l] != 0)
                 {
-                    int rectX = (int)this.worp_x[l] - scr_x;
-                    int rectY = (int)this.worp_y[l] - scr_y;
-                    this.fillRectHalf_Map(rectX, rectY, 0, (int)this.worp_atr_size_x[l], (int)this.worp_atr_size_y[l], 16777215);
+                    int rectX = (int)talveliaCanvas.worp_x[l] - scr_x;
+                    int rectY = (int)talveliaCanvas.worp_y[l] - scr_y;
+                    this.fillRectHalf_Map(rectX, rectY, 0, (int)talveliaCanvas.worp_atr_size_x[l], (int)talveliaCanvas.worp_atr_size_y[l], 16777215);
                 }
             }
             talveliaCanvas.i3d_flush();
@@ -1102,14 +1102,14 @@ public partial class talveliaCanvas : MonoBehaviour
         else
         {
             talveliaCanvas.fukidasi_ctrl(-1);
-            this.gchr_object_x[0] = (this.gchr_x[0] = chipx);
-            this.gchr_object_y[0] = (this.gchr_y[0] = chipy);
-            scr_x = (int)this.gchr_x[0];
-            scr_y = (int)this.gchr_y[0];
-            this.gchr_muki[0] = (this.gchr_move_muki[0] = muki);
+            talveliaCanvas.gchr_object_x[0] = (talveliaCanvas.gchr_x[0] = chipx);
+            talveliaCanvas.gchr_object_y[0] = (talveliaCanvas.gchr_y[0] = chipy);
+            scr_x = (int)talveliaCanvas.gchr_x[0];
+            scr_y = (int)talveliaCanvas.gchr_y[0];
+            talveliaCanvas.gchr_muki[0] = (talveliaCanvas.gchr_move_muki[0] = muki);
             this.char_view_change(0);
             talveliaCanvas.player_walk_end_flg = 0;
-            this.map_rewrite_flg = 1;
+            talveliaCanvas.map_rewrite_flg = 1;
             scr_flg[13] = 0;
             this.fairy_init();
         }

@@ -1078,10 +1078,10 @@ public partial class talveliaCanvas : MonoBehaviour
         talveliaCanvas.str_offHeight = -1;
         talveliaCanvas.sftKeyChg = -1;
         talveliaCanvas.sftKeyNum = 0;
-        talveliaCanvas.setSoftIcon(talveliaCanvas.SOFT_KEY_1, -1);
+        setSoftIcon(talveliaCanvas.SOFT_KEY_1, -1);
         talveliaCanvas.sftKeyChg2 = -1;
         talveliaCanvas.sftKeyNum2 = 0;
-        talveliaCanvas.setSoftIcon(talveliaCanvas.SOFT_KEY_2, -1);
+        setSoftIcon(talveliaCanvas.SOFT_KEY_2, -1);
         int initVal = 0;
         talveliaCanvas.joy_mem = initVal;
         talveliaCanvas.joy_wait = initVal;
@@ -1494,7 +1494,7 @@ public partial class talveliaCanvas : MonoBehaviour
         // A loading gauge replaces all other drawing when no dialog is up.
         if (talveliaCanvas.dialogFlg == 0 && talveliaCanvas.draw_gage_flg != 0)
         {
-            talveliaCanvas.draw_gage(talveliaCanvas.draw_gage_len);
+            draw_gage(talveliaCanvas.draw_gage_len);
             return;
         }
         // paint_sub_flg keeps paint_sub from being re-entered if paint_prg is called again while
