@@ -26,6 +26,7 @@ public static class Player
 	{
 		GameObject camera = new GameObject("Main Camera");
 		camera.AddComponent<Camera>();
+		scene.Add(camera.AddComponent<talveliaCanvas>());
 		scene.Add(camera.AddComponent<KeyPad.KeyPad>());
 		Send("Awake");
 		Send("Start");

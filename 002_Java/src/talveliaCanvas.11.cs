@@ -1253,11 +1253,10 @@ public partial class talveliaCanvas : MonoBehaviour
 
         if (errNum == 0)
         {
-            // Any failure sets errNum to 3 and retries. The retry does nothing, because the loop
-            // is skipped only at entry when errNum is non-zero; it exits with the bytes read so
-            // far, which is 0 after a reset.
+            // Any failure sets errNum to 3, which ends the loop with the bytes read so far, 0
+            // after a reset.
             retry = 1;
-            while (retry == 1)
+            while (retry == 1 && errNum == 0)
             {
                 retry = 0;
                 try

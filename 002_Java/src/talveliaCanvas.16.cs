@@ -24,7 +24,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 Vector2 touchPosOfsLength = KeyPad.KeyPad.GetTouchAreaOfsPos(0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
                 if (touchPosOfsLength.x != -1f && touchPosOfsLength.y != -1f)
                 {
-                    int talkIdx = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 1);
+                    int talkIdx = talveliaCanvas.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 1);
                     if (talkIdx != -1)
                     {
                         int ofsX = (int)touchPosOfsLength.x;
@@ -132,24 +132,24 @@ public partial class talveliaCanvas : MonoBehaviour
                         {
                             if (talveliaCanvas.move_tag_x < talveliaCanvas.gchr_x[0])
                             {
-                                if (this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0) != 0)
+                                if (talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0) != 0)
                                 {
                                     talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                                 }
                             }
-                            else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0] && this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0) != 0)
+                            else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0] && talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0) != 0)
                             {
                                 talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                             }
                         }
                         else if (talveliaCanvas.move_tag_y < talveliaCanvas.gchr_y[0])
                         {
-                            if (this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0) != 0)
+                            if (talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0) != 0)
                             {
                                 talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                             }
                         }
-                        else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0] && this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0) != 0)
+                        else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0] && talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0) != 0)
                         {
                             talveliaCanvas.move_axis_sw = (talveliaCanvas.move_axis_sw + 1) % 2;
                         }
@@ -167,7 +167,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         {
                             if (talveliaCanvas.move_tag_x < talveliaCanvas.gchr_x[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
+                                atr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
                                 // Attributes 1, 5, 10 and 15 block the step, so the axis is
                                 // flipped and the flip counter goes up. Any other attribute lets
                                 // the direction bit into joy and clears the counter. Blocked on
@@ -194,7 +194,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             else if (talveliaCanvas.move_tag_x > talveliaCanvas.gchr_x[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
+                                atr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
                                 switch (atr)
                                 {
                                     case 1:
@@ -215,7 +215,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         {
                             if (talveliaCanvas.move_tag_y < talveliaCanvas.gchr_y[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0);
+                                atr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0);
                                 switch (atr)
                                 {
                                     case 1:
@@ -233,7 +233,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             else if (talveliaCanvas.move_tag_y > talveliaCanvas.gchr_y[0])
                             {
-                                atr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0);
+                                atr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0);
                                 switch (atr)
                                 {
                                     case 1:
@@ -287,7 +287,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             int frontAtr = 0;
                             if (talveliaCanvas.gchr_muki[0] == 1)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0);
+                                frontAtr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] - 20), 0, 0), 0);
                                 // If the target is within 8 units of the facing line, the front
                                 // tile produces a talk trigger. For attribute 10 the target must
                                 // be no more than 30 units away (about one and a half tiles). For
@@ -307,7 +307,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             else if (talveliaCanvas.gchr_muki[0] == 3)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0);
+                                frontAtr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk(talveliaCanvas.gchr_x[0], (short)((int)talveliaCanvas.gchr_y[0] + 20), 0, 0), 0);
                                 if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] >= -8 && 8 >= talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0])
                                 {
                                     if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] <= 30 && frontAtr == 10)
@@ -322,7 +322,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             else if (talveliaCanvas.gchr_muki[0] == 2)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
+                                frontAtr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk((short)((int)talveliaCanvas.gchr_x[0] - 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
                                 if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0])
                                 {
                                     if (talveliaCanvas.gchr_x[0] - talveliaCanvas.move_tag_x <= 30 && frontAtr == 10)
@@ -337,7 +337,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             else if (talveliaCanvas.gchr_muki[0] == 0)
                             {
-                                frontAtr = this.get_muki_atr(this.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
+                                frontAtr = talveliaCanvas.get_muki_atr(talveliaCanvas.hit_chk((short)((int)talveliaCanvas.gchr_x[0] + 20), talveliaCanvas.gchr_y[0], 0, 0), 0);
                                 if (talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0] >= -8 && 8 >= talveliaCanvas.move_tag_y - talveliaCanvas.gchr_y[0])
                                 {
                                     if (talveliaCanvas.move_tag_x - talveliaCanvas.gchr_x[0] <= 30 && frontAtr == 10)
@@ -409,7 +409,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 // so that standing on that same event does not start it again each step.
                 if (talveliaCanvas.ply_atr_now_eve_set_flg)
                 {
-                    talveliaCanvas.ply_atr_now_eve = (int)this.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 4);
+                    talveliaCanvas.ply_atr_now_eve = (int)talveliaCanvas.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 4);
                     talveliaCanvas.ply_atr_now_eve_set_flg = false;
                 }
                 // A non-zero air_ship_addy means the airship is moving vertically. air_ship_ofy
@@ -422,7 +422,7 @@ public partial class talveliaCanvas : MonoBehaviour
                     talveliaCanvas.sftKeyChg2 = 0;
                     if (talveliaCanvas.air_ship_ofy <= 0)
                     {
-                        int chrIdx = (int)this.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0);
+                        int chrIdx = (int)talveliaCanvas.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0);
                         int landOk = 0;
                         // Landing is refused if another character stands on the spot. The floor
                         // attribute must also be 999 or above but below the map's hit-table limit,
@@ -430,7 +430,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         // landing sends the ship back up (addy +4).
                         if (chrIdx < 0)
                         {
-                            int hitAtr = this.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
+                            int hitAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
                             if (hitAtr < (int)((short)talveliaCanvas.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
                             {
                                 if (hitAtr < 25 || hitAtr > 28)
@@ -455,8 +455,8 @@ public partial class talveliaCanvas : MonoBehaviour
                             scr_hensu[0] = 1;
                             // A successful landing runs script 27. It also places character 1 on
                             // the player's tile and copies that position into scr_hensu[93]/[94].
-                            scr_hensu[93] = (int)(talveliaCanvas.gchr_x[1] = talveliaCanvas.gchr_x[0]);
-                            scr_hensu[94] = (int)(talveliaCanvas.gchr_y[1] = talveliaCanvas.gchr_y[0]);
+                            scr_hensu[93] = (short)(talveliaCanvas.gchr_x[1] = talveliaCanvas.gchr_x[0]);
+                            scr_hensu[94] = (short)(talveliaCanvas.gchr_y[1] = talveliaCanvas.gchr_y[0]);
                         }
                     }
                     else if (talveliaCanvas.air_ship_ofy >= 32)
@@ -488,8 +488,8 @@ public partial class talveliaCanvas : MonoBehaviour
                         // scr_hensu[260] is 0.
                         if (scr_hensu[260] == 0)
                         {
-                            scr_hensu[220] = (int)talveliaCanvas.gchr_x[0];
-                            scr_hensu[221] = (int)talveliaCanvas.gchr_y[0];
+                            scr_hensu[220] = (short)talveliaCanvas.gchr_x[0];
+                            scr_hensu[221] = (short)talveliaCanvas.gchr_y[0];
                         }
                         // -129 is ~128, so this clears only bit 128 of the player's flags.
                         gchr_flg[0] &= -129;
@@ -540,7 +540,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                 }
                                 if (talveliaCanvas.worpWalk == 0)
                                 {
-                                    eventChr = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 0);
+                                    eventChr = talveliaCanvas.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 0);
                                     // Which events may start depends on scr_flg[37]. When it is 1,
                                     // only character type 11 is accepted. When it is 2, type 11 is
                                     // refused as well, and only value 2 lets type 15 through.
@@ -600,7 +600,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     // hit. With debug mode on, a non-zero wlkTrw turns it off.
                                     if (!IApplication.DebugMode() || talveliaCanvas.wlkTrw == 0)
                                     {
-                                        int floorAtr = this.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
+                                        int floorAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
                                         if (talveliaCanvas.atrWlk[0][0] != -1 && floorAtr >= talveliaCanvas.atrWlk[0][0] && floorAtr <= talveliaCanvas.atrWlk[0][1] && scr_hensu[491] == 0 && this.party_dmg(-1, 3) != 0)
                                         {
                                             this.snd_req_sub(15, 1);
@@ -637,9 +637,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 scr_hensu[7] = 1;
                                                 talveliaCanvas.selMnu = 0;
                                                 talveliaCanvas.sel_ctrl_sub_init(2, talveliaCanvas.selMnu, 8, 4, 1);
-                                                scr_hensu[500] = (int)talveliaCanvas.gchr_object_x[0];
-                                                scr_hensu[501] = (int)talveliaCanvas.gchr_object_y[0];
-                                                scr_hensu[609] = (int)talveliaCanvas.gchr_muki[0];
+                                                scr_hensu[500] = (short)talveliaCanvas.gchr_object_x[0];
+                                                scr_hensu[501] = (short)talveliaCanvas.gchr_object_y[0];
+                                                scr_hensu[609] = (short)talveliaCanvas.gchr_muki[0];
                                                 scr_flg[35] = -1;
                                                 talveliaCanvas.cur_col = 0;
                                                 talveliaCanvas.show_stat_sel = 0;
@@ -680,9 +680,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     talveliaCanvas.selSys = 0;
                                                     talveliaCanvas.sync_time = 90;
                                                     scr_hensu[7] = 1;
-                                                    scr_hensu[500] = (int)talveliaCanvas.gchr_object_x[0];
-                                                    scr_hensu[501] = (int)talveliaCanvas.gchr_object_y[0];
-                                                    scr_hensu[609] = (int)talveliaCanvas.gchr_muki[0];
+                                                    scr_hensu[500] = (short)talveliaCanvas.gchr_object_x[0];
+                                                    scr_hensu[501] = (short)talveliaCanvas.gchr_object_y[0];
+                                                    scr_hensu[609] = (short)talveliaCanvas.gchr_muki[0];
                                                     talveliaCanvas.player_max = (byte)this.player_num_get();
                                                     scr_hensu[286] = this.get_quest_num(0, 0);
                                                     scr_hensu[581] = this.get_quest_num(1, 0);
@@ -707,7 +707,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     scr_flg[35] = -1;
                                                     if ((talveliaCanvas.joyTrg & 1048608) != 0)
                                                     {
-                                                        eventChr = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 1);
+                                                        eventChr = talveliaCanvas.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 1);
                                                     }
                                                     talveliaCanvas.mini_map_wait = 0;
                                                     bool flag = false;
@@ -735,7 +735,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     {
                                                         if (scr_flg[37] == 0)
                                                         {
-                                                            eventChr = this.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 3);
+                                                            eventChr = talveliaCanvas.talk_chk(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], talveliaCanvas.gchr_muki[0], 3);
                                                             if (eventChr == 1 && scr_flg[58] != 0)
                                                             {
                                                                 scr_hensu[3] = 26;
@@ -758,13 +758,13 @@ public partial class talveliaCanvas : MonoBehaviour
                                                         }
                                                         else if (scr_flg[37] == 2)
                                                         {
-                                                            int landAtr = this.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
+                                                            int landAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
                                                             if (landAtr < (int)((short)talveliaCanvas.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && landAtr != 999)
                                                             {
                                                                 scr_hensu[3] = 38;
                                                                 scr_hensu[0] = 1;
-                                                                talveliaCanvas.gchr_x[2] = (short)(scr_hensu[95] = (int)talveliaCanvas.gchr_x[0]);
-                                                                talveliaCanvas.gchr_y[2] = (short)(scr_hensu[96] = (int)talveliaCanvas.gchr_y[0]);
+                                                                talveliaCanvas.gchr_x[2] = (short)(scr_hensu[95] = (short)talveliaCanvas.gchr_x[0]);
+                                                                talveliaCanvas.gchr_y[2] = (short)(scr_hensu[96] = (short)talveliaCanvas.gchr_y[0]);
                                                                 this.snd_req_sub(17, 1);
                                                             }
                                                         }
@@ -892,8 +892,8 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     moveSpeed /= 2;
                                                 }
                                                 talveliaCanvas.player_walk_end_flg = 1;
-                                                talveliaCanvas.ply_old_x = (int)talveliaCanvas.gchr_x[0];
-                                                talveliaCanvas.ply_old_y = (int)talveliaCanvas.gchr_y[0];
+                                                talveliaCanvas.ply_old_x = (short)talveliaCanvas.gchr_x[0];
+                                                talveliaCanvas.ply_old_y = (short)talveliaCanvas.gchr_y[0];
                                                 if (scr_flg[37] == 1)
                                                 {
                                                     moveSpeed = 10;
@@ -914,7 +914,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 {
                                                     this.chk_ladder_muki_set();
                                                 }
-                                                scr_hensu[92] = (int)talveliaCanvas.gchr_muki[0];
+                                                scr_hensu[92] = (short)talveliaCanvas.gchr_muki[0];
                                                 if (oldObjX == (int)talveliaCanvas.gchr_object_x[0] && oldObjY == (int)talveliaCanvas.gchr_object_y[0])
                                                 {
                                                     scr_flg[35] = -1;
@@ -993,7 +993,7 @@ public partial class talveliaCanvas : MonoBehaviour
         int idx = (int)(talveliaCanvas.eveChrCnt - 1);
         while (idx >= 0)
         {
-            if (this.gchr_chk_life(idx) && chk_scr_area(idx, (int)talveliaCanvas.gchr_x[idx], (int)talveliaCanvas.gchr_y[idx], 0))
+            if (talveliaCanvas.gchr_chk_life(idx) && chk_scr_area(idx, (int)talveliaCanvas.gchr_x[idx], (int)talveliaCanvas.gchr_y[idx], 0))
             {
                 if ((int)gchr_atr_size_x[idx] / 20 == 1 && (int)talveliaCanvas.gchr_char_type[idx] != 2 && (int)talveliaCanvas.gchr_char_type[idx] != 12)
                 {
@@ -1076,7 +1076,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 {
                     int rectX = (int)talveliaCanvas.worp_x[l] - scr_x;
                     int rectY = (int)talveliaCanvas.worp_y[l] - scr_y;
-                    this.fillRectHalf_Map(rectX, rectY, 0, (int)talveliaCanvas.worp_atr_size_x[l], (int)talveliaCanvas.worp_atr_size_y[l], 16777215);
+                    talveliaCanvas.fillRectHalf_Map(rectX, rectY, 0, (int)talveliaCanvas.worp_atr_size_x[l], (int)talveliaCanvas.worp_atr_size_y[l], 16777215);
                 }
             }
             talveliaCanvas.i3d_flush();

@@ -1432,7 +1432,7 @@ public partial class talveliaCanvas : MonoBehaviour
 										mnuFlg |= 128;
 										sftKeyChg2 = 25;
 									}
-									use_item_num = (int)have_item_list[itemIdx];
+									use_item_num = (short)have_item_list[itemIdx];
 									last_cur_col = cur_col;
 								}
 							}
@@ -1609,7 +1609,7 @@ public partial class talveliaCanvas : MonoBehaviour
 									{
 										item_use_mode = 6;
 									}
-									use_item_num = (int)have_item_list[itemIdx];
+									use_item_num = (short)have_item_list[itemIdx];
 									use_item_chr = scr_hensu[262 + (int)show_chr];
 									mnuFlg |= 8192;
 									sftKeyChg2 = 0;

@@ -577,7 +577,7 @@ public partial class talveliaCanvas : MonoBehaviour {
         {
             talveliaCanvas.enco_chk_flg = 1;
             // Standing on a character of kind 4 blocks encounters for this step.
-            k = this.chr_idx_search(0, (int)talveliaCanvas.gchr_x[0], (int)talveliaCanvas.gchr_y[0], 4);
+            k = talveliaCanvas.chr_idx_search(0, (short)talveliaCanvas.gchr_x[0], (short)talveliaCanvas.gchr_y[0], 4);
             if (k >= 0)
             {
                 enc_yakan = 1;
@@ -852,7 +852,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             }
             else
             {
-                this.drawString_sub(talveliaCanvas.map_str[idx], (int)talveliaCanvas.SCREEN_WIDTH / 2, 306, 5);
+                talveliaCanvas.drawString_sub(talveliaCanvas.map_str[idx], (int)talveliaCanvas.SCREEN_WIDTH / 2, 306, 5);
             }
         }
     }

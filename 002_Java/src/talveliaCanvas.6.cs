@@ -30,15 +30,15 @@ public partial class talveliaCanvas : MonoBehaviour {
 
 	private static int fonty;
 	private static Graphics off;
-	private static Image[] map_pat;
-	private static Image[] all_pat;
-	private static short[] all_ptn;
-	private static short[] all_idx;
-	private static byte[] img_type_tbl;
-	private static byte[][] map_png_tbl;
-	private static int[] e_pos;
-	private static Java.Texture[] _tex_tbl;	  /// テクスチャ管理用配列 (マルチBG用サブリソースとして定義)
-	private static short[] scr_hensu;
+	private static Image[] map_pat = new Image[256];
+	private static Image[] all_pat = new Image[38];
+	private static short[] all_ptn = new short[784 * 4];
+	private static short[] all_idx = new short[784];
+	private static byte[] img_type_tbl = new byte[38];
+	private static byte[][] map_png_tbl = new_tbl<byte>(20, 4);
+	private static int[] e_pos = new int[2];
+	private static Java.Texture[] _tex_tbl = new Java.Texture[38];	  /// テクスチャ管理用配列 (マルチBG用サブリソースとして定義)
+	private static short[] scr_hensu = new short[1377];
 
 
     /// <summary>

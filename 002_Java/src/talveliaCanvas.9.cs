@@ -47,7 +47,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			return;
 		}
 		
-		this.setFont (talveliaCanvas.fonts);
+		talveliaCanvas.setFont (talveliaCanvas.fonts);
 		// Keep the previous mode so a switch during this frame can be detected after xplay_ctrl
 		// updates it.
 		bool prevXperiaPlay = talveliaCanvas.isXperiaPlay;
@@ -1202,7 +1202,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				talveliaCanvas.fillRect (0, (int)talveliaCanvas.SCREEN_HEIGHT - talveliaCanvas.pro_fill_ht, (int)talveliaCanvas.SCREEN_WIDTH, talveliaCanvas.pro_fill_ht);
 				if (talveliaCanvas.genCnt > 10) {
 					talveliaCanvas.setColor (16777215);
-					this.drawString_sub ("ファナティック アース", talveliaCanvas.SCREEN_CTR_X, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - talveliaCanvas.font.getHeight () / 2, 1);
+					talveliaCanvas.drawString_sub ("ファナティック アース", talveliaCanvas.SCREEN_CTR_X, (int)talveliaCanvas.SCREEN_HEIGHT / 2 - talveliaCanvas.font.getHeight () / 2, 1);
 					if (talveliaCanvas.genCnt >= 30) {
 						// After 30 frames the black bars close from half the screen height down to
 						// 40 pixels, one pixel a frame, then scrolling starts.
@@ -1228,7 +1228,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					if (idx + talveliaCanvas.pro_str_idx < 0 || idx + talveliaCanvas.pro_str_idx >= talveliaCanvas.prologue_str.Length) {
 						continue;
 					}
-					this.drawString_sub (talveliaCanvas.prologue_str [idx + talveliaCanvas.pro_str_idx], talveliaCanvas.SCREEN_CTR_X, 170 + idx * 36 - talveliaCanvas.genCnt % 36, 1);
+					talveliaCanvas.drawString_sub (talveliaCanvas.prologue_str [idx + talveliaCanvas.pro_str_idx], talveliaCanvas.SCREEN_CTR_X, 170 + idx * 36 - talveliaCanvas.genCnt % 36, 1);
 				}
 				// The scroll ends once genCnt passes (lines + 8) * 32 + 30. For example 20 lines
 				// -> 926.
@@ -2806,7 +2806,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						for (idx = 0; idx < work; idx++) {
 							talveliaCanvas.have_item_list [(int)talveliaCanvas.have_item_list_max] = -1;
 							if (talveliaCanvas.mon_zukan_narabi_tbl [idx] < -1 || talveliaCanvas.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, (int)talveliaCanvas.mon_zukan_narabi_tbl [idx] + 1) != 0) {
-								talveliaCanvas.have_item_list [(int)talveliaCanvas.have_item_list_max] = (int)talveliaCanvas.mon_zukan_narabi_tbl [idx];
+								talveliaCanvas.have_item_list [(int)talveliaCanvas.have_item_list_max] = (short)talveliaCanvas.mon_zukan_narabi_tbl [idx];
 							}
 							talveliaCanvas.have_item_list_max += 1;
 						}
@@ -3536,7 +3536,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.reset_clip ();
 					talveliaCanvas.setColor (16777215);
 				}
-				this.drawString_sub (talveliaCanvas.opt_idx_str [sub], (int)talveliaCanvas.SCREEN_OFS_X + 160, rowY, work);
+				talveliaCanvas.drawString_sub (talveliaCanvas.opt_idx_str [sub], (int)talveliaCanvas.SCREEN_OFS_X + 160, rowY, work);
 				tmp = sub;
 				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
 					if (talveliaCanvas.selOpt == sub && talveliaCanvas.genCnt == 0) {
@@ -3843,8 +3843,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				{
 					continue;
 				}
-				this.setColor (talveliaCanvas.col_tbl [int.Parse (talveliaCanvas.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [0])]);
-				this.drawString_sub (talveliaCanvas.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [1], (int)talveliaCanvas.SCREEN_CTR_X, 0 + idx * 36 - (int)talveliaCanvas.genCnt % 36, 1);
+				talveliaCanvas.setColor (talveliaCanvas.col_tbl [int.Parse (talveliaCanvas.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [0])]);
+				talveliaCanvas.drawString_sub (talveliaCanvas.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [1], (int)talveliaCanvas.SCREEN_CTR_X, 0 + idx * 36 - (int)talveliaCanvas.genCnt % 36, 1);
 			}
 			// The credits end once genCnt passes (entries + 18) * 32 + 350. Holding a touch or key
 			// runs them 5 times faster.

@@ -15,6 +15,8 @@ using Xunit;
 sealed class GameRun : AssemblyLoadContext
 {
 	public readonly string Folder;
+	/// <summary>gamPha as each input line was read: where the game stood at every step.</summary>
+	public readonly System.Collections.Generic.List<int> Phases = new System.Collections.Generic.List<int>();
 
 	public GameRun(string folder = null) : base(isCollectible: true)
 	{
@@ -48,9 +50,25 @@ sealed class GameRun : AssemblyLoadContext
 		Directory.SetCurrentDirectory(Folder);
 		try {
 			MethodInfo run = LoadFromAssemblyName(new AssemblyName("host")).GetType("Player").GetMethod("Run");
-			return (int)run.Invoke(null, new object[] { new StringReader(string.Join("\n", lines)) });
+			return (int)run.Invoke(null, new object[] { new Steps(this, lines) });
 		} finally {
 			Directory.SetCurrentDirectory(before);
+		}
+	}
+
+	/// <summary>Hands the host one line a step, noting the game's phase before each.</summary>
+	sealed class Steps : TextReader
+	{
+		readonly GameRun run;
+		readonly string[] lines;
+		int next;
+
+		public Steps(GameRun run, string[] lines) { this.run = run; this.lines = lines; }
+
+		public override string ReadLine()
+		{
+			run.Phases.Add(Convert.ToInt32(run.Static("talveliaCanvas", "gamPha")));
+			return next < lines.Length ? lines[next++] : null;
 		}
 	}
 
