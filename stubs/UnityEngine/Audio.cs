@@ -33,9 +33,6 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 		public int priority = 128;
-		/// <summary>The clip last started by PlayOneShot.</summary>
-		public AudioClip oneShot;
-
 		AudioClip playing;
 		float startedAt = -1f, pausedAt;
 
@@ -52,7 +49,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip shot)
 		{
-			oneShot = playing = shot;
+			playing = shot;
 			startedAt = Time.realtimeSinceStartup;
 		}
 

@@ -35,17 +35,14 @@ namespace UnityEngine
 
 	public class GameObject : Object
 	{
-		public string name;
 		public Transform transform { get; } = new Transform();
-		public readonly List<Component> components = new List<Component>();
 
-		public GameObject(string name) { this.name = name; }
+		public GameObject(string name) { }
 
 		public T AddComponent<T>() where T : Component, new()
 		{
 			T c = new T();
 			c.gameObject = this;
-			components.Add(c);
 			return c;
 		}
 	}
@@ -71,7 +68,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, LinuxPlayer = 13 }
 
-	public enum SystemLanguage { English = 10, Japanese = 22 }
+	public enum SystemLanguage { Japanese = 22 }
 
 	public static class Application
 	{
@@ -126,11 +123,9 @@ namespace UnityEngine
 		public static Resolution currentResolution => new Resolution { width = width, height = height };
 	}
 
+	/// <summary>The device: nothing here vibrates.</summary>
 	public static class Handheld
 	{
-		/// <summary>How many times the device was asked to vibrate.</summary>
-		public static int vibrations;
-
-		public static void Vibrate() => vibrations++;
+		public static void Vibrate() { }
 	}
 }

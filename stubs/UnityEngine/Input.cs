@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Return = 13, Escape = 27, Asterisk = 42, A = 97, C = 99, D = 100, P = 112, S = 115,
+		Return = 13, Escape = 27, Asterisk = 42, A = 97, C = 99, D = 100, P = 112, S = 115,
 		KeypadMultiply = 268, KeypadEnter = 271, UpArrow = 273, DownArrow = 274, RightArrow = 275,
 		LeftArrow = 276, F3 = 284, RightShift = 303, LeftShift = 304, Menu = 319,
 	}

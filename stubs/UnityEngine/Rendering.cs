@@ -12,16 +12,12 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public readonly string name;
-
-		public Shader(string name) { this.name = name; }
-
-		public static Shader Find(string name) => new Shader(name);
+		public static Shader Find(string name) => new Shader();
 	}
 
 	public class Material : Object
 	{
-		public Shader shader;
+		readonly Shader shader;
 		public Texture mainTexture;
 		public Color color = Color.white;
 
@@ -74,8 +70,8 @@ namespace UnityEngine
 	public class Font : Object
 	{
 		/// <summary>The size the game's fonts are imported at (Java.Graphics.GetBaseFontSize).</summary>
-		public int fontSize = 23;
-		public Material material = new Material(new Shader("GUI/Text Shader"));
+		const int fontSize = 23;
+		public Material material = new Material(new Shader());
 
 		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
 
@@ -97,7 +93,7 @@ namespace UnityEngine
 	{
 		public byte[] bytes { get; }
 
-		public TextAsset(byte[] bytes) { this.bytes = bytes; }
+		internal TextAsset(byte[] bytes) { this.bytes = bytes; }
 	}
 
 	public static class GL

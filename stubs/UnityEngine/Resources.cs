@@ -23,7 +23,7 @@ namespace UnityEngine
 					".bytes" => new TextAsset(File.ReadAllBytes(file)),
 					".png" => LoadTexture(File.ReadAllBytes(file)),
 					".ttf" => new Font(),
-					".shader" => new Shader(path),
+					".shader" => new Shader(),
 					_ => AudioClip.FromFile(file),
 				};
 				if (systemTypeInstance == null || systemTypeInstance.IsInstanceOfType(asset)) {
