@@ -1033,8 +1033,8 @@ public partial class talveliaCanvas : MonoBehaviour
                 }
                 else if (num2 % 4 == 0)
                 {
-                    map_atr_data[num][num3] &= 159;
-                    map_atr_data[num][num3 + 1] &= 159;
+                    map_atr_data[num][num3] &= 95;
+                    map_atr_data[num][num3 + 1] &= 95;
                 }
                 else if (num2 % 4 == 1)
                 {

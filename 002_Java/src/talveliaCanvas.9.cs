@@ -2782,6 +2782,13 @@ public partial class talveliaCanvas : MonoBehaviour
 		case 41:
 			talveliaCanvas.sync_time = 90;
 			this.snd_on_off_chk ();
+			// A district chosen on the screen is asked about and jumped to as from the menu's
+			// world map (menu_ctrl).
+			if (talveliaCanvas.map_jump_flg != 0) {
+				talveliaCanvas.mnuFlg |= 0x100000;
+				this.menu_ctrl ();
+				talveliaCanvas.mnuFlg &= ~0x100000;
+			}
 			if (talveliaCanvas.map_jump_flg != 4) {
 				this.world_map_show ();
 			}

@@ -77,8 +77,8 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private uint[] crc_table;
 
 	private static int joyCnt_set_cnt = 0;
-	private static int move_tag_x = 0;			//メニュー移動時連続方向キー入力の最終方向
-	private static int move_tag_y = 0;
+	private static int move_tag_x = -1;			//メニュー移動時連続方向キー入力の最終方向
+	private static int move_tag_y = -1;
 	private static int move_axis_sw = 0;
 	private static int move_axis_change_cnt = 0;
 	private static int pause_bgm_wait_cnt;
@@ -298,7 +298,7 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static short name_input_end;
 	private static short name_input_csr_x;
 	private static short name_input_csr_y;
-	private static int evt_next_kai;
+	private static int evt_next_kai = -1;
 	private static int evt_time;
 	private static int evt_time_max;
 	private static byte[][] map_item_max_keep_tbl;

@@ -17,6 +17,9 @@ sealed class GameRun : AssemblyLoadContext
 	public readonly string Folder;
 	/// <summary>gamPha as each input line was read: where the game stood at every step.</summary>
 	public readonly System.Collections.Generic.List<int> Phases = new System.Collections.Generic.List<int>();
+	/// <summary>What Probe gave as each input line was read, where a test sets one.</summary>
+	public readonly System.Collections.Generic.List<object> Probed = new System.Collections.Generic.List<object>();
+	public Func<object> Probe;
 
 	public GameRun(string folder = null) : base(isCollectible: true)
 	{
@@ -68,11 +71,15 @@ sealed class GameRun : AssemblyLoadContext
 		public override string ReadLine()
 		{
 			run.Phases.Add(Convert.ToInt32(run.Static("talveliaCanvas", "gamPha")));
+			run.Probed.Add(run.Probe?.Invoke());
 			return next < lines.Length ? lines[next++] : null;
 		}
 	}
 
 	public Type Type(string name, string assembly = "Game") => LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name, true);
+
+	/// <summary>Element i of a static array of talveliaCanvas, as an int.</summary>
+	public int At(string array, int i) => Convert.ToInt32(((Array)Static("talveliaCanvas", array)).GetValue(i));
 
 	/// <summary>Reads a static field or calls a static method of this run's copy of a class.</summary>
 	public object Static(string type, string member, params object[] args)
