@@ -150,8 +150,10 @@ class Map:
 # ---------------------------------------------------------------- the world
 # Positions in scripts are 20-unit steps (two map cells); a map's walls are its outer step.
 # mstr_000 is loaded in front of every field's script; its first label is where a map's script
-# starts, and it hands on to label 16, each field script's entry. Labels 0..15 are mstr_000's.
-ENTRY, WORK = 16, 17
+# starts, and it hands on to label 16, each field script's entry. Labels 0..15 are mstr_000's;
+# a field script's own labels run from 16 to 199.
+ENTRY, WORK, LOOP, EVENT, END, CHARS, EVENTS = 16, 17, 18, 19, 22, 20, 21
+ACT_WARP = 15		# actions below 50 other than this one have meanings in the engine
 
 
 def common_script():
@@ -161,112 +163,145 @@ def common_script():
     return s.b
 
 
-def field_script(characters, events, handlers, entry=lambda s: None):
-    """A field's script: on entering, the character and event tables are set, the field is
-    uncovered (flag 59) and entry runs; then each frame it waits for an event (scr_hensu[3], the
-    action of the event table entry that matched) and runs its handler, which ends at label 22."""
-    s = Script()
-    s.label(ENTRY)
-    s.table_addr(1, WORK, 20)
-    s.table_addr(15, WORK, 21)
-    s.set_flag(59, 0)
-    entry(s)
-    s.set_var(0, 0)
-    s.end_frame()
-    s.label(18)
-    s.if_var(3, "!=", 0, 19)
-    s.end_frame()
-    s.jump(18)
-    s.label(19)
-    for action, label, _ in handlers:
-        s.if_var(3, "==", action, label)
-    s.jump(22)
-    s.label(22)
-    s.set_var(3, 0)
-    s.set_flag(36, 0)
-    s.set_var(0, 0)
-    s.end_frame()
-    s.jump(18)
-    for _, label, body in handlers:
-        s.label(label)
-        body(s)
-    s.label(WORK)
-    s.raw(b"\0\0")
-    s.label(20)
-    s.raw(b"".join(characters) + b"\xfe")
-    s.label(21)
-    s.raw(b"".join(bytes([255, action, 237, chr_slot]) for action, chr_slot in events) + b"\xfe")
-    return s.b
+class Field:
+    """One field: its map, and its script with the character table (slot 0 the hero, slot 1 the
+    warp actor that a warp the hero stands on is handed to), the event table and the handlers.
+
+    On entering, the script sets the character and event tables, uncovers the field (flag 59)
+    and runs the entry code; then each frame it waits for an event (scr_hensu[3], the action of
+    the event table entry that matched) and runs its handler, which ends at label END, where the
+    event is cleared."""
+
+    def __init__(self, num, m, hero_x, hero_y):
+        self.num, self.map = num, m
+        self.chars = [character(255, 1, 3, 0, 0, hero_x, hero_y), character(255, 0, 3, 9, 0, 0, 0)]
+        self.records = []
+        self.events = [(ACT_WARP, 1)]
+        self.handlers = [(ACT_WARP, lambda s: s.warp())]
+        self.entries = []
+        self.texts = []
+        self.next_label, self.next_action = 30, 50
+
+    def new_label(self):
+        self.next_label += 1
+        assert self.next_label < 200
+        return self.next_label - 1
+
+    def person(self, image, x, y, handler, muki=3, kind=8, **kw):
+        """A character that the hero talks to (kind 8), whose event runs handler(script);
+        returns its slot."""
+        self.chars.append(character(255, image, muki, kind, 0, x, y, **kw))
+        self.event(len(self.chars) - 1, handler)
+        return len(self.chars) - 1
+
+    def event(self, slot, handler):
+        """An event of character slot, run by handler(script); returns its action."""
+        action = self.next_action
+        self.next_action += 1
+        self.events.append((action, slot))
+        self.handlers.append((action, handler))
+        return action
+
+    def message(self, text):
+        """A message; returns its label."""
+        label = self.new_label()
+        self.texts.append((label, text))
+        return label
+
+    def script(self):
+        s = Script()
+        s.label(ENTRY)
+        s.table_addr(1, WORK, CHARS)
+        s.table_addr(15, WORK, EVENTS)
+        s.set_flag(59, 0)
+        for entry in self.entries:
+            entry(s)
+        s.set_var(0, 0)
+        s.end_frame()
+        s.label(LOOP)
+        s.if_var(3, "!=", 0, EVENT)
+        s.end_frame()
+        s.jump(LOOP)
+        s.label(EVENT)
+        labels = []
+        for action, _ in self.handlers:
+            labels.append(self.new_label())
+            s.if_var(3, "==", action, labels[-1])
+        s.jump(END)
+        s.label(END)
+        s.set_var(3, 0)
+        s.set_flag(36, 0)
+        s.set_var(0, 0)
+        s.end_frame()
+        s.jump(LOOP)
+        for label, (_, handler) in zip(labels, self.handlers):
+            s.label(label)
+            handler(s)
+            s.jump(END)
+        s.label(WORK)
+        s.raw(b"\0\0")
+        s.label(CHARS)
+        s.raw(b"".join(self.chars + self.records) + b"\xfe")
+        s.label(EVENTS)
+        s.raw(b"".join(bytes([255, action, 237, slot]) for action, slot in self.events) + b"\xfe")
+        for label, text in self.texts:
+            s.label(label)
+            s.text(text)
+        s.label(199)		# the last message ends at a label
+        return s.b
 
 
-ACT_WARP, ACT_TALK, ACT_WORLD_MAP = 15, 20, 21
-WARP_ACTOR = 1		# the character slot that a warp the hero stands on is handed to
-
-
-def do_warp(s):
-    s.warp()
-    s.jump(22)
-
-
-def field1():
-    m = Map(48, 32)
-    m.stops = [(0, 0, 240, 320), (240, 0, 480, 320)]
-    m.warps = [(40, 26, 3, 1, 1, 36, 6)]		# a step at cell (40,26) leads to cell (36,6), facing down
+def field_world():
+    """The two fields, their warps, the world map and a person to talk to."""
+    m1 = Map(48, 32)
+    m1.stops = [(0, 0, 240, 320), (240, 0, 480, 320)]
+    m1.warps = [(40, 26, 3, 1, 1, 36, 6)]		# a step at cell (40,26) leads to cell (36,6), facing down
     for y in range(2, 30):
         for x in range(2, 12):
-            m.enemy[y][x] = 0
-    chars = [
-        character(255, 1, 3, 0, 0, 14, 12),			# slot 0: the hero
-        character(255, 0, 3, 9, 0, 0, 0),			# slot 1: the warp actor
-        character(255, 3, 3, 8, 0, 14, 8),			# slot 2: a person
-        warp_record(20, 9, 1, 1, 5, 3, 3, 2 * 4, bit=2),	# to field 2
-    ]
+            m1.enemy[y][x] = 0			# the encounter area: steps 1..5 across
+    f1 = Field(1, m1, 14, 12)
+    f1.records.append(warp_record(20, 9, 1, 1, 5, 3, 3, 2 * 4, bit=2))	# to field 2
 
     def entry(s):
         s.set_flag(64, 1)		# warps list their destinations on the world map
         s.set_flag(85, 1)		# keys 1 and 3 open the world map
+    f1.entries.append(entry)
+    hello = f1.message("こんにちは。")
+    f1.person(3, 14, 8, lambda s: s.message(hello))
 
-    def talk(s):
-        s.message(40)
-        s.jump(22)
-
-    def messages(s):
-        s.label(40)
-        s.text("こんにちは。")
-    script = field_script(chars, [(ACT_WARP, WARP_ACTOR), (ACT_TALK, 2)],
-                          [(ACT_WARP, 30, do_warp), (ACT_TALK, 31, talk)], entry)
-    s = Script()
-    messages(s)
-    return m, script + s.b
+    m2 = Map(40, 30)
+    m2.stops = [(0, 0, 400, 300)]
+    f2 = Field(2, m2, 5, 5)
+    f2.records.append(warp_record(3, 1, 1, 1, 14, 9, 3, 1 * 4, bit=1))	# back to field 1
+    f2.person(4, 9, 7, lambda s: s.set_var(83, 1))		# a guide, who opens the world map
+    return f1, f2
 
 
-def field2():
-    m = Map(40, 30)
-    m.stops = [(0, 0, 400, 300)]
-    chars = [
-        character(255, 1, 3, 0, 0, 5, 5),
-        character(255, 0, 3, 9, 0, 0, 0),
-        warp_record(3, 1, 1, 1, 14, 9, 3, 1 * 4, bit=1),	# back to field 1
-        character(255, 4, 3, 8, 0, 9, 7),			# slot 2: a guide, who opens the world map
-    ]
+def event_world(f1, f2):
+    """Talking, treasure, map events and the message games."""
 
-    def world_map(s):
-        s.set_var(83, 1)
-        s.jump(22)
-    return m, field_script(chars, [(ACT_WARP, WARP_ACTOR), (ACT_WORLD_MAP, 2)],
-                           [(ACT_WARP, 30, do_warp), (ACT_WORLD_MAP, 31, world_map)])
+
+def battle_world(f1, f2):
+    """Event battles."""
+
+
+def story_world(f1, f2):
+    """The review request and the ending."""
 
 
 def main():
-    maps = [field1(), field2()]
+    fields = field_world()
+    event_world(*fields)
+    battle_world(*fields)
+    story_world(*fields)
     write("mstr_000", common_script())
-    for i, (m, script) in enumerate(maps):
-        write("mstr_%03d" % (i + 2), script)		# field f reads mstr_(f + 1)
+    for i, f in enumerate(fields):
+        write("mstr_%03d" % (f.num + 1), f.script())		# field f reads mstr_(f + 1)
         write("map_%03d" % i, png(320, 320))		# tile sheet of 20x20 tiles (map_png_tbl)
-        write("set_%03d" % (204 + i), png(m.w * 2, m.h * 2))	# mini map, 2 pixels a cell
+        write("set_%03d" % (203 + f.num), png(f.map.w * 2, f.map.h * 2))	# mini map, 2 pixels a cell
     for name, part in (("map_pt.bin", Map.pt), ("map_em.bin", Map.em), ("map_ex.bin", Map.ex),
                        ("map_st.bin", Map.st), ("map_wp.bin", Map.wp)):
-        write(name, dataset([part(m) for m, _ in maps]))
+        write(name, dataset([part(f.map) for f in fields]))
     # Field characters: the character sheet (40x40 cells, 16 a row, rows 0..38), the object sheet
     # and the field-object pictures.
     write("set_160", png(640, 1560))
