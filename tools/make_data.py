@@ -308,6 +308,9 @@ def main():
     write("set_172", png(256, 256))
     write("set_173", png(640, 40))
     write("set_174", png(256, 256))
+    # The party's battle pictures, which the shop and the formation screen show too.
+    write("set_201", png(512, 512))
+    write("set_202", png(512, 512))
     # The world map: its picture and the side frames.
     write("set_183", png(1136, 640))
     write("set_203", png(1136, 640))
