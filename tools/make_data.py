@@ -289,11 +289,26 @@ def story_world(f1, f2):
     """The review request and the ending."""
 
 
+def item_world(f1, f2):
+    """The treasure box and the shop."""
+
+
+def item_data():
+    """Items, skills and their texts; the pictures of the help screen."""
+
+
+def battle_data():
+    """Monsters and the battle pictures."""
+
+
 def main():
     fields = field_world()
     event_world(*fields)
     battle_world(*fields)
     story_world(*fields)
+    item_world(*fields)
+    item_data()
+    battle_data()
     write("mstr_000", common_script())
     for i, f in enumerate(fields):
         write("mstr_%03d" % (f.num + 1), f.script())		# field f reads mstr_(f + 1)
