@@ -326,6 +326,8 @@ def main():
     # The party's battle pictures, which the shop and the formation screen show too.
     write("set_201", png(512, 512))
     write("set_202", png(512, 512))
+    # The help pictures (patterns 747..782), which the title and the menu's help show.
+    write("set_192", png(512, 512))
     # The world map: its picture and the side frames.
     write("set_183", png(1136, 640))
     write("set_203", png(1136, 640))
