@@ -89,6 +89,9 @@ class Script:
     def if_flag(self, f, v, l): self.op(25, f, v, L(l))
     def if_var(self, i, cmp, n, l): self.op(26, {"!=": 246, "==": 247, "<": 248, ">": 249, "<=": 250, ">=": 251}[cmp], i, n, L(l))
     def set_addr(self, work, l): self.op(32, L(work), L(l))
+    def var_to_work(self, work, i): self.op(28, L(work), i)
+    def find_message(self, start, work): self.op(22, L(start), L(work))
+    def item(self, num, mode, count): self.op(36, num, mode, count)	# mode 1 gives, 0 takes
     def warp(self): self.op(33, 0)
     def bgm(self, n): self.op(43, n)
 
@@ -152,7 +155,7 @@ class Map:
 # mstr_000 is loaded in front of every field's script; its first label is where a map's script
 # starts, and it hands on to label 16, each field script's entry. Labels 0..15 are mstr_000's;
 # a field script's own labels run from 16 to 199.
-ENTRY, WORK, LOOP, EVENT, END, CHARS, EVENTS = 16, 17, 18, 19, 22, 20, 21
+ENTRY, WORK, LOOP, EVENT, END, CHARS, EVENTS, WORK2, MESSAGES = 16, 17, 18, 19, 22, 20, 21, 23, 24
 ACT_WARP = 15		# actions below 50 other than this one have meanings in the engine
 
 
@@ -180,6 +183,7 @@ class Field:
         self.handlers = [(ACT_WARP, lambda s: s.warp())]
         self.entries = []
         self.texts = []
+        self.numbered = []
         self.next_label, self.next_action = 30, 50
 
     def new_label(self):
@@ -194,13 +198,19 @@ class Field:
         self.event(len(self.chars) - 1, handler)
         return len(self.chars) - 1
 
-    def event(self, slot, handler):
+    def event(self, slot, handler, action=None):
         """An event of character slot, run by handler(script); returns its action."""
-        action = self.next_action
-        self.next_action += 1
+        if action is None:
+            action = self.next_action
+            self.next_action += 1
         self.events.append((action, slot))
         self.handlers.append((action, handler))
         return action
+
+    def numbered_message(self, num, text):
+        """A message found by its number (chk_scr_msg): numbered messages stand together after
+        the label that scr_hensu[240] points at, since the search stops at a label."""
+        self.numbered.append("\\%d\n%s" % (num, text))
 
     def message(self, text):
         """A message; returns its label."""
@@ -213,6 +223,7 @@ class Field:
         s.label(ENTRY)
         s.table_addr(1, WORK, CHARS)
         s.table_addr(15, WORK, EVENTS)
+        s.table_addr(240, WORK, MESSAGES)		# where message numbers are searched from
         s.set_flag(59, 0)
         for entry in self.entries:
             entry(s)
@@ -240,10 +251,15 @@ class Field:
             s.jump(END)
         s.label(WORK)
         s.raw(b"\0\0")
+        s.label(WORK2)
+        s.raw(b"\0\0")
         s.label(CHARS)
         s.raw(b"".join(self.chars + self.records) + b"\xfe")
         s.label(EVENTS)
         s.raw(b"".join(bytes([255, action, 237, slot]) for action, slot in self.events) + b"\xfe")
+        s.label(MESSAGES)
+        for text in self.numbered:
+            s.text(text)
         for label, text in self.texts:
             s.label(label)
             s.text(text)
@@ -252,7 +268,7 @@ class Field:
 
 
 def field_world():
-    """The two fields, their warps, the world map and a person to talk to."""
+    """The two fields, their warps and the world map."""
     m1 = Map(48, 32)
     m1.stops = [(0, 0, 240, 320), (240, 0, 480, 320)]
     m1.warps = [(40, 26, 3, 1, 1, 36, 6)]		# a step at cell (40,26) leads to cell (36,6), facing down
@@ -266,8 +282,6 @@ def field_world():
         s.set_flag(64, 1)		# warps list their destinations on the world map
         s.set_flag(85, 1)		# keys 1 and 3 open the world map
     f1.entries.append(entry)
-    hello = f1.message("こんにちは。")
-    f1.person(3, 14, 8, lambda s: s.message(hello))
 
     m2 = Map(40, 30)
     m2.stops = [(0, 0, 400, 300)]
@@ -278,7 +292,80 @@ def field_world():
 
 
 def event_world(f1, f2):
-    """Talking, treasure, map events and the message games."""
+    """Talking, map events and the message games. Speakers are named by %Nnn% (chr_name_tbl)."""
+    # Roy asks a question; the answer "not yet" sets flag 110, and his next talk is another.
+    # A page of choices starts with them: the page is shown in full only once its first line's
+    # choice mark is drawn (code_drawString).
+    ask = f1.message("%N04%やあ、旅のひと。\nこの町は海の上にあるんだ。\\K"
+                     "北の塔には、もう行ったかい？\\K%@%まだだよ%@%\n%@%行ったよ%@%\\M2\\U"
+                     "\\4000\n%N04%それなら、いつか行ってみるといい。\\E"
+                     "\\4001\n%N04%おお、それはすごい！")
+    later = f1.message("%N04%北の塔は、町の北のはずれにあるよ。")
+
+    def roy(s):
+        asked, told = f1.new_label(), f1.new_label()
+        s.if_flag(110, 1, told)
+        s.message(ask)
+        s.if_var(4, "==", 0, asked)
+        s.jump(END)
+        s.label(asked)
+        s.set_flag(110, 1)
+        s.jump(END)
+        s.label(told)
+        s.message(later)
+    f1.person(3, 14, 8, roy)
+
+    # A map event: stepping on the lookout runs event 0 of field 1 (eve_field_map_tbl), whose
+    # message is numbered 10000 + 0, once.
+    f1.numbered_message(10000, "ここは見晴らし台。\n遠くに北の塔が見える。")
+
+    def map_event(s):
+        s.var_to_work(WORK2, 248)
+        s.find_message(MESSAGES, WORK2)
+        s.set_var(248, 0)		# the event has run: flag 230 + its number
+    f1.chars.append(character(255, 0, 3, 2, 0, 10, 3))
+    f1.event(len(f1.chars) - 1, map_event, 22)
+
+    # An old man gives the old key (item 190) once; the gatekeeper asks for it (G=3, the item
+    # check: scr_hensu[97] is the asked item chosen, 98 another, 99 none) and takes it.
+    give = f1.message("%N05%この古い鍵をあげよう。\n門番が探していたものじゃ。")
+    given = f1.message("%N05%鍵は門番にわたしておくれ。")
+
+    def old_man(s):
+        done = f1.new_label()
+        s.if_flag(111, 1, done)
+        s.item(190, 1, 1)
+        s.set_flag(111, 1)
+        s.message(give)
+        s.jump(END)
+        s.label(done)
+        s.message(given)
+    f1.person(5, 8, 6, old_man)
+    ask_key = f1.message("%N06%古い鍵を持っていないか？\\K\\G(G=3,EVE=0)\\E")
+    thanks = f1.message("%N06%おお、これだ！ありがとう。")
+    wrong = f1.message("%N06%それではないな。")
+    never = f1.message("%N06%そうか……。")
+    opened = f1.message("%N06%門は開いている。通るがいい。")
+
+    def gatekeeper(s):
+        took, other, done = f1.new_label(), f1.new_label(), f1.new_label()
+        s.if_flag(112, 1, done)
+        s.message(ask_key)
+        s.if_var(97, "==", 0, took)
+        s.if_var(97, "==", 98, other)
+        s.message(never)
+        s.jump(END)
+        s.label(took)
+        s.item(190, 0, 1)
+        s.set_flag(112, 1)
+        s.message(thanks)
+        s.jump(END)
+        s.label(other)
+        s.message(wrong)
+        s.jump(END)
+        s.label(done)
+        s.message(opened)
+    f1.person(6, 10, 6, gatekeeper)
 
 
 def battle_world(f1, f2):
