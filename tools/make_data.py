@@ -323,7 +323,7 @@ def event_world(f1, f2):
         s.var_to_work(WORK2, 248)
         s.find_message(MESSAGES, WORK2)
         s.set_var(248, 0)		# the event has run: flag 230 + its number
-    f1.chars.append(character(255, 0, 3, 2, 0, 10, 3))
+    f1.chars.append(character(255, 0, 3, 2, 0, 9, 3))
     f1.event(len(f1.chars) - 1, map_event, 22)
 
     # An old man gives the old key (item 190) once; the gatekeeper asks for it (G=3, the item
@@ -366,6 +366,48 @@ def event_world(f1, f2):
         s.label(done)
         s.message(opened)
     f1.person(6, 10, 6, gatekeeper)
+
+    # The name giver renames the hero (G=4 for character 0) and calls him by the new name (%n05:
+    # name 0, at most 5 letters).
+    rename = f1.message("%N07%名前を変えてみるかい？\\K\\G(G=4,P=0)\\K%N07%よろしく、%n05%！")
+    f1.person(7, 12, 6, lambda s: s.message(rename))
+
+    # The sentry asks for the password (G=9: a name entered blank, checked against
+    # scr_password_tbl; scr_hensu[97] is 0 when it matches).
+    password = f1.message("%N10%合言葉を言え。\\K\\G(G=9,P=0)\\E")
+    right = f1.message("%N10%よし、通れ。")
+    wrong_word = f1.message("%N10%ちがうな。")
+
+    def sentry(s):
+        ok = f1.new_label()
+        s.message(password)
+        s.if_var(97, "==", 0, ok)
+        s.message(wrong_word)
+        s.jump(END)
+        s.label(ok)
+        s.set_flag(113, 1)
+        s.message(right)
+    f1.person(10, 14, 4, sentry)
+
+    # The arena (G=5) and the dojo (G=7) end with their choice: the arena's course in
+    # scr_hensu[18] (its first group named by %n5), the dojo's member in scr_hensu[97]; 99 when
+    # the player leaves.
+    def keeper(ask, chosen, left, var):
+        ask, chosen, left = f1.message(ask), f1.message(chosen), f1.message(left)
+
+        def talk(s):
+            no = f1.new_label()
+            s.message(ask)
+            s.if_var(var, "==", 99, no)
+            s.message(chosen)
+            s.jump(END)
+            s.label(no)
+            s.message(left)
+        return talk
+    f1.person(8, 16, 6, keeper("%N08%闘技場へようこそ。\\K\\G(G=5)\\E",
+                               "%N08%最初の相手は%n55%チームだ。健闘を祈る！", "%N08%またどうぞ。", 18))
+    f1.person(9, 6, 6, keeper("%N09%道場へようこそ。誰が稽古をするかね？\\K\\G(G=7)\\E",
+                              "%N09%よし、しっかり励むのじゃ。", "%N09%また来なさい。", 97))
 
 
 def battle_world(f1, f2):

@@ -1008,8 +1008,35 @@ public partial class talveliaCanvas : MonoBehaviour//ゲーム画面
         }
     }
 
+    /// <summary>
+    /// The dojo (message game 7): a row for each party member, then one to leave. Confirm on a
+    /// member ends the scene with that member's place in the party in scr_hensu[97]; the last row
+    /// or cancel ends it with STATUS_KCHECK_NOCHECK, as the item check does.
+    /// </summary>
     private void doujyou_chk_ctrl()
     {
+        cptDrw |= 0x00800000;
+        if ((joyTrg & ((1 << 20) + (1 << 5))) != 0)// ○
+        {
+            snd_req_sub(17, 1);
+            scr_hensu[97] = (short)((selNum < player_max) ? selNum : STATUS_KCHECK_NOCHECK);
+            scr_hensu[246] = (short)1;
+            scr_hensu[247] = (short)0;
+            not_flip_cnt = 1;
+        }
+        else if (((joyTrg & (1 << 21)) != 0) ||	// ×
+                 ((joyTrg & (1 << 23)) != 0))
+        {
+            snd_req_sub(17, 1);
+            scr_hensu[97] = STATUS_KCHECK_NOCHECK;
+            scr_hensu[246] = (short)1;
+            scr_hensu[247] = (short)0;
+            not_flip_cnt = 1;
+        }
+        else
+        {
+            sel_ctrl();
+        }
     }
 
     /// <summary>

@@ -518,7 +518,26 @@ public partial class talveliaCanvas : MonoBehaviour
 	
 	// 道場メニュー
 	void doujyou_menu_draw() {
-		
+		int loop;
+		int mask;
+
+		cock_bg( 588 );
+		reset_clip();
+		// A row for each party member, then the row to leave; the cursor's row is lit.
+		for( loop = 0; loop <= player_max; loop++ ) {
+			mask = 1;
+			if( loop == selNum ) {
+				window_draw( SCREEN_OFS_X+297,100+(loop*81), 368, 60, 4 );
+				set_act_col();
+				mask |= 4;
+			}
+			else {
+				window_draw( SCREEN_OFS_X+297,100+(loop*81), 368, 60, 2 );
+				setColor( 16777215 );
+			}
+			drawString_sub( (loop < player_max) ? ply_name_tbl[scr_hensu[262+loop]] : "やめる", SCREEN_CTR_X, 100+(loop*81)+12, mask );
+		}
+		menu_top("道場",2);
 	}
 	
 	// 闘技場メニュー
