@@ -1015,20 +1015,13 @@ public partial class talveliaCanvas : MonoBehaviour//ゲーム画面
     /// </summary>
     private void doujyou_chk_ctrl()
     {
+        bool ok = (joyTrg & ((1 << 20) + (1 << 5))) != 0;// ○
+
         cptDrw |= 0x00800000;
-        if ((joyTrg & ((1 << 20) + (1 << 5))) != 0)// ○
+        if (ok || (joyTrg & ((1 << 21) + (1 << 23))) != 0)// ○ ×
         {
             snd_req_sub(17, 1);
-            scr_hensu[97] = (short)((selNum < player_max) ? selNum : STATUS_KCHECK_NOCHECK);
-            scr_hensu[246] = (short)1;
-            scr_hensu[247] = (short)0;
-            not_flip_cnt = 1;
-        }
-        else if (((joyTrg & (1 << 21)) != 0) ||	// ×
-                 ((joyTrg & (1 << 23)) != 0))
-        {
-            snd_req_sub(17, 1);
-            scr_hensu[97] = STATUS_KCHECK_NOCHECK;
+            scr_hensu[97] = (short)((ok && selNum < player_max) ? selNum : STATUS_KCHECK_NOCHECK);
             scr_hensu[246] = (short)1;
             scr_hensu[247] = (short)0;
             not_flip_cnt = 1;
