@@ -286,7 +286,22 @@ def battle_world(f1, f2):
 
 
 def story_world(f1, f2):
-    """The review request and the ending."""
+    """The review request and the ending, on field 2. The field asks for a review on the first
+    field frame with flag 142 set, over whatever is open, so the flag is set once the talk's
+    message is closed. The last talk copies the game into the clear save (CLRSAV, in its
+    message), then variable 6 = 10 starts the credits."""
+    thanks = f2.message("ここまで遊んでくれて、ありがとう。")
+
+    def review(s):
+        s.message(thanks)
+        s.set_flag(142, 1)
+    f2.person(5, 12, 10, review)
+    farewell = f2.message("旅はここでおわりだ。\nまた会おう。%c(CLRSAV=1)")
+
+    def ending(s):
+        s.message(farewell)
+        s.set_var(6, 10)
+    f2.person(6, 16, 10, ending)
 
 
 def item_world(f1, f2):
