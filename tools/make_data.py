@@ -5,6 +5,7 @@ implies: the maps and event scripts of the small world the jobs run on, and blan
 Run from anywhere: python3 tools/make_data.py
 """
 import os
+import re
 import struct
 import zlib
 
@@ -91,6 +92,14 @@ class Script:
     def set_addr(self, work, l): self.op(32, L(work), L(l))
     def warp(self): self.op(33, 0)
     def bgm(self, n): self.op(43, n)
+    def if_work(self, cmp, a, b, l): self.op({"==": 9, "!=": 10, "<": 11, ">": 12, "<=": 13, ">=": 14}[cmp], a, b, L(l))
+    def set_work(self, work, v): self.op(21, L(work), v)
+    def work_add(self, work, n): self.op(15, L(work), n)
+    def work_div(self, work, n): self.op(18, L(work), n)
+    def work_mod(self, work, n): self.op(19, L(work), n)
+    def var_to_work(self, work, i): self.op(28, L(work), i)
+    def item(self, item, mode, count): self.op(36, item, mode, count)
+    def treasure(self, work): self.op(39, L(work))
 
     def table_addr(self, var, work, l):
         """scr_hensu[var] = the address of label l, through the work word at label work."""
@@ -176,7 +185,7 @@ class Field:
         self.num, self.map = num, m
         self.chars = [character(255, 1, 3, 0, 0, hero_x, hero_y), character(255, 0, 3, 9, 0, 0, 0)]
         self.records = []
-        self.events = [(ACT_WARP, 1)]
+        self.events = [(ACT_WARP, 1, b"")]
         self.handlers = [(ACT_WARP, lambda s: s.warp())]
         self.entries = []
         self.texts = []
@@ -194,11 +203,12 @@ class Field:
         self.event(len(self.chars) - 1, handler)
         return len(self.chars) - 1
 
-    def event(self, slot, handler):
-        """An event of character slot, run by handler(script); returns its action."""
+    def event(self, slot, handler, cond=b""):
+        """An event of character slot, run by handler(script), with the conditions cond after
+        the slot's (236 and its bytes give makParDat); returns its action."""
         action = self.next_action
         self.next_action += 1
-        self.events.append((action, slot))
+        self.events.append((action, slot, cond))
         self.handlers.append((action, handler))
         return action
 
@@ -243,7 +253,7 @@ class Field:
         s.label(CHARS)
         s.raw(b"".join(self.chars + self.records) + b"\xfe")
         s.label(EVENTS)
-        s.raw(b"".join(bytes([255, action, 237, slot]) for action, slot in self.events) + b"\xfe")
+        s.raw(b"".join(bytes([255, action, 237, slot]) + cond for action, slot, cond in self.events) + b"\xfe")
         for label, text in self.texts:
             s.label(label)
             s.text(text)
@@ -289,12 +299,134 @@ def story_world(f1, f2):
     """The review request and the ending."""
 
 
+# Item groups as op 39 and the message codes number them (item_base_tbl): consumables from 0,
+# weapons from 50, armour from 110, accessories from 137, key items from 190.
+ITEM_BASE = (0, 50, 110, 137, 190)
+TBOX_BITS = 32		# the opened-box bits of a field, scr_hensu[506 + field * 2] and the next word
+
+
+def treasure(f, image, x, y, kind, no, count, got, empty):
+    """A treasure box: op 39 opens it (its contents, kind, number in the kind and count, reach
+    makParDat through condition 236 of its event) and op 36 puts the item in the bag. The box's
+    opened bit is its character slot (tboxIdx is 0), which the handler reads back to say it is
+    empty once opened."""
+    slot = len(f.chars)
+    assert slot < TBOX_BITS, slot
+    word, bit = 506 + f.num * 2 + slot // 16, slot % 16
+
+    def handler(s):
+        opened = f.new_label()
+        if 0xfc <= (word & 0xff) <= 0xfe:	# not a literal word (508, field 1's): set in two steps
+            s.set_work(WORK, word - 3)
+            s.work_add(WORK, 3)
+        else:
+            s.set_work(WORK, word)
+        s.var_to_work(WORK, L(WORK))
+        s.work_div(WORK, 1 << bit)
+        s.work_mod(WORK, 2)
+        s.if_work("!=", L(WORK), 0, opened)
+        s.treasure(WORK)
+        s.item(L(WORK), 1, count)
+        s.message(got)
+        s.jump(END)
+        s.label(opened)
+        s.message(empty)
+    f.chars.append(character(255, image, 3, 8, 0, x, y))
+    f.event(slot, handler, bytes([236, kind, no, count]))
+
+
+def shop(f, image, x, y, goods, hello):
+    """A shopkeeper: the message game G=1 (msg_game_ctrl) lists shop 0's goods of scr_hensu[244]
+    (0 consumables, 1 equipment); its condition 236 gives the shop number that switching between
+    buying and selling reads from makParDat. Flag 87 holds off the message history while the shop
+    is open, whose key (S) would take the shop's key to switch to selling."""
+    def handler(s):
+        s.set_var(244, goods)
+        s.set_flag(87, 1)
+        s.message(hello)
+        s.set_flag(87, 0)
+    f.chars.append(character(255, image, 3, 8, 0, x, y))
+    f.event(len(f.chars) - 1, handler, bytes([236, 0]))
+
+
 def item_world(f1, f2):
     """The treasure box and the shop."""
+    treasure(f1, 38, 18, 6, 3, 137 - ITEM_BASE[3], 1,
+             f1.message("宝箱をあけた。\n%w0を手に入れた！"), f1.message("宝箱はからっぽだ。"))
+    shop(f1, 5, 18, 4, 0, f1.message("道具屋です。\\G(G=1,P=1)"))
+    # (20,4) is on the walk of FieldTests from the map's warp down to the warp to field 2.
+    shop(f1, 6, 19, 4, 1, f1.message("武器と防具の店です。\\G(G=1,P=1)"))
+
+
+# The items of this world: name, description, price (-1 not for sale), in shop 0, item_dat_tbl
+# row (attributes: 0x10 used in the field, 0x80 in battle, 1 weapon, 2 armour, 4 accessory; kind;
+# type: 1 heals by get_item_heal, 15 cures; the members who may equip it, a bit each), and the
+# percent bonuses of equipment (max HP, max SP, attack, defence, and four more).
+ITEMS = {
+    0: ("やくそう", "仲間ひとりのＨＰを５０回復する。", 10, True, (0x90, 0, 1, 0), None),
+    1: ("まほうの水", "仲間ひとりのＳＰを２０回復する。", 20, True, (0x90, 0, 1, 0), None),
+    2: ("どくけし草", "毒やまひなどの状態異常を治す。", 8, True, (0x90, 0, 15, 0), None),
+    3: ("いやしの香", "仲間全員のＨＰを５０回復する。", 60, True, (0x90, 0, 1, 0), None),
+    50: ("銅の剣", "攻撃力が８上がる剣。", 50, True, (1, 0, 0, 0b0011), None),
+    110: ("かわのよろい", "防御力が６上がり、ＨＰの最大値が１割ふえる。", 40, True, (2, 0, 0, 0b1111),
+          (10, 0, 0, 0, 0, 0, 0, 0)),
+    137: ("星の指輪", "ＳＰの最大値が１割ふえる。後列の二人だけが着けられる。", 100, False, (4, 0, 0, 0b1100),
+          (0, 10, 0, 0, 0, 0, 0, 0)),
+    190: ("古びた鍵", "どこかの扉をあける古い鍵。", -1, False, (0, 0, 0, 0), None),
+}
+
+# The skills this world's members can have (skill_data_tbl rows): the first skill of each member,
+# which ini_ply_data gives at the start, and the hero's skills learned by level (rows 0..15; rows
+# 16..19 need level 999). Type 9 heals in the field; the others are used in battle.
+SKILLS = {
+    0: "はやぶさ斬り", 1: "すいとり", 2: "まわし斬り", 3: "ゆうき斬り", 4: "しんくう波", 5: "れっぷう波",
+    6: "はりの雨", 7: "ためる", 8: "むしの知らせ", 9: "みなもと斬り", 10: "ちょうはつ", 11: "かまいたち",
+    12: "あらし突き", 13: "ばくれつ拳", 14: "さばきの剣", 15: "ばくえん剣",
+    20: "かぜの一撃", 40: "ほのおの弾", 60: "いやしの歌",
+}
+
+
+def text_lines(lines):
+    return sjis("".join(line + "\n" for line in lines))
+
+
+def skill_rows():
+    """The rows of skill_data_tbl as talveliaCanvas.48.cs writes them: the number, and the type
+    (column 2)."""
+    src = open(os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "002_Java", "src",
+                            "talveliaCanvas.48.cs"), encoding="utf-8").read()
+    start = src.index("var dt_tmp = new short[][] {")
+    rows = re.findall(r"new short\[\]\{([^}]*)\}", src[start:src.index("};", start)])
+    return [int(r.split(",")[2]) for r in rows]
 
 
 def item_data():
     """Items, skills and their texts; the pictures of the help screen."""
+    shop = [0] * 190
+    price = [-1] * 360
+    dat = [(0, 0, 0, 0)] * 360
+    bonus = [(0,) * 8] * 140
+    names, lines = [""] * 360, [""] * 720
+    for i, (name, line, cost, sold, row, up) in ITEMS.items():
+        names[i], lines[i * 2], price[i], dat[i] = name, line, cost, row
+        if sold:
+            shop[i] = 1			# bit 0: shop 0
+        if up:
+            bonus[i - 50] = up
+    write("item.bin", dataset([
+        struct.pack("<190h", *shop),
+        struct.pack("<360i", *price),
+        bytes(52 * 2 * 2),		# the guild's goods (shop_menu_make 7): none
+        b"".join(struct.pack("<8h", *r) for r in bonus),
+        b"".join(struct.pack("<4h", *r) for r in dat),
+    ]))
+    write("item_nam.bin", dataset([text_lines(names), text_lines(lines)]))
+    types = skill_rows()
+    names, lines = [""] * len(types), [""] * (len(types) * 2)
+    for i, name in SKILLS.items():
+        names[i] = name
+        lines[i * 2] = "仲間ひとりのＨＰを回復する。" if types[i] == 9 else "戦いで使う技。"
+    write("skill_nam.bin", dataset([text_lines(names), text_lines(lines)]))
 
 
 def battle_data():
