@@ -5,7 +5,6 @@ implies: the maps and event scripts of the small world the jobs run on, and blan
 Run from anywhere: python3 tools/make_data.py
 """
 import os
-import re
 import struct
 import zlib
 
@@ -350,7 +349,7 @@ def shop(f, image, x, y, goods, hello):
 
 
 def item_world(f1, f2):
-    """The treasure box and the shop."""
+    """The treasure box and the shops."""
     treasure(f1, 38, 18, 6, 3, 137 - ITEM_BASE[3], 1,
              f1.message("宝箱をあけた。\n%w0を手に入れた！"), f1.message("宝箱はからっぽだ。"))
     shop(f1, 5, 18, 4, 0, f1.message("道具屋です。\\G(G=1,P=1)"))
@@ -370,19 +369,21 @@ ITEMS = {
     50: ("銅の剣", "攻撃力が８上がる剣。", 50, True, (1, 0, 0, 0b0011), None),
     110: ("かわのよろい", "防御力が６上がり、ＨＰの最大値が１割ふえる。", 40, True, (2, 0, 0, 0b1111),
           (10, 0, 0, 0, 0, 0, 0, 0)),
-    137: ("星の指輪", "ＳＰの最大値が１割ふえる。後列の二人だけが着けられる。", 100, False, (4, 0, 0, 0b1100),
+    137: ("星の指輪", "ＳＰの最大値が１割ふえる指輪。ガイとミオが着けられる。", 100, False, (4, 0, 0, 0b1100),
           (0, 10, 0, 0, 0, 0, 0, 0)),
     190: ("古びた鍵", "どこかの扉をあける古い鍵。", -1, False, (0, 0, 0, 0), None),
 }
 
 # The skills this world's members can have (skill_data_tbl rows): the first skill of each member,
 # which ini_ply_data gives at the start, and the hero's skills learned by level (rows 0..15; rows
-# 16..19 need level 999). Type 9 heals in the field; the others are used in battle.
+# 16..19 need level 999). Row 60 is of type 9, which heals in the field; the others are used in
+# battle.
+BATTLE_SKILL = "戦いで使う技。"
 SKILLS = {
     0: "はやぶさ斬り", 1: "すいとり", 2: "まわし斬り", 3: "ゆうき斬り", 4: "しんくう波", 5: "れっぷう波",
     6: "はりの雨", 7: "ためる", 8: "むしの知らせ", 9: "みなもと斬り", 10: "ちょうはつ", 11: "かまいたち",
     12: "あらし突き", 13: "ばくれつ拳", 14: "さばきの剣", 15: "ばくえん剣",
-    20: "かぜの一撃", 40: "ほのおの弾", 60: "いやしの歌",
+    20: "かぜの一撃", 40: "ほのおの弾", 60: ("いやしの歌", "仲間ひとりのＨＰを回復する。"),
 }
 
 
@@ -390,18 +391,10 @@ def text_lines(lines):
     return sjis("".join(line + "\n" for line in lines))
 
 
-def skill_rows():
-    """The rows of skill_data_tbl as talveliaCanvas.48.cs writes them: the number, and the type
-    (column 2)."""
-    src = open(os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "002_Java", "src",
-                            "talveliaCanvas.48.cs"), encoding="utf-8").read()
-    start = src.index("var dt_tmp = new short[][] {")
-    rows = re.findall(r"new short\[\]\{([^}]*)\}", src[start:src.index("};", start)])
-    return [int(r.split(",")[2]) for r in rows]
-
-
 def item_data():
-    """Items, skills and their texts; the pictures of the help screen."""
+    """Items, skills and their texts: item.bin as item_parameter_set and item_dat_set read it,
+    item_nam.bin and skill_nam.bin (names, then two description lines each; text_tbl_get leaves
+    the rest of a table empty)."""
     shop = [0] * 190
     price = [-1] * 360
     dat = [(0, 0, 0, 0)] * 360
@@ -421,11 +414,9 @@ def item_data():
         b"".join(struct.pack("<4h", *r) for r in dat),
     ]))
     write("item_nam.bin", dataset([text_lines(names), text_lines(lines)]))
-    types = skill_rows()
-    names, lines = [""] * len(types), [""] * (len(types) * 2)
+    names, lines = [""] * (max(SKILLS) + 1), [""] * ((max(SKILLS) + 1) * 2)
     for i, name in SKILLS.items():
-        names[i] = name
-        lines[i * 2] = "仲間ひとりのＨＰを回復する。" if types[i] == 9 else "戦いで使う技。"
+        names[i], lines[i * 2] = name if isinstance(name, tuple) else (name, BATTLE_SKILL)
     write("skill_nam.bin", dataset([text_lines(names), text_lines(lines)]))
 
 
