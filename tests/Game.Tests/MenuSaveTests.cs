@@ -203,6 +203,7 @@ public class MenuSaveTests
 		Assert.Equal(1, Convert.ToInt32(run.Static("talveliaCanvas", "crack_flg")));
 		Assert.Equal(0, Convert.ToInt32(run.Static("talveliaCanvas", "kakin_jump_flg")));
 	}
+
 	[Fact]
 	public void TheBoxGivesItsRingOnceAndIsEmptyWhenTheHeroComesBack()
 	{
