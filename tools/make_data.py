@@ -121,17 +121,18 @@ def warp_record(x, y, w, h, dest_x, dest_y, muki, dest_map, name=0, bit=0):
 
 # ---------------------------------------------------------------- maps
 class Map:
-    """One field map in 10-unit cells, with a wall border two cells deep."""
+    """One field map in 10-unit cells, with a wall border two cells deep. The floor is tile 1 and
+    the wall tile 2: tile 0 is a floor that hurts (atrWlk, 2.cs ArrayDataInit)."""
 
     def __init__(self, w, h):
         self.w, self.h = w, h
-        self.tile = [[0] * w for _ in range(h)]
+        self.tile = [[1] * w for _ in range(h)]
         self.wall = [[0] * w for _ in range(h)]
         self.enemy = [[-1] * w for _ in range(h)]
         for y in range(h):
             for x in range(w):
                 if x < 2 or y < 2 or x >= w - 2 or y >= h - 2:
-                    self.tile[y][x] = 1
+                    self.tile[y][x] = 2
                     self.wall[y][x] = 1
         self.stops = []
         self.warps = []
