@@ -42,7 +42,7 @@ public class EventTests
 	{
 		GameRun run = Messages();
 		Assert.Equal(0, run.Play(Then(
-			"LeftArrow 27", "wait 10", "UpArrow 60", "wait 20",	// up to the lookout, where it stops
+			"LeftArrow 20", "wait 10", "UpArrow 60", "wait 20",	// up to the lookout, where it stops
 			"Return", "wait 10", "DownArrow 5", "wait 10", "UpArrow 20", "wait 20")));
 		int at = FieldTests.ToField.Length;
 		Assert.Equal("ここは見晴らし台。", run.Probed[at + 4]);
@@ -56,8 +56,8 @@ public class EventTests
 	{
 		GameRun run = Messages();
 		Assert.Equal(0, run.Play(Then(
-			"LeftArrow 34", "wait 10", "UpArrow 28", "wait 10", "Return", "wait 20", "Return", "wait 10",
-			"RightArrow 11", "wait 10", "UpArrow 2", "wait 5", "Return", "wait 20", "Return", "wait 20",
+			"LeftArrow 24", "wait 10", "UpArrow 28", "wait 10", "Return", "wait 20", "Return", "wait 10",
+			"RightArrow 8", "wait 10", "UpArrow 2", "wait 5", "Return", "wait 20", "Return", "wait 20",
 			"LeftArrow", "wait 5", "Return", "wait 20")));		// the valuables tab, the key
 		Assert.Equal(0, run.At("scr_hensu", 97));
 		Assert.Equal(0, run.At("scr_flg", 500));			// item 190 taken
@@ -70,7 +70,7 @@ public class EventTests
 	{
 		GameRun run = Messages();
 		Assert.Equal(0, run.Play(Then(
-			"LeftArrow 12", "wait 10", "UpArrow 28", "wait 10", "Return", "wait 20", "Return", "wait 20",
+			"LeftArrow 8", "wait 10", "UpArrow 28", "wait 10", "Return", "wait 20", "Return", "wait 20",
 			"A", "wait 6", "A", "wait 6", "A", "wait 6", "A", "wait 6",	// the old name away
 			"click 180 440", "wait 6", "click 244 440", "wait 6",		// the first two letters
 			"click 608 112", "wait 6", "UpArrow", "wait 6", "Return", "wait 20")));	// done, yes

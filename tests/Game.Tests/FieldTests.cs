@@ -38,8 +38,8 @@ public class FieldTests
 		Assert.Equal(0, run.Play(Then(
 			"RightArrow 8", "wait 10", "LeftArrow 8", "wait 10",	// two steps right and back
 			"DownArrow 20", "wait 10",				// two steps down to the wall, then no more
-			"RightArrow 32", "wait 10", "UpArrow 8", "wait 30",	// onto the map's warp
-			"RightArrow 8", "wait 10", "DownArrow 32", "wait 80",	// onto the script's warp to field 2
+			"RightArrow 24", "wait 10", "UpArrow 4", "wait 30",	// onto the map's warp
+			"RightArrow 8", "wait 10", "DownArrow 24", "wait 80",	// onto the script's warp to field 2
 			"wait 1")));
 		int at = ToField.Length;
 		Assert.Equal((320, 240, 1), run.Probed[at + 2]);

@@ -214,7 +214,7 @@ public class MenuSaveTests
 		l.Add("Return", "wait 30", "Return", "wait 20");	// the opened box takes no more events
 		int again = l.Here;
 		// To field 2 and back: the box is built anew, closed, and its handler reads its bit.
-		l.Steps("RightArrow", 2).Add("DownArrow 4", "wait 5", "DownArrow 4", "wait 80", "LeftArrow 12", "wait 10", "UpArrow 36", "wait 80");
+		l.Steps("RightArrow", 2).Add("DownArrow 4", "wait 5", "DownArrow 4", "wait 80", "LeftArrow 8", "wait 10", "UpArrow 24", "wait 80");
 		l.Steps("RightArrow", 4).Steps("UpArrow", 6).Add("Return", "wait 30", "Return", "wait 20");
 		GameRun run = Run(r => (Count(r, Ring), r.At("scr_hensu", 508) | r.At("scr_hensu", 509)));
 		Ends(run, l.ToArray());

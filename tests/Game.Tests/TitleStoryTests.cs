@@ -109,7 +109,7 @@ public class TitleStoryTests
 		GameRun run = new GameRun();
 		run.Probe = () => run.Static("talveliaCanvas", "dialogFlg");
 		Assert.Equal(0, run.Play([.. FieldTests.ToField, .. ToField2,
-			"DownArrow 16", "wait 10", "RightArrow 36", "wait 10",	// to (11,10), facing the person at (12,10)
+			"DownArrow 12", "wait 10", "RightArrow 36", "wait 10",	// to (11,10), facing the person at (12,10)
 			"Return", "wait 30", "Return", "wait 10",			// the talk, its message closed
 			"Return", "wait 10",						// write
 			"Return", "wait 10", "UpArrow", "wait 3", "Return", "wait 10",	// slot 1, yes
