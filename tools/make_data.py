@@ -115,7 +115,8 @@ def character(sep, image, muki, kind, move, x, y, w=1, h=1, spd=5, hp=100, flg2=
 
 def warp_record(x, y, w, h, dest_x, dest_y, muki, dest_map, name=0, bit=0):
     """A script warp (worp_make_ctrl): kind 13, destination in 20-unit steps, map = field * 4 + place;
-    bit lists the destination on the world map (district bit = field) once flag 64 is set."""
+    name is the destination's map name (map_str) + 1; bit lists the destination on the world map
+    (district bit = field) once flag 64 is set."""
     return bytes([230, 0, 13 << 4, x, y, w, h, dest_x, dest_y, muki, dest_map, 1, 1, name, bit])
 
 
@@ -284,7 +285,7 @@ def field_world():
         for x in range(2, 12):
             m1.enemy[y][x] = 0			# the encounter area: steps 1..5 across
     f1 = Field(1, m1, 14, 12)
-    f1.records.append(warp_record(20, 9, 1, 1, 5, 3, 3, 2 * 4, bit=2))	# to field 2
+    f1.records.append(warp_record(20, 9, 1, 1, 5, 3, 3, 2 * 4, name=2 + 1, bit=2))	# to field 2
 
     def entry(s):
         s.set_flag(64, 1)		# warps list their destinations on the world map
@@ -294,7 +295,7 @@ def field_world():
     m2 = Map(40, 30)
     m2.stops = [(0, 0, 400, 300)]
     f2 = Field(2, m2, 5, 5)
-    f2.records.append(warp_record(3, 1, 1, 1, 14, 9, 3, 1 * 4, bit=1))	# back to field 1
+    f2.records.append(warp_record(3, 1, 1, 1, 14, 9, 3, 1 * 4, name=1 + 1, bit=1))	# back to field 1
     f2.person(4, 9, 7, lambda s: s.set_var(83, 1))		# a guide, who opens the world map
     return f1, f2
 
@@ -397,6 +398,15 @@ def event_world(f1, f2):
         s.message(right)
     f1.person(10, 14, 4, sentry)
 
+    # Mio (party member 3) joins (the message command CON) and leaves the map: her character
+    # stands only while flag 114 is clear (condition 252).
+    join = f1.message("%N03%わたしもいっしょに行くわ！%c(CON=3)%")
+
+    def mio(s):
+        s.message(join)
+        s.set_flag(114, 1)
+    f1.person(5, 10, 4, mio, cond=bytes([252, 114]))
+
     # The arena (G=5) and the dojo (G=7) end with their choice: the arena's course in
     # scr_hensu[18] (its first group named by %n5), the dojo's member in scr_hensu[97]; 99 when
     # the player leaves.
@@ -433,7 +443,7 @@ def story_world(f1, f2):
         s.message(thanks)
         s.set_flag(142, 1)
     f2.person(5, 12, 10, review)
-    farewell = f2.message("旅はここでおわりだ。\nまた会おう。%c(CLRSAV=1)")
+    farewell = f2.message("旅はここでおわりだ。\nまた会おう。%c(CLRSAV=1)%")
 
     def ending(s):
         s.message(farewell)
