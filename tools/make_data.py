@@ -297,8 +297,38 @@ def item_data():
     """Items, skills and their texts; the pictures of the help screen."""
 
 
+# Monster stats (set_191), as mosnter_set reads them into monster_dat_tbl columns 5..19: HP, SP,
+# attack, defence, magic, magic defence, agility, element, experience, gold, common drop, rare drop
+# (-1 none), AI row (btl_mon_thk_tbl), skill set (monster_skill_tbl_set row + 1, 0 none), flags.
+MONSTER_COLUMNS = 15
+MONSTERS = {
+    # The encounter area's group 0 (monsters 30, 100, 70).
+    30: (20, 0, 12, 5, 5, 5, 8, 0, 6, 10, 0, -1, 0, 0, 0),
+    100: (24, 0, 14, 6, 5, 5, 9, 0, 8, 12, 0, -1, 0, 0, 0),
+    70: (28, 0, 15, 7, 5, 5, 10, 0, 10, 15, 0, -1, 0, 0, 0),
+}
+
+
+def monster_stats():
+    """set_191: the count and the columns a monster, then each monster's columns (s16 LE)."""
+    count = 221		# the rows of mosnter_set's own table
+    rows = [MONSTERS.get(m, (0,) * MONSTER_COLUMNS) for m in range(count)]
+    assert all(len(r) == MONSTER_COLUMNS for r in rows)
+    return struct.pack("<HH", count, MONSTER_COLUMNS) + b"".join(struct.pack("<15h", *r) for r in rows)
+
+
 def battle_data():
     """Monsters and the battle pictures."""
+    write("set_191", monster_stats())
+    # Backgrounds 30..39 (btl_bg_set): 320 wide, tiled across the battle view (450 high).
+    for n in range(220, 230):
+        write("set_%03d" % n, png(320, 450))
+    write("set_194", png(256, 256))		# the monsters' weapons (mon_buki_ptn)
+    write("set_181", png(512, 512))		# the skill effects (mahou00_ptn)
+    # Monster pictures set_240 + image (monster_dat_tbl column 0, low byte); a high byte n picks
+    # the variant set_2xx_n.
+    for name in ("set_240", "set_243", "set_245"):
+        write(name, png(128, 128))
 
 
 def main():

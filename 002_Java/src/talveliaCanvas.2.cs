@@ -888,6 +888,24 @@ public partial class talveliaCanvas : MonoBehaviour
 		{
 			bd_flg[i] = new short[4];
 		}
+		// Experience from level i to the next: 20 from the first, growing with the square.
+		for (int i = 0; i < ply_next_lv.Length; i++)
+		{
+			ply_next_lv[i] = (i + 1) * (i + 1) * 20;
+		}
+		// The party's battle patterns (bt_cha00 475..513 in set_201, bt_cha01 514..533 in set_202),
+		// whose sizes are the members' sizes in battle: frames of 64x96, 8 a row.
+		short[][] chaPtn = { bt_cha00_ptn, bt_cha01_ptn };
+		for (int n = 0; n < chaPtn.Length; n++)
+		{
+			for (int i = 0; i < chaPtn[n].Length / 4; i++)
+			{
+				chaPtn[n][i * 4] = (short)(i % 8 * 64);
+				chaPtn[n][i * 4 + 1] = (short)(i / 8 * 96);
+				chaPtn[n][i * 4 + 2] = 64;
+				chaPtn[n][i * 4 + 3] = 96;
+			}
+		}
 	}
 
 	/// <summary>
