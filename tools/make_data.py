@@ -282,7 +282,29 @@ def event_world(f1, f2):
 
 
 def battle_world(f1, f2):
-    """Event battles."""
+    """Event battles: three persons on field 1's bottom row. \\G(G=kind,P=group,F=background) in a
+    message starts the battle (msg_game_set); G=0 is lost to the game-over menu, G=2 may be lost and
+    the script goes on, with scr_flg[38] 1 if it was won."""
+    boss = f1.message("ここは　とおさん！\\G(G=0,P=62,F=31)")
+    f1.person(5, 8, 14, lambda s: s.message(boss), muki=0)
+    for x, group in ((10, 60), (12, 63)):
+        f1.person(5, x, 14, event_battle(f1, group), muki=0)
+
+
+def event_battle(f, group):
+    """A handler: a G=2 battle with the group, then a message that tells the result."""
+    fight = f.message("うでだめしだ！\\G(G=2,P=%d,F=32)" % group)
+    won, lost = f.message("まいった！"), f.message("まだまだだな。")
+
+    def handler(s):
+        after = f.new_label()
+        s.message(fight)
+        s.if_flag(38, 1, after)
+        s.message(lost)
+        s.jump(END)
+        s.label(after)
+        s.message(won)
+    return handler
 
 
 def story_world(f1, f2):
@@ -304,8 +326,15 @@ MONSTER_COLUMNS = 15
 MONSTERS = {
     # The encounter area's group 0 (monsters 30, 100, 70).
     30: (20, 0, 12, 5, 5, 5, 8, 0, 6, 10, 0, -1, 0, 0, 0),
-    100: (24, 0, 14, 6, 5, 5, 9, 0, 8, 12, 0, -1, 0, 0, 0),
-    70: (28, 0, 15, 7, 5, 5, 10, 0, 10, 15, 0, -1, 0, 0, 0),
+    100: (24, 20, 14, 6, 5, 5, 9, 0, 8, 12, 0, -1, 1, 102, 0),
+    70: (28, 20, 15, 7, 5, 5, 10, 0, 10, 15, 0, -1, 2, 102, 0),
+    # The event battles: group 62 (monster 208) the G=0 battle, group 60 (205, 206) the G=2 battle
+    # that beats the party, group 63 (210, 210, 209) the G=2 battle that the party wins.
+    208: (900, 100, 300, 50, 50, 50, 30, 0, 100, 100, -1, -1, 21, 209, 0),
+    205: (600, 0, 200, 40, 40, 40, 25, 0, 50, 50, -1, -1, 0, 0, 0),
+    206: (600, 0, 200, 40, 40, 40, 25, 0, 50, 50, -1, -1, 0, 0, 0),
+    210: (10, 0, 10, 4, 5, 5, 6, 0, 8, 10, 0, -1, 0, 0, 0),
+    209: (12, 0, 11, 4, 5, 5, 7, 0, 10, 12, 0, -1, 0, 0, 0),
 }
 
 
@@ -327,7 +356,7 @@ def battle_data():
     write("set_181", png(512, 512))		# the skill effects (mahou00_ptn)
     # Monster pictures set_240 + image (monster_dat_tbl column 0, low byte); a high byte n picks
     # the variant set_2xx_n.
-    for name in ("set_240", "set_243", "set_245"):
+    for name in ("set_240", "set_243", "set_245", "set_246", "set_249", "set_249_1", "set_249_2"):
         write(name, png(128, 128))
 
 

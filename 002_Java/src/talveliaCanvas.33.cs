@@ -187,7 +187,7 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour {
 						sint_set(ref scr_hensu, 615 + arraypoint * 2, 0);
 						break;
 					}
-					sint_add(ref scr_hensu, 615 + arraypoint * 2, ply_next_lv[scr_hensu[282 + arraypoint] + lvup_cnt[3][i]]);
+					sint_add(ref scr_hensu, 615 + arraypoint * 2, ply_next_lv[scr_hensu[282 + arraypoint] + lvup_cnt[3][i] + 1]);
 					lvup_cnt[3][i]++;
 					lv_up_num++;
 					point_num += 5;
