@@ -407,25 +407,50 @@ def event_world(f1, f2):
         s.set_flag(114, 1)
     f1.person(5, 10, 4, mio, cond=bytes([252, 114]))
 
-    # The arena (G=5) and the dojo (G=7) end with their choice: the arena's course in
-    # scr_hensu[18] (its first group named by %n5), the dojo's member in scr_hensu[97]; 99 when
-    # the player leaves.
-    def keeper(ask, chosen, left, var):
-        ask, chosen, left = f1.message(ask), f1.message(chosen), f1.message(left)
+    # Entered, the arena fights its first group (flag 94 marks the arena's battle until it ends);
+    # a win gives the prizes, counts in scr_hensu[722] and opens the next level (flag 120).
+    entry = f1.message("%N08%闘技場へようこそ。\\K\\G(G=5)\\E")
+    fight = f1.message("%N08%最初の相手は%n55%チームだ。健闘を祈る！\\K\\G(G=2,P=63,F=32)\\E")
+    prize = f1.message("%N08%勝者に景品のやくそうと魔法の水をどうぞ！")
+    beaten = f1.message("%N08%また挑戦してくれ。")
+    bye = f1.message("%N08%またどうぞ。")
 
-        def talk(s):
-            no = f1.new_label()
-            s.message(ask)
-            s.if_var(var, "==", 99, no)
-            s.message(chosen)
-            s.jump(END)
-            s.label(no)
-            s.message(left)
-        return talk
-    f1.person(8, 16, 6, keeper("%N08%闘技場へようこそ。\\K\\G(G=5)\\E",
-                               "%N08%最初の相手は%n55%チームだ。健闘を祈る！", "%N08%またどうぞ。", 18))
-    f1.person(9, 6, 6, keeper("%N09%道場へようこそ。誰が稽古をするかね？\\K\\G(G=7)\\E",
-                              "%N09%よし、しっかり励むのじゃ。", "%N09%また来なさい。", 97))
+    def arena(s):
+        no, won = f1.new_label(), f1.new_label()
+        s.message(entry)
+        s.if_var(18, "==", 99, no)
+        s.message(fight)
+        s.set_flag(94, 0)
+        s.if_flag(38, 1, won)
+        s.message(beaten)
+        s.jump(END)
+        s.label(won)
+        s.item(0, 1, 1)
+        s.item(1, 1, 1)
+        s.var_to_work(WORK, 722)
+        s.work_add(WORK, 1)
+        s.set_var(722, L(WORK))
+        s.set_flag(120, 1)
+        s.message(prize)
+        s.jump(END)
+        s.label(no)
+        s.message(bye)
+    f1.person(8, 16, 6, arena)
+
+    # The dojo (G=7) ends with its choice, the member in scr_hensu[97]; 99 when the player leaves.
+    dojo = f1.message("%N09%道場へようこそ。誰が稽古をするかね？\\K\\G(G=7)\\E")
+    train = f1.message("%N09%よし、しっかり励むのじゃ。")
+    later_dojo = f1.message("%N09%また来なさい。")
+
+    def master(s):
+        no = f1.new_label()
+        s.message(dojo)
+        s.if_var(97, "==", 99, no)
+        s.message(train)
+        s.jump(END)
+        s.label(no)
+        s.message(later_dojo)
+    f1.person(9, 6, 6, master)
 
 
 def battle_world(f1, f2):

@@ -229,6 +229,26 @@ public class MenuSaveTests
 	}
 
 	[Fact]
+	public void MiosHealingSkillUsedInTheMenuHealsTheHeroAndCostsItsSp()
+	{
+		Lines l = new Lines().Add("LeftArrow 20", "wait 10", "UpArrow 28", "wait 10", "RightArrow 4", "wait 10",
+			"UpArrow 2", "wait 5", "Return", "wait 20", "Return", "wait 20");	// Mio joins
+		l.Add("LeftArrow 4", "wait 10", "DownArrow 32", "wait 10", "RightArrow 4", "wait 10", "DownArrow 1", "wait 5",
+			"Return", "wait 440", "Return", "wait 10");				// a battle lost: HP 1
+		int hurt = l.Here;
+		l.Add("A", "wait 10", "RightArrow", "wait 5", "Return", "wait 5", "DownArrow", "wait 5", "Return", "wait 5",
+			"Return", "wait 5", "Return", "wait 5", "Return", "wait 10");		// Skills, Mio, her skill on the hero
+		GameRun run = Run(r => (r.At("scr_hensu", 287), r.At("scr_hensu", 298)));
+		Assert.Equal(0, run.Play(l.ToArray()));
+		var (hp, sp) = ((int, int))run.Probed[hurt];
+		Assert.Equal(1, hp);
+		Assert.Equal(3, run.At("scr_hensu", 263));
+		var (healed, left) = ((int, int))run.Probed[^1];
+		Assert.Equal(run.At("scr_hensu", 291), healed);
+		Assert.True(left < sp, left + " of " + sp);
+	}
+
+	[Fact]
 	public void TheShopRefusesTooLittleGoldBuysForGoldAndSellsForHalfThePrice()
 	{
 		Lines l = ItemShop(OpenBox(new Lines()));
