@@ -300,6 +300,15 @@ def field_world():
     return f1, f2
 
 
+def clear_field():
+    """Field 15, where a clear save goes on (CLRSAV puts the hero at (1620,1620), step (81,81)): a
+    plain square with the way back to field 1 beside the arrival, and no world map."""
+    f = Field(15, Map(168, 168), 81, 81)
+    f.records.append(warp_record(81, 79, 1, 1, 14, 9, 3, 1 * 4, name=1 + 1, bit=1))	# to field 1
+    f.entries.append(lambda s: s.set_flag(85, 0))
+    return f
+
+
 def event_world(f1, f2):
     """Talking, map events and the message games. Speakers are named by %Nnn% (chr_name_tbl)."""
     # Roy asks a question; the answer "not yet" sets flag 110, and his next talk is another.
@@ -669,11 +678,13 @@ def main():
     item_world(*fields)
     item_data()
     battle_data()
+    fields += (clear_field(),)
     write("mstr_000", common_script())
     for i, f in enumerate(fields):
         write("mstr_%03d" % (f.num + 1), f.script())		# field f reads mstr_(f + 1)
-        write("map_%03d" % i, png(320, 320))		# tile sheet of 20x20 tiles (map_png_tbl)
-        write("set_%03d" % (203 + f.num), png(f.map.w * 2, f.map.h * 2))	# mini map, 2 pixels a cell
+        write("set_%03d" % (204 + i), png(f.map.w * 2, f.map.h * 2))	# mini map, 2 pixels a cell
+    for i in range(2):
+        write("map_%03d" % i, png(320, 320))		# tile sheets of 20x20 tiles (map_png_tbl)
     for name, part in (("map_pt.bin", Map.pt), ("map_em.bin", Map.em), ("map_ex.bin", Map.ex),
                        ("map_st.bin", Map.st), ("map_wp.bin", Map.wp)):
         write(name, dataset([part(f.map) for f in fields]))

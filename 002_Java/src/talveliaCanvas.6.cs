@@ -35,7 +35,12 @@ public partial class talveliaCanvas : MonoBehaviour {
 	private static short[] all_ptn = new short[784 * 4];
 	private static short[] all_idx = new short[784];
 	private static byte[] img_type_tbl = new byte[38];
-	private static byte[][] map_png_tbl = { new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 1, 1, 1, 1 } };
+	private static byte[][] map_png_tbl = {
+		new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 1, 1, 1, 1 }, new byte[] { 0, 0, 0, 0 },
+		new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 },
+		new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 },
+		new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }, new byte[] { 0, 0, 0, 0 }
+	};
 	private static int[] e_pos = new int[2];
 	private static Java.Texture[] _tex_tbl = new Java.Texture[38];	  /// テクスチャ管理用配列 (マルチBG用サブリソースとして定義)
 	private static short[] scr_hensu = new short[1377];
