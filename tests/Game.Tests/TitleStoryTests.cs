@@ -154,5 +154,12 @@ public class TitleStoryTests
 		Assert.Equal(2, run.At("scr_hensu", 260));
 		short[] slot = (short[])((Array)run.Static("talveliaCanvas", "sav_tmp_dat")).GetValue(0);
 		Assert.Equal(2, slot[0] & 6);
+
+		// Loaded on the next start, the clear save goes on where CLRSAV put it.
+		GameRun next = new GameRun(run.Folder);
+		Assert.Equal(0, next.Play("wait 200", "Return", "wait 10", "Return", "wait 10", "UpArrow", "wait 5", "Return", "wait 60"));
+		Assert.Equal(Field, next.Phases[^1]);
+		Assert.Equal((15, 1620, 1620), (next.At("scr_hensu", 260), next.At("gchr_x", 0), next.At("gchr_y", 0)));
+		Assert.Equal(0, next.Static("talveliaCanvas", "errNum"));
 	}
 }
