@@ -888,6 +888,47 @@ public partial class talveliaCanvas : MonoBehaviour
 		{
 			bd_flg[i] = new short[4];
 		}
+		// Frame codes of the character sheet: rows 0..38 walk (steps 1, 0, 1, 2 of each facing's
+		// three cells), rows 39..47 stand (the middle cell of the party rows 30..38).
+		int[] walk = { 1, 0, 1, 2 };
+		for (int r = 0; r < chr_ptn_tbl.Length; r++)
+		{
+			chr_ptn_tbl[r] = new int[16];
+			for (int muki = 0; muki < 4; muki++)
+			{
+				for (int k = 0; k < 4; k++)
+				{
+					chr_ptn_tbl[r][muki * 4 + k] = (r < 39) ? r * 16 + muki * 3 + walk[k] : (r - 9) * 16 + muki * 3 + 1;
+				}
+			}
+		}
+		for (int i = 0; i < btl_kage_data_tbl.Length; i++)
+		{
+			btl_kage_data_tbl[i] = new int[] { 0, 0, 40 };
+		}
+		for (int i = 0; i < item_effect_no_tbl.Length; i++)
+		{
+			item_effect_no_tbl[i] = new int[] { 0, 1, 0, 0 };
+		}
+		for (int i = 0; i < face_ofs_tbl.Length; i++)
+		{
+			face_ofs_tbl[i] = new short[2];
+			face_pos_tbl[i] = new short[4];
+			face_wa_tbl[i] = new short[2];
+		}
+		// The monster book and the quests in number order; every effect request slot free (-1).
+		for (int i = 0; i < mon_zukan_narabi_tbl.Length; i++)
+		{
+			mon_zukan_narabi_tbl[i] = (short)i;
+		}
+		for (int i = 0; i < quest_narabi_tbl.Length; i++)
+		{
+			quest_narabi_tbl[i] = (short)i;
+		}
+		for (int i = 0; i < efe_buff_data_efe_no.Length; i++)
+		{
+			efe_buff_data_efe_no[i] = -1;
+		}
 		// Experience from level i to the next: 20 from the first, growing with the square.
 		for (int i = 0; i < ply_next_lv.Length; i++)
 		{
