@@ -290,6 +290,9 @@ def field_world():
     def entry(s):
         s.set_flag(64, 1)		# warps list their destinations on the world map
         s.set_flag(85, 1)		# keys 1 and 3 open the world map
+        # This world's story begins past the goddess's part: megami_chk names member 0 the goddess
+        # while the story's progress, scr_hensu[20], is 9 or less.
+        s.set_var(20, 10)
     f1.entries.append(entry)
 
     m2 = Map(40, 30)
