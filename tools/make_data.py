@@ -423,7 +423,7 @@ def event_world(f1, f2):
     # a win gives the prizes, counts in scr_hensu[722] and opens the next level (flag 120).
     entry = f1.message("%N08%闘技場へようこそ。\\K\\G(G=5)\\E")
     fight = f1.message("%N08%最初の相手は%n55%チームだ。健闘を祈る！\\K\\G(G=2,P=63,F=32)\\E")
-    prize = f1.message("%N08%勝者に景品のやくそうと魔法の水をどうぞ！")
+    prize = f1.message("%N08%勝者に景品のやくそうとまほうの水をどうぞ！")
     beaten = f1.message("%N08%また挑戦してくれ。")
     bye = f1.message("%N08%またどうぞ。")
 
