@@ -17,7 +17,7 @@ public partial class talveliaCanvas : MonoBehaviour
         // Touch steering only runs when sys_save[12] is 0, or on the Xperia Play path with
         // xperiaPlayMode 0. It is also skipped while a menu, a script lock, a message wait, cptDrw
         // bit 4096 or an effect is active, so a tap cannot move the player during those states.
-        if (talveliaCanvas.sys_save[12] == 0 || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0))
+        if (talveliaCanvas.sys_save[12] == 0 || (this.isXperiaPlay && this.xperiaPlayMode == 0))
         {
             if (talveliaCanvas.mnuFlg == 0 && !Scr_lock_chk() && talveliaCanvas.scr_msg_wait == 0 && (talveliaCanvas.cptDrw & 4096) == 0 && talveliaCanvas.efe_draw_flg == 0)
             {
@@ -34,7 +34,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         // measures the tap from the centre of the player's tile instead of its
                         // corner. gchr_z/32 lifts the sprite by its height.
                         ofsX -= talveliaCanvas.MAP_OFS_X + (talveliaCanvas.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 + 28;
-                        ofsY -= (talveliaCanvas.gchr_y[0] - scr_y - talveliaCanvas.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100 + 28;
+                        ofsY -= (talveliaCanvas.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100 + 28;
                         // This is the inverse scale, 100/280. A tap 56 pixels right of centre
                         // gives 56*100/280 = 20 units, exactly one tile. Integer division means
                         // anything under 2.8 pixels rounds to zero.
@@ -76,13 +76,13 @@ public partial class talveliaCanvas : MonoBehaviour
                     }
                     if (touchPosOfsLength.x != -1f && touchPosOfsLength.y != -1f)
                     {
-                        talveliaCanvas.move_touch_pos2 = touchPosOfsLength;
-                        talveliaCanvas.move_touch_pos.x = touchPosOfsLength.x;
-                        talveliaCanvas.move_touch_pos.y = touchPosOfsLength.y;
-                        int touchX = (int)talveliaCanvas.move_touch_pos.x;
-                        int touchY = (int)talveliaCanvas.move_touch_pos.y;
+                        this.move_touch_pos2 = touchPosOfsLength;
+                        this.move_touch_pos.x = touchPosOfsLength.x;
+                        this.move_touch_pos.y = touchPosOfsLength.y;
+                        int touchX = (int)this.move_touch_pos.x;
+                        int touchY = (int)this.move_touch_pos.y;
                         touchX -= talveliaCanvas.MAP_OFS_X + (talveliaCanvas.gchr_x[0] - scr_x + talveliaCanvas.scr_ofs_x) * 140 * 2 / 100;
-                        touchY -= (talveliaCanvas.gchr_y[0] - scr_y - talveliaCanvas.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100;
+                        touchY -= (talveliaCanvas.gchr_y[0] - scr_y - this.gchr_z[0] / 32 + talveliaCanvas.scr_ofs_y) * 140 * 2 / 100;
                         // move_tag_x/y is the tap in map units, snapped to the 20-unit tile grid.
                         // C# % keeps the sign of the dividend, so a negative value truncates
                         // toward zero: 47 -> 40, but -47 -> -40. Targets left of or above the
@@ -388,13 +388,13 @@ public partial class talveliaCanvas : MonoBehaviour
             // A non-negative index must be valid for ply_name_tbl and item_nam_tbl.
             if (talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1] >= 0)
             {
-                talveliaCanvas.code_put_work_str[0] = talveliaCanvas.ply_name_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][0]];
-                talveliaCanvas.code_put_work_str[1] = this.item_nam_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1]];
+                this.code_put_work_str[0] = this.ply_name_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][0]];
+                this.code_put_work_str[1] = this.item_nam_tbl[(int)talveliaCanvas.eat_keep_data[talveliaCanvas.eat_keep_max - 1][1]];
             }
             else
             {
-                talveliaCanvas.code_put_work_str[0] = string.Empty;
-                talveliaCanvas.code_put_work_str[1] = string.Empty;
+                this.code_put_work_str[0] = string.Empty;
+                this.code_put_work_str[1] = string.Empty;
                 scr_hensu[273] = 1;
             }
             scr_hensu[3] = 36;
@@ -431,7 +431,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         if (chrIdx < 0)
                         {
                             int hitAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
-                            if (hitAtr < (int)((short)talveliaCanvas.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
+                            if (hitAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
                             {
                                 if (hitAtr < 25 || hitAtr > 28)
                                 {
@@ -513,10 +513,10 @@ public partial class talveliaCanvas : MonoBehaviour
                         }
                         else
                         {
-                            if (talveliaCanvas.quick_save_flg != 0)
+                            if (this.quick_save_flg != 0)
                             {
-                                talveliaCanvas.quick_save_flg = 0;
-                                talveliaCanvas.quick_save_cansel = 0;
+                                this.quick_save_flg = 0;
+                                this.quick_save_cansel = 0;
                             }
                             // Step-end work runs once per completed step: no push target, and bit
                             // 4 of player_walk_end_flg set. worpWalk counts down forced steps
@@ -528,7 +528,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     talveliaCanvas.worpWalk--;
                                     if (talveliaCanvas.worpWalk == 0)
                                     {
-                                        talveliaCanvas.quick_save_flg = 1;
+                                        this.quick_save_flg = 1;
                                     }
                                 }
                                 talveliaCanvas.player_walk_end_flg = 0;
@@ -574,9 +574,9 @@ public partial class talveliaCanvas : MonoBehaviour
                                         {
                                             scr_flg[34] = 1;
                                         }
-                                        if (talveliaCanvas.quick_save_flg != 0)
+                                        if (this.quick_save_flg != 0)
                                         {
-                                            talveliaCanvas.quick_save_flg = 2;
+                                            this.quick_save_flg = 2;
                                         }
                                         talveliaCanvas.mini_map_wait = 0;
                                         talveliaCanvas.ply_atr_now_eve = eventChr;
@@ -598,7 +598,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     // Floor damage applies when the floor attribute is inside the
                                     // atrWlk[0] range, scr_hensu[491] is 0 and party_dmg reports a
                                     // hit. With debug mode on, a non-zero wlkTrw turns it off.
-                                    if (!IApplication.DebugMode() || talveliaCanvas.wlkTrw == 0)
+                                    if (!IApplication.DebugMode() || this.wlkTrw == 0)
                                     {
                                         int floorAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
                                         if (talveliaCanvas.atrWlk[0][0] != -1 && floorAtr >= talveliaCanvas.atrWlk[0][0] && floorAtr <= talveliaCanvas.atrWlk[0][1] && scr_hensu[491] == 0 && this.party_dmg(-1, 3) != 0)
@@ -759,7 +759,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                         else if (scr_flg[37] == 2)
                                                         {
                                                             int landAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
-                                                            if (landAtr < (int)((short)talveliaCanvas.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && landAtr != 999)
+                                                            if (landAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && landAtr != 999)
                                                             {
                                                                 scr_hensu[3] = 38;
                                                                 scr_hensu[0] = 1;
@@ -876,7 +876,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             if (moveDir >= 0)
                                             {
                                                 scr_flg[35] = (sbyte)moveDir;
-                                                talveliaCanvas.debComIdx = 0;
+                                                this.debComIdx = 0;
                                                 int moveDist = 20;
                                                 if (talveliaCanvas.sys_save[11] == 2 && this.get_opt_idx_cnt(2) == 3)
                                                 {
@@ -1030,7 +1030,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 int curY;
                 if (drawIdx[j] >= 9999)
                 {
-                    curY = (int)talveliaCanvas.fairy_y[drawIdx[j] - 9999];
+                    curY = (int)this.fairy_y[drawIdx[j] - 9999];
                 }
                 else
                 {
@@ -1039,7 +1039,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 int prevY;
                 if (drawIdx[j - 1] >= 9999)
                 {
-                    prevY = (int)talveliaCanvas.fairy_y[drawIdx[j - 1] - 9999];
+                    prevY = (int)this.fairy_y[drawIdx[j - 1] - 9999];
                 }
                 else
                 {

@@ -119,7 +119,7 @@ public partial class talveliaCanvas : MonoBehaviour {
         };
         talveliaCanvas.have_item_list_max = 0;
         i = 0;
-        while (i < talveliaCanvas.map_bit_tbl.Length)
+        while (i < this.map_bit_tbl.Length)
         {
             j = 0;
             while (j < 2)
@@ -127,7 +127,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                 // A district is listed if either of its two bit numbers is set. A negative entry
                 // means no bit. The break keeps each district to a single entry even when both
                 // bits are set.
-                if (talveliaCanvas.map_bit_tbl[i][j] >= 0 && (int)talveliaCanvas.sint_bit_get(talveliaCanvas.scr_hensu, 582, 3, (int)(talveliaCanvas.map_bit_tbl[i][j] + 1)) != 0)
+                if (this.map_bit_tbl[i][j] >= 0 && (int)talveliaCanvas.sint_bit_get(talveliaCanvas.scr_hensu, 582, 3, (int)(this.map_bit_tbl[i][j] + 1)) != 0)
                 {
                     talveliaCanvas.have_item_list[(int)talveliaCanvas.have_item_list_max] = (short)i;
                     // The sort key is the district's screen x, so the list runs left to right.
@@ -276,7 +276,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             talveliaCanvas.drawStringCenter("移動先を選択してください", (int)talveliaCanvas.SCREEN_CTR_X, 556);
             // Setting 12 and the device type decide whether the return button sits at the bottom
             // or the top. Its touch area is always tested at y 500.
-            if (talveliaCanvas.sys_save[12] == 0 || talveliaCanvas.isXperiaPlay)
+            if (talveliaCanvas.sys_save[12] == 0 || this.isXperiaPlay)
             {
                 talveliaCanvas.draw_ptn_sub(276, (int)talveliaCanvas.SCREEN_WIDTH - 145, 498, 0, 100);
                 talveliaCanvas.draw_ptn_sub(349, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + 36, 522, 0, 100);
@@ -288,7 +288,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                 talveliaCanvas.draw_ptn_sub(349, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + 36, 34, 0, 100);
                 talveliaCanvas.draw_ptn_sub(385, (int)talveliaCanvas.SCREEN_WIDTH - 145 - 3 + (71 - (int)talveliaCanvas.get_ptn_width(385) / 2), 80, 0, 100);
             }
-            if (KeyPad.KeyPad.CheckTouchArea((int)talveliaCanvas.SCREEN_WIDTH - 145, 500, 135, 135, -1) || ((int)talveliaCanvas.sys_save[12] != 0 || talveliaCanvas.isXperiaPlay) && ((long)talveliaCanvas.joyTrg & 4194304L) != 0L)
+            if (KeyPad.KeyPad.CheckTouchArea((int)talveliaCanvas.SCREEN_WIDTH - 145, 500, 135, 135, -1) || ((int)talveliaCanvas.sys_save[12] != 0 || this.isXperiaPlay) && ((long)talveliaCanvas.joyTrg & 4194304L) != 0L)
             {
                 this.snd_req_sub(17, 1);
                 // Returning moves the cursor onto the district in scr_hensu[227] if it is listed.
@@ -836,23 +836,23 @@ public partial class talveliaCanvas : MonoBehaviour {
             if ((int)talveliaCanvas.map_disp_col_time < 7)
             {
                 int i;
-                int len = talveliaCanvas.map_str[idx].Length;
+                int len = this.map_str[idx].Length;
                 // While fading, characters spread out from the centre at 12 px pitch, scaled by
                 // time/7. Pairs are drawn from both ends, and an odd middle character is drawn
                 // alone.
                 for (i = 0; i < len >> 1; i++)
                 {
-                    talveliaCanvas.drawString_sub(string.Empty + talveliaCanvas.map_str[idx][i], (int)talveliaCanvas.SCREEN_WIDTH / 2 + (i * 12 - (len - 1) * 6) * (int)talveliaCanvas.map_disp_col_time / 7, 306, 5);
-                    talveliaCanvas.drawString_sub(string.Empty + talveliaCanvas.map_str[idx][len - i - 1], (int)talveliaCanvas.SCREEN_WIDTH / 2 + ((len - i - 1) * 12 - (len - 1) * 6) * (int)talveliaCanvas.map_disp_col_time / 7, 306, 5);
+                    talveliaCanvas.drawString_sub(string.Empty + this.map_str[idx][i], (int)talveliaCanvas.SCREEN_WIDTH / 2 + (i * 12 - (len - 1) * 6) * (int)talveliaCanvas.map_disp_col_time / 7, 306, 5);
+                    talveliaCanvas.drawString_sub(string.Empty + this.map_str[idx][len - i - 1], (int)talveliaCanvas.SCREEN_WIDTH / 2 + ((len - i - 1) * 12 - (len - 1) * 6) * (int)talveliaCanvas.map_disp_col_time / 7, 306, 5);
                 }
                 if ((len & 1) != 0)
                 {
-                    talveliaCanvas.drawString_sub(string.Empty + talveliaCanvas.map_str[idx][len >> 1], (int)talveliaCanvas.SCREEN_WIDTH / 2, 306, 5);
+                    talveliaCanvas.drawString_sub(string.Empty + this.map_str[idx][len >> 1], (int)talveliaCanvas.SCREEN_WIDTH / 2, 306, 5);
                 }
             }
             else
             {
-                talveliaCanvas.drawString_sub(talveliaCanvas.map_str[idx], (int)talveliaCanvas.SCREEN_WIDTH / 2, 306, 5);
+                talveliaCanvas.drawString_sub(this.map_str[idx], (int)talveliaCanvas.SCREEN_WIDTH / 2, 306, 5);
             }
         }
     }
@@ -880,11 +880,11 @@ public partial class talveliaCanvas : MonoBehaviour {
             talveliaCanvas.map_mon_use_img[i] = 9999;
         }
         // The table holds up to 6 triples (image, position, variant), ended by -1.
-        for (i = 0; i / 3 < 6 && (int)talveliaCanvas.map_mon_png_tbl[map_num][i] != -1; i += 3)
+        for (i = 0; i / 3 < 6 && (int)this.map_mon_png_tbl[map_num][i] != -1; i += 3)
         {
             int table_num;
-            int set_idx = 240 + (int)talveliaCanvas.map_mon_png_tbl[map_num][i];
-            table_num = (int)talveliaCanvas.map_mon_png_tbl[map_num][i + 2];
+            int set_idx = 240 + (int)this.map_mon_png_tbl[map_num][i];
+            table_num = (int)this.map_mon_png_tbl[map_num][i + 2];
             if (table_num == 255)
             {
                 k = 0;
@@ -897,7 +897,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             {
                 // There are only 3 monster image slots. A slot is reused when the key (image |
                 // variant<<8) matches, or the first empty slot is taken.
-                if ((int)talveliaCanvas.map_mon_use_img[m] == 9999 || (int)talveliaCanvas.map_mon_use_img[m] == ((int)talveliaCanvas.map_mon_png_tbl[map_num][i] | k << 8))
+                if ((int)talveliaCanvas.map_mon_use_img[m] == 9999 || (int)talveliaCanvas.map_mon_use_img[m] == ((int)this.map_mon_png_tbl[map_num][i] | k << 8))
                 {
                     break;
                 }
@@ -906,16 +906,16 @@ public partial class talveliaCanvas : MonoBehaviour {
             {
                 if (table_num != 255)
                 {
-                    if ((int)talveliaCanvas.map_mon_png_tbl[map_num][i] < 15)
+                    if ((int)this.map_mon_png_tbl[map_num][i] < 15)
                     {
                         // Images below 15 select variant frames in blocks of 15. Images 15..29
                         // look theirs up in bos_dat_tbl, where -1 means none. Larger images get no
                         // variant (255).
                         table_num = 0 + (set_idx - 240) + table_num * 15;
                     }
-                    else if ((int)talveliaCanvas.map_mon_png_tbl[map_num][i] < 30)
+                    else if ((int)this.map_mon_png_tbl[map_num][i] < 30)
                     {
-                        table_num = (int)talveliaCanvas.bos_dat_tbl[(int)talveliaCanvas.map_mon_png_tbl[map_num][i] - 15][table_num];
+                        table_num = (int)this.bos_dat_tbl[(int)this.map_mon_png_tbl[map_num][i] - 15][table_num];
                         if (table_num == -1)
                         {
                             table_num = 255;
@@ -929,10 +929,10 @@ public partial class talveliaCanvas : MonoBehaviour {
                 if ((int)talveliaCanvas.map_mon_use_img[m] == 9999)
                 {
                     this.image_ptn_set2("set", 16 + m, null, -1, set_idx, table_num);
-                    talveliaCanvas.map_mon_use_img[m] = (short)((int)talveliaCanvas.map_mon_png_tbl[map_num][i] | k << 8);
+                    talveliaCanvas.map_mon_use_img[m] = (short)((int)this.map_mon_png_tbl[map_num][i] | k << 8);
                 }
                 talveliaCanvas.map_mon_put_dat[i / 3][0] = (short)(16 + m);
-                talveliaCanvas.map_mon_put_dat[i / 3][1] = talveliaCanvas.map_mon_png_tbl[map_num][i + 1];
+                talveliaCanvas.map_mon_put_dat[i / 3][1] = this.map_mon_png_tbl[map_num][i + 1];
                 talveliaCanvas.map_mon_pat_tbl[m][0] = 0;
                 talveliaCanvas.map_mon_pat_tbl[m][1] = 0;
                 talveliaCanvas.map_mon_pat_tbl[m][2] = (short)this.get_image_size(16 + m, 0);
@@ -1104,7 +1104,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             i = 0;
             while (i < (int)talveliaCanvas.scr_hensu[752])
             {
-                if ((int)talveliaCanvas.scr_hensu[753 + i] >= (int)talveliaCanvas.item_base_tbl[4] && (int)talveliaCanvas.scr_hensu[753 + i] < this.item_nam_tbl.Length)
+                if ((int)talveliaCanvas.scr_hensu[753 + i] >= (int)this.item_base_tbl[4] && (int)talveliaCanvas.scr_hensu[753 + i] < this.item_nam_tbl.Length)
                 {
                     talveliaCanvas.have_item_list[(int)talveliaCanvas.have_item_list_max] = talveliaCanvas.scr_hensu[753 + i];
                     talveliaCanvas.have_item_list_max += 1;
@@ -1155,8 +1155,8 @@ public partial class talveliaCanvas : MonoBehaviour {
         {
             // Other groups read held flags for ids in [base[g], base[g+1]). base needs an entry at
             // g+1.
-            int base_num = (int)talveliaCanvas.item_base_tbl[item_grp];
-            int max_num = (int)talveliaCanvas.item_base_tbl[item_grp + 1];
+            int base_num = (int)this.item_base_tbl[item_grp];
+            int max_num = (int)this.item_base_tbl[item_grp + 1];
             for (i = base_num; i < max_num; i++)
             {
                 if ((int)talveliaCanvas.scr_flg[560 + i] != 0)
@@ -1196,7 +1196,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                 rnd = 0;
             }
         }
-        if (status_idx == 10 && this.chr_wep_chk((int)talveliaCanvas.btl_act_que_tbl[0], 359) != 0)
+        if (status_idx == 10 && this.chr_wep_chk((int)this.btl_act_que_tbl[0], 359) != 0)
         {
             // Weapon 359 on the acting character raises status 10's chance by half. Example: 40
             // becomes 60.

@@ -1078,10 +1078,10 @@ public partial class talveliaCanvas : MonoBehaviour
         talveliaCanvas.str_offHeight = -1;
         talveliaCanvas.sftKeyChg = -1;
         talveliaCanvas.sftKeyNum = 0;
-        setSoftIcon(talveliaCanvas.SOFT_KEY_1, -1);
+        setSoftIcon(this.SOFT_KEY_1, -1);
         talveliaCanvas.sftKeyChg2 = -1;
         talveliaCanvas.sftKeyNum2 = 0;
-        setSoftIcon(talveliaCanvas.SOFT_KEY_2, -1);
+        setSoftIcon(this.SOFT_KEY_2, -1);
         int initVal = 0;
         talveliaCanvas.joy_mem = initVal;
         talveliaCanvas.joy_wait = initVal;
@@ -1152,8 +1152,8 @@ public partial class talveliaCanvas : MonoBehaviour
         }
         for (int i = 0; i < 15; i++)
         {
-            talveliaCanvas.scr_keep_msg[i] = string.Empty;
-            talveliaCanvas.scr_keep_name_idx[i] = -1;
+            this.scr_keep_msg[i] = string.Empty;
+            this.scr_keep_name_idx[i] = -1;
         }
         talveliaCanvas.scr_keep_msg_idx = 0;
         talveliaCanvas.intFlg = (talveliaCanvas._intEve = false);
@@ -1182,18 +1182,18 @@ public partial class talveliaCanvas : MonoBehaviour
             talveliaCanvas.japan = false;
         }
         talveliaCanvas.game_init_flg = 1;
-        talveliaCanvas.gamPhaMem = 0;
+        this.gamPhaMem = 0;
         talveliaCanvas.debIdx = 0;
         talveliaCanvas.debExpFlg = 0;
         talveliaCanvas.debSklExpFlg = 0;
         talveliaCanvas.debBtlFlg = 0;
         talveliaCanvas.debGldNum = 0;
-        talveliaCanvas.debComIdx = 0;
+        this.debComIdx = 0;
         talveliaCanvas.debRituMax = 1;
         if (IApplication.DebugMode())
         {
             talveliaCanvas.high_spd_mode = false;
-            talveliaCanvas.gamPhaMem = 0;
+            this.gamPhaMem = 0;
             talveliaCanvas.debIdx = 0;
             talveliaCanvas.debIdxSta = 0;
             talveliaCanvas.debFlgIdx = 0;
@@ -1205,7 +1205,7 @@ public partial class talveliaCanvas : MonoBehaviour
             talveliaCanvas.debPosFlg = 0;
             talveliaCanvas.debAtrFlg = 0;
             talveliaCanvas.debBtlFlg = 0;
-            talveliaCanvas.debBtlNum = -1;
+            this.debBtlNum = -1;
             talveliaCanvas.debSklAll = 1;
             talveliaCanvas.debSndNo = 0;
             talveliaCanvas.debBgmBkNo = 0;
@@ -1213,8 +1213,8 @@ public partial class talveliaCanvas : MonoBehaviour
             talveliaCanvas.debMapNum = 0;
             talveliaCanvas.debPlaNum = 0;
             talveliaCanvas.debMapWorp = 0;
-            talveliaCanvas.debMapX = 0;
-            talveliaCanvas.debMapY = 0;
+            this.debMapX = 0;
+            this.debMapY = 0;
             talveliaCanvas.debRituMax = 1;
             talveliaCanvas.debGGldDat = 0;
             talveliaCanvas.debDnp = 0;
@@ -1391,8 +1391,8 @@ public partial class talveliaCanvas : MonoBehaviour
         // The on-screen keypad is hidden (0) when the sys_save[12] setting is off, on the
         // isXperiaPlay device path, or during loading, early phases (gamPha <= 7) or back draws,
         // unless the exit dialog is up.
-        if (talveliaCanvas.sys_save[12] == 0 || talveliaCanvas.isXperiaPlay || 
-        !talveliaCanvas.bAppEndDlg && (talveliaCanvas.key_disp_wait_cnt > 0 || 
+        if (talveliaCanvas.sys_save[12] == 0 || this.isXperiaPlay || 
+        !this.bAppEndDlg && (talveliaCanvas.key_disp_wait_cnt > 0 || 
         talveliaCanvas.get_res_mode != 0 || talveliaCanvas.gamPha <= 7 || 
         talveliaCanvas.back_draw_cnt > 0))
         {
@@ -1418,7 +1418,7 @@ public partial class talveliaCanvas : MonoBehaviour
             // Mode 1 is shown when the exit dialog is up, or when no effect is playing and the
             // game is not in a locked message state in phases 50, 51 or 13. Otherwise mode 2 is
             // shown. A scr_hensu[247] value of 5 forces mode 1 whenever no effect is drawing.
-            if (talveliaCanvas.bAppEndDlg || (talveliaCanvas.efe_draw_flg == 0 && 
+            if (this.bAppEndDlg || (talveliaCanvas.efe_draw_flg == 0 && 
             ((talveliaCanvas.gamPha != 50 && talveliaCanvas.gamPha != 51 && 
             ((!talveliaCanvas.Scr_lock_chk() && talveliaCanvas.scr_msg_wait == 0) || 
             (talveliaCanvas.scr_msg_wait == 2 || talveliaCanvas.gamPha != 13))) 
@@ -1494,7 +1494,7 @@ public partial class talveliaCanvas : MonoBehaviour
         // A loading gauge replaces all other drawing when no dialog is up.
         if (talveliaCanvas.dialogFlg == 0 && talveliaCanvas.draw_gage_flg != 0)
         {
-            draw_gage(talveliaCanvas.draw_gage_len);
+            draw_gage(this.draw_gage_len);
             return;
         }
         // paint_sub_flg keeps paint_sub from being re-entered if paint_prg is called again while

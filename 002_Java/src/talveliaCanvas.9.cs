@@ -50,12 +50,12 @@ public partial class talveliaCanvas : MonoBehaviour
 		talveliaCanvas.setFont (talveliaCanvas.fonts);
 		// Keep the previous mode so a switch during this frame can be detected after xplay_ctrl
 		// updates it.
-		bool prevXperiaPlay = talveliaCanvas.isXperiaPlay;
+		bool prevXperiaPlay = this.isXperiaPlay;
 		this.xplay_ctrl ();
 		
 		// On a mode switch inside the system, load or save screens, selection moves to group 1 so
 		// the cursor is not left in a group the new input mode cannot reach.
-		if (talveliaCanvas.isXperiaPlay != prevXperiaPlay && (int)talveliaCanvas.sys_save [12] != 0) {
+		if (this.isXperiaPlay != prevXperiaPlay && (int)talveliaCanvas.sys_save [12] != 0) {
 			
 			if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 				
@@ -82,11 +82,11 @@ public partial class talveliaCanvas : MonoBehaviour
 		if (talveliaCanvas.skip_soft > 0) {
 			talveliaCanvas.skip_soft--;
 		}
-		if (talveliaCanvas.isXperiaPlay) {
+		if (this.isXperiaPlay) {
 			Vector2 touchAreaOfsPos = KeyPad.KeyPad.GetTouchAreaOfsPos (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, false);
 			// With isXperiaPlay, pressing a key outside this mask switches to key mode
 			// (xperiaPlayMode 1). A touch outside the two soft-key corners switches back.
-			if ((talveliaCanvas.joy & -6291457) != 0 && talveliaCanvas.xperiaPlayMode == 0) {
+			if ((talveliaCanvas.joy & -6291457) != 0 && this.xperiaPlayMode == 0) {
 				
 				if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 					
@@ -96,7 +96,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						talveliaCanvas.sftKeyChg2 = 0;
 					}
 				}
-				talveliaCanvas.xperiaPlayMode = 1;
+				this.xperiaPlayMode = 1;
 			} else if (touchAreaOfsPos.x != -1f || touchAreaOfsPos.y != -1f) {
 				
 				bool flag2;
@@ -109,8 +109,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				} else {
 					flag2 = true;
 				}
-				if (talveliaCanvas.xperiaPlayMode == 1 && flag2) {
-					talveliaCanvas.xperiaPlayMode = 0;
+				if (this.xperiaPlayMode == 1 && flag2) {
+					this.xperiaPlayMode = 0;
 					// Leaving key mode strips every non-soft-key bit, so a key still held does not
 					// act as a touch-mode command.
 					talveliaCanvas.joyTrg &= -6291457;
@@ -119,7 +119,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 			}
 		}
-		if ((int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+		if ((int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 			KeyPad.KeyPad.DisableTouchArea ();
 		}
 		if ((int)this.keep_data_chk_start != 0) {
@@ -128,34 +128,34 @@ public partial class talveliaCanvas : MonoBehaviour
 		
 		// The quit dialog takes all input while it is open. Input is cleared at the end of this
 		// block so the phase code below sees nothing.
-		if (talveliaCanvas.bAppEndDlg) {
+		if (this.bAppEndDlg) {
 			talveliaCanvas.touch_sel = this.TouchYesNo (0);
 			if (talveliaCanvas.touch_sel != -1) {
 				// Touching the option that is not selected only moves the cursor. Touching the one
 				// already selected confirms it (0 = quit, 1 = stay).
-				if (talveliaCanvas.touch_sel != talveliaCanvas.iSelAppEnd) {
+				if (talveliaCanvas.touch_sel != this.iSelAppEnd) {
 					this.snd_req_sub (16, 1);
-					talveliaCanvas.iSelAppEnd = talveliaCanvas.touch_sel;
+					this.iSelAppEnd = talveliaCanvas.touch_sel;
 				} else {
 					this.snd_req_sub (17, 1);
-					if (talveliaCanvas.iSelAppEnd == 0) {
+					if (this.iSelAppEnd == 0) {
 						talveliaCanvas.snd_stop (0);
 						Application.Quit ();
 					} else {
-						talveliaCanvas.bAppEndDlg = false;
+						this.bAppEndDlg = false;
 					}
 				}
 			} else if ((talveliaCanvas.joyTrg & 1048608) != 0) {
 				this.snd_req_sub (17, 1);
-				if (talveliaCanvas.iSelAppEnd == 0) {
+				if (this.iSelAppEnd == 0) {
 					talveliaCanvas.snd_stop (0);
 					Application.Quit ();
 				} else {
-					talveliaCanvas.bAppEndDlg = false;
+					this.bAppEndDlg = false;
 				}
 			} else if ((talveliaCanvas.joyTrg & 655620) != 0) {
 				this.snd_req_sub (16, 1);
-				talveliaCanvas.iSelAppEnd = (talveliaCanvas.iSelAppEnd + 1) % 2;
+				this.iSelAppEnd = (this.iSelAppEnd + 1) % 2;
 			}
 			talveliaCanvas.joyCnt = (talveliaCanvas.joyTrg = (talveliaCanvas.joy = 0));
 			KeyPad.KeyPad.DisableTouchArea ();
@@ -164,7 +164,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.move_tag_y = -1;
 			talveliaCanvas.move_axis_change_cnt = 0;
 			talveliaCanvas.btl_auto_flg = false;
-			talveliaCanvas.bAppEndDlg = true;
+			this.bAppEndDlg = true;
 			this.news_window_release ();
 		}
 		// While a dialog is open, its input is handled here and then all input is cleared, so the
@@ -221,8 +221,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				{
 					talveliaCanvas.not_flip_cnt = 2;
 				}
-				talveliaCanvas.diaSubStr = string.Empty;
-				talveliaCanvas.diaSubStr2 = string.Empty;
+				this.diaSubStr = string.Empty;
+				this.diaSubStr2 = string.Empty;
 				talveliaCanvas.map_rewrite_flg = 1;
 				talveliaCanvas.dialogFlg = 0;
 				// When this mnuFlg bit is set, the soft keys are forced to 21 and target selection
@@ -284,9 +284,9 @@ public partial class talveliaCanvas : MonoBehaviour
 		// drawn in between, so one long frame is split into many short ones. The table row must
 		// end with a 4, which ends the load.
 		if (talveliaCanvas.get_res_mode != 0) {
-			switch (talveliaCanvas.get_res_mode_tbl [(int)(talveliaCanvas.get_res_mode - 1)] [(int)talveliaCanvas.get_res_mode_idx]) {
+			switch (this.get_res_mode_tbl [(int)(talveliaCanvas.get_res_mode - 1)] [(int)talveliaCanvas.get_res_mode_idx]) {
 			case 1:
-				talveliaCanvas.draw_gage_len = 0;
+				this.draw_gage_len = 0;
 				talveliaCanvas.reset_clip ();
 				break;
 			case 2:
@@ -298,19 +298,19 @@ public partial class talveliaCanvas : MonoBehaviour
 					this.snd_get (idx);
 					idx++;
 				}
-				talveliaCanvas.draw_gage_len = 45;
+				this.draw_gage_len = 45;
 				break;
 			case 3:
 				this.char_font_set (1);
 				this.char_font_set (2);
-				talveliaCanvas.draw_gage_len = 90;
+				this.draw_gage_len = 90;
 				break;
 			case 5:
 				break;
 			case 6:
 				break;
 			case 7:
-				talveliaCanvas.draw_gage_len = 135;
+				this.draw_gage_len = 135;
 				break;
 			case 8:
 				// The map assets are rebuilt only when the field or place really changed.
@@ -328,7 +328,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						talveliaCanvas.mini_map_put_size_y = 24;
 					} else {
 						talveliaCanvas.map_put_size_x = talveliaCanvas.MAP_PUT_SIZE_X;
-						talveliaCanvas.map_put_size_y = talveliaCanvas.MAP_PUT_SIZE_Y;
+						talveliaCanvas.map_put_size_y = this.MAP_PUT_SIZE_Y;
 						talveliaCanvas.map_cel_size = talveliaCanvas.MAP_CEL_SIZE;
 						talveliaCanvas.map_cel_line_x = 25;
 						talveliaCanvas.mini_map_put_size_x = 48;
@@ -340,8 +340,8 @@ public partial class talveliaCanvas : MonoBehaviour
 						this.map_png_set (talveliaCanvas.map_png_tbl [(int)talveliaCanvas.scr_hensu [260]] [(int)talveliaCanvas.scr_hensu [261]]);
 						// mini_map_cut_tbl and mini_map_png_tbl are indexed by field - 1, so this
 						// is reached only for field 1 and up, which the check above guarantees.
-						short[] miniPtn = {0, 0, (short)talveliaCanvas.mini_map_cut_tbl[(int)(talveliaCanvas.scr_hensu[260] - 1)][0], (short)talveliaCanvas.mini_map_cut_tbl[(int)(talveliaCanvas.scr_hensu[260]-1)][1]};
-						this.image_ptn_set2 ("set", 32, miniPtn, 783, (int)talveliaCanvas.mini_map_png_tbl [(int)(talveliaCanvas.scr_hensu [260] - 1)], 255);
+						short[] miniPtn = {0, 0, (short)this.mini_map_cut_tbl[(int)(talveliaCanvas.scr_hensu[260] - 1)][0], (short)this.mini_map_cut_tbl[(int)(talveliaCanvas.scr_hensu[260]-1)][1]};
+						this.image_ptn_set2 ("set", 32, miniPtn, 783, (int)this.mini_map_png_tbl [(int)(talveliaCanvas.scr_hensu [260] - 1)], 255);
 					}
 					this.map_emy_tbl_get ((int)talveliaCanvas.scr_hensu [260], (int)talveliaCanvas.scr_hensu [261]);
 					// fldNum and plaNum are stored after loading so the check above can skip the
@@ -364,7 +364,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				this.map_chr_img_set ((int)talveliaCanvas.scr_hensu [260]);
 				break;
 			case 9:
-				talveliaCanvas.draw_gage_len = 180;
+				this.draw_gage_len = 180;
 				break;
 			case 10:
 				break;
@@ -383,7 +383,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.drawStringCenter ("Now Loading...", talveliaCanvas.SCREEN_CTR_X, 300);
 				}
 			}
-			if (talveliaCanvas.get_res_mode_tbl [(int)(talveliaCanvas.get_res_mode - 1)] [(int)talveliaCanvas.get_res_mode_idx] == 4) {
+			if (this.get_res_mode_tbl [(int)(talveliaCanvas.get_res_mode - 1)] [(int)talveliaCanvas.get_res_mode_idx] == 4) {
 				talveliaCanvas.get_res_mode = 0;
 				talveliaCanvas.get_res_mode_idx = 0;
 			}
@@ -400,10 +400,10 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.sftKeyNum2 = 0;
 			// Mode 15 keeps its own soft-key icons. Every other boot mode blanks both keys.
 			if ((int)talveliaCanvas.gamMod != 15) {
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, -1);
+				this.setSoftIcon (this.SOFT_KEY_1, -1);
 				talveliaCanvas.sftKeyChg = -1;
 				talveliaCanvas.sftKeyNum = 0;
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, -1);
+				this.setSoftIcon (this.SOFT_KEY_2, -1);
 				talveliaCanvas.sftKeyChg2 = -1;
 				talveliaCanvas.sftKeyNum2 = 0;
 			}
@@ -429,11 +429,11 @@ public partial class talveliaCanvas : MonoBehaviour
 				// sys_save[0] marks that the game has started before. The first run goes through
 				// the notice screen (phase 1999) before the logos.
 				if ((int)talveliaCanvas.sys_save [0] != 1) {
-					talveliaCanvas.playFirstTime = true;
+					this.playFirstTime = true;
 					talveliaCanvas.sys_save [0] = 1;
 					talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
 				} else {
-					talveliaCanvas.playFirstTime = false;
+					this.playFirstTime = false;
 				}
 				talveliaCanvas.data_idx_save_int (talveliaCanvas.spdIdWrt, 0, 0, 16);
 				talveliaCanvas.gamMod = 2;
@@ -441,8 +441,8 @@ public partial class talveliaCanvas : MonoBehaviour
 			case 2:
 				talveliaCanvas.get_res_mode = 1;
 				talveliaCanvas.get_res_mode_idx = 0;
-				talveliaCanvas.draw_gage_len = 0;
-				if (!talveliaCanvas.playFirstTime) {
+				this.draw_gage_len = 0;
+				if (!this.playFirstTime) {
 					talveliaCanvas.gamPha = 2;
 				} else {
 					talveliaCanvas.gamPha = 1999;
@@ -464,7 +464,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.bk_gamPha = talveliaCanvas.gamPha;
 					talveliaCanvas.gamIniFlg2 = false;
 					talveliaCanvas.kakin_req_flg = (int)talveliaCanvas.KakinReqPhaPointChk;
-					talveliaCanvas.data_idx_load_short (ref talveliaCanvas.kakin_hensu, 13);
+					talveliaCanvas.data_idx_load_short (ref this.kakin_hensu, 13);
 				}
 				break;
 			case 3:
@@ -489,21 +489,21 @@ public partial class talveliaCanvas : MonoBehaviour
 						while (work < 82) {
 							// tmp_hensu holds 5 blocks of 82 shorts, 410 in all, which matches the
 							// length saved to slot 12.
-							talveliaCanvas.tmp_hensu [idx * 82 + work] = 0;
+							this.tmp_hensu [idx * 82 + work] = 0;
 							work++;
 						}
 						idx++;
 					}
-					talveliaCanvas.kakin_hensu [0] = 0;
-					talveliaCanvas.kakin_hensu [1] = 0;
+					this.kakin_hensu [0] = 0;
+					this.kakin_hensu [1] = 0;
 					idx = 0;
 					while (idx < 5) {
 						talveliaCanvas.data_idx_save (talveliaCanvas.scr_flg, 7 + idx, 0, 901);
 						talveliaCanvas.data_idx_save_short (talveliaCanvas.scr_hensu, 2 + idx, 0, 1377);
 						idx++;
 					}
-					talveliaCanvas.data_idx_save_short (talveliaCanvas.tmp_hensu, 12, 0, 410);
-					talveliaCanvas.data_idx_save_short (talveliaCanvas.kakin_hensu, 13, 0, 2);
+					talveliaCanvas.data_idx_save_short (this.tmp_hensu, 12, 0, 410);
+					talveliaCanvas.data_idx_save_short (this.kakin_hensu, 13, 0, 2);
 					talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
 					talveliaCanvas.data_idx_save_int (talveliaCanvas.spdIdWrt, 0, 0, 16);
 					// Keypad alpha is stored as a percentage in sys_save[5], for example 60 ->
@@ -535,13 +535,13 @@ public partial class talveliaCanvas : MonoBehaviour
 					if (talveliaCanvas.gamIniFlg) {
 						talveliaCanvas.gamIniFlg = false;
 						talveliaCanvas.gamMod = 1;
-						talveliaCanvas.playFirstTime = true;
+						this.playFirstTime = true;
 					} else if ((int)talveliaCanvas.sys_save [0] == 0) {
 						talveliaCanvas.gamMod = 1;
-						talveliaCanvas.playFirstTime = true;
+						this.playFirstTime = true;
 					} else {
 						talveliaCanvas.gamMod = 2;
-						talveliaCanvas.playFirstTime = false;
+						this.playFirstTime = false;
 					}
 					break;
 				case 6:
@@ -563,7 +563,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			break;
 		case 2:
 			this.image_delete (2);
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, -1);
+			this.setSoftIcon (this.SOFT_KEY_1, -1);
 			talveliaCanvas.sftKeyChg = -1;
 			talveliaCanvas.sftKeyNum = 0;
 			talveliaCanvas.logo_idx = 0;
@@ -573,7 +573,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			goto case 3;
 		case 3:
 			this.image_ptn_set2 ("set", 1, null, -1, 170 + talveliaCanvas.logo_idx, 255);
-			talveliaCanvas.logo_cnt = talveliaCanvas.logo_cnt_tim [talveliaCanvas.logo_idx];
+			talveliaCanvas.logo_cnt = this.logo_cnt_tim [talveliaCanvas.logo_idx];
 			talveliaCanvas.fade_cnt = 5;
 			talveliaCanvas.gamPha = 4;
 			break;
@@ -584,13 +584,13 @@ public partial class talveliaCanvas : MonoBehaviour
 			// 153.
 			talveliaCanvas.fillRectPolyAng (0, 0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT, this.RGB (255 * talveliaCanvas.fade_cnt / 5, 255 * talveliaCanvas.fade_cnt / 5, 255 * talveliaCanvas.fade_cnt / 5), 128, 0);
 			talveliaCanvas.i3d_flush ();
-			if ((int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+			if ((int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 				KeyPad.KeyPad.EnableTouchArea ();
 			}
 			// A tap skips the current logo. logo_pha_chg picks the next phase, so the number of
 			// logos is set by that table.
 			if (this.TouchScreen () != -1 || talveliaCanvas.logo_cnt == 0) {
-				talveliaCanvas.gamPha = talveliaCanvas.logo_pha_chg [talveliaCanvas.logo_idx];
+				talveliaCanvas.gamPha = this.logo_pha_chg [talveliaCanvas.logo_idx];
 				talveliaCanvas.logo_idx++;
 			} else {
 				talveliaCanvas.logo_cnt--;
@@ -602,12 +602,12 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.fade_cnt--;
 				}
 			}
-			if ((int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+			if ((int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 				KeyPad.KeyPad.DisableTouchArea ();
 			}
 			break;
 		case 5:
-			talveliaCanvas.data_idx_load_short (ref talveliaCanvas.kakin_hensu, 13);
+			talveliaCanvas.data_idx_load_short (ref this.kakin_hensu, 13);
 			talveliaCanvas.joy_wait = 6;
 			talveliaCanvas.joyTrg = 0;
 			talveliaCanvas.selOpt = 0;
@@ -636,16 +636,16 @@ public partial class talveliaCanvas : MonoBehaviour
 			// The four bust images are set into image slots 4..7. The title exit paths delete
 			// these same slots.
 			short[][] bupPtn = new short[][] {
-				talveliaCanvas.bup_01_ptn,
-				talveliaCanvas.bup_02_ptn,
-				talveliaCanvas.bup_03_ptn,
-				talveliaCanvas.bup_04_ptn
+				this.bup_01_ptn,
+				this.bup_02_ptn,
+				this.bup_03_ptn,
+				this.bup_04_ptn
 			};
 			for (idx = 0; idx < 4; idx++) {
 				this.image_ptn_set2 ("set1", 4 + idx, bupPtn [idx], 618 + idx * 10, 1 + idx, 255);
 			}
 			talveliaCanvas.taiken_save_flg = 0;
-			talveliaCanvas.isEnding = false;
+			this.isEnding = false;
 			goto case 6;
 		case 6:
 			selInit = 0;
@@ -683,7 +683,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.sftKeyChg2 = 7;
 			this.efe_wait_pha = 0;
 			this.efe_wait_worp_x = -1;
-			talveliaCanvas.debComIdx = 0;
+			this.debComIdx = 0;
 			talveliaCanvas.bk_bgm = 0;
 			talveliaCanvas.bk_gamPha = 6;
 			talveliaCanvas.gamPha = 7;
@@ -721,7 +721,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			KeyPad.KeyPad.ClearTouchArea ();
 			goto case 7;
 		case 7:
-			if (!talveliaCanvas.bAppEndDlg && (int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+			if (!this.bAppEndDlg && (int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 				KeyPad.KeyPad.EnableTouchArea ();
 			}
 			talveliaCanvas.kakin_jump_flg = 0;
@@ -740,10 +740,10 @@ public partial class talveliaCanvas : MonoBehaviour
 				// fading, and not on the disabled Load item.
 				if ((int)talveliaCanvas.endFlg != 0 || ((int)talveliaCanvas.genCnt == 0 && ((int)talveliaCanvas.selNum != 1 || (int)talveliaCanvas.ttlDsp != 0) && (int)talveliaCanvas.fade_cnt == 0)) {
 					this.news_window_release ();
-					this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, -1);
+					this.setSoftIcon (this.SOFT_KEY_2, -1);
 					talveliaCanvas.sftKeyChg2 = -1;
 					talveliaCanvas.sftKeyNum2 = 0;
-					this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, -1);
+					this.setSoftIcon (this.SOFT_KEY_1, -1);
 					talveliaCanvas.sftKeyChg = -1;
 					talveliaCanvas.sftKeyNum = 0;
 					talveliaCanvas.joy_wait = 2;
@@ -790,7 +790,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						// The help background goes into slot 2 only if that slot is empty, so an
 						// image already there is not loaded twice.
 						if (talveliaCanvas._tex_tbl [2] == null && talveliaCanvas.all_pat [2] == null) {
-							this.image_ptn_set2 ("set", 2, talveliaCanvas.help00_ptn, 747, 192, 255);
+							this.image_ptn_set2 ("set", 2, this.help00_ptn, 747, 192, 255);
 						}
 						break;
 					case 4:
@@ -816,8 +816,8 @@ public partial class talveliaCanvas : MonoBehaviour
 							this.kitem_chk ();
 							this.load_set (false, true);
 							for (idx = 0; idx < 15; idx++) {
-								talveliaCanvas.scr_keep_msg [idx] = string.Empty;
-								talveliaCanvas.scr_keep_name_idx [idx] = -1;
+								this.scr_keep_msg [idx] = string.Empty;
+								this.scr_keep_name_idx [idx] = -1;
 							}
 							talveliaCanvas.scr_keep_msg_idx = 0;
 							talveliaCanvas.not_flip_cnt = 2;
@@ -839,7 +839,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				talveliaCanvas.snd_stop (0);
 				KeyPad.KeyPad.SetTouchUpWait ();
 			}
-			if (talveliaCanvas.gamPha == 7 && (int)talveliaCanvas.selGrp == 0 && (int)talveliaCanvas.fade_cnt == 0 && !talveliaCanvas.bAppEndDlg) {
+			if (talveliaCanvas.gamPha == 7 && (int)talveliaCanvas.selGrp == 0 && (int)talveliaCanvas.fade_cnt == 0 && !this.bAppEndDlg) {
 				this.news_window_ctrl ();
 			}
 			if (Java.IApplication.DebugMode () && KeyPad.KeyPad.CheckTouchArea (1, 184, 197, 60, -1)) {
@@ -867,8 +867,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				talveliaCanvas.suspendTime = 0L;
 				talveliaCanvas.scr_flg [86] = 0;
 				for (idx = 0; idx < 15; idx++) {
-					talveliaCanvas.scr_keep_msg [idx] = string.Empty;
-					talveliaCanvas.scr_keep_name_idx [idx] = -1;
+					this.scr_keep_msg [idx] = string.Empty;
+					this.scr_keep_name_idx [idx] = -1;
 				}
 				talveliaCanvas.scr_keep_msg_idx = 0;
 				talveliaCanvas.scr_flg [35] = -1;
@@ -884,8 +884,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				talveliaCanvas.scr_hensu [229] = 3;
 				this.set_map_pos ((int)talveliaCanvas.scr_hensu [229]);
 				talveliaCanvas.debMapWorp = 1;
-				talveliaCanvas.debMapX = 10;
-				talveliaCanvas.debMapY = 5;
+				this.debMapX = 10;
+				this.debMapY = 5;
 				talveliaCanvas.scr_hensu [20] = 5;
 				talveliaCanvas.scr_flg [230] = 1;
 				talveliaCanvas.scr_flg [231] = 1;
@@ -921,10 +921,10 @@ public partial class talveliaCanvas : MonoBehaviour
 			// confirmed, which exits the app.
 			if (talveliaCanvas.touchSel == -1 && (int)talveliaCanvas.selGrp == 0 && ((int)talveliaCanvas.endFlg != 0 || ((int)talveliaCanvas.genCnt == 0 && (talveliaCanvas.joyTrg & 1048608) != 0 && ((int)talveliaCanvas.selNum != 1 || (int)talveliaCanvas.ttlDsp != 0) && (int)talveliaCanvas.fade_cnt == 0))) {
 				this.news_window_release ();
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, -1);
+				this.setSoftIcon (this.SOFT_KEY_2, -1);
 				talveliaCanvas.sftKeyChg2 = -1;
 				talveliaCanvas.sftKeyNum2 = 0;
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, -1);
+				this.setSoftIcon (this.SOFT_KEY_1, -1);
 				talveliaCanvas.sftKeyChg = -1;
 				talveliaCanvas.sftKeyNum = 0;
 				talveliaCanvas.joy_wait = 2;
@@ -954,7 +954,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.title_jump = 1;
 					talveliaCanvas.selSys = (talveliaCanvas.selGrp = 3);
 					if (talveliaCanvas._tex_tbl [2] == null && talveliaCanvas.all_pat [2] == null) {
-						this.image_ptn_set2 ("set", 2, talveliaCanvas.help00_ptn, 747, 192, 255);
+						this.image_ptn_set2 ("set", 2, this.help00_ptn, 747, 192, 255);
 					}
 				} else if ((int)talveliaCanvas.selNum == 1) {
 					talveliaCanvas.gamPha = 20;
@@ -980,8 +980,8 @@ public partial class talveliaCanvas : MonoBehaviour
 						this.kitem_chk ();
 						this.load_set (false, true);
 						for (idx = 0; idx < 15; idx++) {
-							talveliaCanvas.scr_keep_msg [idx] = string.Empty;
-							talveliaCanvas.scr_keep_name_idx [idx] = -1;
+							this.scr_keep_msg [idx] = string.Empty;
+							this.scr_keep_name_idx [idx] = -1;
 						}
 						talveliaCanvas.scr_keep_msg_idx = 0;
 						talveliaCanvas.not_flip_cnt = 2;
@@ -1071,7 +1071,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				cnt = 5;
 				for (idx = 0; idx < cnt; idx++) {
 					talveliaCanvas.reset_clip ();
-					if (idx == (int)talveliaCanvas.selNum && talveliaCanvas.isXperiaPlay) {
+					if (idx == (int)talveliaCanvas.selNum && this.isXperiaPlay) {
 						// Row y = 80 * idx + 139, for example item 2 at 299, which matches the
 						// Touch grid above.
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 628, 80 * idx + 174 - 15 - 20, 308, 60, 4);
@@ -1088,13 +1088,13 @@ public partial class talveliaCanvas : MonoBehaviour
 				if ((int)talveliaCanvas.continueFlg != 1) {
 					talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 628, 459, 308, 60, 4096);
 				}
-				if ((int)talveliaCanvas.selNum == 6 && talveliaCanvas.isXperiaPlay) {
+				if ((int)talveliaCanvas.selNum == 6 && this.isXperiaPlay) {
 					talveliaCanvas.icon_draw (18, (int)talveliaCanvas.SCREEN_OFS_X + 692 + 137, 11, 4, 80);
 				} else {
 					talveliaCanvas.icon_draw (18, (int)talveliaCanvas.SCREEN_OFS_X + 692 + 137, 11, 2, 80);
 				}
 				if ((int)talveliaCanvas.campaignFlg != 0) {
-					if ((int)talveliaCanvas.selNum == 5 && talveliaCanvas.isXperiaPlay) {
+					if ((int)talveliaCanvas.selNum == 5 && this.isXperiaPlay) {
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 607, 18, 197, 60, 4);
 					} else {
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 607, 18, 197, 60, 2);
@@ -1164,7 +1164,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.fade_cnt -= 1;
 				}
 			}
-			if ((int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+			if ((int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 				KeyPad.KeyPad.DisableTouchArea ();
 			}
 			break;
@@ -1225,14 +1225,14 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.pro_str_idx++;
 				}
 				for (idx = 0; idx < 9; idx++) {
-					if (idx + talveliaCanvas.pro_str_idx < 0 || idx + talveliaCanvas.pro_str_idx >= talveliaCanvas.prologue_str.Length) {
+					if (idx + talveliaCanvas.pro_str_idx < 0 || idx + talveliaCanvas.pro_str_idx >= this.prologue_str.Length) {
 						continue;
 					}
-					talveliaCanvas.drawString_sub (talveliaCanvas.prologue_str [idx + talveliaCanvas.pro_str_idx], talveliaCanvas.SCREEN_CTR_X, 170 + idx * 36 - talveliaCanvas.genCnt % 36, 1);
+					talveliaCanvas.drawString_sub (this.prologue_str [idx + talveliaCanvas.pro_str_idx], talveliaCanvas.SCREEN_CTR_X, 170 + idx * 36 - talveliaCanvas.genCnt % 36, 1);
 				}
 				// The scroll ends once genCnt passes (lines + 8) * 32 + 30. For example 20 lines
 				// -> 926.
-				if (talveliaCanvas.genCnt > (talveliaCanvas.prologue_str.Length + 8) * 32 + 30) {
+				if (talveliaCanvas.genCnt > (this.prologue_str.Length + 8) * 32 + 30) {
 					talveliaCanvas.proPha = 4;
 					talveliaCanvas.reset_clip ();
 					this.efe_set (14, 10, 2, 0, 0);
@@ -1345,12 +1345,12 @@ public partial class talveliaCanvas : MonoBehaviour
 				if (talveliaCanvas.selGrp != 0) {
 					// Touch-only input (no keys and not in key mode) never keeps the cursor group
 					// active.
-					if ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+					if ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						talveliaCanvas.selGrp = 0;
 					}
 				}
-				if ((int)talveliaCanvas.genCnt == 0 && ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)))) {
-					talveliaCanvas.menu_sel = this.menu_proc (talveliaCanvas.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, talveliaCanvas.cur_col, -1, 64, 3, 2);
+				if ((int)talveliaCanvas.genCnt == 0 && ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)))) {
+					talveliaCanvas.menu_sel = this.menu_proc (this.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, talveliaCanvas.cur_col, -1, 64, 3, 2);
 				} else {
 					talveliaCanvas.menu_sel = -1;
 				}
@@ -1361,7 +1361,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					this.system_key_con ();
 				}
-				if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0))) {
+				if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0))) {
 					talveliaCanvas.touch_sel = -1;
 					talveliaCanvas.touch_sel = this.Touch (4, 2, (int)talveliaCanvas.SCREEN_OFS_X + 106, 212, 368, 90, 380, 104, 0, 0);
 					if (talveliaCanvas.touch_sel != -1) {
@@ -1430,8 +1430,8 @@ public partial class talveliaCanvas : MonoBehaviour
 							this.load_set (false, false);
 						}
 						for (idx = 0; idx < 15; idx++) {
-							talveliaCanvas.scr_keep_msg [idx] = string.Empty;
-							talveliaCanvas.scr_keep_name_idx [idx] = -1;
+							this.scr_keep_msg [idx] = string.Empty;
+							this.scr_keep_name_idx [idx] = -1;
 						}
 						talveliaCanvas.scr_keep_msg_idx = 0;
 						// flg blocks the back-key handling below for the rest of this frame, so
@@ -1471,8 +1471,8 @@ public partial class talveliaCanvas : MonoBehaviour
 							this.load_set (false, false);
 						}
 						for (idx = 0; idx < 15; idx++) {
-							talveliaCanvas.scr_keep_msg [idx] = string.Empty;
-							talveliaCanvas.scr_keep_name_idx [idx] = -1;
+							this.scr_keep_msg [idx] = string.Empty;
+							this.scr_keep_name_idx [idx] = -1;
 						}
 						talveliaCanvas.scr_keep_msg_idx = 0;
 						flg = 1;
@@ -1562,7 +1562,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.genFlg = 0;
 			talveliaCanvas.delFlg = 0;
 			talveliaCanvas.selGrp = 0;
-			talveliaCanvas.isEnding = false;
+			this.isEnding = false;
 			goto case 25;
 		case 25:
 		case 26:
@@ -1571,15 +1571,15 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.snd_on_off_chk ();
 			if (talveliaCanvas.gamPha == 25) {
 				if (talveliaCanvas.selGrp != 0) {
-					if ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+					if ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						talveliaCanvas.selGrp = 0;
 					}
 				}
 				if ((int)talveliaCanvas.genCnt == 0) {
 					// In battle (btl_jump) with touch-only input, the slot list does not react to
 					// keys.
-					if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || (int)talveliaCanvas.kakin_jump_flg != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay && talveliaCanvas.btl_jump == 0 || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0 && talveliaCanvas.btl_jump == 0)) {
-						talveliaCanvas.menu_sel = this.menu_proc (talveliaCanvas.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, talveliaCanvas.cur_col, -1, 64, 3, 2);
+					if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || (int)talveliaCanvas.kakin_jump_flg != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay && talveliaCanvas.btl_jump == 0 || this.isXperiaPlay && this.xperiaPlayMode == 0 && talveliaCanvas.btl_jump == 0)) {
+						talveliaCanvas.menu_sel = this.menu_proc (this.menu_one_page_data, 4, 4, -1, -1, 95, 0, -1, talveliaCanvas.cur_col, -1, 64, 3, 2);
 						if (talveliaCanvas.menu_sel == -1) {
 							talveliaCanvas.touch_sel = -1;
 							talveliaCanvas.touch_sel = this.Touch (4, 2, (int)talveliaCanvas.SCREEN_OFS_X + 106, 212, 368, 90, 380, 104, 0, 0);
@@ -1613,7 +1613,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				} else if ((int)talveliaCanvas.clr_save_flg != 0 && this.ret_title_proc ()) {
 					break;
 				}
-				if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || (int)talveliaCanvas.kakin_jump_flg != 0 || (int)talveliaCanvas.clr_save_flg != 0 || (int)talveliaCanvas.genCnt != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0))) {
+				if ((int)talveliaCanvas.selGrp != 0 || (int)talveliaCanvas.title_jump != 0 || (int)talveliaCanvas.kakin_jump_flg != 0 || (int)talveliaCanvas.clr_save_flg != 0 || (int)talveliaCanvas.genCnt != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || (this.isXperiaPlay && this.xperiaPlayMode == 0))) {
 					// In trial-save mode, this soft key skips saving and opens the quit prompt
 					// (genCnt and genFlg 1).
 					if ((talveliaCanvas.joyTrg & 4194304) != 0 && (int)talveliaCanvas.genCnt == 0 && (int)talveliaCanvas.taiken_save_flg != 0) {
@@ -1749,9 +1749,9 @@ public partial class talveliaCanvas : MonoBehaviour
 						
 						// Restores the three scr_hensu values held in keep_msg_game before the
 						// jump.
-						talveliaCanvas.scr_hensu [246] = talveliaCanvas.keep_msg_game [0];
-						talveliaCanvas.scr_hensu [247] = talveliaCanvas.keep_msg_game [1];
-						talveliaCanvas.scr_hensu [7] = talveliaCanvas.keep_msg_game [2];
+						talveliaCanvas.scr_hensu [246] = this.keep_msg_game [0];
+						talveliaCanvas.scr_hensu [247] = this.keep_msg_game [1];
+						talveliaCanvas.scr_hensu [7] = this.keep_msg_game [2];
 						talveliaCanvas.kakin_jump_flg = 0;
 						talveliaCanvas.title_jump = 0;
 					}
@@ -1759,7 +1759,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			if (flg == 0 && (int)talveliaCanvas.genCnt == 0 && (talveliaCanvas.joyTrg & 2097152) != 0 || (talveliaCanvas.joyTrg & 8388608) != 0) {
 				this.snd_req_sub (17, 1);
-				if (talveliaCanvas.selGrp != 0 && (talveliaCanvas.title_jump == 0 || !talveliaCanvas.isXperiaPlay)) {
+				if (talveliaCanvas.selGrp != 0 && (talveliaCanvas.title_jump == 0 || !this.isXperiaPlay)) {
 					talveliaCanvas.selGrp = 0;
 					talveliaCanvas.sftKeyChg2 = 9;
 				} else if ((int)talveliaCanvas.taiken_save_flg != 0) {
@@ -1843,7 +1843,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			// The map is loaded through the resource steps of table 2, then phase 12 sets it up.
 			talveliaCanvas.get_res_mode = 2;
 			talveliaCanvas.get_res_mode_idx = 0;
-			talveliaCanvas.draw_gage_len = 0;
+			this.draw_gage_len = 0;
 			talveliaCanvas.gamPha = 12;
 			talveliaCanvas.sftKeyChg = 0;
 			break;
@@ -1921,7 +1921,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			// 9999 in map_escape_tbl marks maps that keep scr_hensu[237]. Every other map resets
 			// it.
-			if ((int)talveliaCanvas.map_escape_tbl [(int)talveliaCanvas.scr_hensu [229]] [0] != 9999) {
+			if ((int)this.map_escape_tbl [(int)talveliaCanvas.scr_hensu [229]] [0] != 9999) {
 				talveliaCanvas.scr_hensu [237] = 0;
 			}
 			break;
@@ -1947,7 +1947,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.ply_stat_draw_flg = 1;
 			goto case 33;
 		case 33:
-			talveliaCanvas.run_cnt = 10;
+			this.run_cnt = 10;
 			talveliaCanvas.sftKeyChg2 = 6;
 			idx = 30;
 			// scr_btl_field >= 0 is a one-shot forced background. Otherwise the field default
@@ -1955,13 +1955,13 @@ public partial class talveliaCanvas : MonoBehaviour
 			// x1, y1, bg), with the upper edges excluded.
 			if (talveliaCanvas.scr_btl_field < 0) {
 				if ((int)talveliaCanvas.scr_hensu [260] != 0) {
-					idx = talveliaCanvas.btl_btbg_tbl [talveliaCanvas.scr_hensu [260] - 1];
+					idx = this.btl_btbg_tbl [talveliaCanvas.scr_hensu [260] - 1];
 					// Tiles are 20 pixels, so pixel 130 -> tile 6.
 					mapX = talveliaCanvas.gchr_x [0] / 20;
 					mapY = talveliaCanvas.gchr_y [0] / 20;
-					for (int bgIdx = 0; bgIdx < talveliaCanvas.btl_btbg2_tbl.Length; bgIdx++) {
-						if (talveliaCanvas.scr_hensu [260] == talveliaCanvas.btl_btbg2_tbl [bgIdx] [0] && mapX >= talveliaCanvas.btl_btbg2_tbl [bgIdx] [1] && mapX < talveliaCanvas.btl_btbg2_tbl [bgIdx] [3] && mapY >= talveliaCanvas.btl_btbg2_tbl [bgIdx] [2] && mapY < talveliaCanvas.btl_btbg2_tbl [bgIdx] [4]) {
-							idx = talveliaCanvas.btl_btbg2_tbl [bgIdx] [5];
+					for (int bgIdx = 0; bgIdx < this.btl_btbg2_tbl.Length; bgIdx++) {
+						if (talveliaCanvas.scr_hensu [260] == this.btl_btbg2_tbl [bgIdx] [0] && mapX >= this.btl_btbg2_tbl [bgIdx] [1] && mapX < this.btl_btbg2_tbl [bgIdx] [3] && mapY >= this.btl_btbg2_tbl [bgIdx] [2] && mapY < this.btl_btbg2_tbl [bgIdx] [4]) {
+							idx = this.btl_btbg2_tbl [bgIdx] [5];
 							break;
 						}
 					}
@@ -1972,9 +1972,9 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			this.btl_chr_img_init ();
 			talveliaCanvas.btl_back_img_no = (short)idx;
-			work = talveliaCanvas.btl_bgm_bos_tbl.Length;
+			work = this.btl_bgm_bos_tbl.Length;
 			for (idx = 0; idx < work; idx++) {
-				if (talveliaCanvas.btl_bgm_bos_tbl [idx] == talveliaCanvas.scr_hensu [484]) {
+				if (this.btl_bgm_bos_tbl [idx] == talveliaCanvas.scr_hensu [484]) {
 					break;
 				}
 			}
@@ -2011,15 +2011,15 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.mosnter_set (talveliaCanvas.scr_hensu [484], 0);
 			work = 0;
 			cnt = 0;
-			for (sub = 0; sub < talveliaCanvas.mon_grp_tbl.Length; sub++) {
-				if (talveliaCanvas.mon_grp_tbl [sub] != -1) {
+			for (sub = 0; sub < this.mon_grp_tbl.Length; sub++) {
+				if (this.mon_grp_tbl [sub] != -1) {
 					cnt++;
 				}
 			}
 			sub = 0;
 			talveliaCanvas.btl_short_cut_num = 0;
 			for (idx = 0; idx < 6; idx++) {
-				if (talveliaCanvas.mon_grp_tbl [idx] >= 0) {
+				if (this.mon_grp_tbl [idx] >= 0) {
 					// The six group entries map to areas 6 + {0,1,3,4}. Only the first four
 					// indexes must be used, since the table has 4 entries.
 					int[] areaOfsTbl = new int[] {0, 1, 3, 4};
@@ -2027,23 +2027,23 @@ public partial class talveliaCanvas : MonoBehaviour
 					tmp = 6 + areaOfsTbl [idx];
 					// The first sighting of a group sets its bit in both bit fields (646 and 676)
 					// and raises scr_hensu[691].
-					if (talveliaCanvas.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, talveliaCanvas.mon_grp_tbl [idx] + 1) == 0) {
-						talveliaCanvas.sint_bit_set (ref talveliaCanvas.scr_hensu, 646, 15, talveliaCanvas.mon_grp_tbl [idx] + 1, 1);
-						talveliaCanvas.sint_bit_set (ref talveliaCanvas.scr_hensu, 676, 15, talveliaCanvas.mon_grp_tbl [idx] + 1, 1);
+					if (talveliaCanvas.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, this.mon_grp_tbl [idx] + 1) == 0) {
+						talveliaCanvas.sint_bit_set (ref talveliaCanvas.scr_hensu, 646, 15, this.mon_grp_tbl [idx] + 1, 1);
+						talveliaCanvas.sint_bit_set (ref talveliaCanvas.scr_hensu, 676, 15, this.mon_grp_tbl [idx] + 1, 1);
 						talveliaCanvas.scr_hensu [691] = 1;
 					}
-					talveliaCanvas.mon_set_area_tbl [idx] = (short)tmp;
+					this.mon_set_area_tbl [idx] = (short)tmp;
 					this.area_emy_idx_set (tmp, work + 4, this.monster_dat_tbl [monIdx] [1]);
 					if (!escSkip && talveliaCanvas.btl_esc_flg && talveliaCanvas.scr_hensu [20] >= 155) {
 						int bossMark = 0;
-						if ((this.monster_dat_tbl [monIdx] [19] & 256) != 0 || this.wep_soubi_mon_chk (talveliaCanvas.mon_grp_tbl [idx]) != 0) {
+						if ((this.monster_dat_tbl [monIdx] [19] & 256) != 0 || this.wep_soubi_mon_chk (this.mon_grp_tbl [idx]) != 0) {
 							bossMark = -1;
 						}
 						talveliaCanvas.btl_ply_max = (short)this.player_num_get ();
 						talveliaCanvas.btl_ply_max = 0;
 					}
-					if (sub < talveliaCanvas.btl_emy_lv [work]) {
-						sub = talveliaCanvas.btl_emy_lv [work];
+					if (sub < this.btl_emy_lv [work]) {
+						sub = this.btl_emy_lv [work];
 					}
 					work++;
 				}
@@ -2109,9 +2109,9 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				if (talveliaCanvas.scr_hensu [327 + tmp] >= 110) {
 					if (this.ace_soubi_chk (idx, 359) != 0) {
-						statAtk += talveliaCanvas.amr_def_tbl [talveliaCanvas.scr_hensu [327 + tmp] - 110];
+						statAtk += this.amr_def_tbl [talveliaCanvas.scr_hensu [327 + tmp] - 110];
 					} else {
-						statDef += talveliaCanvas.amr_def_tbl [talveliaCanvas.scr_hensu [327 + tmp] - 110];
+						statDef += this.amr_def_tbl [talveliaCanvas.scr_hensu [327 + tmp] - 110];
 					}
 				}
 				int maxSp = talveliaCanvas.scr_hensu [291 + tmp] + talveliaCanvas.scr_hensu [335 + tmp] + talveliaCanvas.scr_hensu [274 + tmp];
@@ -2143,13 +2143,13 @@ public partial class talveliaCanvas : MonoBehaviour
 					statAtk += statDef;
 					statDef = 1;
 				}
-				this.btl_chr_make (0, maxSp, curSp, maxHp, curHp, statAtk, statAtkBase, statDef, statDefBase, statInt, statInt, statAgl, -(1 + tmp), talveliaCanvas.btl_ptn_start [tmp], talveliaCanvas.scr_hensu [441 + tmp], 1, idx);
+				this.btl_chr_make (0, maxSp, curSp, maxHp, curHp, statAtk, statAtkBase, statDef, statDefBase, statInt, statInt, statAgl, -(1 + tmp), this.btl_ptn_start [tmp], talveliaCanvas.scr_hensu [441 + tmp], 1, idx);
 				this.jskill_chk (idx);
 				int orbCnt = this.ace_soubi_chk (idx, 177);
-				talveliaCanvas.rerays_orb_cnt [idx] += (byte)orbCnt;
+				this.rerays_orb_cnt [idx] += (byte)orbCnt;
 				orbCnt = this.ace_soubi_chk (idx, 181);
-				talveliaCanvas.rerays_orb_cnt [idx] += (byte)orbCnt;
-				talveliaCanvas.rerays_orb2_cnt [idx] += (byte)orbCnt;
+				this.rerays_orb_cnt [idx] += (byte)orbCnt;
+				this.rerays_orb2_cnt [idx] += (byte)orbCnt;
 				if (this.chr_wep_chk (idx, 359) != 0) {
 					this.kyoutuu_stat_set (idx, 0, 33, 200, 0, 0);
 				}
@@ -2187,13 +2187,13 @@ public partial class talveliaCanvas : MonoBehaviour
 			GC.Collect ();
 			talveliaCanvas.sleep (-1);
 			for (idx = 0; idx < 6; idx++) {
-				if (talveliaCanvas.mon_grp_tbl [idx] >= 0 && talveliaCanvas.mon_set_area_tbl [idx] >= 0) {
+				if (this.mon_grp_tbl [idx] >= 0 && this.mon_set_area_tbl [idx] >= 0) {
 					// btl_chr_max grows with each btl_chr_make, so this index is the next free
 					// enemy slot.
 					monIdx = talveliaCanvas.btl_chr_max - talveliaCanvas.btl_ply_max;
 					monHp = this.monster_dat_tbl [monIdx] [5];
 					monSp = this.monster_dat_tbl [monIdx] [6];
-					tmp = talveliaCanvas.mon_set_area_tbl [idx];
+					tmp = this.mon_set_area_tbl [idx];
 					// A battle with one group uses centre area 12, or 13 for monster type 5.
 					if (cnt <= 1) {
 						tmp = 12;
@@ -2203,7 +2203,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					// Groups below 30 have HP and SP stored in hundreds. Flag 1 multiplies by 10
 					// again.
-					if (talveliaCanvas.mon_grp_tbl [idx] < 30) {
+					if (this.mon_grp_tbl [idx] < 30) {
 						monHp *= 100;
 						monSp *= 100;
 					}
@@ -2218,8 +2218,8 @@ public partial class talveliaCanvas : MonoBehaviour
 					sub = this.monster_dat_tbl [monIdx] [1];
 					// With escape allowed, flag 4194304 makes a strong small boss (200% strength,
 					// 300% HP). The other flag in the mask makes a fast, weak enemy.
-					if (talveliaCanvas.btl_esc_flg && (talveliaCanvas.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 20971520) != 0) {
-						if ((talveliaCanvas.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 4194304) != 0) {
+					if (talveliaCanvas.btl_esc_flg && (this.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 20971520) != 0) {
+						if ((this.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 4194304) != 0) {
 							rateStr = 200;
 							rateAgl = 75;
 							if (talveliaCanvas.btl_ply_max == 4) {
@@ -2263,41 +2263,41 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					this.btl_chr_make (1, monHp * rateHp / 100, monHp * rateHp / 100, monSp * rateStr / 100, monSp * rateStr / 100, this.monster_dat_tbl [monIdx] [7] * rateStr / 100, this.monster_dat_tbl [monIdx] [7] * rateStr / 100, this.monster_dat_tbl [monIdx] [8] * rateDef / 100, 0, this.monster_dat_tbl [monIdx] [9] * rateStr / 100, this.monster_dat_tbl [monIdx] [10] * rateStr / 100, this.monster_dat_tbl [monIdx] [11] * rateAgl / 100, this.monster_dat_tbl [monIdx] [0], 0, 0, sub, tmp);
 					this.area_emy_idx_set (tmp, talveliaCanvas.btl_chr_max - 1, this.monster_dat_tbl [monIdx] [1]);
-					talveliaCanvas.btl_emy_no [monIdx] = talveliaCanvas.mon_grp_tbl [idx];
+					this.btl_emy_no [monIdx] = this.mon_grp_tbl [idx];
 					sub = this.monster_dat_tbl [monIdx] [18] - 1;
 					if (this.monster_dat_tbl [monIdx] [18] != 0) {
 						this.monster_skill_tbl_set (monIdx, sub, 5);
 					}
-					this.emy_wep_no_set (monIdx, talveliaCanvas.btl_emy_no [monIdx]);
+					this.emy_wep_no_set (monIdx, this.btl_emy_no [monIdx]);
 					// Flag 256 marks a chest enemy. Its width is cut to a third, it gets loot, and
 					// it has agility 0, with the real speed kept in takara_spd.
 					if ((this.monster_dat_tbl [monIdx] [19] & 256) != 0) {
-						talveliaCanvas.btl_chr_width [talveliaCanvas.btl_chr_max - 1] = (short)(talveliaCanvas.btl_chr_width [talveliaCanvas.btl_chr_max - 1] / 3);
-						talveliaCanvas.all_ptn [talveliaCanvas.btl_chr_ptn [talveliaCanvas.btl_chr_max - 1] * 4 + 2] = talveliaCanvas.btl_chr_width [talveliaCanvas.btl_chr_max - 1];
-						if (talveliaCanvas.btl_emy_no [monIdx] < 999) {
+						this.btl_chr_width [talveliaCanvas.btl_chr_max - 1] = (short)(this.btl_chr_width [talveliaCanvas.btl_chr_max - 1] / 3);
+						talveliaCanvas.all_ptn [this.btl_chr_ptn [talveliaCanvas.btl_chr_max - 1] * 4 + 2] = this.btl_chr_width [talveliaCanvas.btl_chr_max - 1];
+						if (this.btl_emy_no [monIdx] < 999) {
 							this.get_kibako_item_set (monIdx);
 						}
-						talveliaCanvas.takara_spd = talveliaCanvas.btl_chr_agl [talveliaCanvas.btl_chr_max - 1];
-						talveliaCanvas.btl_chr_agl [talveliaCanvas.btl_chr_max - 1] = 0;
+						talveliaCanvas.takara_spd = this.btl_chr_agl [talveliaCanvas.btl_chr_max - 1];
+						this.btl_chr_agl [talveliaCanvas.btl_chr_max - 1] = 0;
 						talveliaCanvas.takara_num++;
 					}
-					talveliaCanvas.btl_mst_thk [monIdx] = this.monster_dat_tbl [monIdx] [17];
+					this.btl_mst_thk [monIdx] = this.monster_dat_tbl [monIdx] [17];
 					sub = 0;
 					// btl_mon_tag_thk_tbl rows are pairs (threshold, target). The first threshold
 					// above a 0..99 roll picks the target, so each row needs a threshold that some
 					// roll can beat.
 					while (true) {
-						int thkRate = talveliaCanvas.btl_mon_tag_thk_tbl [(int)this.btl_mon_thk_tbl [(int)talveliaCanvas.btl_mst_thk [monIdx]] [0]] [sub];
+						int thkRate = this.btl_mon_tag_thk_tbl [(int)this.btl_mon_thk_tbl [(int)this.btl_mst_thk [monIdx]] [0]] [sub];
 						if ((int)(talveliaCanvas.srnd () % 100) < thkRate) {
 							break;
 						}
 						sub += 2;
 					}
-					talveliaCanvas.btl_mst_tag_thk [monIdx] = talveliaCanvas.btl_mon_tag_thk_tbl [(int)this.btl_mon_thk_tbl [(int)talveliaCanvas.btl_mst_thk [monIdx]] [0]] [sub + 1];
-					talveliaCanvas.btl_mst_zoku [monIdx] = (byte)this.monster_dat_tbl [monIdx] [12];
+					this.btl_mst_tag_thk [monIdx] = this.btl_mon_tag_thk_tbl [(int)this.btl_mon_thk_tbl [(int)this.btl_mst_thk [monIdx]] [0]] [sub + 1];
+					this.btl_mst_zoku [monIdx] = (byte)this.monster_dat_tbl [monIdx] [12];
 					this.jskill_chk (monIdx + talveliaCanvas.btl_ply_max);
-					if ((talveliaCanvas.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 268435456) != 0) {
-						talveliaCanvas.btl_chr_flg [monIdx + talveliaCanvas.btl_ply_max] |= 33554432;
+					if ((this.btl_chr_flg2 [monIdx + talveliaCanvas.btl_ply_max] & 268435456) != 0) {
+						this.btl_chr_flg [monIdx + talveliaCanvas.btl_ply_max] |= 33554432;
 					}
 					talveliaCanvas.btl_mst_max++;
 				}
@@ -2307,9 +2307,9 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.que_tbl_fset (0, 0, talveliaCanvas.btl_chr_max);
 			// The base turn time is the mean agility of the first and last characters in the
 			// queue, for example (40 + 60) / 2 = 50 -> counters start at 1000.
-			talveliaCanvas.btl_act_stn_time = (short)((talveliaCanvas.btl_chr_agl [(int)talveliaCanvas.btl_act_que_tbl [0]] + talveliaCanvas.btl_chr_agl [(int)talveliaCanvas.btl_act_que_tbl [talveliaCanvas.btl_chr_max - 1]]) / 2);
+			talveliaCanvas.btl_act_stn_time = (short)((this.btl_chr_agl [(int)this.btl_act_que_tbl [0]] + this.btl_chr_agl [(int)this.btl_act_que_tbl [talveliaCanvas.btl_chr_max - 1]]) / 2);
 			for (idx = 0; idx < talveliaCanvas.btl_chr_max; idx++) {
-				talveliaCanvas.btl_act_que_time_cnt [idx] = talveliaCanvas.btl_act_stn_time * 20;
+				this.btl_act_que_time_cnt [idx] = talveliaCanvas.btl_act_stn_time * 20;
 			}
 			// A first strike needs a roll below 10 when escape is allowed and the battle is not
 			// skipped. Otherwise work is -200, so no roll can hit. Rolls of work or work + 1 mean
@@ -2379,7 +2379,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				for (idx = 0; idx < talveliaCanvas.btl_ply_max; idx++) {
 					// Each party member starts to the right by 80 pixels per place left of 2, then
 					// walks in.
-					talveliaCanvas.btl_chr_move_x [idx] = (short)((int)talveliaCanvas.SCREEN_WIDTH / 2 + (2 - talveliaCanvas.btl_chr_pos [idx]) * 20 * 4);
+					this.btl_chr_move_x [idx] = (short)((int)talveliaCanvas.SCREEN_WIDTH / 2 + (2 - this.btl_chr_pos [idx]) * 20 * 4);
 					this.chr_move_req (idx, 0, 0, idx + 1, 4, 0, 0);
 				}
 			}
@@ -2389,7 +2389,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				this.btl_data_ini ();
 				for (idx = talveliaCanvas.btl_ply_max; idx < talveliaCanvas.btl_chr_max; idx++) {
 					this.btl_death_set (idx, 1);
-					talveliaCanvas.btl_chr_flg [idx] &= -33;
+					this.btl_chr_flg [idx] &= -33;
 				}
 				talveliaCanvas.btldeathTime = 0;
 				talveliaCanvas.btl_scr_ofs_x = 0;
@@ -2407,7 +2407,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.sync_time = 78;
 			goto case 34;
 		case 34:
-			if (!talveliaCanvas.bAppEndDlg) {
+			if (!this.bAppEndDlg) {
 				this.snd_on_off_chk ();
 				talveliaCanvas.set_setClipRect3D (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, 450);
 				talveliaCanvas.cptDrw |= 2;
@@ -2480,8 +2480,8 @@ public partial class talveliaCanvas : MonoBehaviour
 						if (idx % 2 == 0) {
 							for (work = 0; work < 8; work++) {
 								int lineLen = 30 - work - idx * 8 + wipe;
-								if (lineLen > talveliaCanvas.SCREEN_WIDTH_OLD) {
-									lineLen = talveliaCanvas.SCREEN_WIDTH_OLD;
+								if (lineLen > this.SCREEN_WIDTH_OLD) {
+									lineLen = this.SCREEN_WIDTH_OLD;
 								}
 								if (lineLen > 0) {
 									talveliaCanvas.drawLine (-4, (0 + work + (idx << 3)) * 4, lineLen * 4, (0 + work + (idx << 3)) * 4);
@@ -2492,15 +2492,15 @@ public partial class talveliaCanvas : MonoBehaviour
 							}
 						} else {
 							for (work = 0; work < 8; work++) {
-								int lineLen = talveliaCanvas.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe;
+								int lineLen = this.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe;
 								if (lineLen < 0) {
 									lineLen = 0;
 								}
-								if (lineLen < talveliaCanvas.SCREEN_WIDTH_OLD - 1) {
-									talveliaCanvas.drawLine ((talveliaCanvas.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4, (talveliaCanvas.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4, (work + idx * 8) * 4);
-									talveliaCanvas.drawLine ((talveliaCanvas.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4 + 1, (talveliaCanvas.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4 - 1, (work + idx * 8) * 4 + 1);
-									talveliaCanvas.drawLine ((talveliaCanvas.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4 + 2, (talveliaCanvas.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4 - 2, (work + idx * 8) * 4 + 2);
-									talveliaCanvas.drawLine ((talveliaCanvas.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4 + 3, (talveliaCanvas.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4 - 3, (work + idx * 8) * 4 + 3);
+								if (lineLen < this.SCREEN_WIDTH_OLD - 1) {
+									talveliaCanvas.drawLine ((this.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4, (this.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4, (work + idx * 8) * 4);
+									talveliaCanvas.drawLine ((this.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4 + 1, (this.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4 - 1, (work + idx * 8) * 4 + 1);
+									talveliaCanvas.drawLine ((this.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4 + 2, (this.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4 - 2, (work + idx * 8) * 4 + 2);
+									talveliaCanvas.drawLine ((this.SCREEN_WIDTH_OLD + 1) * 4, (work + idx * 8) * 4 + 3, (this.SCREEN_WIDTH_OLD - 30 + work + idx * 8 - wipe) * 4 - 3, (work + idx * 8) * 4 + 3);
 								}
 							}
 						}
@@ -2523,7 +2523,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				this.btl_pause_flg = 0;
 				// Debug only: the key saves the phase and opens the debug window.
 				if (Java.IApplication.DebugMode () && (talveliaCanvas.joyTrg & 2048) != 0) {
-					talveliaCanvas.gamPhaMem = 34;
+					this.gamPhaMem = 34;
 					talveliaCanvas.gamPha = (int)talveliaCanvas.STATUS_KCHECK_NOCHECK;
 					this.deb_window_init ();
 				}
@@ -2548,15 +2548,15 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			break;
 		case 13:
-			if (!talveliaCanvas.bAppEndDlg) {
+			if (!this.bAppEndDlg) {
 				this.megami_chk ();
 				this.snd_on_off_chk ();
-				if (Java.IApplication.DebugMode () && talveliaCanvas.debBtlNum >= 0)
+				if (Java.IApplication.DebugMode () && this.debBtlNum >= 0)
 				{
 					this.efe_set (5, 6, 0, 0, 0);
-					talveliaCanvas.scr_hensu [484] = (short)talveliaCanvas.debBtlNum;
+					talveliaCanvas.scr_hensu [484] = (short)this.debBtlNum;
 					talveliaCanvas.map_effect_mode = 1;
-					talveliaCanvas.debBtlNum = -1;
+					this.debBtlNum = -1;
 				}
 				talveliaCanvas.sync_time = 55;
 				// While this cptDrw bit is set, only the control layer and the message history are
@@ -2594,13 +2594,13 @@ public partial class talveliaCanvas : MonoBehaviour
 						{
 							this.continue_save ();
 						}
-						if (((int)talveliaCanvas.sys_save [12] == 0 || (talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) && (int)talveliaCanvas.mnuFlg == 0 && !talveliaCanvas.Scr_lock_chk () && (int)talveliaCanvas.scr_msg_wait == 0 && (talveliaCanvas.cptDrw & 4096) == 0 && (int)talveliaCanvas.efe_draw_flg == 0)
+						if (((int)talveliaCanvas.sys_save [12] == 0 || (this.isXperiaPlay && this.xperiaPlayMode == 0)) && (int)talveliaCanvas.mnuFlg == 0 && !talveliaCanvas.Scr_lock_chk () && (int)talveliaCanvas.scr_msg_wait == 0 && (talveliaCanvas.cptDrw & 4096) == 0 && (int)talveliaCanvas.efe_draw_flg == 0)
 						{
 							if ((int)talveliaCanvas.move_tag_x != -1 && (int)talveliaCanvas.move_tag_y != -1)
 							{
 								// The tap target in tiles becomes pixels at a scale of 2.8 (140 *
 								// 2 / 100), with a 3-frame animation that changes every 5 ticks.
-								talveliaCanvas.draw_ptn_sub (269, (int)talveliaCanvas.MAP_OFS_X + ((int)talveliaCanvas.move_tag_x + 10 - (int)talveliaCanvas.scr_x + (int)talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 - 24, ((int)talveliaCanvas.move_tag_y + 10 - (int)talveliaCanvas.scr_y - (int)talveliaCanvas.gchr_z [0] / 32 + (int)talveliaCanvas.scr_ofs_y) * 140 * 2 / 100, (int)(talveliaCanvas.sysTim / 5 % 3), 100);
+								talveliaCanvas.draw_ptn_sub (269, (int)talveliaCanvas.MAP_OFS_X + ((int)talveliaCanvas.move_tag_x + 10 - (int)talveliaCanvas.scr_x + (int)talveliaCanvas.scr_ofs_x) * 140 * 2 / 100 - 24, ((int)talveliaCanvas.move_tag_y + 10 - (int)talveliaCanvas.scr_y - (int)this.gchr_z [0] / 32 + (int)talveliaCanvas.scr_ofs_y) * 140 * 2 / 100, (int)(talveliaCanvas.sysTim / 5 % 3), 100);
 							}
 						}
 						else
@@ -2615,27 +2615,27 @@ public partial class talveliaCanvas : MonoBehaviour
 				{
 					if ((int)talveliaCanvas.mnuFlg == 0)
 					{
-						if ((int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+						if ((int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 							KeyPad.KeyPad.EnableTouchArea ();
 						}
-						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)talveliaCanvas.debug_btn_pos_tbl [1] [0], (int)talveliaCanvas.debug_btn_pos_tbl [1] [1], (int)talveliaCanvas.debug_btn_pos_tbl [1] [2], (int)talveliaCanvas.debug_btn_pos_tbl [1] [3], -1) || (talveliaCanvas.joyTrg & 1) != 0)
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [1] [0], (int)this.debug_btn_pos_tbl [1] [1], (int)this.debug_btn_pos_tbl [1] [2], (int)this.debug_btn_pos_tbl [1] [3], -1) || (talveliaCanvas.joyTrg & 1) != 0)
 						{
 							this.efe_set (5, 6, 0, 0, 0);
 							talveliaCanvas.map_effect_mode = 1;
 						}
-						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)talveliaCanvas.debug_btn_pos_tbl [2] [0], (int)talveliaCanvas.debug_btn_pos_tbl [2] [1], (int)talveliaCanvas.debug_btn_pos_tbl [2] [2], (int)talveliaCanvas.debug_btn_pos_tbl [2] [3], -1) || (talveliaCanvas.joyTrg & 2048) != 0)
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [2] [0], (int)this.debug_btn_pos_tbl [2] [1], (int)this.debug_btn_pos_tbl [2] [2], (int)this.debug_btn_pos_tbl [2] [3], -1) || (talveliaCanvas.joyTrg & 2048) != 0)
 						{
-							talveliaCanvas.gamPhaMem = 13;
+							this.gamPhaMem = 13;
 							talveliaCanvas.gamPha = (int)talveliaCanvas.STATUS_KCHECK_NOCHECK;
 							this.deb_window_init ();
 						}
-						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)talveliaCanvas.debug_btn_pos_tbl [3] [0], (int)talveliaCanvas.debug_btn_pos_tbl [3] [1], (int)talveliaCanvas.debug_btn_pos_tbl [3] [2], (int)talveliaCanvas.debug_btn_pos_tbl [3] [3], -1))
+						if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + (int)this.debug_btn_pos_tbl [3] [0], (int)this.debug_btn_pos_tbl [3] [1], (int)this.debug_btn_pos_tbl [3] [2], (int)this.debug_btn_pos_tbl [3] [3], -1))
 						{
-							talveliaCanvas.gamPhaMem = 13;
+							this.gamPhaMem = 13;
 							talveliaCanvas.gamPha = 97;
 							this.deb_map_window_init ();
 						}
-						if ((int)talveliaCanvas.sys_save [12] != 0 && !talveliaCanvas.isXperiaPlay) {
+						if ((int)talveliaCanvas.sys_save [12] != 0 && !this.isXperiaPlay) {
 							KeyPad.KeyPad.DisableTouchArea ();
 						}
 					}
@@ -2696,11 +2696,11 @@ public partial class talveliaCanvas : MonoBehaviour
 				// Undoes the HP and SP swap from battle setup, at least 1 HP, capped at the
 				// maximum.
 				if (this.ace_soubi_chk (idx, 359) != 0 || this.ace_soubi_chk (idx, 159) != 0) {
-					if (talveliaCanvas.btl_chr_hp [idx] <= 0) {
-						talveliaCanvas.btl_chr_hp [idx] = 1;
+					if (this.btl_chr_hp [idx] <= 0) {
+						this.btl_chr_hp [idx] = 1;
 					}
-					talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = (short)talveliaCanvas.btl_chr_sp [idx];
-					talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = (short)talveliaCanvas.btl_chr_hp [idx];
+					talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = (short)this.btl_chr_sp [idx];
+					talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = (short)this.btl_chr_hp [idx];
 					if ((int)talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] > (int)talveliaCanvas.scr_hensu [291 + (int)talveliaCanvas.scr_hensu [262 + idx]]) {
 						talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = talveliaCanvas.scr_hensu [291 + (int)talveliaCanvas.scr_hensu [262 + idx]];
 					}
@@ -2709,7 +2709,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 				}
 				if (this.ace_soubi_chk (idx, 180) != 0) {
-					talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = talveliaCanvas.btl_chr_str [idx];
+					talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = this.btl_chr_str [idx];
 					if ((int)talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] > (int)talveliaCanvas.scr_hensu [299 + (int)talveliaCanvas.scr_hensu [262 + idx]]) {
 						talveliaCanvas.scr_hensu [295 + (int)talveliaCanvas.scr_hensu [262 + idx]] = talveliaCanvas.scr_hensu [299 + (int)talveliaCanvas.scr_hensu [262 + idx]];
 					}
@@ -2718,7 +2718,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.scr_hensu [287 + (int)talveliaCanvas.scr_hensu [262 + idx]] = 1;
 				}
 				// Restores the party order kept before the battle.
-				talveliaCanvas.scr_hensu [262 + idx] = (short)talveliaCanvas.keep_chr_narabi [idx];
+				talveliaCanvas.scr_hensu [262 + idx] = (short)this.keep_chr_narabi [idx];
 			}
 			this.btl_chr_img_init ();
 			GC.Collect ();
@@ -2808,12 +2808,12 @@ public partial class talveliaCanvas : MonoBehaviour
 						talveliaCanvas.zukan_jump_flg = 0;
 						talveliaCanvas.sftKeyChg2 = 40;
 						talveliaCanvas.alpha_mode = 0;
-						work = talveliaCanvas.mon_zukan_narabi_tbl.Length;
+						work = this.mon_zukan_narabi_tbl.Length;
 						talveliaCanvas.have_item_list_max = 0;
 						for (idx = 0; idx < work; idx++) {
 							talveliaCanvas.have_item_list [(int)talveliaCanvas.have_item_list_max] = -1;
-							if (talveliaCanvas.mon_zukan_narabi_tbl [idx] < -1 || talveliaCanvas.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, (int)talveliaCanvas.mon_zukan_narabi_tbl [idx] + 1) != 0) {
-								talveliaCanvas.have_item_list [(int)talveliaCanvas.have_item_list_max] = (short)talveliaCanvas.mon_zukan_narabi_tbl [idx];
+							if (this.mon_zukan_narabi_tbl [idx] < -1 || talveliaCanvas.sint_bit_get (talveliaCanvas.scr_hensu, 646, 15, (int)this.mon_zukan_narabi_tbl [idx] + 1) != 0) {
+								talveliaCanvas.have_item_list [(int)talveliaCanvas.have_item_list_max] = (short)this.mon_zukan_narabi_tbl [idx];
 							}
 							talveliaCanvas.have_item_list_max += 1;
 						}
@@ -2827,7 +2827,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 			}
 			if (Java.IApplication.DebugMode () && (talveliaCanvas.joyTrg & 2048) != 0) {
-				talveliaCanvas.gamPhaMem = 41;
+				this.gamPhaMem = 41;
 				talveliaCanvas.gamPha = (int)talveliaCanvas.STATUS_KCHECK_NOCHECK;
 				this.deb_window_init ();
 			}
@@ -2969,13 +2969,13 @@ public partial class talveliaCanvas : MonoBehaviour
 				for (int menuIdx = 0; menuIdx < helpTitle.Length; menuIdx++) {
 					// Help items are in 3 columns, 250 pixels apart and 80 pixels per row. Items 9
 					// and 10 are moved right by 125 so the last short row is centred.
-					if ((talveliaCanvas.selGrp != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) && talveliaCanvas.help_sub_idx == menuIdx) {
+					if ((talveliaCanvas.selGrp != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) && talveliaCanvas.help_sub_idx == menuIdx) {
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125, 240 + 80 * (menuIdx / 3), 240, 54, 4);
 					} else {
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 105 + menuIdx % 3 * 250 + menuIdx / 9 * 125, 240 + 80 * (menuIdx / 3), 240, 54, 2);
 					}
 					talveliaCanvas.setColor (16777215);
-					if (talveliaCanvas.selGrp != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+					if (talveliaCanvas.selGrp != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						if (talveliaCanvas.help_sub_idx == menuIdx) {
 							talveliaCanvas.set_act_col ();
 							flg = 4;
@@ -2992,11 +2992,11 @@ public partial class talveliaCanvas : MonoBehaviour
 				if (helpOpenTbl [talveliaCanvas.help_sub_idx] [0] < 0 || talveliaCanvas.scr_hensu [helpOpenTbl [talveliaCanvas.help_sub_idx] [0]] >= helpOpenTbl [talveliaCanvas.help_sub_idx] [1]) {
 					talveliaCanvas.help_sub_idx = (sbyte)keepSubIdx;
 					if (talveliaCanvas.selGrp == 1) {
-						if ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0) {
+						if ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0) {
 							talveliaCanvas.selGrp = 0;
 						}
 					}
-					if (talveliaCanvas.selGrp == 1 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+					if (talveliaCanvas.selGrp == 1 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						talveliaCanvas.touch_sel = -1;
 						for (int hitIdx = 0; hitIdx < helpTitle.Length; hitIdx++) {
 							if (KeyPad.KeyPad.CheckTouchArea ((int)talveliaCanvas.SCREEN_OFS_X + 105 + hitIdx % 3 * 250 + hitIdx / 9 * 125, 240 + 80 * (hitIdx / 3), 240, 54, -1)) {
@@ -3087,7 +3087,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 			} else {
 				keepSubIdx = talveliaCanvas.help_sub_idx;
-				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 					if (helpOpenTbl [talveliaCanvas.help_sub_idx] [0] < 0 || talveliaCanvas.scr_hensu [helpOpenTbl [talveliaCanvas.help_sub_idx] [0]] >= helpOpenTbl [talveliaCanvas.help_sub_idx] [1]) {
 						if ((talveliaCanvas.joyCnt & 131076) != 0) {
 							// Scrolling past the top goes to the last page and past the bottom
@@ -3095,7 +3095,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							if (talveliaCanvas.help_idx_sta - 1 >= 0) {
 								talveliaCanvas.help_idx_sta--;
 								this.snd_req_sub (16, 1);
-								talveliaCanvas.sbar_vec = -1;
+								this.sbar_vec = -1;
 							} else {
 								talveliaCanvas.help_idx_sta = (sbyte)(this.help [talveliaCanvas.help_sub_idx].Length - 14);
 								if (talveliaCanvas.help_idx_sta < 0) {
@@ -3106,7 +3106,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							if (talveliaCanvas.help_idx_sta + 14 + 1 <= this.help [talveliaCanvas.help_sub_idx].Length) {
 								talveliaCanvas.help_idx_sta++;
 								this.snd_req_sub (16, 1);
-								talveliaCanvas.sbar_vec = 1;
+								this.sbar_vec = 1;
 							} else {
 								talveliaCanvas.help_idx_sta = 0;
 							}
@@ -3127,7 +3127,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				if (helpOpenTbl [talveliaCanvas.help_sub_idx] [0] < 0 || talveliaCanvas.scr_hensu [helpOpenTbl [talveliaCanvas.help_sub_idx] [0]] >= helpOpenTbl [talveliaCanvas.help_sub_idx] [1]) {
 					// When scrolling down, the lines are drawn bottom-up from row 13, so the
 					// moving list stays aligned.
-					if (talveliaCanvas.sbar_vec > 0) {
+					if (this.sbar_vec > 0) {
 						idx = 13;
 						helpY += 416;
 					} else {
@@ -3168,7 +3168,7 @@ public partial class talveliaCanvas : MonoBehaviour
 								Java.Graphics.SetGameFontSize (32f);
 							}
 						}
-						if (talveliaCanvas.sbar_vec > 0) {
+						if (this.sbar_vec > 0) {
 							helpY -= 32;
 							if (idx <= 0) {
 								break;
@@ -3293,12 +3293,12 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.ver_draw ();
 			talveliaCanvas.setColor (16777215);
 			if (talveliaCanvas.selGrp != 0) {
-				if ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0) {
+				if ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0) {
 					talveliaCanvas.selGrp = 0;
 				}
 			}
 			int optVal;
-			if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+			if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 				if (talveliaCanvas.vib_time_cnt == 0) {
 					int optPitch = 80;
 					if (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6) {
@@ -3309,7 +3309,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							if ((int)drag.x != 0 && talveliaCanvas.selOpt == 0) {
 								talveliaCanvas.snd_stop (0);
 							}
-							int dragVal = talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]];
+							int dragVal = talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 							dragVal += (int)drag.x;
 							if (dragVal < 0) {
 								dragVal = 0;
@@ -3317,7 +3317,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							if (dragVal > 100) {
 								dragVal = 100;
 							}
-							talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)dragVal;
+							talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)dragVal;
 							talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
 							if (talveliaCanvas.selOpt == 6) {
 								KeyPad.KeyPad.SetKeypadAlpha (dragVal / 100f);
@@ -3331,7 +3331,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							this.snd_req_sub (16, 1);
 							talveliaCanvas.selOpt = talveliaCanvas.touch_sel;
 						} else if (talveliaCanvas.selOpt != 0) {
-							optVal = talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]];
+							optVal = talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 							// Volume stores 0..100 but its count includes 10 extra steps, hence
 							// the -10. Other options cycle 0..count-1, and a tap past the end
 							// wraps to 0.
@@ -3345,7 +3345,7 @@ public partial class talveliaCanvas : MonoBehaviour
 								}
 								// Turning on the sys_save[12] mode on a menu screen moves
 								// selection to group 1, so the cursor stays reachable.
-								if (talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !talveliaCanvas.isXperiaPlay) {
+								if (this.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
 									if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 										if (talveliaCanvas.title_jump == 0) {
 											talveliaCanvas.selGrp = 1;
@@ -3356,7 +3356,7 @@ public partial class talveliaCanvas : MonoBehaviour
 								if (talveliaCanvas.selOpt < 1) {
 									talveliaCanvas.snd_stop (0);
 								} else if (talveliaCanvas.selOpt == 1) {
-									talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+									talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 									this.vib_time_set (3);
 								} else if (talveliaCanvas.selOpt == 6) {
 									KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
@@ -3366,13 +3366,13 @@ public partial class talveliaCanvas : MonoBehaviour
 								if (talveliaCanvas.selOpt < 1) {
 									talveliaCanvas.snd_stop (0);
 								} else if (talveliaCanvas.selOpt == 1) {
-									talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+									talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 									this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
 								} else if (talveliaCanvas.selOpt == 6) {
 									KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 								}
 							}
-							talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+							talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 							talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
 						}
 					}
@@ -3388,9 +3388,9 @@ public partial class talveliaCanvas : MonoBehaviour
 								// volume to 0.
 								if (talveliaCanvas.selOpt == 0 && talveliaCanvas.sys_save [7] != 0) {
 									talveliaCanvas.sys_save [7] = 0;
-									talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = 0;
+									talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = 0;
 								}
-								optVal = talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]];
+								optVal = talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 								if (talveliaCanvas.selOpt == 0 && optVal < this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 10 || talveliaCanvas.selOpt != 0 && optVal < this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 1) {
 									if (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6) {
 										// Volume and alpha step by 5, capped at 100. Other options
@@ -3405,12 +3405,12 @@ public partial class talveliaCanvas : MonoBehaviour
 									if (talveliaCanvas.selOpt < 1) {
 										talveliaCanvas.snd_stop (0);
 									} else if (talveliaCanvas.selOpt == 1) {
-										talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+										talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 										this.vib_time_set (3);
 									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
-									if (talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !talveliaCanvas.isXperiaPlay) {
+									if (this.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
 										if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 											if (talveliaCanvas.title_jump == 0) {
 												talveliaCanvas.selGrp = 1;
@@ -3423,13 +3423,13 @@ public partial class talveliaCanvas : MonoBehaviour
 									if (talveliaCanvas.selOpt < 1) {
 										talveliaCanvas.snd_stop (0);
 									} else if (talveliaCanvas.selOpt == 1) {
-										talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+										talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 										this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
 									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
 								}
-								talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+								talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 								talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
 							}
 						} else if ((talveliaCanvas.joyTrg & 65552) != 0 || (talveliaCanvas.joyCnt & 65552) != 0 && (talveliaCanvas.selOpt == 0 || talveliaCanvas.selOpt == 6)) {
@@ -3437,9 +3437,9 @@ public partial class talveliaCanvas : MonoBehaviour
 							if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
 								if (talveliaCanvas.selOpt == 0 && talveliaCanvas.sys_save [7] != 0) {
 									talveliaCanvas.sys_save [7] = 0;
-									talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = 0;
+									talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = 0;
 								}
-								optVal = talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]];
+								optVal = talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]];
 								if (optVal > 0) {
 									// Option 2 can hold the count itself, so stepping down from
 									// there skips two.
@@ -3457,7 +3457,7 @@ public partial class talveliaCanvas : MonoBehaviour
 									if (talveliaCanvas.selOpt < 1) {
 										talveliaCanvas.snd_stop (0);
 									} else if (talveliaCanvas.selOpt == 1) {
-										talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+										talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 										this.vib_time_set (talveliaCanvas.STATUS_KCHECK_NOCHECK);
 									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
@@ -3468,7 +3468,7 @@ public partial class talveliaCanvas : MonoBehaviour
 									} else {
 										optVal = (byte)(this.get_opt_idx_cnt (talveliaCanvas.selOpt) - 1);
 									}
-									if (talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !talveliaCanvas.isXperiaPlay) {
+									if (this.sys_sav_tbl [talveliaCanvas.selOpt] == 12 && optVal == 1 && !this.isXperiaPlay) {
 										if (talveliaCanvas.gamPha == 18 || talveliaCanvas.gamPha == 21 || talveliaCanvas.gamPha == 25 || talveliaCanvas.gamPha == 19) {
 											if (talveliaCanvas.title_jump == 0) {
 												talveliaCanvas.selGrp = 1;
@@ -3479,13 +3479,13 @@ public partial class talveliaCanvas : MonoBehaviour
 									if (talveliaCanvas.selOpt < 1) {
 										talveliaCanvas.snd_stop (0);
 									} else if (talveliaCanvas.selOpt == 1) {
-										talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+										talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 										this.vib_time_set (3);
 									} else if (talveliaCanvas.selOpt == 6) {
 										KeyPad.KeyPad.SetKeypadAlpha (optVal / 100f);
 									}
 								}
-								talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
+								talveliaCanvas.sys_save [(int)this.sys_sav_tbl [talveliaCanvas.selOpt]] = (byte)optVal;
 								talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
 							}
 						}
@@ -3506,35 +3506,35 @@ public partial class talveliaCanvas : MonoBehaviour
 			sub = talveliaCanvas.selOptSta;
 			// sbar_list_ofs_cnt counts thirds of a row while scrolling, so one extra row is drawn.
 			// For example, cnt 1 and vec 1 move rows up by 80 / 3 = 26.
-			if (talveliaCanvas.sbar_list_ofs_cnt % 3 > 0) {
+			if (this.sbar_list_ofs_cnt % 3 > 0) {
 				rowMax = 5;
-				if (talveliaCanvas.sbar_vec > 0 && sub >= 1) {
+				if (this.sbar_vec > 0 && sub >= 1) {
 					sub--;
 				}
-				if (talveliaCanvas.sbar_vec < 0) {
+				if (this.sbar_vec < 0) {
 					rowOfs = -80;
 				}
-			} else if (talveliaCanvas.sbar_list_ofs_y != 0) {
-				rowOfs = talveliaCanvas.sbar_list_ofs_y;
+			} else if (this.sbar_list_ofs_y != 0) {
+				rowOfs = this.sbar_list_ofs_y;
 				rowMax = 5;
-				if (talveliaCanvas.sbar_list_ofs_y > 0 && sub >= 1) {
+				if (this.sbar_list_ofs_y > 0 && sub >= 1) {
 					sub--;
 					rowOfs -= 80;
 				}
 			}
 			for (idx = 0; idx < rowMax; idx++, sub++) {
-				int rowY = 240 + idx * 80 + 80 * talveliaCanvas.sbar_list_ofs_cnt * talveliaCanvas.sbar_vec * -1 / 3 + rowOfs;
+				int rowY = 240 + idx * 80 + 80 * this.sbar_list_ofs_cnt * this.sbar_vec * -1 / 3 + rowOfs;
 				if (sub >= optMax) {
 					continue;
 				}
 				work = 0;
 				if (talveliaCanvas.selOpt == sub) {
-					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 540, rowY, 240, 48, 4);
 					} else {
 						talveliaCanvas.window_draw ((int)talveliaCanvas.SCREEN_OFS_X + 540, rowY, 240, 48, 2);
 					}
-					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+					if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 						work |= 4;
 						talveliaCanvas.set_act_col ();
 					}
@@ -3543,9 +3543,9 @@ public partial class talveliaCanvas : MonoBehaviour
 					talveliaCanvas.reset_clip ();
 					talveliaCanvas.setColor (16777215);
 				}
-				talveliaCanvas.drawString_sub (talveliaCanvas.opt_idx_str [sub], (int)talveliaCanvas.SCREEN_OFS_X + 160, rowY, work);
+				talveliaCanvas.drawString_sub (this.opt_idx_str [sub], (int)talveliaCanvas.SCREEN_OFS_X + 160, rowY, work);
 				tmp = sub;
-				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+				if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 					if (talveliaCanvas.selOpt == sub && talveliaCanvas.genCnt == 0) {
 						if (talveliaCanvas.selOpt != 8 || talveliaCanvas.scr_hensu [359] == 0 && talveliaCanvas.btl_jump == 0) {
 							talveliaCanvas.draw_ptn (135, (int)talveliaCanvas.SCREEN_OFS_X + 540 - 40 + talveliaCanvas.curTim, rowY + 7 + 2);
@@ -3556,7 +3556,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				// Volume and alpha are shown in tens (for example 70 -> 7). Volume shows 0 while
 				// sys_save[7] is 1.
-				int valIdx = talveliaCanvas.sys_save [(int)talveliaCanvas.sys_sav_tbl [sub]];
+				int valIdx = talveliaCanvas.sys_save [(int)this.sys_sav_tbl [sub]];
 				if (tmp == 0) {
 					if (talveliaCanvas.sys_save [7] == 1) {
 						valIdx = 0;
@@ -3571,16 +3571,16 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				work |= 1;
 				if (tmp != 0 && tmp != 6) {
-					talveliaCanvas.drawString_sub (talveliaCanvas.opt_dat_str [tmp] [valIdx], (int)talveliaCanvas.SCREEN_OFS_X + 540 + 120, rowY + 6, work);
+					talveliaCanvas.drawString_sub (this.opt_dat_str [tmp] [valIdx], (int)talveliaCanvas.SCREEN_OFS_X + 540 + 120, rowY + 6, work);
 				}
 				// The volume gauge is drawn only while row 0 is on screen, and the alpha gauge
 				// only while row 6 is.
-				if (talveliaCanvas.selOptSta == 0 || talveliaCanvas.selOptSta == 1 && talveliaCanvas.sbar_list_ofs_cnt % 3 > 0) {
+				if (talveliaCanvas.selOptSta == 0 || talveliaCanvas.selOptSta == 1 && this.sbar_list_ofs_cnt % 3 > 0) {
 					if (sub == 0) {
 						this.vol_gage_draw (talveliaCanvas.sys_save [1], 100, (int)talveliaCanvas.SCREEN_OFS_X + 540 + 20 + 10 + 5, rowY + 15, 53);
 					}
 				}
-				if (talveliaCanvas.selOptSta >= 2 || talveliaCanvas.selOptSta == 1 && talveliaCanvas.sbar_list_ofs_cnt % 3 > 0) {
+				if (talveliaCanvas.selOptSta >= 2 || talveliaCanvas.selOptSta == 1 && this.sbar_list_ofs_cnt % 3 > 0) {
 					if (sub == 6) {
 						this.vol_gage_draw (talveliaCanvas.sys_save [5], 100, (int)talveliaCanvas.SCREEN_OFS_X + 540 + 20 + 10 + 5, rowY + 15, 53);
 					}
@@ -3593,7 +3593,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.ac_bar ((int)talveliaCanvas.SCREEN_OFS_X + 103, 552, 752);
 			talveliaCanvas.setColor (16777215);
 			fontSize = Java.Graphics.GetGameFontSize ();
-			if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !talveliaCanvas.isXperiaPlay || talveliaCanvas.isXperiaPlay && talveliaCanvas.xperiaPlayMode == 0)) {
+			if (talveliaCanvas.selGrp != 0 || talveliaCanvas.title_jump != 0 || ((int)talveliaCanvas.sys_save [12] == 0 && !this.isXperiaPlay || this.isXperiaPlay && this.xperiaPlayMode == 0)) {
 				Java.Graphics.SetGameFontSize (24f);
 				talveliaCanvas.drawString_sub (optHelp [talveliaCanvas.selOpt], talveliaCanvas.SCREEN_CTR_X, 576, 1);
 				Java.Graphics.SetGameFontSize (fontSize);
@@ -3707,8 +3707,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				// button from being counted.
 				if ((talveliaCanvas.sys_save [8] & 2) == 0)
 				{
-					talveliaCanvas.sint_add (ref talveliaCanvas.kakin_hensu, 0, 50);
-					talveliaCanvas.data_idx_save_short (talveliaCanvas.kakin_hensu, 13, 0, 2);
+					talveliaCanvas.sint_add (ref this.kakin_hensu, 0, 50);
+					talveliaCanvas.data_idx_save_short (this.kakin_hensu, 13, 0, 2);
 					talveliaCanvas.sys_save [8] |= 2;
 					talveliaCanvas.game_init_flg = 1;
 					talveliaCanvas.data_idx_save (talveliaCanvas.sys_save, 1, 0, 35);
@@ -3729,8 +3729,8 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			break;
 		case 990:
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, 1);
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, 11);
+			this.setSoftIcon (this.SOFT_KEY_1, 1);
+			this.setSoftIcon (this.SOFT_KEY_2, 11);
 			talveliaCanvas.gamPha = 991;
 			goto case 991;
 		case 991:
@@ -3740,16 +3740,16 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.setColor (16777215);
 			if ((talveliaCanvas.joyTrg & 2097152) != 0) {
 				talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, -1);
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, 11);
+				this.setSoftIcon (this.SOFT_KEY_1, -1);
+				this.setSoftIcon (this.SOFT_KEY_2, 11);
 				this.snd_req_sub (17, 1);
 			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
 			}
 			break;
 		case 992:
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, 0);
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, -1);
+			this.setSoftIcon (this.SOFT_KEY_1, 0);
+			this.setSoftIcon (this.SOFT_KEY_2, -1);
 			talveliaCanvas.gamPha = 993;
 			goto case 993;
 		case 993:
@@ -3758,8 +3758,8 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.setColor (16777215);
 			if ((talveliaCanvas.joyTrg & 2097152) != 0) {
 				talveliaCanvas.gamPha = talveliaCanvas.bk_gamPha;
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, -1);
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, -1);
+				this.setSoftIcon (this.SOFT_KEY_1, -1);
+				this.setSoftIcon (this.SOFT_KEY_2, -1);
 				this.snd_req_sub (17, 1);
 			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
@@ -3804,10 +3804,10 @@ public partial class talveliaCanvas : MonoBehaviour
 				// Leaving the trial copies the stored flags and variables back before the save
 				// screen.
 				for (idx = 0; idx < 901; idx++) {
-					talveliaCanvas.scr_flg [idx] = (sbyte)talveliaCanvas.mem_flg [idx];
+					talveliaCanvas.scr_flg [idx] = (sbyte)this.mem_flg [idx];
 				}
 				for (idx = 0; idx < 1377; idx++) {
-					talveliaCanvas.scr_hensu [idx] = talveliaCanvas.mem_hensu [idx];
+					talveliaCanvas.scr_hensu [idx] = this.mem_hensu [idx];
 				}
 			} else if ((talveliaCanvas.joyTrg & 4194304) != 0) {
 				this.web_jump (1);
@@ -3828,7 +3828,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.reset_clip ();
 			GC.Collect ();
 			this.bgm_req (0);
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, (int)talveliaCanvas.sftIconTbl [0]);
+			this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [0]);
 			talveliaCanvas.sftKeyNum2 = 0;
 			talveliaCanvas.sftKeyChg2 = -1;
 			goto case 51;
@@ -3846,16 +3846,16 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			for (idx = 0; idx < 19; idx++)
 			{
-				if (idx + (int)talveliaCanvas.pro_str_idx < 0 || idx + (int)talveliaCanvas.pro_str_idx >= talveliaCanvas.prologue2_str.Length)
+				if (idx + (int)talveliaCanvas.pro_str_idx < 0 || idx + (int)talveliaCanvas.pro_str_idx >= this.prologue2_str.Length)
 				{
 					continue;
 				}
-				talveliaCanvas.setColor (talveliaCanvas.col_tbl [int.Parse (talveliaCanvas.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [0])]);
-				talveliaCanvas.drawString_sub (talveliaCanvas.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [1], (int)talveliaCanvas.SCREEN_CTR_X, 0 + idx * 36 - (int)talveliaCanvas.genCnt % 36, 1);
+				talveliaCanvas.setColor (talveliaCanvas.col_tbl [int.Parse (this.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [0])]);
+				talveliaCanvas.drawString_sub (this.prologue2_str [idx + (int)talveliaCanvas.pro_str_idx] [1], (int)talveliaCanvas.SCREEN_CTR_X, 0 + idx * 36 - (int)talveliaCanvas.genCnt % 36, 1);
 			}
 			// The credits end once genCnt passes (entries + 18) * 32 + 350. Holding a touch or key
 			// runs them 5 times faster.
-			if ((int)talveliaCanvas.genCnt > (talveliaCanvas.prologue2_str.Length + 18) * 32 + 30 + 320)
+			if ((int)talveliaCanvas.genCnt > (this.prologue2_str.Length + 18) * 32 + 30 + 320)
 			{
 				talveliaCanvas.gamPha = 48;
 				talveliaCanvas.selGrp = 0;
@@ -3912,8 +3912,8 @@ public partial class talveliaCanvas : MonoBehaviour
 				talveliaCanvas.gamPha = 98;
 				talveliaCanvas.debMapNum = (short)talveliaCanvas.scr_hensu [229];
 				talveliaCanvas.debPlaNum = (short)talveliaCanvas.scr_hensu [261];
-				talveliaCanvas.debMapX = (short)((int)talveliaCanvas.gchr_x [0] / 20);
-				talveliaCanvas.debMapY = (short)((int)talveliaCanvas.gchr_y [0] / 20);
+				this.debMapX = (short)((int)talveliaCanvas.gchr_x [0] / 20);
+				this.debMapY = (short)((int)talveliaCanvas.gchr_y [0] / 20);
 				talveliaCanvas.scr_flg [35] = -1;
 			}
 			break;
@@ -3943,21 +3943,21 @@ public partial class talveliaCanvas : MonoBehaviour
 			talveliaCanvas.fillRect (0, 0, (int)talveliaCanvas.SCREEN_WIDTH, (int)talveliaCanvas.SCREEN_HEIGHT);
 		}
 		if (this.soft_all_chg_chk () != 0) {
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, (int)talveliaCanvas.sftIconTbl [0]);
-			this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, (int)talveliaCanvas.sftIconTbl [0]);
+			this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [0]);
+			this.setSoftIcon (this.SOFT_KEY_1, (int)this.sftIconTbl [0]);
 		}
 		// A soft-key change is a one-frame request. The icon is set only if it differs, then the
 		// request is cleared to -1.
 		if (talveliaCanvas.sftKeyChg != -1) {
 			if ((int)talveliaCanvas.sftKeyNum != talveliaCanvas.sftKeyChg) {
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_1, (int)talveliaCanvas.sftIconTbl [talveliaCanvas.sftKeyChg]);
+				this.setSoftIcon (this.SOFT_KEY_1, (int)this.sftIconTbl [talveliaCanvas.sftKeyChg]);
 				talveliaCanvas.sftKeyNum = (sbyte)talveliaCanvas.sftKeyChg;
 			}
 			talveliaCanvas.sftKeyChg = -1;
 		}
 		if (talveliaCanvas.sftKeyChg2 != -1) {
 			if ((int)talveliaCanvas.sftKeyNum2 != talveliaCanvas.sftKeyChg2) {
-				this.setSoftIcon (talveliaCanvas.SOFT_KEY_2, (int)talveliaCanvas.sftIconTbl [talveliaCanvas.sftKeyChg2]);
+				this.setSoftIcon (this.SOFT_KEY_2, (int)this.sftIconTbl [talveliaCanvas.sftKeyChg2]);
 				talveliaCanvas.sftKeyNum2 = (sbyte)talveliaCanvas.sftKeyChg2;
 			}
 			talveliaCanvas.sftKeyChg2 = -1;
@@ -3982,15 +3982,15 @@ public partial class talveliaCanvas : MonoBehaviour
 			this.dispSoftIcon ();
 		}
 		// Dialogs are drawn last so they sit on top of the phase, but not over the quit dialog.
-		if (talveliaCanvas.dialogFlg != 0 && !talveliaCanvas.bAppEndDlg) {
+		if (talveliaCanvas.dialogFlg != 0 && !this.bAppEndDlg) {
 			if (talveliaCanvas.dialogFlg == 5) {
 				this.reviewDialog ();
 			} else {
 				this.dialog ("rewrite");
 			}
 		}
-		if (talveliaCanvas.bAppEndDlg) {
-			this.draw_yes_no_dlg ("アプリを終了しますか?", (int)talveliaCanvas.iSelAppEnd);
+		if (this.bAppEndDlg) {
+			this.draw_yes_no_dlg ("アプリを終了しますか?", (int)this.iSelAppEnd);
 		}
 		if (Java.IApplication.DebugMode ()) {
 			this.debug_button_draw ();
@@ -3998,8 +3998,8 @@ public partial class talveliaCanvas : MonoBehaviour
 		// Scroll offsets are cleared when no scroll animation is running, so the next list starts
 		// aligned.
 		if (!talveliaCanvas.sbar_anim_move_sw) {
-			talveliaCanvas.sbar_list_ofs_cnt = 0;
-			talveliaCanvas.sbar_list_ofs_y = 0;
+			this.sbar_list_ofs_cnt = 0;
+			this.sbar_list_ofs_y = 0;
 		}
 	}
 }

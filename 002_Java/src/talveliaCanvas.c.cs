@@ -236,7 +236,7 @@ public partial class talveliaCanvas : MonoBehaviour
 				{
 					isXperiaPlay = false;
 				}
-				this.xplay_chk_cnt = talveliaCanvas.XplayChkCnt;
+				this.xplay_chk_cnt = this.XplayChkCnt;
 			}
 			else
 			{
