@@ -563,7 +563,7 @@ def shop(f, image, x, y, goods, hello):
 def item_world(f1, f2):
     """The treasure box and the shops."""
     treasure(f1, 38, 18, 6, 3, 137 - ITEM_BASE[3], 1,
-             f1.message("宝箱をあけた。\n%w0を手に入れた！"), f1.message("宝箱はからっぽだ。"))
+             f1.message("宝箱をあけた。\n%w0%を手に入れた！"), f1.message("宝箱はからっぽだ。"))
     shop(f1, 5, 18, 4, 0, f1.message("道具屋です。\\G(G=1,P=1)"))
     # (20,4) is on the walk of FieldTests from the map's warp down to the warp to field 2.
     shop(f1, 6, 19, 4, 1, f1.message("武器と防具の店です。\\G(G=1,P=1)"))

@@ -225,7 +225,7 @@ public class MenuSaveTests
 		Assert.Equal((1, bits), run.Probed[again]);
 		Assert.Equal((1, bits), run.Probed[^1]);
 		string[] said = (string[])run.Static("talveliaCanvas", "scr_keep_msg");
-		Assert.Equal(new[] { "宝箱をあけた。", "宝箱はからっぽだ。" }, said[..2]);
+		Assert.Equal(new[] { "宝箱をあけた。", "星の指輪を手に入れた！", "宝箱はからっぽだ。" }, said[..3]);
 	}
 
 	[Fact]
