@@ -78,15 +78,22 @@ sealed class GameRun : AssemblyLoadContext
 
 	public Type Type(string name, string assembly = "Game") => LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name, true);
 
-	/// <summary>Element i of a static array of talveliaCanvas, as an int.</summary>
+	/// <summary>Element i of an array of talveliaCanvas, as an int.</summary>
 	public int At(string array, int i) => Convert.ToInt32(((Array)Static("talveliaCanvas", array)).GetValue(i));
 
-	/// <summary>Reads a static field or calls a static method of this run's copy of a class.</summary>
+	/// <summary>
+	/// Reads a field or calls a method of this run's copy of a class: a static one, or one of the game's
+	/// instance (the host's newest component of that class).
+	/// </summary>
 	public object Static(string type, string member, params object[] args)
 	{
-		const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		const BindingFlags all = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		Type t = Type(type, type.StartsWith("UnityEngine.") ? "UnityEngine" : "Game");
+		object game = null;
+		foreach (object b in (System.Collections.IList)Type("Player", "host").GetField("scene", all).GetValue(null)) {
+			game = t.IsInstanceOfType(b) ? b : game;
+		}
 		FieldInfo f = t.GetField(member, all);
-		return f != null ? f.GetValue(null) : t.GetMethod(member, all).Invoke(null, args);
+		return f != null ? f.GetValue(game) : t.GetMethod(member, all).Invoke(game, args);
 	}
 }

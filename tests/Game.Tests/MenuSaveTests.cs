@@ -89,14 +89,6 @@ public class MenuSaveTests
 
 	static int Count(GameRun run, int item) => run.At("scr_flg", 560 + item);
 
-	/// <summary>The hero's attack as the status and equipment pages show it (chr_full_para_get
-	/// mode 0): the stats, and the attack of the weapon worn.</summary>
-	static int Attack(GameRun run)
-	{
-		int weapon = run.At("scr_hensu", 323);
-		return run.At("scr_hensu", 303) + run.At("scr_hensu", 343) + run.At("scr_hensu", 425) + (weapon >= 50 ? run.At("wep_str_tbl", weapon - 50) : 0);
-	}
-
 	static void Ends(GameRun run, string[] lines)
 	{
 		Assert.Equal(0, run.Play(lines));
@@ -132,7 +124,7 @@ public class MenuSaveTests
 		LeaveShop(l);
 		int bought = l.Here;
 		Equip(l, 0);
-		GameRun run = Run(r => (r.At("scr_hensu", 323), Count(r, Sword), Attack(r)));
+		GameRun run = Run(r => (r.At("scr_hensu", 323), Count(r, Sword), (int)r.Static("talveliaCanvas", "chr_full_para_get", 0, 0)));
 		Ends(run, l.ToArray());
 		var (weapon, swords, attack) = ((int, int, int))run.Probed[bought];
 		Assert.Equal((-1, 1), (weapon, swords));
