@@ -136,15 +136,19 @@ public class Binding
 	{
 		bool Language_chk = false;
 
-		// Creates exe_plugin on demand and always disposes it after the call, so an exe_plugin set
-		// up by exe_plugin_init is gone after this returns.
+		// Creates exe_plugin on demand and disposes it after the call only when it was created here,
+		// so an exe_plugin set up by exe_plugin_init stays available after this returns.
+		int mk_chk = 0;
 		if (exe_plugin == null) {
 			exe_plugin_init ();
+			mk_chk = 1;
 		}
 
 		if (exe_plugin != null) {
 			Language_chk = exe_plugin.Call<bool> ("isEnglishMode");
-			exe_plugin_end ();
+			if (mk_chk != 0) {
+				exe_plugin_end ();
+			}
 		} 
 		return Language_chk;
 	}
