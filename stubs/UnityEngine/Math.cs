@@ -115,5 +115,7 @@ namespace UnityEngine
 		public static float Acos(float f) => (float)Math.Acos(f);
 
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
+
+		public static int RoundToInt(float f) => (int)Math.Round(f);
 	}
 }

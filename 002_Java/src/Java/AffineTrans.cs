@@ -67,26 +67,26 @@ namespace Java
 		/// <summary>
 		/// Computes t1 * t2 into this. All twelve results go into locals before any field is
 		/// written, so t1 or t2 may be this object. The translation column adds t1's own
-		/// translation because of the implicit bottom row. Products are plain int math and wrap on
-		/// overflow in an unchecked context.
+		/// translation because of the implicit bottom row. Products are shifted back to the 4096
+		/// scale.
 		/// </summary>
 		public void mul( AffineTrans t1, AffineTrans t2 )
 		{
-			int m00 = t1.m00 * t2.m00 + t1.m01 * t2.m10 + t1.m02 * t2.m20;
-			int m10 = t1.m10 * t2.m00 + t1.m11 * t2.m10 + t1.m12 * t2.m20;
-			int m20 = t1.m20 * t2.m00 + t1.m21 * t2.m10 + t1.m22 * t2.m20;
+			int m00 = ( t1.m00 * t2.m00 + t1.m01 * t2.m10 + t1.m02 * t2.m20 ) >> 12;
+			int m10 = ( t1.m10 * t2.m00 + t1.m11 * t2.m10 + t1.m12 * t2.m20 ) >> 12;
+			int m20 = ( t1.m20 * t2.m00 + t1.m21 * t2.m10 + t1.m22 * t2.m20 ) >> 12;
 			
-			int m01 = t1.m00 * t2.m01 + t1.m01 * t2.m11 + t1.m02 * t2.m21;
-			int m11 = t1.m10 * t2.m01 + t1.m11 * t2.m11 + t1.m12 * t2.m21;
-			int m21 = t1.m20 * t2.m01 + t1.m21 * t2.m11 + t1.m22 * t2.m21;
+			int m01 = ( t1.m00 * t2.m01 + t1.m01 * t2.m11 + t1.m02 * t2.m21 ) >> 12;
+			int m11 = ( t1.m10 * t2.m01 + t1.m11 * t2.m11 + t1.m12 * t2.m21 ) >> 12;
+			int m21 = ( t1.m20 * t2.m01 + t1.m21 * t2.m11 + t1.m22 * t2.m21 ) >> 12;
 			
-			int m02 = t1.m00 * t2.m02 + t1.m01 * t2.m12 + t1.m02 * t2.m22;
-			int m12 = t1.m10 * t2.m02 + t1.m11 * t2.m12 + t1.m12 * t2.m22;
-			int m22 = t1.m20 * t2.m02 + t1.m21 * t2.m12 + t1.m22 * t2.m22;
+			int m02 = ( t1.m00 * t2.m02 + t1.m01 * t2.m12 + t1.m02 * t2.m22 ) >> 12;
+			int m12 = ( t1.m10 * t2.m02 + t1.m11 * t2.m12 + t1.m12 * t2.m22 ) >> 12;
+			int m22 = ( t1.m20 * t2.m02 + t1.m21 * t2.m12 + t1.m22 * t2.m22 ) >> 12;
 			
-			int m03 = t1.m00 * t2.m03 + t1.m01 * t2.m13 + t1.m02 * t2.m23 + t1.m03 * 1;
-			int m13 = t1.m10 * t2.m03 + t1.m11 * t2.m13 + t1.m12 * t2.m23 + t1.m13 * 1;
-			int m23 = t1.m20 * t2.m03 + t1.m21 * t2.m13 + t1.m22 * t2.m23 + t1.m23 * 1;
+			int m03 = ( ( t1.m00 * t2.m03 + t1.m01 * t2.m13 + t1.m02 * t2.m23 ) >> 12 ) + t1.m03 * 1;
+			int m13 = ( ( t1.m10 * t2.m03 + t1.m11 * t2.m13 + t1.m12 * t2.m23 ) >> 12 ) + t1.m13 * 1;
+			int m23 = ( ( t1.m20 * t2.m03 + t1.m21 * t2.m13 + t1.m22 * t2.m23 ) >> 12 ) + t1.m23 * 1;
 			
 			this.m00 = m00;
 			this.m01 = m01;
@@ -244,32 +244,29 @@ namespace Java
 		
 		public void setRotateX( int a )
 		{
-			float cosTh = Mathf.Cos( (float)a / (2 * (float)Math.PI) );
-			float sinTh = Mathf.Sin( (float)a / (2 * (float)Math.PI) );
-			this.m11 = (int)( cosTh * m11  );
-			this.m12 = (int)( sinTh * m12  );
-			this.m21 = (int)( -sinTh * m21 );
-			this.m22 = (int)( -cosTh * m22 );
+			float cosTh = Mathf.Cos( (float)a * 2 * (float)Math.PI / 4096 );
+			float sinTh = Mathf.Sin( (float)a * 2 * (float)Math.PI / 4096 );
+			int c = Mathf.RoundToInt( cosTh * 4096 );
+			int s = Mathf.RoundToInt( sinTh * 4096 );
+			this.mul( new AffineTrans( 4096, 0, 0, 0,  0, c, -s, 0,  0, s, c, 0 ) );
 		}
 		
 		public void setRotateY( int a )
 		{
-			float cosTh = Mathf.Cos( (float)a / (2 * (float)Math.PI) );
-			float sinTh = Mathf.Sin( (float)a / (2 * (float)Math.PI) );
-			this.m00 = (int)( cosTh * m00  );
-			this.m02 = (int)( -sinTh * m02  );
-			this.m20 = (int)( sinTh * m20 );
-			this.m22 = (int)( cosTh * m22 );
+			float cosTh = Mathf.Cos( (float)a * 2 * (float)Math.PI / 4096 );
+			float sinTh = Mathf.Sin( (float)a * 2 * (float)Math.PI / 4096 );
+			int c = Mathf.RoundToInt( cosTh * 4096 );
+			int s = Mathf.RoundToInt( sinTh * 4096 );
+			this.mul( new AffineTrans( c, 0, s, 0,  0, 4096, 0, 0,  -s, 0, c, 0 ) );
 		}
 		
 		public void setRotateZ( int a )
 		{
-			float cosTh = Mathf.Cos( (float)a / (2 * (float)Math.PI) );
-			float sinTh = Mathf.Sin( (float)a / (2 * (float)Math.PI) );
-			this.m11 = (int)( cosTh * m11  );
-			this.m12 = (int)( sinTh * m12  );
-			this.m21 = (int)( -sinTh * m21 );
-			this.m22 = (int)( -cosTh * m22 );
+			float cosTh = Mathf.Cos( (float)a * 2 * (float)Math.PI / 4096 );
+			float sinTh = Mathf.Sin( (float)a * 2 * (float)Math.PI / 4096 );
+			int c = Mathf.RoundToInt( cosTh * 4096 );
+			int s = Mathf.RoundToInt( sinTh * 4096 );
+			this.mul( new AffineTrans( c, -s, 0, 0,  s, c, 0, 0,  0, 0, 4096, 0 ) );
 		}
 		
 		/// <summary>
@@ -307,9 +304,9 @@ namespace Java
 		public void transform( Vector3D v, ref Vector3D result )
 		{
 			result = new Vector3D();
-			result.x = v.x * this.m00 + v.y * this.m10 + v.z * this.m20;
-			result.y = v.x * this.m01 + v.y * this.m11 + v.z * this.m21;
-			result.z = v.x * this.m02 + v.y * this.m12 + v.z * this.m22;
+			result.x = ( v.x * this.m00 + v.y * this.m01 + v.z * this.m02 ) >> 12;
+			result.y = ( v.x * this.m10 + v.y * this.m11 + v.z * this.m12 ) >> 12;
+			result.z = ( v.x * this.m20 + v.y * this.m21 + v.z * this.m22 ) >> 12;
 		}
 		
 		public void rotationV( Vector3D vec, int a )
@@ -319,32 +316,17 @@ namespace Java
 		
 		public void rotationX( int x )
 		{
-			float sinTh = (float)Math.Sin((float)(x / 4096f / Math.PI));
-			float cosTh = (float)Math.Cos((float)(x / 4096f / Math.PI));
-			m11 *= (int)cosTh;
-			m12 *= (int)sinTh;
-			m21 *= (int)-cosTh;
-			m22 *= (int)-sinTh;
+			setRotateX( x );
 		}
 		
 		public void rotationY( int y )
 		{
-			float sinTh = (float)Math.Sin((float)(y / 4096f) / Math.PI);
-			float cosTh = (float)Math.Cos((float)(y / 4096f) / Math.PI);
-			m00 *= (int)cosTh;
-			m02 *= (int)-sinTh;
-			m20 *= (int)cosTh;
-			m22 *= (int)cosTh;
+			setRotateY( y );
 		}
 		
 		public void rotationZ( int z )
 		{
-			float sinTh = (float)Math.Sin((float)(z / 4096f) / Math.PI);
-			float cosTh = (float)Math.Cos((float)(z / 4096f) / Math.PI);
-			m00 *= (int)cosTh;
-			m01 *= (int)sinTh;
-			m10 *= (int)-sinTh;
-			m11 *= (int)cosTh;
+			setRotateZ( z );
 		}
 		
 		/// <summary>
