@@ -96,6 +96,7 @@ public class Font
 		} else if( ( type & SIZE_SMALL ) == SIZE_SMALL ) {
 			font.size		= 16;
 		}
+		font.m_style.fontSize	= font.size;
 		
 		return font;
 	}
@@ -104,6 +105,7 @@ public class Font
 	{
 		Log.incompletion( "getFont." );
 		Font font = new Font();
+		font.m_style.fontSize = fontSize;
 		return font;
 	}
 
@@ -128,9 +130,9 @@ public class Font
 			for( ; len * m_style.fontSize > width; len-- ) ;
 
 			int result = len + off;
-			// A newline before the width limit wins. With no newline (-1) the width limit is not
-			// taken up, so -1 is returned.
-			if( retPos > result ) {
+			// A newline before the width limit wins. With no newline (-1) the width limit is
+			// taken up.
+			if( retPos < 0 || retPos > result ) {
 				retPos = result;
 			}
 		}
