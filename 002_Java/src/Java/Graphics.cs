@@ -503,9 +503,9 @@ namespace Java
         {
 
             // Writes vertices straight to GL without queuing, so it only has an effect when called
-            // inside an open GL.Begin block. i runs up to nPoints/2 and reads index i+1, so the
-            // arrays need at least nPoints/2+2 entries.
-            for (int i = 0; i <= nPoints / 2; i++)
+            // inside an open GL.Begin block. Each pair of consecutive points forms one segment, so
+            // the arrays need at least nPoints entries.
+            for (int i = 0; i < nPoints - 1; i++)
             {
                 GL.Vertex3(xPoints[(0 + i)], yPoints[(0 + i)], 0);
                 GL.Vertex3(xPoints[(1 + i)], yPoints[(1 + i)], 0);
@@ -724,7 +724,7 @@ namespace Java
             }
             else if (primitives.getType() == 33554432)
             {
-                for (int i = 0; i < arrayUseSize / 12; i++)
+                for (int i = 0; i < arrayUseSize / 6; i++)
                 {
                     uvs[i] = Vector2.zero;
                     colors[i] = col;
@@ -773,16 +773,16 @@ namespace Java
                     vertices[i * 4 + 0] = new Vector3();
                     vertices[i * 4 + 1] = new Vector3();
                     vertices[i * 4 + 2] = new Vector3();
-                    // Triangles always read the first nine ints, so every iteration rebuilds the
-                    // same first triangle; the fourth slot of each quad is left zero.
-                    vertices[i * 4 + 0].x = vertexArray[0]*ViewPort.scaleSizePar();
-                    vertices[i * 4 + 0].y = vertexArray[1]*ViewPort.scaleSizePar();
+                    // Each triangle reads its own nine ints; the fourth slot of each quad is left
+                    // zero.
+                    vertices[i * 4 + 0].x = vertexArray[i * 9 + 0]*ViewPort.scaleSizePar();
+                    vertices[i * 4 + 0].y = vertexArray[i * 9 + 1]*ViewPort.scaleSizePar();
                     vertices[i * 4 + 0].z = 0;
-                    vertices[i * 4 + 1].x = vertexArray[3]*ViewPort.scaleSizePar();
-                    vertices[i * 4 + 1].y = vertexArray[4]* ViewPort.scaleSizePar();
+                    vertices[i * 4 + 1].x = vertexArray[i * 9 + 3]*ViewPort.scaleSizePar();
+                    vertices[i * 4 + 1].y = vertexArray[i * 9 + 4]* ViewPort.scaleSizePar();
                     vertices[i * 4 + 1].z = 0;
-                    vertices[i * 4 + 2].x = vertexArray[6]*ViewPort.scaleSizePar();
-                    vertices[i * 4 + 2].y = vertexArray[7]*ViewPort.scaleSizePar();
+                    vertices[i * 4 + 2].x = vertexArray[i * 9 + 6]*ViewPort.scaleSizePar();
+                    vertices[i * 4 + 2].y = vertexArray[i * 9 + 7]*ViewPort.scaleSizePar();
                     vertices[i * 4 + 2].z = 0;
                 }
 
@@ -818,24 +818,24 @@ namespace Java
                 {
                     for (int i = 0; i < arrayUseSize / 12; i++)
                     {
-                        // These slots are indexed i, i+1, i+2, i+3 rather than i*4, so consecutive
-                        // quads overlap in the output arrays.
-                        vertices[i] = new Vector3();
-                        vertices[i + 1] = new Vector3();
-                        vertices[i + 2] = new Vector3();
-                        vertices[i + 3] = new Vector3();
-                        vertices[i].x = vertexArray[i * 12 + 0];
-                        vertices[i].y = vertexArray[i * 12 + 1];
-                        vertices[i].z = 0;
-                        vertices[i + 1].x = vertexArray[i * 12 + 3];
-                        vertices[i + 1].y = vertexArray[i * 12 + 4];
-                        vertices[i + 1].z = 0;
-                        vertices[i + 2].x = vertexArray[i * 12 + 6];
-                        vertices[i + 2].y = vertexArray[i * 12 + 7];
-                        vertices[i + 2].z = 0;
-                        vertices[i + 3].x = vertexArray[i * 12 + 9];
-                        vertices[i + 3].y = vertexArray[i * 12 + 10];
-                        vertices[i + 3].z = 0;
+                        // Each quad fills four consecutive slots starting at i*4 in the output
+                        // arrays.
+                        vertices[i * 4] = new Vector3();
+                        vertices[i * 4 + 1] = new Vector3();
+                        vertices[i * 4 + 2] = new Vector3();
+                        vertices[i * 4 + 3] = new Vector3();
+                        vertices[i * 4].x = vertexArray[i * 12 + 0];
+                        vertices[i * 4].y = vertexArray[i * 12 + 1];
+                        vertices[i * 4].z = 0;
+                        vertices[i * 4 + 1].x = vertexArray[i * 12 + 3];
+                        vertices[i * 4 + 1].y = vertexArray[i * 12 + 4];
+                        vertices[i * 4 + 1].z = 0;
+                        vertices[i * 4 + 2].x = vertexArray[i * 12 + 6];
+                        vertices[i * 4 + 2].y = vertexArray[i * 12 + 7];
+                        vertices[i * 4 + 2].z = 0;
+                        vertices[i * 4 + 3].x = vertexArray[i * 12 + 9];
+                        vertices[i * 4 + 3].y = vertexArray[i * 12 + 10];
+                        vertices[i * 4 + 3].z = 0;
                     }
                 }
                 else
@@ -855,10 +855,10 @@ namespace Java
                     }
                     for (int i = 0; i < arrayUseSize / 12; i++)
                     {
-                        uvs[i] = new Vector2() ;
-                        uvs[i + 1] = new Vector2() ;
-                        uvs[i + 2] = new Vector2();
-                        uvs[i + 3] = new Vector2();
+                        uvs[i * 4] = new Vector2() ;
+                        uvs[i * 4 + 1] = new Vector2() ;
+                        uvs[i * 4 + 2] = new Vector2();
+                        uvs[i * 4 + 3] = new Vector2();
 
                         float tc0 = textureCoord[i * 8 + 0];
                         float tc1 = textureCoord[i * 8 + 1];
@@ -873,48 +873,51 @@ namespace Java
                         // the corners in a different order than they are stored.
                         RenderObjectPrimitives.UvOffset(IApplication.tex_margin,ref tc0, ref tc1, ref tc2, ref tc3, ref tc6, ref tc7, ref tc4, ref tc5);
 
-                        uvs[i].x = tc0 * x;
-                        uvs[i].y = tc1 * y;
-                        uvs[i + 1].x = tc2 * x;
-                        uvs[i + 1].y = tc3 * y;
-                        uvs[i + 2].x = tc4 * x;
-                        uvs[i + 2].y = tc5 * y;
-                        uvs[i + 3].x = tc6 * x;
-                        uvs[i + 3].y = tc7 * y;
+                        uvs[i * 4].x = tc0 * x;
+                        uvs[i * 4].y = tc1 * y;
+                        uvs[i * 4 + 1].x = tc2 * x;
+                        uvs[i * 4 + 1].y = tc3 * y;
+                        uvs[i * 4 + 2].x = tc4 * x;
+                        uvs[i * 4 + 2].y = tc5 * y;
+                        uvs[i * 4 + 3].x = tc6 * x;
+                        uvs[i * 4 + 3].y = tc7 * y;
 
                         if (Graphics3D.m_enableLight == true)
                         {
                             // The light intensity is fixed point with 4096 as full brightness. For
                             // example, 2048 gives 0.5 grey.
                             float ins = Graphics3D.m_intensity / 4096.0f;
-                            colors[i] = new Color(ins, ins, ins);
+                            colors[i * 4] = new Color(ins, ins, ins);
                         }
                         else
                         {
-                            colors[i] = Color.white;
+                            colors[i * 4] = Color.white;
                             if ((attr & 32) != 0)
                             {
-                                colors[i].a = (0.5f);
+                                colors[i * 4].a = (0.5f);
                             }
                         }   
-                        vertices[i] = new Vector3();
-                        vertices[i + 1] = new Vector3();
-                        vertices[i + 2] = new Vector3();
-                        vertices[i + 3] = new Vector3();
+                        vertices[i * 4] = new Vector3();
+                        vertices[i * 4 + 1] = new Vector3();
+                        vertices[i * 4 + 2] = new Vector3();
+                        vertices[i * 4 + 3] = new Vector3();
 
 
-                        vertices[i].x = vertexArray[i * 12 + 0];
-                        vertices[i].y = vertexArray[i * 12 + 1];
-                        vertices[i].z = 0;
-                        vertices[i + 1].x = vertexArray[i * 12 + 3];
-                        vertices[i + 1].y = vertexArray[i * 12 + 4];
-                        vertices[i + 1].z = 0;
-                        vertices[i + 2].x = vertexArray[i * 12 + 6];
-                        vertices[i + 2].y = vertexArray[i * 12 + 7];
-                        vertices[i + 2].z = 0;
-                        vertices[i + 3].x = vertexArray[i * 12 + 9];
-                        vertices[i + 3].y = vertexArray[i * 12 + 10];
-                        vertices[i + 3].z = 0;
+                        vertices[i * 4].x = vertexArray[i * 12 + 0];
+                        vertices[i * 4].y = vertexArray[i * 12 + 1];
+                        vertices[i * 4].z = 0;
+                        vertices[i * 4 + 1].x = vertexArray[i * 12 + 3];
+                        vertices[i * 4 + 1].y = vertexArray[i * 12 + 4];
+                        vertices[i * 4 + 1].z = 0;
+                        vertices[i * 4 + 2].x = vertexArray[i * 12 + 6];
+                        vertices[i * 4 + 2].y = vertexArray[i * 12 + 7];
+                        vertices[i * 4 + 2].z = 0;
+                        vertices[i * 4 + 3].x = vertexArray[i * 12 + 9];
+                        vertices[i * 4 + 3].y = vertexArray[i * 12 + 10];
+                        vertices[i * 4 + 3].z = 0;
+                        colors[i * 4 + 1] = colors[i * 4];
+                        colors[i * 4 + 2] = colors[i * 4];
+                        colors[i * 4 + 3] = colors[i * 4];
                     }
                     if(primitives.doClip() == true)
                     {
