@@ -16,6 +16,7 @@ namespace Java
 		public int m_alpha;
 		public int m_transColor;
 		public bool m_transFlg;
+		private Texture2D m_ownTex;
 		
 		/// <summary>
 		/// bAdd picks the additive shader; otherwise vertex-lit. Both shaders must exist under a
@@ -81,20 +82,21 @@ namespace Java
 			
 			byte[] subData = new byte[data.Length - off];
 			
-			for( int i=off;i<data.Length-off;i++) {
-				subData[i] = data[i];
+			for( int i=off;i<data.Length;i++) {
+				subData[i-off] = data[i];
 			}
 			
 			// テクスチャを作成
 			Texture2D tempTex = new Texture2D(6, 6, TextureFormat.RGBA32, false);
 			
 			// テクスチャにデータを持たせます
-			tempTex.LoadImage(data);
+			tempTex.LoadImage(subData);
 			// Bilinear smooths the image when it is scaled.
 			tempTex.filterMode = FilterMode.Bilinear;
 			
 			// テクスチャを張ります
 			image.m_texture.mainTexture = tempTex;
+			image.m_ownTex = tempTex;
 			image.m_width = tempTex.width;
 			image.m_height = tempTex.height;
 			
@@ -111,6 +113,10 @@ namespace Java
 			if( m_texture != null ) {
 				UnityEngine.Object.Destroy( m_texture );
 			}
+			if( m_ownTex != null ) {
+				UnityEngine.Object.Destroy( m_ownTex );
+			}
+			m_ownTex = null;
 			
 			m_texture = null;
 			this.m_width = 0;
