@@ -106,8 +106,8 @@ public class Effect3D
 		m_light = light;
 		m_shading = shading;
 		m_sphereMap = sphereMap;
-		// isEnabled is not stored; semi-transparency always starts off.
-		m_isSemiTransparentEnabled = false;
+		// isEnabled sets the initial semi-transparency state.
+		m_isSemiTransparentEnabled = isEnabled;
 	}
 	
 	/**********************************************/
