@@ -140,11 +140,16 @@ public class Transform
                       a31 * (a02 * a10 - a00 * a12) +
                       a32 * (a00 * a11 - a01 * a10);
 
-        // Only cofactors are computed. There is no division by the determinant, so the result is
-        // the adjugate and not a true inverse unless the determinant is 1.
+        // The minors are computed first; the checkerboard signs and the division by the
+        // determinant are applied afterwards.
         m_matrix[15] = a00 * (a11 * a22 - a12 * a21) +
                       a01 * (a12 * a20 - a10 * a22) +
                       a02 * (a10 * a21 - a11 * a20);
+
+        float det = a00 * m_matrix[0] - a01 * m_matrix[4] + a02 * m_matrix[8] - a03 * m_matrix[12];
+        for(int i = 0;i < MATRIX_SIZE;i++) {
+            m_matrix[i] = ((i / 4 + i % 4) % 2 == 0 ? m_matrix[i] : -m_matrix[i]) / det;
+        }
     }
 
     /**********************************************/
@@ -157,6 +162,10 @@ public class Transform
         float tx = look.x - position.x;
         float ty = look.y - position.y;
         float tz = look.z - position.z;
+        float zlen = Mathf.Sqrt( tx * tx + ty * ty + tz * tz );
+        m_matrix[2] = tx / zlen;
+        m_matrix[6] = ty / zlen;
+        m_matrix[10] = tz / zlen;
 
 //        axisX = cross( up, _axisZ );
         tx = up.y * m_matrix[10] - up.z * m_matrix[6];
@@ -176,10 +185,10 @@ public class Transform
         m_matrix[5] = m_matrix[10] * m_matrix[0] - m_matrix[2] * m_matrix[8];
         m_matrix[9] = m_matrix[2] * m_matrix[4] - m_matrix[6] * m_matrix[0];
 
-        // The translation uses the look point, not the position.
-        m_matrix[12] = -( look.x * m_matrix[0] + look.y * m_matrix[4] + look.z * m_matrix[8] );
-        m_matrix[13] = -( look.x * m_matrix[1] + look.y * m_matrix[5] + look.z * m_matrix[9] );
-        m_matrix[14] = -( look.x * m_matrix[2] + look.y * m_matrix[6] + look.z * m_matrix[10] );
+        // The translation uses the position.
+        m_matrix[12] = -( position.x * m_matrix[0] + position.y * m_matrix[4] + position.z * m_matrix[8] );
+        m_matrix[13] = -( position.x * m_matrix[1] + position.y * m_matrix[5] + position.z * m_matrix[9] );
+        m_matrix[14] = -( position.x * m_matrix[2] + position.y * m_matrix[6] + position.z * m_matrix[10] );
         m_matrix[3] = m_matrix[7] = m_matrix[11] = 0f;
         m_matrix[15] = 1f;
     }
@@ -307,11 +316,10 @@ public class Transform
     public void translate( float x, float y, float z )
     {
         Transform a = new Transform();
-        // The offsets go into column 4. Here z overwrites entry 15, the homogeneous w, rather than
-        // entry 11.
+        // The offsets go into column 4: entries 3, 7 and 11.
         a.m_matrix[3] = x;
         a.m_matrix[7] = y;
-        a.m_matrix[15] = z;
+        a.m_matrix[11] = z;
         multiply( a );
     }
 
@@ -322,7 +330,7 @@ public class Transform
         // Fixed-point input: 4096 becomes 1.0.
         a.m_matrix[3]  = v.x / 4096.0f;
         a.m_matrix[7]  = v.y / 4096.0f;
-        a.m_matrix[15] = v.z / 4096.0f;
+        a.m_matrix[11] = v.z / 4096.0f;
         multiply( a );
     }
 
