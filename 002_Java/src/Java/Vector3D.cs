@@ -25,7 +25,7 @@ namespace Java
 
 		public void cross(Vector3D v)
 		{
-			cross(this, v);
+			cross(new Vector3D(this.x, this.y, this.z), v);
 		}
 
 		public void cross(Vector3D u, Vector3D v)
