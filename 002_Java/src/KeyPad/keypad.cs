@@ -1200,7 +1200,7 @@ namespace KeyPad
 				m_keyData = 0x00000008;
 			}else if(isKeyHitRect( touch.pos, KeypadPos[(int)TenkeyPosPatern._4])) {
 				m_keyData = 0x00000010;
-			}else if(isKeyHitRect( tapPos, KeypadPos[(int)TenkeyPosPatern._5])) {
+			}else if(isKeyHitRect( touch.pos, KeypadPos[(int)TenkeyPosPatern._5])) {
 				m_keyData = 0x00000020;
 			}else if(isKeyHitRect( touch.pos, KeypadPos[(int)TenkeyPosPatern._6])) {
 				m_keyData = 0x00000040;
