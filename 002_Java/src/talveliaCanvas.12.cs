@@ -116,7 +116,7 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
                                     }
 
                                 grp++;
-                            } while(aniCnt[grp] >= 0 && found == 0);
+                            } while(grp < 4 && aniCnt[grp] >= 0 && found == 0);
                             if(found == 0)
                                 drawImageNum_Map(tile, drawX + ofx, drawY + ofy);
                         }
@@ -590,7 +590,7 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
                 // character is listed for this area in btl_wtbl.
                 int area = scr_hensu[260] - 1;
                 int stopArea = map_stop_area_chk(gchr_x[v2_scr_chr], gchr_y[v2_scr_chr]);
-                for(int n = 0; n < btl_wtbl[area].Length - 1; n++)
+                for(int n = 0; area >= 0 && n < btl_wtbl[area].Length - 1; n++)
                     if(stopArea == btl_wtbl[area][1 + n])
                     {
                         evtFlg = true;
