@@ -305,8 +305,8 @@ public partial class talveliaCanvas : MonoBehaviour
             _drawImageNum( all_idx[ ptn ],
                 cx,
                 cy,
-                all_ptn[ tmp + 0 ] & 0x0ffff,
-                all_ptn[ tmp + 1 ] & 0x0ffff,
+                ( all_ptn[ tmp + 0 ] & 0x0ffff ) + ( cx - x ),
+                ( all_ptn[ tmp + 1 ] & 0x0ffff ) + ( cy - y ),
                 cwh,
                 cht, 1.0f, 1.0f, col );
         }
@@ -1195,19 +1195,18 @@ public partial class talveliaCanvas : MonoBehaviour
                         wid = (int)any_buff[ plttPos + 4 + cnt * 3 + 1 ] + plG;
                         hei = (int)any_buff[ plttPos + 4 + cnt * 3 + 2 ] + plB;
 
-                        // Here a sum of exactly 256 is not caught by the upper test and the byte
-                        // cast turns it into 0; sums of 257 and above are stored as 255.
-                        if ( tmp > 256 ) {
+                        // Sums of 256 and above are stored as 255.
+                        if ( tmp > 255 ) {
                             tmp = 255;
                         } else if ( tmp < 0 ) {
                             tmp = 0;
                         }
-                        if ( wid > 256 ) {
+                        if ( wid > 255 ) {
                             wid = 255;
                         } else if ( wid < 0 ) {
                             wid = 0;
                         }
-                        if ( hei > 256 ) {
+                        if ( hei > 255 ) {
                             hei = 255;
                         } else if ( hei < 0 ) {
                             hei = 0;
