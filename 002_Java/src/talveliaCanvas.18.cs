@@ -1280,7 +1280,10 @@ public partial class talveliaCanvas : MonoBehaviour
 				ac_bar(SCREEN_OFS_X + 103, 460, 752);
 				// The detail text is drawn again after the list so it appears even when the
 				// selected row is scrolled out of view.
-				num37 = quest_narabi_tbl[itemIdx + show_quest * 46];
+				if (itemIdx != -1)
+				{
+					num37 = quest_narabi_tbl[itemIdx + show_quest * 46];
+				}
 				if (scr_flg[400 + num37] == 0)
 				{
 					Java.Graphics.SetGameFontSize(24f);
