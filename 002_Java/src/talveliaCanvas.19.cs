@@ -227,9 +227,9 @@ public partial class talveliaCanvas : MonoBehaviour
 									}
 									// A whole-party item counts as a single use, however many
 									// members it healed.
-									if (get_item_heal(have_item_list[itemIdx], 0) == 11 && usedCount > 0)
+									if (get_item_heal(have_item_list[itemIdx], 0) == 11 && usedCount > prevCount)
 									{
-										usedCount = 1;
+										usedCount = prevCount + 1;
 									}
 									// If a pass changed nothing, use-all stops here. If no member
 									// was alive it reports unusable. If nothing was used at all it
@@ -1049,7 +1049,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				touch_sel = -1;
 				touch_sel = TouchYesNo(0);
-				if (touch_sel != -1 || (joyTrg & 0x300020) != 0)
+				if (touch_sel != -1 || (joyTrg & 0x100020) != 0)
 				{
 					if ((touch_sel != -1 && selOdr == touch_sel) || (joyTrg & 0x100020) != 0)
 					{
