@@ -72,7 +72,7 @@ public partial class talveliaCanvas : MonoBehaviour
 		Thread.Sleep(10);
 		// Outside these platforms the process is killed outright, so nothing placed after this
 		// call runs there.
-		if (!(Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.LinuxPlayer || Application.platform == RuntimePlatform.OSXEditor))
+		if (!(Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.LinuxEditor || Application.platform == RuntimePlatform.LinuxPlayer || Application.platform == RuntimePlatform.OSXEditor))
 		{
 			System.Diagnostics.Process.GetCurrentProcess().Kill();
 		}

@@ -66,7 +66,7 @@ namespace UnityEngine
 		public int pixelHeight => (int)pixelRect.height;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
 
 	public enum SystemLanguage { Japanese = 22 }
 
