@@ -22,6 +22,7 @@ public partial class talveliaCanvas : MonoBehaviour {
         {
             // 全取得アイテム数
             num = scr_hensu[489];
+            keep_num = num;
             scr_hensu[489] = 0;
         }
 
@@ -723,7 +724,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                                 if ((btl_chr_flg[setAttTarget] & 2048) != 0)
                                 {
                                     // 弱体化
-                                    btl_damage_point = btl_damage_point * 100 / 10;
+                                    btl_damage_point = btl_damage_point * 10 / 100;
                                     dam_limit_flg = true;
                                 }
                                 if (btl_damage_point <= 0)
