@@ -1601,18 +1601,16 @@ public partial class talveliaCanvas : MonoBehaviour
                                                 if (btl_emy_no[idx - btl_ply_max] == 26)
                                                 {
                                                     int[] zoku_skl_tbl = new int[] { 13, 29, 30 };
-                                                    monster_skill_tbl_set(idx + 1 - btl_ply_max, zoku_skl_tbl[btl_mst_zoku[idx - btl_ply_max] - 1] - 1, 5);
+                                                    monster_skill_tbl_set(idx - btl_ply_max, zoku_skl_tbl[btl_mst_zoku[idx - btl_ply_max] - 1] - 1, 5);
                                                 }
                                                 else
                                                 {
                                                     int[] zoku_skl_tbl = new int[] { 26, 221, 222 };
-                                                    monster_skill_tbl_set(idx + 1 - btl_ply_max, zoku_skl_tbl[btl_mst_zoku[idx - btl_ply_max] - 1] - 1, 5);
+                                                    monster_skill_tbl_set(idx - btl_ply_max, zoku_skl_tbl[btl_mst_zoku[idx - btl_ply_max] - 1] - 1, 5);
                                                 }
-                                                // The next slot's action bit is cleared so that the
-                                                // newly loaded skill set is used. This relies on the
-                                                // slot after idx being the one monster_skill_tbl_set
-                                                // targets.
-                                                btl_chr_flg[idx + 1] &= ~4;
+                                                // The enemy's action bit is cleared so that the
+                                                // skill set just loaded for it is used.
+                                                btl_chr_flg[idx] &= ~4;
                                             }
                                             else
                                             {
