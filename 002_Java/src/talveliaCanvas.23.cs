@@ -359,7 +359,7 @@ public partial class talveliaCanvas : MonoBehaviour
 
         have_item_list_max = (Int16)(0);
         // -1 in the character's slot means nothing is equipped, and then no 9999 entry is added.
-        if (scr_hensu[(Int32)(soubi_idx_tbl[(Int32)(mode)] + soubi_chr)] != (Int32)(-1))
+        if (soubi_chr >= 0 && scr_hensu[(Int32)(soubi_idx_tbl[(Int32)(mode)] + soubi_chr)] != (Int32)(-1))
         {
             have_item_list[(Int32)(have_item_list_max++)] = (Int16)(9999);
         }
