@@ -333,7 +333,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							for( wkcnt = 0 ; wkcnt < btl_ply_max ; wkcnt++ )
 							{
 								if( scr_hensu[262+wkcnt] != num &&
-									btl_chr_hp[chr_idx] <= 0 )
+									btl_chr_hp[wkcnt] <= 0 )
 								{
 									wkcnt2++;
 								}
