@@ -983,7 +983,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 }
             }
         }
-        return -1;
+        return (i < 12) ? i : -1;
     }
 
     private static int move_chr_chk(int num)
