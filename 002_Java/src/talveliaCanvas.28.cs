@@ -408,6 +408,8 @@ public partial class talveliaCanvas : MonoBehaviour {
                     int limit = btl_chr_hp_max[target_idx] * (int) skill_data_tbl[skillIdxSta][12] / 100;
                     dam_limit_flg = true;
                     result = btl_chr_hp_write[target_idx] - limit;
+                    if (result < 0)
+                        result = 0;
                 } else {
                     if ((int) skill_data_tbl[skillIdxSta][11] == 1)
                         result = (int) skill_data_tbl[skillIdxSta][13];
