@@ -898,7 +898,7 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
 		int ans=0;
 
 		i104=(int)(zoku-1)*13;
-		i103=i104+((zoku-1)+1)*13;
+		i103=i104+13;
 
 		if(zoku==5)
 		{
@@ -908,7 +908,7 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
 
 		for( n = i104; n < i103; n++ )
 		{
-			if(sint_bit_get(scr_hensu,361+(int)chr*15,15,n+1)!=0 && n>=999)
+			if(sint_bit_get(scr_hensu,361+(int)chr*15,15,n+1)!=0)
 			{
 				ans++;
 			}
