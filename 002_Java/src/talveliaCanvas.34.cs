@@ -1184,7 +1184,7 @@ public partial class talveliaCanvas : MonoBehaviour
             while (true)
             {
                 // All areas are exhausted, so it falls back to enemy 0.
-                if (j > 13)
+                if (j > 14)
                 {
                     if (Java.IApplication.DebugMode())
                     {
@@ -1222,8 +1222,8 @@ public partial class talveliaCanvas : MonoBehaviour
                             break;
                         }
                     }
-                    j = j + 1;
                     i = area_emy_idx_get(j) - btl_ply_max;
+                    j = j + 1;
                 }
             }
             skl_target_set(i + btl_ply_max);
