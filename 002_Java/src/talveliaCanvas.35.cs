@@ -898,10 +898,11 @@ int nor_atk_tag_set( int act_idx , int tag_idx )
 		}
 		else if ( chr_wep_chk( act_idx , 359 ) != 0 || chr_wep_chk( act_idx , 75 ) != 0 )
 		{
+			num5 = tag_idx ;
 			num = num3 ;
 			for ( ; num < num4 ; num++ )
 			{
-				if ( btl_chr_pos[tag_idx] == btl_chr_pos[num] || btl_chr_size[num] == 4 )
+				if ( btl_chr_pos[num5] == btl_chr_pos[num] || btl_chr_size[num] == 4 )
 				{
 					if ( zen_tag_chk( num )!=0 )
 					{
@@ -920,13 +921,14 @@ int nor_atk_tag_set( int act_idx , int tag_idx )
 		}
 		else if ( tag_idx >= btl_ply_max && ( chr_wep_chk( act_idx , 71 ) != 0 || chr_wep_chk( act_idx , 107 )!=0 ))
 		{
+			num5 = tag_idx ;
 			num = num3 ;
 			for ( ; num < num4 ; num++ )
 			{
 				// Horizontal-pierce weapons (71, 107) hit every living enemy in the same area
 				// column, found as (area - 6) % 3. Size-3 enemies also take hits from the next
 				// column, except when the target column is 2.
-				num2 = ( btl_chr_area[tag_idx] - 6 ) % 3 ;
+				num2 = ( btl_chr_area[num5] - 6 ) % 3 ;
 				if ( num2 == ( btl_chr_area[num] - 6 ) % 3 || num2 != 2 && num2 + 1 == ( btl_chr_area[num] - 6 ) % 3 && btl_chr_size[num] == 3 )
 				{
 					if ( btl_chr_hp[num] > 0 )
