@@ -91,9 +91,10 @@ public partial class talveliaCanvas : MonoBehaviour
 	
 		// Only 4 slots are kept. A slot is taken if it is empty (0) or already holds this number;
 		// if all 4 hold other numbers, nothing is recorded.
+		if( tbox_pla_no == -1 )
+			tbox_pla_no = scr_hensu[229];
 		for( loop = 0; loop < 4; loop++ ) {
-			if( map_item_max_keep_tbl[loop][0] == 0 || map_item_max_keep_tbl[loop][0] == tbox_pla_no
-			    || tbox_pla_no == -1) {
+			if( map_item_max_keep_tbl[loop][0] == 0 || map_item_max_keep_tbl[loop][0] == tbox_pla_no ) {
 				// -1 stands for the current value of scr_hensu[229], so that value is what gets
 				// stored in both tables.
 				if( tbox_pla_no == -1 )
