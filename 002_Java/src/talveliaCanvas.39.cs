@@ -565,7 +565,7 @@ public partial class talveliaCanvas : MonoBehaviour {
           }
         } while (end_flg == 0);
         // The label counts only when the digits are ended by a 0 byte. The digit buffer is cleared
-        // only on the parse path.
+        // after every backslash.
         if (c == 0) {
           try {
             c = int.Parse(strc.ToString());
@@ -577,6 +577,7 @@ public partial class talveliaCanvas : MonoBehaviour {
           } catch (System.Exception) {
           }
         }
+        strc.Length = 0;
         start++;
       }
     } while (re_num == -1 && start >= 0);
