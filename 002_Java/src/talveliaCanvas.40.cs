@@ -368,7 +368,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                                     }
                                 }
                             }
-                        } while (scr_msg_idx != -1 && (mode == 1 || scr_msg_spd == 0 && scr_msg_wait == 0 && scr_msg_wait_cnt == 0));
+                        } while (scr_msg_idx != -1 && scr_msg_wait == 0 && (mode == 1 || scr_msg_spd == 0 && scr_msg_wait_cnt == 0));
                         again = 0;
                         if (scr_msg_wait == 6) {
                             scr_msg_code_set();
