@@ -161,7 +161,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             break;
                         case '~':
                             // '~' skips two argument characters without acting on them.
-                            help += 2;
+                            help += 1;
                             break;
                         case 'D':
                         case 'F':
@@ -977,7 +977,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             {
                                                 fairy_vec_log[0] = (sbyte)gchr_muki[0];
                                             }
-                                            if (scr_hensu[263] >= 0)
+                                            if (scr_hensu[262] >= 0)
                                             {
                                                 scr_flg[72] = 1;
                                             }
