@@ -1016,7 +1016,7 @@ public partial class talveliaCanvas : MonoBehaviour {
             // Removes each "%...%" span, including both '%' marks, and keeps the other text.
             if (msg[i] == '%')
             {
-                for (; i < len; i++)
+                for (i++; i < len; i++)
                 {
                     if (msg[i] == '%') { break; }
                 }
