@@ -289,7 +289,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			
 				RollDataSet(rol_efe_no,efe_ani_idx[now_buff_no][efe_idx]);
 				
-				now_sstd=(byte)efe_mov_ani_sstd;
+				now_sstd=(byte)efe_rol_ani_sstd;
 				
 				// Angle between copies spread round the circle, e.g. 8 copies give 45 degrees.
 				length=360/ply_rol_bun;
