@@ -538,7 +538,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 	    int blue;
 	    int j = 0;
 
-	    while (y1 < i3 - i4) {
+	    while (y1 <= i3 - i4) {
 		      red		= i4r + ( ( ( i5r - i4r ) * j ) / ( sy - 1 ) ) ;
 		      green	= i4g + ( ( ( i5g - i4g ) * j ) / ( sy - 1 ) ) ;
 		      blue	= i4b + ( ( ( i5b - i4b ) * j ) / ( sy - 1 ) ) ;
