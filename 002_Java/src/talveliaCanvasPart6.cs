@@ -382,7 +382,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 		// label 261, which points just past the marker. The first label found becomes the start
 		// position.
 		for(i=j=0;i<cnt-3;i++){
-			if((scr_data[i]&0xff)==0xff&&(scr_data[i+1]&0xff)==0xfc){
+			if((scr_data[i]&0xff)==0xff&&(scr_data[i+1]&0xfc)==0xfc){
 				col=(scr_data[i+1]&0x03)*0x100+(scr_data[i+2]&0xff);
 				scr_label[col]=i+3;
 				if(scr_idx==-1){
