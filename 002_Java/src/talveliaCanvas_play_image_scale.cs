@@ -65,17 +65,17 @@ public partial class talveliaCanvas : MonoBehaviour
 		
 		// If the accelerating part alone covers the distance, the constant per-frame step is zero.
 		// Otherwise the remainder is spread evenly: distance 40, sum 12, koma 4 gives (40-12)/4=7.
-		if ((efe_si_ani_EHaba - efe_si_ani_FHaba) < bthi) {
+		if (ephi < bthi) {
 			bthi = 0;
 		} else {
 			// efe_si_ani_koma must be nonzero here and on line 75, or integer division throws.
-			bthi = (efe_si_ani_EHaba - efe_si_ani_FHaba - bthi) / efe_si_ani_koma;
+			bthi = (ephi - bthi) / efe_si_ani_koma;
 		}
 		
-		if ((efe_si_ani_ETaka - efe_si_ani_FTaka) < cthi) {
+		if (fkou < cthi) {
 			cthi = 0;
 		} else {
-			cthi = (efe_si_ani_ETaka - efe_si_ani_FTaka - cthi) / efe_si_ani_koma;
+			cthi = (fkou - cthi) / efe_si_ani_koma;
 		}
 
 		// The linear part counts frames 1-based (cnt+1), so the first drawn frame has already
