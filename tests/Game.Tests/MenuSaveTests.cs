@@ -118,6 +118,21 @@ public class MenuSaveTests
 	}
 
 	[Fact]
+	public void ASortQuestionInTheItemListIsClosedByA()
+	{
+		Lines l = LeaveShop(Trade(RingSold()));				// a herb
+		l.Add("A", "wait 10", "Return", "wait 5", "Return", "wait 5", "S", "wait 5", "S", "wait 5");
+		int asked = l.Here;
+		l.Add("A", "wait 5");
+		int closed = l.Here;
+		l.Add("A", "wait 5", "A", "wait 5", "A", "wait 10");
+		GameRun run = Run(r => Convert.ToInt32(r.Static("talveliaCanvas", "mnuFlg")) & 256);
+		Ends(run, l.ToArray());
+		Assert.Equal(256, run.Probed[asked]);
+		Assert.Equal(0, run.Probed[closed]);
+	}
+
+	[Fact]
 	public void EquippingTheSwordRaisesTheHerosAttack()
 	{
 		Lines l = Trade(EquipmentShop(LeaveShop(RingSold())));
