@@ -123,7 +123,7 @@ def warp_record(x, y, w, h, dest_x, dest_y, muki, dest_map, name=0, bit=0):
 # ---------------------------------------------------------------- maps
 class Map:
     """One field map in 10-unit cells, with a wall border two cells deep. The floor is tile 1 and
-    the wall tile 2: tile 0 is a floor that hurts (atrWlk, 2.cs ArrayDataInit)."""
+    the wall tile 2: tile 0 is a floor that hurts (atrWlk, talveliaCanvas.UnityLifecycle.cs ArrayDataInit)."""
 
     def __init__(self, w, h):
         self.w, self.h = w, h
