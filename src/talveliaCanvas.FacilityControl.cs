@@ -501,10 +501,8 @@ public partial class talveliaCanvas : MonoBehaviour//ゲーム画面
             if ((joyTrg & ((1 << 4) + (1 << 16))) != 0)
             {
                 selGrp--;
-                // selGrp is a byte, so the decrement wraps 0 to 255, not below zero. The int cast
-                // stays at 255 and never goes below 0, so this wrap relies on the 255 case. Check
-                // this before changing the type.
-                if ((int)(selGrp) < 0)
+                // selGrp is an int, so left from the first tab gives -1, which wraps to the last.
+                if (selGrp < 0)
                 {
                     selGrp = (byte)2;
                 }
@@ -512,7 +510,7 @@ public partial class talveliaCanvas : MonoBehaviour//ゲーム画面
             else
             {
                 selGrp++;
-                if ((int)(selGrp) >= 3)
+                if (selGrp >= 3)
                 {
                     selGrp = (byte)0;
                 }
