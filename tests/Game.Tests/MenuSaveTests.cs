@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// The field menu, save, load and continue (issue 9), and the treasure box and the shops of
-/// field 1 (issue 7): the box at step (18,6) holds the ring 137, which the hero may not wear and
+/// The field menu, save, load and continue, and the treasure box and the shops of
+/// field 1: the box at step (18,6) holds the ring 137, which the hero may not wear and
 /// sells for 50 gold; the item shop at (18,4) and the equipment shop at (19,4).
 /// </summary>
 public class MenuSaveTests
