@@ -2008,7 +2008,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			if (Java.IApplication.DebugMode ()) {
 				Java.Log.debug ("グループ=" + talveliaCanvas.scr_hensu [484]);
 			}
-			this.mosnter_set (talveliaCanvas.scr_hensu [484], 0);
+			this.monster_set (talveliaCanvas.scr_hensu [484], 0);
 			work = 0;
 			cnt = 0;
 			for (sub = 0; sub < this.mon_grp_tbl.Length; sub++) {

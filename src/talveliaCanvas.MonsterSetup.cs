@@ -157,7 +157,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                 2:戦闘場面（通常時）
     */
     //
-    private void    mosnter_set(int tbl_idx, int mode)
+    private void    monster_set(int tbl_idx, int mode)
     {
         // Each row is one enemy: columns 0..4 are copied into monster_dat_tbl and column 2 is also
         // the enemy level. Row numbers are the ids stored in mon_grp_tbl.
@@ -588,7 +588,7 @@ public partial class talveliaCanvas : MonoBehaviour
     //		あばれる後などに使用するため。
     //
     //
-    private void    mosnter_set_skl(int mon_no)
+    private void    monster_set_skl(int mon_no)
     {
         // Only the skill columns (5 onward) of monster_dat_keep_tbl are rewritten, leaving the
         // base stats in columns 0..4 as they are.
@@ -604,7 +604,7 @@ public partial class talveliaCanvas : MonoBehaviour
         //
         //
         for(k=0;k<n1;k++){
-            // Same layout as in mosnter_set: byte 4 + (mon_no * n1 + k) * 2, one little-endian
+            // Same layout as in monster_set: byte 4 + (mon_no * n1 + k) * 2, one little-endian
             // short per skill.
             i = 4 + ((mon_no * n1 + k) << 1);
             monster_dat_keep_tbl[5 + k] = (short)(((int)any_buff[i + 1] & 255) << 8 | (int)any_buff[i] & 255);

@@ -1520,7 +1520,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                     {
                                         // Fusion: every monster whose bit is set in the script
                                         // bitfield at 661 is collected. One is picked at random,
-                                        // its stats are loaded through mosnter_set_skl, and the
+                                        // its stats are loaded through monster_set_skl, and the
                                         // bonuses from the previous fusion are replaced with a
                                         // fifth of the new stats.
                                         have_item_list_max = 0;
@@ -1533,7 +1533,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             }
                                         }
                                         i = srnd() % have_item_list_max;
-                                        mosnter_set_skl(have_item_list[i]);
+                                        monster_set_skl(have_item_list[i]);
                                         btl_chr_add_str2[idx] -= kyuusyuu_para_tbl[0];
                                         btl_chr_add_def2[idx] -= kyuusyuu_para_tbl[1];
                                         btl_chr_add_mnd2[idx] -= kyuusyuu_para_tbl[2];

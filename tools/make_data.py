@@ -632,7 +632,7 @@ def item_data():
     write("skill_nam.bin", dataset([text_lines(names), text_lines(lines)]))
 
 
-# Monster stats (set_191), as mosnter_set reads them into monster_dat_tbl columns 5..19: HP, SP,
+# Monster stats (set_191), as monster_set reads them into monster_dat_tbl columns 5..19: HP, SP,
 # attack, defence, magic, magic defence, agility, element, experience, gold, common drop, rare drop
 # (-1 none), AI row (btl_mon_thk_tbl), skill set (monster_skill_tbl_set row + 1, 0 none), flags.
 MONSTER_COLUMNS = 15
@@ -653,7 +653,7 @@ MONSTERS = {
 
 def monster_stats():
     """set_191: the count and the columns a monster, then each monster's columns (s16 LE)."""
-    count = 221		# the rows of mosnter_set's own table
+    count = 221		# the rows of monster_set's own table
     rows = [MONSTERS.get(m, (0,) * MONSTER_COLUMNS) for m in range(count)]
     assert all(len(r) == MONSTER_COLUMNS for r in rows)
     return struct.pack("<HH", count, MONSTER_COLUMNS) + b"".join(struct.pack("<15h", *r) for r in rows)
