@@ -196,7 +196,7 @@ public partial class talveliaCanvas : MonoBehaviour
         // therefore shows up only as a missing sprite, never as an exception.
         try
         {
-            PrimitiveArray primitiveArray = new PrimitiveArray(67108864, 
+            PrimitiveArray primitiveArray = new PrimitiveArray(Graphics3D.PRIMITIVE_QUADS, 
             12288, 1, do_clip);
             int[] buf = primitiveArray.getVertexArray();
 
@@ -328,7 +328,7 @@ public partial class talveliaCanvas : MonoBehaviour
         }
         try
         {
-            PrimitiveArray primitiveArray = new PrimitiveArray(67108864, 
+            PrimitiveArray primitiveArray = new PrimitiveArray(Graphics3D.PRIMITIVE_QUADS, 
             12800, 1, false);
             int[] buf = primitiveArray.getVertexArray();
 
@@ -504,7 +504,7 @@ public partial class talveliaCanvas : MonoBehaviour
         };
         try
         {
-            PrimitiveArray primitiveArray = new PrimitiveArray(67108864, 
+            PrimitiveArray primitiveArray = new PrimitiveArray(Graphics3D.PRIMITIVE_QUADS, 
             12800, 1, do_clip);
             int[] buf = primitiveArray.getVertexArray();
 

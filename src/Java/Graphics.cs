@@ -685,7 +685,7 @@ namespace Java
 
             RenderObjectPrimitives obj = null;
 
-            if (primitives.getType() == 16777216)
+            if (primitives.getType() == Graphics3D.PRIMITIVE_POINTS)
             {
                 // Points: each one becomes a small quad of four corners at distance 0.5 along the
                 // diagonals, about 0.35 on each axis, around the scaled position.
@@ -722,7 +722,7 @@ namespace Java
                     obj = new RenderObjectPrimitives(vertices, uvs, colors, null, m_colorMat);
                 }
             }
-            else if (primitives.getType() == 33554432)
+            else if (primitives.getType() == Graphics3D.PRIMITIVE_LINES)
             {
                 for (int i = 0; i < arrayUseSize / 6; i++)
                 {
@@ -764,7 +764,7 @@ namespace Java
                     obj = new RenderObjectPrimitives(vertices, uvs, colors, null, m_colorMat);
                 }
             }
-            else if (primitives.getType() == 50331648)
+            else if (primitives.getType() == Graphics3D.PRIMITIVE_TRIANGLES)
             {
                 for (int i = 0; i < arrayUseSize / 9; i++)
                 {
@@ -803,7 +803,7 @@ namespace Java
                     obj = new RenderObjectPrimitives(vertices, uvs, colors, null, m_colorMat);
                 }
             }
-            else if (primitives.getType() == 67108864)
+            else if (primitives.getType() == Graphics3D.PRIMITIVE_QUADS)
             {
                 // Quads: each quad uses 12 ints of vertex data (x,y,z four times) and 8 ints of
                 // texture coordinates. z is always forced to 0.
@@ -974,7 +974,7 @@ namespace Java
                     }
                 }
             }
-            else if (primitives.getType() == 83886080)
+            else if (primitives.getType() == Graphics3D.PRIMITIVE_POINT_SPRITES)
             {
             }
 

@@ -29,31 +29,31 @@ public class PrimitiveArray
 		_clip = do_clip;
 		_n = n;
 		int count = 0;
-		// The element count per primitive is n times 1 to 4, by type. Type 0x05000000 counts like
-		// 1. Any other type gives 0 vertices.
-		if(type == 0x01000000) {
+		// The element count per primitive is n times 1 to 4, by type. Point sprites count like
+		// points. Any other type gives 0 vertices.
+		if(type == Graphics3D.PRIMITIVE_POINTS) {
 			count = n;
 			_col_tbl = new int[n];
-		} else if(type == 0x02000000) {
+		} else if(type == Graphics3D.PRIMITIVE_LINES) {
 			count = n*2;
 			_col_tbl = new int[n*2];
-		} else if(type == 0x03000000) {
+		} else if(type == Graphics3D.PRIMITIVE_TRIANGLES) {
 			count = n*3;
 			_col_tbl = new int[n*3];
-		} else if(type == 0x04000000) {
+		} else if(type == Graphics3D.PRIMITIVE_QUADS) {
 			count = n*4;
 			_col_tbl = new int[n*4];
-		} else if(type == 0x05000000) {
+		} else if(type == Graphics3D.PRIMITIVE_POINT_SPRITES) {
 			count = n;
 			_col_tbl = new int[n];
 		}
 			
-		// Three ints (x, y, z) per vertex. For example, type 0x03000000 with n=2 gives 6 vertices
+		// Three ints (x, y, z) per vertex. For example, triangles with n=2 gives 6 vertices
 		// and 18 ints.
 		_ver_tbl = new int[count*3];
 
-		if(type == 0x05000000) {
-			// For type 0x05000000, 8 ints for one shared set when param is 0x1000, or 8 per
+		if(type == Graphics3D.PRIMITIVE_POINT_SPRITES) {
+			// For point sprites, 8 ints for one shared set when param is 0x1000, or 8 per
 			// element when it is 0x3000.
 			if(param == 0x1000) {
 				_tex_tbl = new int[8];
