@@ -88,7 +88,7 @@ public partial class talveliaCanvas : MonoBehaviour
 		if ((flg & 0x200) != 0 || bup_bg_flg)
 		{
 			// Marks which of the four portrait slots have already been drawn this frame.
-			bool[] array2 = new bool[4];
+			bool[] slot_drawn = new bool[4];
 			if (bup_bg_flg)
 			{
 				setColor(0);
@@ -111,15 +111,15 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			for (int i = 0; i < 4; i++)
 			{
-				array2[i] = false;
+				slot_drawn[i] = false;
 			}
 			// Slots are drawn tallest first: each pass picks the unmarked slot with the largest
 			// pattern height. Shorter portraits therefore overlap taller ones. Ties go to the
 			// lower slot because the compare is strict.
 			for (int i = 0; i < 4; i++)
 			{
-				int num4 = 0;
-				int num5 = -1;
+				int tallest_h = 0;
+				int tallest_slot = -1;
 				for (int j = 0; j < 4; j++)
 				{
 					if (bupNum[j] != 0)
@@ -127,136 +127,136 @@ public partial class talveliaCanvas : MonoBehaviour
 						// Each slot owns a block of 10 patterns starting at 618 + slot*10. The
 						// block holds the body at +0, face variants from +1, mouth variants from
 						// +5 and an extra overlay at +9. Each pattern takes four ints in all_ptn.
-						int num6 = 618 + j * 10;
+						int slot_ptn = 618 + j * 10;
 						// Field 3 of a pattern record is its height. A slot whose height is 0 is
 						// never picked.
-						int num7 = all_ptn[num6 * 4 + 3];
-						if (!array2[j] && num7 > num4)
+						int ptn_h = all_ptn[slot_ptn * 4 + 3];
+						if (!slot_drawn[j] && ptn_h > tallest_h)
 						{
-							num4 = num7;
-							num5 = j;
+							tallest_h = ptn_h;
+							tallest_slot = j;
 						}
 					}
 				}
 				// No unmarked visible slot is left, so the remaining passes are skipped.
-				if (num5 == -1)
+				if (tallest_slot == -1)
 				{
 					break;
 				}
-				int num8 = num5;
-				array2[num8] = true;
-				int num11 = 0;
-				if (bupNum[num8] != 0)
+				int slot = tallest_slot;
+				slot_drawn[slot] = true;
+				int msg_up_shift_y = 0;
+				if (bupNum[slot] != 0)
 				{
 					// With the message window at the top, portraits move down by SCREEN_HEIGHT -
 					// 453 pixels.
 					if (scr_msg_disp_up_flg != 0)
 					{
-						num11 = SCREEN_HEIGHT - 453;
+						msg_up_shift_y = SCREEN_HEIGHT - 453;
 					}
-					int num13 = 618 + num8 * 10;
+					int body_ptn = 618 + slot * 10;
 					// The low 16 bits of field 2 are the pattern width.
-					int num14 = all_ptn[num13 * 4 + 2] & 0xFFFF;
-					int num15 = face_cx_tbl[bupNum[num8] - 1];
+					int body_w = all_ptn[body_ptn * 4 + 2] & 0xFFFF;
+					int face_cx = face_cx_tbl[bupNum[slot] - 1];
 					// The y value puts the bottom of the body at bupPosY, then applies the
 					// per-character offset.
-					int num16 = bupPosY[num8] - all_ptn[num13 * 4 + 3] + num11 + 1;
-					num16 -= get_bup_ofs(bupNum[num8] - 1);
-					int num17;
+					int body_y = bupPosY[slot] - all_ptn[body_ptn * 4 + 3] + msg_up_shift_y + 1;
+					body_y -= get_bup_ofs(bupNum[slot] - 1);
+					int body_x;
 					// bupH 0 anchors the face centre at bupPosX. bupH 1 mirrors the image, so the
 					// anchor is measured from the right edge (width - cx) and trans_mode 4 flips
 					// the draw. Any other value draws a small inset inside the top window, clipped
 					// to 117x134 at (30,7).
-					if (bupH[num8] == 0)
+					if (bupH[slot] == 0)
 					{
-						num17 = bupPosX[num8] - num15;
+						body_x = bupPosX[slot] - face_cx;
 					}
-					else if (bupH[num8] == 1)
+					else if (bupH[slot] == 1)
 					{
-						num17 = bupPosX[num8] - (num14 - num15);
+						body_x = bupPosX[slot] - (body_w - face_cx);
 						trans_mode = 4;
 					}
 					else
 					{
-						num17 = 32 - face_ofs_tbl[bupNum[num8] - 1][0];
-						num16 = 16 - face_ofs_tbl[bupNum[num8] - 1][1];
+						body_x = 32 - face_ofs_tbl[bupNum[slot] - 1][0];
+						body_y = 16 - face_ofs_tbl[bupNum[slot] - 1][1];
 					}
-					if (bupH[num8] == 2)
+					if (bupH[slot] == 2)
 					{
 						window_draw(0, 5, SCREEN_WIDTH, 130, 1024);
-						draw_ptn_clip(num13, num17, num16, 30, 7, 117, 134);
+						draw_ptn_clip(body_ptn, body_x, body_y, 30, 7, 117, 134);
 					}
 					else
 					{
-						bup_draw_ptn(num13, num17, num16);
+						bup_draw_ptn(body_ptn, body_x, body_y);
 					}
-					if (face_type[num8] > 0)
+					if (face_type[slot] > 0)
 					{
 						// face_type and mouth_type are 1-based; 0 means the body's own face is
 						// left unchanged.
-						int num18 = num13 + 1 + face_type[num8] - 1;
-						int num19;
-						if (bupH[num8] == 0 || bupH[num8] == 2)
+						int part_ptn = body_ptn + 1 + face_type[slot] - 1;
+						int part_x;
+						if (bupH[slot] == 0 || bupH[slot] == 2)
 						{
-							num19 = num17 + face_pos_tbl[bupNum[num8] - 1][0];
+							part_x = body_x + face_pos_tbl[bupNum[slot] - 1][0];
 						}
 						else
 						{
 							// When mirrored, the part's x is taken from the right edge of the body
 							// minus the part's own width, so it lands on the flipped face.
-							num19 = num17 + num14 - face_pos_tbl[bupNum[num8] - 1][0] - (all_ptn[num18 * 4 + 2] & 0xFFFF);
+							part_x = body_x + body_w - face_pos_tbl[bupNum[slot] - 1][0] - (all_ptn[part_ptn * 4 + 2] & 0xFFFF);
 						}
-						if (bupH[num8] == 2)
+						if (bupH[slot] == 2)
 						{
-							draw_ptn_clip(num18, num19, num16 + face_pos_tbl[bupNum[num8] - 1][1], 30, 7, 117, 134);
+							draw_ptn_clip(part_ptn, part_x, body_y + face_pos_tbl[bupNum[slot] - 1][1], 30, 7, 117, 134);
 						}
 						else
 						{
-							bup_draw_ptn(num18, num19, num16 + face_pos_tbl[bupNum[num8] - 1][1]);
+							bup_draw_ptn(part_ptn, part_x, body_y + face_pos_tbl[bupNum[slot] - 1][1]);
 						}
 					}
-					if (mouse_type[num8] > 0)
+					if (mouse_type[slot] > 0)
 					{
-						int num18 = num13 + 5 + mouse_type[num8] - 1;
-						int num19;
-						if (bupH[num8] == 0 || bupH[num8] == 2)
+						int part_ptn = body_ptn + 5 + mouse_type[slot] - 1;
+						int part_x;
+						if (bupH[slot] == 0 || bupH[slot] == 2)
 						{
-							num19 = num17 + face_pos_tbl[bupNum[num8] - 1][2];
+							part_x = body_x + face_pos_tbl[bupNum[slot] - 1][2];
 						}
 						else
 						{
-							num19 = num17 + num14 - face_pos_tbl[bupNum[num8] - 1][2] - (all_ptn[num18 * 4 + 2] & 0xFFFF);
+							part_x = body_x + body_w - face_pos_tbl[bupNum[slot] - 1][2] - (all_ptn[part_ptn * 4 + 2] & 0xFFFF);
 						}
-						if (bupH[num8] == 2)
+						if (bupH[slot] == 2)
 						{
-							draw_ptn_clip(num18, num19, num16 + face_pos_tbl[bupNum[num8] - 1][3], 30, 7, 117, 134);
+							draw_ptn_clip(part_ptn, part_x, body_y + face_pos_tbl[bupNum[slot] - 1][3], 30, 7, 117, 134);
 						}
 						else
 						{
-							bup_draw_ptn(num18, num19, num16 + face_pos_tbl[bupNum[num8] - 1][3]);
+							bup_draw_ptn(part_ptn, part_x, body_y + face_pos_tbl[bupNum[slot] - 1][3]);
 						}
 					}
 					// The extra overlay (+9) is drawn only for character index 0 and only while
 					// scr_flg[101] is 1.
-					if (scr_flg[101] == 1 && bupNum[num8] - 1 == 0)
+					if (scr_flg[101] == 1 && bupNum[slot] - 1 == 0)
 					{
-						int num18 = num13 + 9;
-						int num19;
-						if (bupH[num8] == 0 || bupH[num8] == 2)
+						int part_ptn = body_ptn + 9;
+						int part_x;
+						if (bupH[slot] == 0 || bupH[slot] == 2)
 						{
-							num19 = num17 + face_wa_tbl[bupNum[num8] - 1][0];
+							part_x = body_x + face_wa_tbl[bupNum[slot] - 1][0];
 						}
 						else
 						{
-							num19 = num17 + num14 - face_wa_tbl[bupNum[num8] - 1][0] - (all_ptn[num18 * 4 + 2] & 0xFFFF);
+							part_x = body_x + body_w - face_wa_tbl[bupNum[slot] - 1][0] - (all_ptn[part_ptn * 4 + 2] & 0xFFFF);
 						}
-						if (bupH[num8] == 2)
+						if (bupH[slot] == 2)
 						{
-							draw_ptn_clip(num18, num19, num16 + face_wa_tbl[bupNum[num8] - 1][1], 30, 7, 120, 134);
+							draw_ptn_clip(part_ptn, part_x, body_y + face_wa_tbl[bupNum[slot] - 1][1], 30, 7, 120, 134);
 						}
 						else
 						{
-							bup_draw_ptn(num18, num19, num16 + face_wa_tbl[bupNum[num8] - 1][1]);
+							bup_draw_ptn(part_ptn, part_x, body_y + face_wa_tbl[bupNum[slot] - 1][1]);
 						}
 					}
 					// The flip mode is reset per slot so a mirrored portrait does not flip the
@@ -344,14 +344,14 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				// scr_hensu[262 + slot] maps a party slot to a character index. The stat arrays
 				// below are indexed by character, not by slot.
-				int num20 = scr_hensu[262 + show_chr];
+				int chr_no = scr_hensu[262 + show_chr];
 				cock_bg(588);
 				menu_top("ステータス", 1);
 				if (show_skill_flg == 0)
 				{
-					draw_ptn(658 + num20 * 3, SCREEN_OFS_X + 87, 125);
-					chr_select_icon(num20);
-					if (scr_flg[101] == 1 && num20 == 0)
+					draw_ptn(658 + chr_no * 3, SCREEN_OFS_X + 87, 125);
+					chr_select_icon(chr_no);
+					if (scr_flg[101] == 1 && chr_no == 0)
 					{
 						draw_ptn(670, SCREEN_OFS_X + 5 + 9 + face_wa_tbl[1][0], 32 + face_wa_tbl[1][1]);
 					}
@@ -365,7 +365,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					// size is kept for later text.
 					float gameFontSize = Java.Graphics.GetGameFontSize();
 					Java.Graphics.SetGameFontSize(40f);
-					drawString_sub(ply_name_tbl[num20], SCREEN_OFS_X + 294, 426, 1);
+					drawString_sub(ply_name_tbl[chr_no], SCREEN_OFS_X + 294, 426, 1);
 					Java.Graphics.SetGameFontSize(gameFontSize);
 					window_draw(SCREEN_OFS_X + 485, 317, 351, 197, 2048);
 					// Each of the four equip rows gets an icon pattern. The last two rows share
@@ -382,9 +382,9 @@ public partial class talveliaCanvas : MonoBehaviour
 						setColor(16777215);
 						// A negative equip entry means the slot is empty, so it shows a dash line
 						// instead of indexing item_nam_tbl.
-						if (scr_hensu[soubi_idx_tbl[i] + num20] >= 0)
+						if (scr_hensu[soubi_idx_tbl[i] + chr_no] >= 0)
 						{
-							drawString(item_nam_tbl[scr_hensu[soubi_idx_tbl[i] + num20]], SCREEN_OFS_X + 507 + 32, 334 + i * 42);
+							drawString(item_nam_tbl[scr_hensu[soubi_idx_tbl[i] + chr_no]], SCREEN_OFS_X + 507 + 32, 334 + i * 42);
 						}
 						else
 						{
@@ -393,44 +393,44 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					// The max of each gauge is base + scr_hensu[335/339] + scr_hensu[274/278]; the
 					// same sum is used for the numbers below.
-					stat_gage_draw(scr_hensu[287 + num20], scr_hensu[291 + num20] + scr_hensu[335 + num20] + scr_hensu[274 + num20], 0, SCREEN_OFS_X + 260, 288, 150, 18);
-					stat_gage_draw(scr_hensu[295 + num20], scr_hensu[299 + num20] + scr_hensu[339 + num20] + scr_hensu[278 + num20], 1, SCREEN_OFS_X + 419, 288, 150, 18);
+					stat_gage_draw(scr_hensu[287 + chr_no], scr_hensu[291 + chr_no] + scr_hensu[335 + chr_no] + scr_hensu[274 + chr_no], 0, SCREEN_OFS_X + 260, 288, 150, 18);
+					stat_gage_draw(scr_hensu[295 + chr_no], scr_hensu[299 + chr_no] + scr_hensu[339 + chr_no] + scr_hensu[278 + chr_no], 1, SCREEN_OFS_X + 419, 288, 150, 18);
 					draw_ptn(143, SCREEN_OFS_X + 277, 216);
 					// The level is stored 0-based and shown +1.
-					draw_kazu_img(scr_hensu[282 + num20] + 1, 1, SCREEN_OFS_X + 339, 216, 4, 1);
+					draw_kazu_img(scr_hensu[282 + chr_no] + 1, 1, SCREEN_OFS_X + 339, 216, 4, 1);
 					// Number colour: 3 when HP is 0 or less, 1 when HP is below a tenth of max,
 					// otherwise 0. For example, max 250 gives a threshold of 25, so HP 24 uses
 					// colour 1.
-					int num21 = 0;
-					if (scr_hensu[287 + num20] <= 0)
+					int num_col = 0;
+					if (scr_hensu[287 + chr_no] <= 0)
 					{
-						num21 = 3;
+						num_col = 3;
 					}
-					else if ((scr_hensu[291 + num20] + scr_hensu[335 + num20] + scr_hensu[274 + num20]) / 10 > scr_hensu[287 + num20])
+					else if ((scr_hensu[291 + chr_no] + scr_hensu[335 + chr_no] + scr_hensu[274 + chr_no]) / 10 > scr_hensu[287 + chr_no])
 					{
-						num21 = 1;
+						num_col = 1;
 					}
 					draw_ptn(144, SCREEN_OFS_X + 259, 266);
-					draw_kazu_img(scr_hensu[287 + num20], 1, SCREEN_OFS_X + 390 - 3 - 60, 266, num21, 1);
+					draw_kazu_img(scr_hensu[287 + chr_no], 1, SCREEN_OFS_X + 390 - 3 - 60, 266, num_col, 1);
 					draw_ptn(10, SCREEN_OFS_X + 390 - 48, 266);
-					draw_kazu_img(scr_hensu[291 + num20] + scr_hensu[335 + num20] + scr_hensu[274 + num20], 1, SCREEN_OFS_X + 390 + 5, 266, num21, 1);
+					draw_kazu_img(scr_hensu[291 + chr_no] + scr_hensu[335 + chr_no] + scr_hensu[274 + chr_no], 1, SCREEN_OFS_X + 390 + 5, 266, num_col, 1);
 					// SP uses the HP colour only for colour 3, so a low-HP warning does not tint
 					// SP.
-					if (num21 != 3)
+					if (num_col != 3)
 					{
-						num21 = 0;
+						num_col = 0;
 					}
 					draw_ptn(145, SCREEN_OFS_X + 420, 266);
-					draw_kazu_img(scr_hensu[295 + num20], 1, SCREEN_OFS_X + 548 - 3 - 60, 266, num21, 1);
+					draw_kazu_img(scr_hensu[295 + chr_no], 1, SCREEN_OFS_X + 548 - 3 - 60, 266, num_col, 1);
 					draw_ptn(10, SCREEN_OFS_X + 548 - 48, 266);
-					draw_kazu_img(scr_hensu[299 + num20] + scr_hensu[339 + num20] + scr_hensu[278 + num20], 1, SCREEN_OFS_X + 548 + 5, 266, num21, 1);
+					draw_kazu_img(scr_hensu[299 + chr_no] + scr_hensu[339 + chr_no] + scr_hensu[278 + chr_no], 1, SCREEN_OFS_X + 548 + 5, 266, num_col, 1);
 					draw_ptn(152, SCREEN_OFS_X + 377, 207);
-					draw_kazu(sint_get(scr_hensu, 623 + (num20 << 1)), 1, SCREEN_OFS_X + 539, 206);
+					draw_kazu(sint_get(scr_hensu, 623 + (chr_no << 1)), 1, SCREEN_OFS_X + 539, 206);
 					draw_ptn(153, SCREEN_OFS_X + 377, 240);
 					// From stored level 98 on, the remaining-exp value is replaced by a dash.
-					if (scr_hensu[282 + num20] < 98)
+					if (scr_hensu[282 + chr_no] < 98)
 					{
-						draw_kazu(sint_get(scr_hensu, 615 + (num20 << 1)), 1, SCREEN_OFS_X + 539, 239);
+						draw_kazu(sint_get(scr_hensu, 615 + (chr_no << 1)), 1, SCREEN_OFS_X + 539, 239);
 					}
 					else
 					{
@@ -438,60 +438,60 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					window_draw(SCREEN_OFS_X + 578, 205, 238, 100, 1024);
 					draw_ptn(146, SCREEN_OFS_X + 591, 215);
-					int num22 = scr_hensu[303 + num20] + scr_hensu[343 + num20] + scr_hensu[425 + num20];
+					int stat_val = scr_hensu[303 + chr_no] + scr_hensu[343 + chr_no] + scr_hensu[425 + chr_no];
 					// Attack is capped at 9999 before the weapon bonus is added, so the shown
 					// value can exceed 9999 when the held weapon id is 50 or more.
-					if (num22 > 9999)
+					if (stat_val > 9999)
 					{
-						num22 = 9999;
+						stat_val = 9999;
 					}
-					if (scr_hensu[323 + num20] >= 50)
+					if (scr_hensu[323 + chr_no] >= 50)
 					{
-						num22 += wep_atk_chg_chk(num20, scr_hensu[323 + num20]);
+						stat_val += wep_atk_chg_chk(chr_no, scr_hensu[323 + chr_no]);
 					}
-					draw_kazu(num22, 1, SCREEN_OFS_X + 679, 215);
+					draw_kazu(stat_val, 1, SCREEN_OFS_X + 679, 215);
 					draw_ptn(147, SCREEN_OFS_X + 591, 243);
-					num22 = scr_hensu[311 + num20] + scr_hensu[347 + num20] + scr_hensu[429 + num20];
+					stat_val = scr_hensu[311 + chr_no] + scr_hensu[347 + chr_no] + scr_hensu[429 + chr_no];
 					// Defense adds the armor table entry (armor ids start at 110) before the 9999
 					// cap, unlike attack.
-					if (scr_hensu[327 + num20] >= 110)
+					if (scr_hensu[327 + chr_no] >= 110)
 					{
-						num22 += amr_def_tbl[scr_hensu[327 + num20] - 110];
+						stat_val += amr_def_tbl[scr_hensu[327 + chr_no] - 110];
 					}
-					if (num22 > 9999)
+					if (stat_val > 9999)
 					{
-						num22 = 9999;
+						stat_val = 9999;
 					}
-					draw_kazu(num22, 1, SCREEN_OFS_X + 679, 243);
+					draw_kazu(stat_val, 1, SCREEN_OFS_X + 679, 243);
 					draw_ptn(150, SCREEN_OFS_X + 591, 271);
 					// These secondary stats are capped at 999 instead of 9999.
-					int num16 = scr_hensu[315 + num20] + scr_hensu[355 + num20] + scr_hensu[437 + num20];
-					if (num16 > 999)
+					int sub_stat = scr_hensu[315 + chr_no] + scr_hensu[355 + chr_no] + scr_hensu[437 + chr_no];
+					if (sub_stat > 999)
 					{
-						num16 = 999;
+						sub_stat = 999;
 					}
-					draw_kazu(num16, 1, SCREEN_OFS_X + 679, 271);
+					draw_kazu(sub_stat, 1, SCREEN_OFS_X + 679, 271);
 					draw_ptn(148, SCREEN_OFS_X + 591 + 114, 215);
-					num16 = scr_hensu[303 + num20] + scr_hensu[343 + num20] + scr_hensu[425 + num20];
-					if (num16 > 999)
+					sub_stat = scr_hensu[303 + chr_no] + scr_hensu[343 + chr_no] + scr_hensu[425 + chr_no];
+					if (sub_stat > 999)
 					{
-						num16 = 999;
+						sub_stat = 999;
 					}
-					draw_kazu(num16, 1, SCREEN_OFS_X + 679 + 114, 215);
+					draw_kazu(sub_stat, 1, SCREEN_OFS_X + 679 + 114, 215);
 					draw_ptn(149, SCREEN_OFS_X + 591 + 114, 243);
-					num16 = scr_hensu[311 + num20] + scr_hensu[347 + num20] + scr_hensu[429 + num20];
-					if (num16 > 999)
+					sub_stat = scr_hensu[311 + chr_no] + scr_hensu[347 + chr_no] + scr_hensu[429 + chr_no];
+					if (sub_stat > 999)
 					{
-						num16 = 999;
+						sub_stat = 999;
 					}
-					draw_kazu(num16, 1, SCREEN_OFS_X + 679 + 114, 243);
+					draw_kazu(sub_stat, 1, SCREEN_OFS_X + 679 + 114, 243);
 					draw_ptn(151, SCREEN_OFS_X + 591 + 114, 271);
-					num16 = scr_hensu[319 + num20] + scr_hensu[351 + num20] + scr_hensu[433 + num20];
-					if (num16 > 999)
+					sub_stat = scr_hensu[319 + chr_no] + scr_hensu[351 + chr_no] + scr_hensu[433 + chr_no];
+					if (sub_stat > 999)
 					{
-						num16 = 999;
+						sub_stat = 999;
 					}
-					draw_kazu(num16, 1, SCREEN_OFS_X + 679 + 114, 271);
+					draw_kazu(sub_stat, 1, SCREEN_OFS_X + 679 + 114, 271);
 				}
 				else if ((mnuFlg & 0x8000) == 0)
 				{
@@ -502,24 +502,24 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				if ((mnuFlg & 0x100080) == 0)
 				{
-					// The three item tabs; array6 holds the icon id for each tab.
-					string[] array5 = new string[3] { "消耗品", "装備品", "貴重品" };
-					int[] array6 = new int[3] { 0, 2, 17 };
+					// The three item tabs; tab_icons holds the icon id for each tab.
+					string[] tab_names = new string[3] { "消耗品", "装備品", "貴重品" };
+					int[] tab_icons = new int[3] { 0, 2, 17 };
 					cock_bg(588);
 					menu_top("アイテム", 0);
 					reset_clip();
-					int num20 = itemIdxSta;
-					int num23 = 8;
+					int list_idx = itemIdxSta;
+					int cell_cnt = 8;
 					int y = 0;
 					// While a scroll step is animating (cnt % 3 != 0), two extra rows are drawn so
 					// no gap shows. Scrolling down starts one row (two items) earlier; scrolling
 					// up shifts by one 81-pixel row.
 					if (sbar_list_ofs_cnt % 3 > 0)
 					{
-						num23 = 10;
-						if (sbar_vec > 0 && num20 >= 2)
+						cell_cnt = 10;
+						if (sbar_vec > 0 && list_idx >= 2)
 						{
-							num20 -= 2;
+							list_idx -= 2;
 						}
 						if (sbar_vec < 0)
 						{
@@ -529,70 +529,70 @@ public partial class talveliaCanvas : MonoBehaviour
 					else if (sbar_list_ofs_y != 0)
 					{
 						y = sbar_list_ofs_y;
-						num23 = 10;
-						if (sbar_list_ofs_y > 0 && num20 >= 2)
+						cell_cnt = 10;
+						if (sbar_list_ofs_y > 0 && list_idx >= 2)
 						{
-							num20 -= 2;
+							list_idx -= 2;
 							y -= 81;
 						}
 					}
-					for (int i = 0; i < num23; i++, num20++)
+					for (int i = 0; i < cell_cnt; i++, list_idx++)
 					{
-						int num24 = SCREEN_OFS_X + 106 + i % 2 * 380;
+						int cell_x = SCREEN_OFS_X + 106 + i % 2 * 380;
 						// Rows are 81 pixels apart and the animation adds 81*cnt*vec*-1/3. For
 						// example, cnt 1 and vec 1 give -27, and cnt 2 gives -54.
-						int num25 = 212 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
-						window_draw(num24, num25, 368, 60, 2);
+						int cell_y = 212 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
+						window_draw(cell_x, cell_y, 368, 60, 2);
 						// Frames are drawn for every visible cell, but cells past the end of the
 						// list stay empty.
-						if (num20 >= have_item_list_max)
+						if (list_idx >= have_item_list_max)
 						{
 							continue;
 						}
-						int num26 = 0;
-						if (item_chg_flg != 0 && item_chg_sel == num20)
+						int txt_style = 0;
+						if (item_chg_flg != 0 && item_chg_sel == list_idx)
 						{
-							window_draw(num24, num25, 368, 60, 8);
+							window_draw(cell_x, cell_y, 368, 60, 8);
 						}
 						setColor(16777215);
-						if (num20 == itemIdx && show_item_sel != 0 && (mnuFlg & 0x100) == 0)
+						if (list_idx == itemIdx && show_item_sel != 0 && (mnuFlg & 0x100) == 0)
 						{
-							window_draw(num24, num25, 368, 60, 4);
+							window_draw(cell_x, cell_y, 368, 60, 4);
 							set_act_col();
-							num26 |= 4;
+							txt_style |= 4;
 						}
 						// In the consumable tab, items without bit 0x10 in their data are greyed
 						// and lose the highlight style.
-						if ((item_dat_tbl[have_item_list[num20]][0] & 0x10) == 0 && selGrp == 0)
+						if ((item_dat_tbl[have_item_list[list_idx]][0] & 0x10) == 0 && selGrp == 0)
 						{
-							num26 = 0;
+							txt_style = 0;
 							setColor(8421504);
 						}
 						reset_clip();
 						float gameFontSize = Java.Graphics.GetGameFontSize();
 						Java.Graphics.SetGameFontSize(26f);
-						drawString_sub(item_nam_tbl[have_item_list[num20]], num24 + 32 + 4, num25 + 12 + 2, num26);
+						drawString_sub(item_nam_tbl[have_item_list[list_idx]], cell_x + 32 + 4, cell_y + 12 + 2, txt_style);
 						Java.Graphics.SetGameFontSize(gameFontSize);
-						draw_ptn_sub(item_icon_ptn_get(have_item_list[num20]), num24 + 8, num25 + 12 + 6, 0, 30);
+						draw_ptn_sub(item_icon_ptn_get(have_item_list[list_idx]), cell_x + 8, cell_y + 12 + 6, 0, 30);
 						if (selGrp == 1)
 						{
-							draw_kazu_img(get_have_item_num(have_item_list[num20], 0), 1, num24 + 320 + 10, num25 + 12 + 4, 4, 1);
-							draw_ptn(111, num24 + 320 + 10 - 38, num25 + 12 + 6);
-							draw_kazu_img(get_have_item_num(have_item_list[num20], 1), 1, num24 + 320 + 10 - 57, num25 + 12 + 4, 4, 1);
+							draw_kazu_img(get_have_item_num(have_item_list[list_idx], 0), 1, cell_x + 320 + 10, cell_y + 12 + 4, 4, 1);
+							draw_ptn(111, cell_x + 320 + 10 - 38, cell_y + 12 + 6);
+							draw_kazu_img(get_have_item_num(have_item_list[list_idx], 1), 1, cell_x + 320 + 10 - 57, cell_y + 12 + 4, 4, 1);
 						}
-						else if (have_item_list[num20] < 190)
+						else if (have_item_list[list_idx] < 190)
 						{
-							draw_kazu_img(scr_flg[560 + have_item_list[num20]], 1, num24 + 320 + 10, num25 + 12 + 4, 4, 1);
+							draw_kazu_img(scr_flg[560 + have_item_list[list_idx]], 1, cell_x + 320 + 10, cell_y + 12 + 4, 4, 1);
 						}
 						else
 						{
-							draw_kazu_img(scr_flg[500 + have_item_list[num20] - 190], 1, num24 + 320 + 10, num25 + 12 + 4, 4, 1);
+							draw_kazu_img(scr_flg[500 + have_item_list[list_idx] - 190], 1, cell_x + 320 + 10, cell_y + 12 + 4, 4, 1);
 						}
 						// Bit id+1 of the bit field at scr_hensu[692] marks an item as seen;
 						// unseen items get the new-item mark.
-						if (sint_bit_get(scr_hensu, 692, 20, have_item_list[num20] + 1) == 0)
+						if (sint_bit_get(scr_hensu, 692, 20, have_item_list[list_idx] + 1) == 0)
 						{
-							draw_ptn(211, num24 + 8, num25 + 8);
+							draw_ptn(211, cell_x + 8, cell_y + 8);
 						}
 						reset_clip();
 					}
@@ -601,7 +601,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					draw_ptn_sub(315, SCREEN_OFS_X + 50, 480, 0, 100, 125);
 					// -1 means no description. With an empty list, the description falls back to
 					// use_item_num when it is 0 or more.
-					int num27 = -1;
+					int desc_item = -1;
 					if (have_item_list_max > 0)
 					{
 						// A description is shown only when the selected item's count is nonzero.
@@ -611,34 +611,34 @@ public partial class talveliaCanvas : MonoBehaviour
 						{
 							if ((mnuFlg & 0x80) == 0)
 							{
-								num27 = have_item_list[itemIdx];
+								desc_item = have_item_list[itemIdx];
 							}
 							else
 							{
-								num27 = use_item_num;
+								desc_item = use_item_num;
 							}
 						}
 					}
 					else if (use_item_num >= 0)
 					{
-						num27 = use_item_num;
+						desc_item = use_item_num;
 					}
 					setColor(16777215);
-					if (num27 >= 0 && num27 < item_nam_tbl.Length && show_item_sel != 0)
+					if (desc_item >= 0 && desc_item < item_nam_tbl.Length && show_item_sel != 0)
 					{
-						drawStringCenter(item_setumei_tbl[num27 << 1], SCREEN_CTR_X, 538);
-						drawStringCenter(get_pname_chg(item_setumei_tbl[(num27 << 1) + 1]), SCREEN_CTR_X, 580);
-						if ((item_dat_tbl[num27][0] & 1) != 0)
+						drawStringCenter(item_setumei_tbl[desc_item << 1], SCREEN_CTR_X, 538);
+						drawStringCenter(get_pname_chg(item_setumei_tbl[(desc_item << 1) + 1]), SCREEN_CTR_X, 580);
+						if ((item_dat_tbl[desc_item][0] & 1) != 0)
 						{
 							draw_ptn(146, SCREEN_OFS_X + 768, 586);
 							// Weapon stats are indexed from id 50 and armor stats from id 110.
-							draw_kazu(wep_str_tbl[num27 - 50], 1, SCREEN_OFS_X + 863, 586);
+							draw_kazu(wep_str_tbl[desc_item - 50], 1, SCREEN_OFS_X + 863, 586);
 							draw_ptn(13, SCREEN_OFS_X + 863 - 48, 586);
 						}
-						else if ((item_dat_tbl[num27][0] & 2) != 0)
+						else if ((item_dat_tbl[desc_item][0] & 2) != 0)
 						{
 							draw_ptn(147, SCREEN_OFS_X + 768, 586);
-							draw_kazu(amr_def_tbl[num27 - 110], 1, SCREEN_OFS_X + 863, 586);
+							draw_kazu(amr_def_tbl[desc_item - 110], 1, SCREEN_OFS_X + 863, 586);
 							draw_ptn(13, SCREEN_OFS_X + 863 - 48, 586);
 						}
 						reset_clip();
@@ -647,7 +647,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					{
 						for (int i = 0; i < 3; i++)
 						{
-							int num26 = 1;
+							int txt_style = 1;
 							if (i == selGrp)
 							{
 								reset_clip();
@@ -656,19 +656,19 @@ public partial class talveliaCanvas : MonoBehaviour
 									// Tab icon style: 4 marks the active tab while the tab row has
 									// focus, 8 marks the active tab while the list has focus, and
 									// 2 marks inactive tabs.
-									icon_draw(array6[i], (SCREEN_WIDTH - 854) / 2 + 172 + i * 200, 80, 4, 85);
+									icon_draw(tab_icons[i], (SCREEN_WIDTH - 854) / 2 + 172 + i * 200, 80, 4, 85);
 									set_act_col();
-									num26 |= 4;
+									txt_style |= 4;
 								}
 								else
 								{
-									icon_draw(array6[i], (SCREEN_WIDTH - 854) / 2 + 172 + i * 200, 80, 8, 85);
+									icon_draw(tab_icons[i], (SCREEN_WIDTH - 854) / 2 + 172 + i * 200, 80, 8, 85);
 									setColor(16777215);
 								}
 							}
 							else
 							{
-								icon_draw(array6[i], (SCREEN_WIDTH - 854) / 2 + 172 + i * 200, 80, 2, 85);
+								icon_draw(tab_icons[i], (SCREEN_WIDTH - 854) / 2 + 172 + i * 200, 80, 2, 85);
 								setColor(16777215);
 							}
 						}
@@ -708,7 +708,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				if ((mnuFlg & 0x8000) == 0)
 				{
-					int num20 = scr_hensu[262 + show_chr];
+					int chr_no = scr_hensu[262 + show_chr];
 					cock_bg(588);
 					menu_top("装\u3000備", 1);
 					if (show_equ_sel == 0)
@@ -719,8 +719,8 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 					}
 					setColor(16777215);
-					draw_ptn(658 + num20 * 3, SCREEN_OFS_X + 87, 125);
-					if (scr_flg[101] == 1 && num20 == 0)
+					draw_ptn(658 + chr_no * 3, SCREEN_OFS_X + 87, 125);
+					if (scr_flg[101] == 1 && chr_no == 0)
 					{
 						draw_ptn(670, SCREEN_OFS_X + 5 + 9 + face_wa_tbl[1][0], 32 + face_wa_tbl[1][1]);
 					}
@@ -734,31 +734,31 @@ public partial class talveliaCanvas : MonoBehaviour
 						for (int i = 0; i < 4; i++)
 						{
 							int xs = SCREEN_CTR_X;
-							int num28 = 212 + i * 81;
+							int row_y = 212 + i * 81;
 							reset_clip();
 							setColor(16777215);
-							int num26 = 0;
+							int txt_style = 0;
 							if (i == selEqu && show_equ_sel == 0)
 							{
-								if (scr_hensu[soubi_idx_tbl[selEqu] + num20] >= 0)
+								if (scr_hensu[soubi_idx_tbl[selEqu] + chr_no] >= 0)
 								{
 									// Ids below 50 have no description here, so such an equip
 									// entry shows only its name.
-									if (scr_hensu[soubi_idx_tbl[i] + num20] >= 50)
+									if (scr_hensu[soubi_idx_tbl[i] + chr_no] >= 50)
 									{
 										setColor(16777215);
-										drawStringCenter(item_setumei_tbl[scr_hensu[soubi_idx_tbl[selEqu] + num20] << 1], SCREEN_CTR_X, 526);
-										drawStringCenter(get_pname_chg(item_setumei_tbl[(scr_hensu[soubi_idx_tbl[selEqu] + num20] << 1) + 1]), SCREEN_CTR_X, 562);
-										if ((item_dat_tbl[scr_hensu[soubi_idx_tbl[selEqu] + num20]][0] & 1) != 0)
+										drawStringCenter(item_setumei_tbl[scr_hensu[soubi_idx_tbl[selEqu] + chr_no] << 1], SCREEN_CTR_X, 526);
+										drawStringCenter(get_pname_chg(item_setumei_tbl[(scr_hensu[soubi_idx_tbl[selEqu] + chr_no] << 1) + 1]), SCREEN_CTR_X, 562);
+										if ((item_dat_tbl[scr_hensu[soubi_idx_tbl[selEqu] + chr_no]][0] & 1) != 0)
 										{
 											draw_ptn(146, SCREEN_OFS_X + 768, 596);
-											draw_kazu(wep_str_tbl[scr_hensu[soubi_idx_tbl[selEqu] + num20] - 50], 1, SCREEN_OFS_X + 863, 596);
+											draw_kazu(wep_str_tbl[scr_hensu[soubi_idx_tbl[selEqu] + chr_no] - 50], 1, SCREEN_OFS_X + 863, 596);
 											draw_ptn(13, SCREEN_OFS_X + 863 - 48, 596);
 										}
-										else if ((item_dat_tbl[scr_hensu[soubi_idx_tbl[selEqu] + num20]][0] & 2) != 0)
+										else if ((item_dat_tbl[scr_hensu[soubi_idx_tbl[selEqu] + chr_no]][0] & 2) != 0)
 										{
 											draw_ptn(147, SCREEN_OFS_X + 768, 596);
-											draw_kazu(amr_def_tbl[scr_hensu[soubi_idx_tbl[selEqu] + num20] - 110], 1, SCREEN_OFS_X + 863, 596);
+											draw_kazu(amr_def_tbl[scr_hensu[soubi_idx_tbl[selEqu] + chr_no] - 110], 1, SCREEN_OFS_X + 863, 596);
 											draw_ptn(13, SCREEN_OFS_X + 863 - 48, 596);
 										}
 									}
@@ -773,13 +773,13 @@ public partial class talveliaCanvas : MonoBehaviour
 									set_act_col();
 								}
 							}
-							if (scr_hensu[soubi_idx_tbl[i] + num20] >= 0)
+							if (scr_hensu[soubi_idx_tbl[i] + chr_no] >= 0)
 							{
-								drawString_sub(item_nam_tbl[scr_hensu[soubi_idx_tbl[i] + num20]], xs + 56, num28 + 14, num26);
+								drawString_sub(item_nam_tbl[scr_hensu[soubi_idx_tbl[i] + chr_no]], xs + 56, row_y + 14, txt_style);
 							}
 							else
 							{
-								drawString_sub("未装備", xs + 56, num28 + 14, num26);
+								drawString_sub("未装備", xs + 56, row_y + 14, txt_style);
 							}
 						}
 						draw_ptn_sub(318, SCREEN_OFS_X + 499, 227, 0, 30);
@@ -799,127 +799,127 @@ public partial class talveliaCanvas : MonoBehaviour
 					draw_ptn(150, SCREEN_OFS_X + 189, 423);
 					draw_ptn(149, SCREEN_OFS_X + 189, 451);
 					draw_ptn(151, SCREEN_OFS_X + 189, 479);
-					int num48 = scr_hensu[303 + num20] + scr_hensu[343 + num20] + scr_hensu[425 + num20] + scr_hensu[449 + num20];
-					if (scr_hensu[323 + num20] >= 50)
+					int cur_atk = scr_hensu[303 + chr_no] + scr_hensu[343 + chr_no] + scr_hensu[425 + chr_no] + scr_hensu[449 + chr_no];
+					if (scr_hensu[323 + chr_no] >= 50)
 					{
-						num48 += wep_atk_chg_chk(num20, scr_hensu[323 + num20]);
+						cur_atk += wep_atk_chg_chk(chr_no, scr_hensu[323 + chr_no]);
 					}
-					if (num48 > 9999)
+					if (cur_atk > 9999)
 					{
-						num48 = 9999;
+						cur_atk = 9999;
 					}
-					draw_kazu(num48, 1, SCREEN_OFS_X + 277, 339);
-					int num12 = scr_hensu[311 + num20] + scr_hensu[347 + num20] + scr_hensu[429 + num20] + scr_hensu[453 + num20];
-					if (scr_hensu[327 + num20] >= 110)
+					draw_kazu(cur_atk, 1, SCREEN_OFS_X + 277, 339);
+					int cur_def = scr_hensu[311 + chr_no] + scr_hensu[347 + chr_no] + scr_hensu[429 + chr_no] + scr_hensu[453 + chr_no];
+					if (scr_hensu[327 + chr_no] >= 110)
 					{
-						num12 += amr_def_tbl[scr_hensu[327 + num20] - 110];
+						cur_def += amr_def_tbl[scr_hensu[327 + chr_no] - 110];
 					}
-					if (num12 > 9999)
+					if (cur_def > 9999)
 					{
-						num12 = 9999;
+						cur_def = 9999;
 					}
-					draw_kazu(num12, 1, SCREEN_OFS_X + 277, 367);
-					int num11 = scr_hensu[303 + num20] + scr_hensu[343 + num20] + scr_hensu[425 + num20];
+					draw_kazu(cur_def, 1, SCREEN_OFS_X + 277, 367);
+					int num11 = scr_hensu[303 + chr_no] + scr_hensu[343 + chr_no] + scr_hensu[425 + chr_no];
 					draw_kazu(num11, 1, SCREEN_OFS_X + 277, 395);
-					int num29 = scr_hensu[315 + num20] + scr_hensu[355 + num20] + scr_hensu[437 + num20];
+					int num29 = scr_hensu[315 + chr_no] + scr_hensu[355 + chr_no] + scr_hensu[437 + chr_no];
 					draw_kazu(num29, 1, SCREEN_OFS_X + 277, 423);
-					int num10 = scr_hensu[311 + num20] + scr_hensu[347 + num20] + scr_hensu[429 + num20];
+					int num10 = scr_hensu[311 + chr_no] + scr_hensu[347 + chr_no] + scr_hensu[429 + chr_no];
 					draw_kazu(num10, 1, SCREEN_OFS_X + 277, 451);
-					int num30 = scr_hensu[319 + num20] + scr_hensu[351 + num20] + scr_hensu[433 + num20];
+					int num30 = scr_hensu[319 + chr_no] + scr_hensu[351 + chr_no] + scr_hensu[433 + chr_no];
 					draw_kazu(num30, 1, SCREEN_OFS_X + 277, 479);
 					// Preview of a candidate item: it is equipped temporarily with mode -2, the
 					// new stats are read, and then the previous item is restored. HP and SP are
 					// saved first because re-equipping changes them.
 					if (show_equ_sel != 0)
 					{
-						int rh = scr_hensu[soubi_idx_tbl[selEqu] + num20];
-						short rh2 = scr_hensu[287 + num20];
-						short rt = scr_hensu[295 + num20];
+						int rh = scr_hensu[soubi_idx_tbl[selEqu] + chr_no];
+						short saved_hp = scr_hensu[287 + chr_no];
+						short rt = scr_hensu[295 + chr_no];
 						item_soubi(selEqu, have_item_list[itemIdx], scr_hensu[262 + show_chr], -2);
-						int num31 = scr_hensu[303 + num20] + scr_hensu[343 + num20] + scr_hensu[425 + num20] + scr_hensu[449 + num20];
-						if (scr_hensu[323 + num20] >= 50)
+						int new_val = scr_hensu[303 + chr_no] + scr_hensu[343 + chr_no] + scr_hensu[425 + chr_no] + scr_hensu[449 + chr_no];
+						if (scr_hensu[323 + chr_no] >= 50)
 						{
-							num31 += wep_atk_chg_chk(num20, scr_hensu[323 + num20]);
+							new_val += wep_atk_chg_chk(chr_no, scr_hensu[323 + chr_no]);
 						}
-						if (num31 > 9999)
+						if (new_val > 9999)
 						{
-							num31 = 9999;
+							new_val = 9999;
 						}
-						int num22 = 0;
+						int diff_col = 0;
 						// Difference colour: 1 when the candidate lowers the stat, 2 when it
 						// raises it, 0 when equal.
-						if (num31 < num48)
+						if (new_val < cur_atk)
 						{
-							num22 = 1;
+							diff_col = 1;
 						}
-						else if (num31 > num48)
+						else if (new_val > cur_atk)
 						{
-							num22 = 2;
+							diff_col = 2;
 						}
-						kakko_num_draw(num31 - num48, SCREEN_OFS_X + 381, 339, 4, num22);
-						num31 = scr_hensu[311 + num20] + scr_hensu[347 + num20] + scr_hensu[429 + num20] + scr_hensu[453 + num20];
-						if (scr_hensu[327 + num20] >= 110)
+						kakko_num_draw(new_val - cur_atk, SCREEN_OFS_X + 381, 339, 4, diff_col);
+						new_val = scr_hensu[311 + chr_no] + scr_hensu[347 + chr_no] + scr_hensu[429 + chr_no] + scr_hensu[453 + chr_no];
+						if (scr_hensu[327 + chr_no] >= 110)
 						{
-							num31 += amr_def_tbl[scr_hensu[327 + num20] - 110];
+							new_val += amr_def_tbl[scr_hensu[327 + chr_no] - 110];
 						}
-						if (num31 > 9999)
+						if (new_val > 9999)
 						{
-							num31 = 9999;
+							new_val = 9999;
 						}
-						num22 = 0;
-						if (num31 < num12)
+						diff_col = 0;
+						if (new_val < cur_def)
 						{
-							num22 = 1;
+							diff_col = 1;
 						}
-						else if (num31 > num12)
+						else if (new_val > cur_def)
 						{
-							num22 = 2;
+							diff_col = 2;
 						}
-						kakko_num_draw(num31 - num12, SCREEN_OFS_X + 381, 367, 4, num22);
-						num31 = scr_hensu[303 + num20] + scr_hensu[343 + num20] + scr_hensu[425 + num20];
-						num22 = 0;
-						if (num31 < num11)
+						kakko_num_draw(new_val - cur_def, SCREEN_OFS_X + 381, 367, 4, diff_col);
+						new_val = scr_hensu[303 + chr_no] + scr_hensu[343 + chr_no] + scr_hensu[425 + chr_no];
+						diff_col = 0;
+						if (new_val < num11)
 						{
-							num22 = 1;
+							diff_col = 1;
 						}
-						else if (num31 > num11)
+						else if (new_val > num11)
 						{
-							num22 = 2;
+							diff_col = 2;
 						}
-						kakko_num_draw(num31 - num11, SCREEN_OFS_X + 381, 395, 4, num22);
-						num31 = scr_hensu[315 + num20] + scr_hensu[355 + num20] + scr_hensu[437 + num20];
-						num22 = 0;
-						if (num31 < num29)
+						kakko_num_draw(new_val - num11, SCREEN_OFS_X + 381, 395, 4, diff_col);
+						new_val = scr_hensu[315 + chr_no] + scr_hensu[355 + chr_no] + scr_hensu[437 + chr_no];
+						diff_col = 0;
+						if (new_val < num29)
 						{
-							num22 = 1;
+							diff_col = 1;
 						}
-						else if (num31 > num29)
+						else if (new_val > num29)
 						{
-							num22 = 2;
+							diff_col = 2;
 						}
-						kakko_num_draw(num31 - num29, SCREEN_OFS_X + 381, 423, 4, num22);
-						num31 = scr_hensu[311 + num20] + scr_hensu[347 + num20] + scr_hensu[429 + num20];
-						num22 = 0;
-						if (num31 < num10)
+						kakko_num_draw(new_val - num29, SCREEN_OFS_X + 381, 423, 4, diff_col);
+						new_val = scr_hensu[311 + chr_no] + scr_hensu[347 + chr_no] + scr_hensu[429 + chr_no];
+						diff_col = 0;
+						if (new_val < num10)
 						{
-							num22 = 1;
+							diff_col = 1;
 						}
-						else if (num31 > num10)
+						else if (new_val > num10)
 						{
-							num22 = 2;
+							diff_col = 2;
 						}
-						kakko_num_draw(num31 - num10, SCREEN_OFS_X + 381, 451, 4, num22);
-						num31 = scr_hensu[319 + num20] + scr_hensu[351 + num20] + scr_hensu[433 + num20];
-						num22 = 0;
-						if (num31 < num30)
+						kakko_num_draw(new_val - num10, SCREEN_OFS_X + 381, 451, 4, diff_col);
+						new_val = scr_hensu[319 + chr_no] + scr_hensu[351 + chr_no] + scr_hensu[433 + chr_no];
+						diff_col = 0;
+						if (new_val < num30)
 						{
-							num22 = 1;
+							diff_col = 1;
 						}
-						else if (num31 > num30)
+						else if (new_val > num30)
 						{
-							num22 = 2;
+							diff_col = 2;
 						}
-						kakko_num_draw(num31 - num30, SCREEN_OFS_X + 381, 479, 4, num22);
+						kakko_num_draw(new_val - num30, SCREEN_OFS_X + 381, 479, 4, diff_col);
 						// 9999 is the unequip entry, used to restore an empty slot.
 						if (rh >= 0)
 						{
@@ -932,44 +932,44 @@ public partial class talveliaCanvas : MonoBehaviour
 						// The equip candidate list is rebuilt after the swap so it matches the
 						// restored equipment.
 						soubi_list_set(scr_hensu[262 + show_chr], selEqu);
-						scr_hensu[287 + num20] = rh2;
-						scr_hensu[295 + num20] = rt;
+						scr_hensu[287 + chr_no] = saved_hp;
+						scr_hensu[295 + chr_no] = rt;
 						// Restored HP and SP are clamped to the max computed from the restored
 						// equipment.
-						if (scr_hensu[287 + num20] > scr_hensu[291 + num20] + scr_hensu[335 + num20] + scr_hensu[274 + num20])
+						if (scr_hensu[287 + chr_no] > scr_hensu[291 + chr_no] + scr_hensu[335 + chr_no] + scr_hensu[274 + chr_no])
 						{
-							scr_hensu[287 + num20] = (short)(scr_hensu[291 + num20] + scr_hensu[335 + num20] + scr_hensu[274 + num20]);
+							scr_hensu[287 + chr_no] = (short)(scr_hensu[291 + chr_no] + scr_hensu[335 + chr_no] + scr_hensu[274 + chr_no]);
 						}
-						if (scr_hensu[295 + num20] > scr_hensu[299 + num20] + scr_hensu[339 + num20] + scr_hensu[278 + num20])
+						if (scr_hensu[295 + chr_no] > scr_hensu[299 + chr_no] + scr_hensu[339 + chr_no] + scr_hensu[278 + chr_no])
 						{
-							scr_hensu[295 + num20] = (short)(scr_hensu[299 + num20] + scr_hensu[339 + num20] + scr_hensu[278 + num20]);
+							scr_hensu[295 + chr_no] = (short)(scr_hensu[299 + chr_no] + scr_hensu[339 + chr_no] + scr_hensu[278 + chr_no]);
 						}
 					}
-					int num32 = itemIdxSta;
-					int num33 = 0;
-					if (scr_hensu[soubi_idx_tbl[selEqu] + num20] >= 50)
+					int list_idx = itemIdxSta;
+					int cur_power = 0;
+					if (scr_hensu[soubi_idx_tbl[selEqu] + chr_no] >= 50)
 					{
 						if (selEqu == 0)
 						{
-							num33 = wep_atk_chg_chk(num20, scr_hensu[soubi_idx_tbl[selEqu] + num20]);
+							cur_power = wep_atk_chg_chk(chr_no, scr_hensu[soubi_idx_tbl[selEqu] + chr_no]);
 						}
 						else if (selEqu == 1)
 						{
-							num33 = amr_def_tbl[scr_hensu[soubi_idx_tbl[selEqu] + num20] - 110];
+							cur_power = amr_def_tbl[scr_hensu[soubi_idx_tbl[selEqu] + chr_no] - 110];
 						}
 					}
 					if (show_equ_sel != 0)
 					{
 						// The equip list shows 4 rows, or 5 while scrolling, with one item per
 						// row, so the scroll step here is 1 instead of 2.
-						int num34 = 4;
+						int cell_cnt = 4;
 						int y = 0;
 						if (sbar_list_ofs_cnt % 3 > 0)
 						{
-							num34 = 5;
-							if (sbar_vec > 0 && num32 >= 1)
+							cell_cnt = 5;
+							if (sbar_vec > 0 && list_idx >= 1)
 							{
-								num32--;
+								list_idx--;
 							}
 							if (sbar_vec < 0)
 							{
@@ -979,83 +979,83 @@ public partial class talveliaCanvas : MonoBehaviour
 						else if (sbar_list_ofs_y != 0)
 						{
 							y = sbar_list_ofs_y;
-							num34 = 5;
-							if (sbar_list_ofs_y > 0 && num32 >= 1)
+							cell_cnt = 5;
+							if (sbar_list_ofs_y > 0 && list_idx >= 1)
 							{
-								num32--;
+								list_idx--;
 								y -= 81;
 							}
 						}
-						for (int i = 0; i < num34; i++, num32++)
+						for (int i = 0; i < cell_cnt; i++, list_idx++)
 						{
-							int num24 = SCREEN_OFS_X + 420;
-							int num25 = 211 + i * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
-							window_draw(num24, num25, 418, 60, 2);
-							if (num32 >= have_item_list_max)
+							int cell_x = SCREEN_OFS_X + 420;
+							int cell_y = 211 + i * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
+							window_draw(cell_x, cell_y, 418, 60, 2);
+							if (list_idx >= have_item_list_max)
 							{
 								continue;
 							}
 							reset_clip();
 							setColor(16777215);
-							int num26 = 0;
-							if (num32 == itemIdx && show_equ_sel != 0)
+							int txt_style = 0;
+							if (list_idx == itemIdx && show_equ_sel != 0)
 							{
 								if ((mnuFlg & 0x80000) == 0)
 								{
 									if (show_equ_sel == 1)
 									{
-										window_draw(num24, num25, 418, 60, 4);
+										window_draw(cell_x, cell_y, 418, 60, 4);
 									}
 								}
 								else
 								{
-									window_draw(num24, num25, 418, 60, 8);
+									window_draw(cell_x, cell_y, 418, 60, 8);
 								}
 								set_act_col();
-								num26 |= 4;
+								txt_style |= 4;
 							}
 							// The 9999 entry is the unequip row and has no icon or counts.
-							if (have_item_list[num32] == 9999)
+							if (have_item_list[list_idx] == 9999)
 							{
 								reset_clip();
 								float gameFontSize = Java.Graphics.GetGameFontSize();
 								Java.Graphics.SetGameFontSize(26f);
-								drawString_sub("装備解除", num24 + 14, num25 + 15, num26);
+								drawString_sub("装備解除", cell_x + 14, cell_y + 15, txt_style);
 								Java.Graphics.SetGameFontSize(gameFontSize);
 								continue;
 							}
 							int[] array = new int[4] { 318, 324, 326, 326 };
-							draw_ptn_sub(array[selEqu], num24 + 14, num25 + 15 + 2, 0, 30);
+							draw_ptn_sub(array[selEqu], cell_x + 14, cell_y + 15 + 2, 0, 30);
 							reset_clip();
-							float gameFontSize2 = Java.Graphics.GetGameFontSize();
+							float saved_font_size = Java.Graphics.GetGameFontSize();
 							Java.Graphics.SetGameFontSize(26f);
-							drawString_sub(item_nam_tbl[have_item_list[num32]], num24 + 46, num25 + 15, num26);
-							Java.Graphics.SetGameFontSize(gameFontSize2);
-							draw_kazu_img(get_have_item_num(have_item_list[num32], 0), 1, num24 + 391 - 20, num25 + 16, 4, 1);
-							draw_ptn(111, num24 + 391 - 20 - 38, num25 + 16);
-							draw_kazu_img(get_have_item_num(have_item_list[num32], 1), 1, num24 + 391 - 20 - 57, num25 + 16, 4, 1);
+							drawString_sub(item_nam_tbl[have_item_list[list_idx]], cell_x + 46, cell_y + 15, txt_style);
+							Java.Graphics.SetGameFontSize(saved_font_size);
+							draw_kazu_img(get_have_item_num(have_item_list[list_idx], 0), 1, cell_x + 391 - 20, cell_y + 16, 4, 1);
+							draw_ptn(111, cell_x + 391 - 20 - 38, cell_y + 16);
+							draw_kazu_img(get_have_item_num(have_item_list[list_idx], 1), 1, cell_x + 391 - 20 - 57, cell_y + 16, 4, 1);
 							// Rows 2 and 3 have no stat comparison value.
 							if (selEqu >= 2)
 							{
 								continue;
 							}
-							int num35 = 0;
+							int cand_power = 0;
 							if (selEqu == 0)
 							{
-								num35 = wep_atk_chg_chk(num20, have_item_list[num32]);
+								cand_power = wep_atk_chg_chk(chr_no, have_item_list[list_idx]);
 							}
 							if (selEqu == 1)
 							{
-								num35 = amr_def_tbl[have_item_list[num32] - 110];
+								cand_power = amr_def_tbl[have_item_list[list_idx] - 110];
 							}
-							int num22 = 0;
-							if (num35 > num33)
+							int diff_col = 0;
+							if (cand_power > cur_power)
 							{
-								num22 = 2;
+								diff_col = 2;
 							}
-							else if (num35 < num33)
+							else if (cand_power < cur_power)
 							{
-								num22 = 1;
+								diff_col = 1;
 							}
 						}
 						draw_ptn_sub(315, SCREEN_OFS_X + 50, 15, 0, 100, 170);
@@ -1090,7 +1090,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						reset_clip();
 						draw_item_bar_sub(itemIdxSta, 4, have_item_list_max, 1);
 					}
-					chr_select_icon(num20);
+					chr_select_icon(chr_no);
 				}
 			}
 			else if (selMnu == 5)
@@ -1137,24 +1137,24 @@ public partial class talveliaCanvas : MonoBehaviour
 				icon_draw(-1, SCREEN_OFS_X + 524 + selSubPos * 142, 140 + selPos * 118, 4, 70);
 				for (int i = 0; i < player_max; i++)
 				{
-					int num20 = scr_hensu[262 + i];
+					int chr_no = scr_hensu[262 + i];
 					// scr_hensu[479 + character] is the column (0 or 1) the character stands in.
-					int num36 = scr_hensu[479 + num20];
-					int num49 = i;
-					num36 = SCREEN_OFS_X + 572 + num36 * 142;
-					num49 = 218 + num49 * 118;
-					int num16 = btl_ptn_start[num20];
+					int spr_x = scr_hensu[479 + chr_no];
+					int spr_y = i;
+					spr_x = SCREEN_OFS_X + 572 + spr_x * 142;
+					spr_y = 218 + spr_y * 118;
+					int ptn_no = btl_ptn_start[chr_no];
 					if (i == selPos)
 					{
 						// Only the selected character animates. Entry [0] of its idle table is the
 						// cycle length and the frame advances every 2 ticks.
-						num16 = btl_ptn_start[num20] + idling_ptn_tbl[num20][(sysTim % idling_ptn_tbl[num20][0] >> 1) + 1];
+						ptn_no = btl_ptn_start[chr_no] + idling_ptn_tbl[chr_no][(sysTim % idling_ptn_tbl[chr_no][0] >> 1) + 1];
 						nor_3d_init(1);
 						act_cha_light();
 					}
 					// ptn_senter_point holds an (x, y) anchor pair per pattern, starting at
 					// pattern 475, so battle patterns must be 475 or above.
-					draw_ptn_sub(num16, num36 - ptn_senter_point[num16 - 475 << 1], num49 - ptn_senter_point[(num16 - 475 << 1) + 1], 0, 100);
+					draw_ptn_sub(ptn_no, spr_x - ptn_senter_point[ptn_no - 475 << 1], spr_y - ptn_senter_point[(ptn_no - 475 << 1) + 1], 0, 100);
 					// The 3D state is flushed and reset per character so the lighting for the
 					// selected one does not carry over.
 					i3d_flush();
@@ -1169,19 +1169,19 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			else if (selMnu == 6)
 			{
-				int[] array7 = new int[2] { 15, 16 };
+				int[] quest_tab_icons = new int[2] { 15, 16 };
 				cock_bg(588);
 				menu_top("リスト", 0);
 				float gameFontSize = Java.Graphics.GetGameFontSize();
-				int num23 = 6;
+				int cell_cnt = 6;
 				int y = 0;
-				int num20 = itemIdxSta;
+				int list_idx = itemIdxSta;
 				if (sbar_list_ofs_cnt % 3 > 0)
 				{
-					num23 = 8;
-					if (sbar_vec > 0 && num20 >= 2)
+					cell_cnt = 8;
+					if (sbar_vec > 0 && list_idx >= 2)
 					{
-						num20 -= 2;
+						list_idx -= 2;
 					}
 					if (sbar_vec < 0)
 					{
@@ -1191,49 +1191,49 @@ public partial class talveliaCanvas : MonoBehaviour
 				else if (sbar_list_ofs_y != 0)
 				{
 					y = sbar_list_ofs_y;
-					num23 = 8;
-					if (sbar_list_ofs_y > 0 && num20 >= 2)
+					cell_cnt = 8;
+					if (sbar_list_ofs_y > 0 && list_idx >= 2)
 					{
-						num20 -= 2;
+						list_idx -= 2;
 						y -= 81;
 					}
 				}
-				int num37 = 0;
-				for (int i = 0; i < num23; i++, num20++)
+				int quest_no = 0;
+				for (int i = 0; i < cell_cnt; i++, list_idx++)
 				{
-					int num24 = SCREEN_OFS_X + 106 + i % 2 * 380;
-					int num25 = 217 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
-					window_draw(num24, num25, 368, 60, 2);
-					if (num20 >= have_item_list_max)
+					int cell_x = SCREEN_OFS_X + 106 + i % 2 * 380;
+					int cell_y = 217 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
+					window_draw(cell_x, cell_y, 368, 60, 2);
+					if (list_idx >= have_item_list_max)
 					{
 						continue;
 					}
-					int num26 = 0;
+					int txt_style = 0;
 					setColor(16777215);
-					if (num20 == itemIdx && show_quest_sel != 0)
+					if (list_idx == itemIdx && show_quest_sel != 0)
 					{
-						window_draw(num24, num25, 368, 60, 4);
+						window_draw(cell_x, cell_y, 368, 60, 4);
 						set_act_col();
-						num26 |= 4;
+						txt_style |= 4;
 					}
 					if (show_quest == 0)
 					{
-						draw_ptn(265, num24 + 12, num25 + 15);
+						draw_ptn(265, cell_x + 12, cell_y + 15);
 					}
 					else
 					{
-						draw_ptn(266, num24 + 12, num25 + 15);
+						draw_ptn(266, cell_x + 12, cell_y + 15);
 					}
-					draw_kazu_img(num20 + 1, 2, num24 + 86, num25 + 15, 4, 1);
+					draw_kazu_img(list_idx + 1, 2, cell_x + 86, cell_y + 15, 4, 1);
 					// Each quest tab has 46 entries in quest_narabi_tbl. A quest state of 0 means
 					// not taken, 1 means in progress, 2 means solved, and any other value means it
 					// can be taken again.
-					num37 = quest_narabi_tbl[num20 + show_quest * 46];
-					if (scr_flg[400 + num37] == 0)
+					quest_no = quest_narabi_tbl[list_idx + show_quest * 46];
+					if (scr_flg[400 + quest_no] == 0)
 					{
 						Java.Graphics.SetGameFontSize(24f);
-						drawString_sub("？？？？？？？？？？", num24 + 111, num25 + 18, num26);
-						if (num20 == itemIdx && show_quest_sel != 0)
+						drawString_sub("？？？？？？？？？？", cell_x + 111, cell_y + 18, txt_style);
+						if (list_idx == itemIdx && show_quest_sel != 0)
 						{
 							setColor(16777215);
 							drawString("まだ受注していないクエストです｡", SCREEN_OFS_X + 154, 474);
@@ -1243,23 +1243,23 @@ public partial class talveliaCanvas : MonoBehaviour
 					else
 					{
 						Java.Graphics.SetGameFontSize(24f);
-						drawString_sub(get_pname_chg(quest_name_tbl[num37]), num24 + 111, num25 + 18, num26);
+						drawString_sub(get_pname_chg(quest_name_tbl[quest_no]), cell_x + 111, cell_y + 18, txt_style);
 						Java.Graphics.SetGameFontSize(gameFontSize);
-						if (num20 == itemIdx && show_quest_sel != 0)
+						if (list_idx == itemIdx && show_quest_sel != 0)
 						{
 							Java.Graphics.SetGameFontSize(24f);
 							for (int j = 0; j < 5; j++)
 							{
 								setColor(16777215);
-								drawString(get_pname_chg(quest_setumei_tbl[num37][j]), SCREEN_OFS_X + 154, 474 + j * 28);
+								drawString(get_pname_chg(quest_setumei_tbl[quest_no][j]), SCREEN_OFS_X + 154, 474 + j * 28);
 							}
 							Java.Graphics.SetGameFontSize(48f);
-							if (scr_flg[400 + num37] == 1)
+							if (scr_flg[400 + quest_no] == 1)
 							{
 								setColor(8126286);
 								drawString("進行中", SCREEN_OFS_X + 682, 560);
 							}
-							else if (scr_flg[400 + num37] == 2)
+							else if (scr_flg[400 + quest_no] == 2)
 							{
 								setColor(16777215);
 								drawString("解決済", SCREEN_OFS_X + 682, 560);
@@ -1271,7 +1271,7 @@ public partial class talveliaCanvas : MonoBehaviour
 							}
 							Java.Graphics.SetGameFontSize(gameFontSize);
 						}
-						num37++;
+						quest_no++;
 					}
 				}
 				draw_ptn_sub(315, SCREEN_OFS_X + 50, 15, 0, 100, 170);
@@ -1282,9 +1282,9 @@ public partial class talveliaCanvas : MonoBehaviour
 				// selected row is scrolled out of view.
 				if (itemIdx != -1)
 				{
-					num37 = quest_narabi_tbl[itemIdx + show_quest * 46];
+					quest_no = quest_narabi_tbl[itemIdx + show_quest * 46];
 				}
-				if (scr_flg[400 + num37] == 0)
+				if (scr_flg[400 + quest_no] == 0)
 				{
 					Java.Graphics.SetGameFontSize(24f);
 					if (itemIdx != -1 && show_quest_sel != 0)
@@ -1294,21 +1294,21 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					Java.Graphics.SetGameFontSize(gameFontSize);
 				}
-				else if (scr_flg[400 + num37] != 0 && itemIdx != -1 && show_quest_sel != 0)
+				else if (scr_flg[400 + quest_no] != 0 && itemIdx != -1 && show_quest_sel != 0)
 				{
 					Java.Graphics.SetGameFontSize(24f);
 					for (int i = 0; i < 5; i++)
 					{
 						setColor(16777215);
-						drawString(get_pname_chg(quest_setumei_tbl[num37][i]), SCREEN_OFS_X + 154, 474 + i * 28);
+						drawString(get_pname_chg(quest_setumei_tbl[quest_no][i]), SCREEN_OFS_X + 154, 474 + i * 28);
 					}
 					Java.Graphics.SetGameFontSize(48f);
-					if (scr_flg[400 + num37] == 1)
+					if (scr_flg[400 + quest_no] == 1)
 					{
 						setColor(8126286);
 						drawString("進行中", SCREEN_OFS_X + 682, 560);
 					}
-					else if (scr_flg[400 + num37] == 2)
+					else if (scr_flg[400 + quest_no] == 2)
 					{
 						setColor(16777215);
 						drawString("解決済", SCREEN_OFS_X + 682, 560);
@@ -1322,25 +1322,25 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				for (int i = 0; i < 2; i++)
 				{
-					int num26 = 1;
+					int txt_style = 1;
 					if (i == selGrp)
 					{
 						reset_clip();
 						if (show_quest_sel == 0)
 						{
-							icon_draw(array7[i], SCREEN_OFS_X + 320 + i * 202, 85, 4, 80);
+							icon_draw(quest_tab_icons[i], SCREEN_OFS_X + 320 + i * 202, 85, 4, 80);
 							set_act_col();
-							num26 |= 4;
+							txt_style |= 4;
 						}
 						else
 						{
-							icon_draw(array7[i], SCREEN_OFS_X + 320 + i * 202, 85, 8, 80);
+							icon_draw(quest_tab_icons[i], SCREEN_OFS_X + 320 + i * 202, 85, 8, 80);
 							setColor(16777215);
 						}
 					}
 					else
 					{
-						icon_draw(array7[i], SCREEN_OFS_X + 320 + i * 202, 85, 2, 80);
+						icon_draw(quest_tab_icons[i], SCREEN_OFS_X + 320 + i * 202, 85, 2, 80);
 						setColor(16777215);
 					}
 				}
@@ -1397,16 +1397,16 @@ public partial class talveliaCanvas : MonoBehaviour
 		{
 			cock_bg(588);
 			ac_bar(SCREEN_OFS_X + 103, 154, 752);
-			int num38;
+			int act_row;
 			if (item_use_mode == 6 || item_use_mode == 2)
 			{
-				num38 = STATUS_KCHECK_NOCHECK;
+				act_row = STATUS_KCHECK_NOCHECK;
 			}
 			else
 			{
-				num38 = selUse;
+				act_row = selUse;
 			}
-			party_stat_draw(2, num38, -1);
+			party_stat_draw(2, act_row, -1);
 			reset_clip();
 			setColor(16777215);
 			drawString("誰に？", SCREEN_OFS_X + 148, 82);
@@ -1423,17 +1423,17 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				setColor(16777215);
 				drawString_sub("MAX:使用可能な限度まで使う", SCREEN_OFS_X + 480, 580, 1);
-				int num20 = (((mnuFlg & 0x80) != 0) ? use_item_num : have_item_list[itemIdx]);
+				int item_no = (((mnuFlg & 0x80) != 0) ? use_item_num : have_item_list[itemIdx]);
 				setColor(16777215);
-				drawString_sub(item_nam_tbl[num20], SCREEN_OFS_X + 482, 82, 0);
-				drawString_sub(item_setumei_tbl[num20 << 1], SCREEN_OFS_X + 484, 119, 1);
-				if (num20 < 190)
+				drawString_sub(item_nam_tbl[item_no], SCREEN_OFS_X + 482, 82, 0);
+				drawString_sub(item_setumei_tbl[item_no << 1], SCREEN_OFS_X + 484, 119, 1);
+				if (item_no < 190)
 				{
-					draw_kazu_img(scr_flg[560 + num20], 1, SCREEN_OFS_X + 793, 84, 4, 1);
+					draw_kazu_img(scr_flg[560 + item_no], 1, SCREEN_OFS_X + 793, 84, 4, 1);
 				}
 				else
 				{
-					draw_kazu_img(scr_flg[500 + num20 - 190], 1, SCREEN_OFS_X + 793, 84, 4, 1);
+					draw_kazu_img(scr_flg[500 + item_no - 190], 1, SCREEN_OFS_X + 793, 84, 4, 1);
 				}
 			}
 			num |= 0x2080;
@@ -1517,13 +1517,13 @@ public partial class talveliaCanvas : MonoBehaviour
 			// results are shown.
 			for (int i = 0; i < btl_ply_max; i++)
 			{
-				int num20 = scr_hensu[262 + i];
-				scr_hensu[287 + num20] = (short)btl_chr_hp[i];
-				scr_hensu[295 + num20] = (short)btl_chr_sp[i];
+				int chr_no = scr_hensu[262 + i];
+				scr_hensu[287 + chr_no] = (short)btl_chr_hp[i];
+				scr_hensu[295 + chr_no] = (short)btl_chr_sp[i];
 			}
 			for (int i = 0; i < player_max; i++)
 			{
-				int num20 = scr_hensu[262 + i];
+				int chr_no = scr_hensu[262 + i];
 				if ((result_phase & 1) != 0)
 				{
 					// Once a level-up slide has finished, its banner stays in place showing the
@@ -1534,25 +1534,25 @@ public partial class talveliaCanvas : MonoBehaviour
 						setHutiColor(16711680);
 						setColor(16773632);
 						Java.Graphics.SetGameFontSize(36f);
-						drawString_sub("LVが" + (scr_hensu[282 + num20] + 1) + "にUP", SCREEN_OFS_X + 476, 200 + i * 104, 5);
+						drawString_sub("LVが" + (scr_hensu[282 + chr_no] + 1) + "にUP", SCREEN_OFS_X + 476, 200 + i * 104, 5);
 						Java.Graphics.SetGameFontSize(gameFontSize);
 					}
 					if (lvup_cnt[3][i] > 0)
 					{
 						// The slide runs over frames 0..4, and the x offset is 800*(4-n)/4: 800,
 						// 600, 400, 200, then 0.
-						int num39 = lvup_ani[3][i];
-						if (num39 > 4)
+						int slide_frame = lvup_ani[3][i];
+						if (slide_frame > 4)
 						{
-							num39 = 4;
+							slide_frame = 4;
 						}
-						window_draw(SCREEN_OFS_X + 160 + 800 * (4 - num39) / 4, 190 + i * 104, 630, 56, 64);
+						window_draw(SCREEN_OFS_X + 160 + 800 * (4 - slide_frame) / 4, 190 + i * 104, 630, 56, 64);
 						setHutiColor(16711680);
 						setColor(16773632);
 						Java.Graphics.SetGameFontSize(36f);
 						// During the slide the level has not been raised yet, so the label adds 2
 						// to show the coming level.
-						drawString_sub("LVが" + (scr_hensu[282 + num20] + 2) + "にUP", SCREEN_OFS_X + 476 + 800 * (4 - num39) / 4, 200 + i * 104, 5);
+						drawString_sub("LVが" + (scr_hensu[282 + chr_no] + 2) + "にUP", SCREEN_OFS_X + 476 + 800 * (4 - slide_frame) / 4, 200 + i * 104, 5);
 						Java.Graphics.SetGameFontSize(gameFontSize);
 						lvup_ani[3][i]++;
 						// After the fifth frame one pending level is applied: the count drops, the
@@ -1562,8 +1562,8 @@ public partial class talveliaCanvas : MonoBehaviour
 						{
 							lvup_cnt[3][i]--;
 							lvup_ani[3][i] = 0;
-							scr_hensu[282 + num20]++;
-							lvup_dat_set(num20, 1);
+							scr_hensu[282 + chr_no]++;
+							lvup_dat_set(chr_no, 1);
 							lvup_ani2[3][i] = 1;
 						}
 					}
@@ -1574,19 +1574,19 @@ public partial class talveliaCanvas : MonoBehaviour
 			{
 				for (int i = 0; i < player_max; i++)
 				{
-					int num20 = scr_hensu[262 + i];
+					int chr_no = scr_hensu[262 + i];
 					// Skill banners are skipped for characters with no HP or with no skills left
 					// to show.
-					if (scr_hensu[287 + num20] <= 0 || get_skill_tbl_idx[i] >= now_get_skill_max(i))
+					if (scr_hensu[287 + chr_no] <= 0 || get_skill_tbl_idx[i] >= now_get_skill_max(i))
 					{
 						continue;
 					}
 					if (btl_get_skill[i][get_skill_tbl_idx[i]] != -1)
 					{
-						int num40 = lvup_ani[0][i];
-						if (num40 > 4)
+						int slide_frame = lvup_ani[0][i];
+						if (slide_frame > 4)
 						{
-							num40 = 4;
+							slide_frame = 4;
 						}
 						// The previously learned skill stays visible under the new one as it
 						// slides in.
@@ -1599,11 +1599,11 @@ public partial class talveliaCanvas : MonoBehaviour
 							drawString_sub(skill_name_tbl[btl_get_skill[i][get_skill_tbl_idx[i] - 1] - 1] + "を習得！", SCREEN_OFS_X + 476, 200 + i * 104, 5);
 							Java.Graphics.SetGameFontSize(gameFontSize);
 						}
-						window_draw(SCREEN_OFS_X + 160 + 800 * (4 - num40) / 4, 190 + i * 104, 630, 56, 64);
+						window_draw(SCREEN_OFS_X + 160 + 800 * (4 - slide_frame) / 4, 190 + i * 104, 630, 56, 64);
 						setHutiColor(16711680);
 						setColor(16773632);
 						Java.Graphics.SetGameFontSize(36f);
-						drawString_sub(skill_name_tbl[btl_get_skill[i][get_skill_tbl_idx[i]] - 1] + "を習得！", SCREEN_OFS_X + 476 + 800 * (4 - num40) / 4, 200 + i * 104, 5);
+						drawString_sub(skill_name_tbl[btl_get_skill[i][get_skill_tbl_idx[i]] - 1] + "を習得！", SCREEN_OFS_X + 476 + 800 * (4 - slide_frame) / 4, 200 + i * 104, 5);
 						Java.Graphics.SetGameFontSize(gameFontSize);
 					}
 					lvup_ani[0][i]++;
@@ -1662,7 +1662,7 @@ public partial class talveliaCanvas : MonoBehaviour
 					}
 					if (btlaniTime == 4)
 					{
-						int num41 = 0;
+						int shown_cnt = 0;
 						reset_clip();
 						setFont(fonts);
 						setColor(16777215);
@@ -1672,30 +1672,30 @@ public partial class talveliaCanvas : MonoBehaviour
 						for (int i = 0; i < get_item_cnt; i++)
 						{
 							bool flag = false;
-							int num39 = 0;
+							int drop_cnt = 0;
 							for (int k = 0; k < get_item_cnt; k++)
 							{
 								if (getItem[i] == getItem[k])
 								{
-									num39++;
+									drop_cnt++;
 								}
 							}
-							if (num39 == 1)
+							if (drop_cnt == 1)
 							{
 								flag = true;
 							}
 							else
 							{
-								int num50 = -1;
+								int prev_idx = -1;
 								if (i != 0)
 								{
-									num50 = i - 1;
-									while (num50 >= 0 && getItem[i] != getItem[num50])
+									prev_idx = i - 1;
+									while (prev_idx >= 0 && getItem[i] != getItem[prev_idx])
 									{
-										num50--;
+										prev_idx--;
 									}
 								}
-								if (num50 == -1)
+								if (prev_idx == -1)
 								{
 									flag = true;
 								}
@@ -1705,10 +1705,10 @@ public partial class talveliaCanvas : MonoBehaviour
 								reset_clip();
 								setColor(16777215);
 								setHutiColor(0);
-								draw_ptn_sub(item_icon_ptn_get(getItem[i]), SCREEN_OFS_X + 308, 228 + 48 * num41, 0, 30);
-								drawString_sub(item_nam_tbl[getItem[i]], SCREEN_OFS_X + 339, 223 + 48 * num41, 4);
-								draw_kazu_img(num39, 1, SCREEN_OFS_X + 623, 228 + 48 * num41, 4, 1);
-								num41++;
+								draw_ptn_sub(item_icon_ptn_get(getItem[i]), SCREEN_OFS_X + 308, 228 + 48 * shown_cnt, 0, 30);
+								drawString_sub(item_nam_tbl[getItem[i]], SCREEN_OFS_X + 339, 223 + 48 * shown_cnt, 4);
+								draw_kazu_img(drop_cnt, 1, SCREEN_OFS_X + 623, 228 + 48 * shown_cnt, 4, 1);
+								shown_cnt++;
 							}
 						}
 						draw_ptn(133, SCREEN_OFS_X + 783, 381 + curTim);
@@ -1738,20 +1738,20 @@ public partial class talveliaCanvas : MonoBehaviour
 		{
 			// The acting character is the front of the action queue, mapped from party slot to
 			// character index.
-			int num51 = scr_hensu[262 + btl_act_que_tbl[0]];
+			int act_chr = scr_hensu[262 + btl_act_que_tbl[0]];
 			window_draw(SCREEN_OFS_X + 48, 58, 862, 576, 1);
 			party_stat_draw(3, -1, btl_act_que_tbl[0]);
 			if (item_show_mode == 1)
 			{
-				int num42 = 6;
+				int cell_cnt = 6;
 				int y = 0;
-				int num20 = itemIdxSta;
+				int list_idx = itemIdxSta;
 				if (sbar_list_ofs_cnt % 3 > 0)
 				{
-					num42 = 8;
-					if (sbar_vec > 0 && num20 >= 2)
+					cell_cnt = 8;
+					if (sbar_vec > 0 && list_idx >= 2)
 					{
-						num20 -= 2;
+						list_idx -= 2;
 					}
 					if (sbar_vec < 0)
 					{
@@ -1761,42 +1761,42 @@ public partial class talveliaCanvas : MonoBehaviour
 				else if (sbar_list_ofs_y != 0)
 				{
 					y = sbar_list_ofs_y;
-					num42 = 8;
-					if (sbar_list_ofs_y > 0 && num20 >= 2)
+					cell_cnt = 8;
+					if (sbar_list_ofs_y > 0 && list_idx >= 2)
 					{
-						num20 -= 2;
+						list_idx -= 2;
 						y -= 81;
 					}
 				}
-				for (int i = 0; i < num42; i++, num20++)
+				for (int i = 0; i < cell_cnt; i++, list_idx++)
 				{
-					int num24 = SCREEN_OFS_X + 106 + i % 2 * 380;
-					int num25 = 144 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
-					window_draw(num24, num25, 368, 60, 2);
-					if (num20 >= have_item_list_max)
+					int cell_x = SCREEN_OFS_X + 106 + i % 2 * 380;
+					int cell_y = 144 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
+					window_draw(cell_x, cell_y, 368, 60, 2);
+					if (list_idx >= have_item_list_max)
 					{
 						continue;
 					}
-					int num26 = 0;
+					int txt_style = 0;
 					setColor(16777215);
-					if (num20 == itemIdx)
+					if (list_idx == itemIdx)
 					{
-						window_draw(num24, num25, 368, 60, 4);
+						window_draw(cell_x, cell_y, 368, 60, 4);
 						set_act_col();
-						num26 |= 4;
+						txt_style |= 4;
 					}
 					float gameFontSize = Java.Graphics.GetGameFontSize();
 					Java.Graphics.SetGameFontSize(26f);
-					drawString_sub(item_nam_tbl[have_item_list[num20]], num24 + 46, num25 + 12, num26);
+					drawString_sub(item_nam_tbl[have_item_list[list_idx]], cell_x + 46, cell_y + 12, txt_style);
 					Java.Graphics.SetGameFontSize(gameFontSize);
-					draw_ptn_sub(177, num24 + 14 + 12, num25 + 16, 0, 30);
-					if (have_item_list[num20] < 190)
+					draw_ptn_sub(177, cell_x + 14 + 12, cell_y + 16, 0, 30);
+					if (have_item_list[list_idx] < 190)
 					{
-						draw_kazu_img(scr_flg[560 + have_item_list[num20]], 1, num24 + 330, num25 + 16, 4, 1);
+						draw_kazu_img(scr_flg[560 + have_item_list[list_idx]], 1, cell_x + 330, cell_y + 16, 4, 1);
 					}
 					else
 					{
-						draw_kazu_img(scr_flg[500 + have_item_list[num20] - 190], 1, num24 + 330, num25 + 16, 4, 1);
+						draw_kazu_img(scr_flg[500 + have_item_list[list_idx] - 190], 1, cell_x + 330, cell_y + 16, 4, 1);
 					}
 					reset_clip();
 				}
@@ -1824,15 +1824,15 @@ public partial class talveliaCanvas : MonoBehaviour
 			}
 			else
 			{
-				int num42 = 6;
+				int cell_cnt = 6;
 				int y = 0;
-				int num20 = itemIdxSta;
+				int list_idx = itemIdxSta;
 				if (sbar_list_ofs_cnt % 3 > 0)
 				{
-					num42 = 8;
-					if (sbar_vec > 0 && num20 >= 2)
+					cell_cnt = 8;
+					if (sbar_vec > 0 && list_idx >= 2)
 					{
-						num20 -= 2;
+						list_idx -= 2;
 					}
 					if (sbar_vec < 0)
 					{
@@ -1842,44 +1842,44 @@ public partial class talveliaCanvas : MonoBehaviour
 				else if (sbar_list_ofs_y != 0)
 				{
 					y = sbar_list_ofs_y;
-					num42 = 8;
-					if (sbar_list_ofs_y > 0 && num20 >= 2)
+					cell_cnt = 8;
+					if (sbar_list_ofs_y > 0 && list_idx >= 2)
 					{
-						num20 -= 2;
+						list_idx -= 2;
 						y -= 81;
 					}
 				}
-				for (int i = 0; i < num42; i++, num20++)
+				for (int i = 0; i < cell_cnt; i++, list_idx++)
 				{
-					int num24 = SCREEN_OFS_X + 106 + i % 2 * 380;
-					int num25 = 144 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
-					window_draw(num24, num25, 368, 60, 2);
-					if (num20 >= have_item_list_max)
+					int cell_x = SCREEN_OFS_X + 106 + i % 2 * 380;
+					int cell_y = 144 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
+					window_draw(cell_x, cell_y, 368, 60, 2);
+					if (list_idx >= have_item_list_max)
 					{
 						continue;
 					}
 					reset_clip();
-					int num26 = 0;
+					int txt_style = 0;
 					setColor(16777215);
-					if (num20 == itemIdx && selGrp != 0)
+					if (list_idx == itemIdx && selGrp != 0)
 					{
-						window_draw(num24, num25, 368, 60, 4);
+						window_draw(cell_x, cell_y, 368, 60, 4);
 						set_act_col();
-						num26 |= 4;
+						txt_style |= 4;
 					}
 					// Skills that cannot be used with the current battle SP are greyed and lose
 					// the highlight.
-					if (skill_use_chk(num51, have_item_list[num20], btl_chr_sp_write[btl_act_que_tbl[0]], 1) != 0)
+					if (skill_use_chk(act_chr, have_item_list[list_idx], btl_chr_sp_write[btl_act_que_tbl[0]], 1) != 0)
 					{
-						num26 = 0;
+						txt_style = 0;
 						setColor(8421504);
 					}
 					float gameFontSize = Java.Graphics.GetGameFontSize();
 					Java.Graphics.SetGameFontSize(26f);
-					drawString_sub(skill_name_tbl[have_item_list[num20]], num24 + 46 - 26, num25 + 12, num26);
+					drawString_sub(skill_name_tbl[have_item_list[list_idx]], cell_x + 46 - 26, cell_y + 12, txt_style);
 					Java.Graphics.SetGameFontSize(gameFontSize);
-					draw_ptn(145, num24 + 290 - 30, num25 + 18);
-					draw_kazu_img(ace_shouhi_sp_get(btl_act_que_tbl[0], skill_data_tbl[have_item_list[num20]][0], have_item_list[num20]), 1, num24 + 330, num25 + 16, 4, 1);
+					draw_ptn(145, cell_x + 290 - 30, cell_y + 18);
+					draw_kazu_img(ace_shouhi_sp_get(btl_act_que_tbl[0], skill_data_tbl[have_item_list[list_idx]][0], have_item_list[list_idx]), 1, cell_x + 330, cell_y + 16, 4, 1);
 				}
 				draw_ptn_sub(315, SCREEN_OFS_X + 50, 40, 0, 100, 85);
 				ac_bar(SCREEN_OFS_X + 103, 129, 752);
@@ -1917,65 +1917,65 @@ public partial class talveliaCanvas : MonoBehaviour
 		}
 		if ((flg & 0x1000) != 0)
 		{
-			string[] array8 = new string[6] { "購\u3000入", "売\u3000却", "交\u3000換", "", "", "" };
-			string[] array9 = new string[6] { "購入する商品を選んでください", "売却する商品を選んでください", "交換する商品を選んでください", "", "", "" };
+			string[] shop_titles = new string[6] { "購\u3000入", "売\u3000却", "交\u3000換", "", "", "" };
+			string[] shop_prompts = new string[6] { "購入する商品を選んでください", "売却する商品を選んでください", "交換する商品を選んでください", "", "", "" };
 			cock_bg(588);
 			window_draw(SCREEN_OFS_X + 148 - 22, 3, 138, 48, 2);
 			reset_clip();
 			setColor(16777215);
-			drawStringCenter(array8[shop_mode], SCREEN_OFS_X + 246 - 52, 8);
-			int num43 = 8;
-			int y2 = 0;
-			int num20 = menu_idx_start;
+			drawStringCenter(shop_titles[shop_mode], SCREEN_OFS_X + 246 - 52, 8);
+			int cell_cnt = 8;
+			int y = 0;
+			int list_idx = menu_idx_start;
 			if (sbar_list_ofs_cnt % 3 > 0)
 			{
-				num43 = 10;
-				if (sbar_vec > 0 && num20 >= 2)
+				cell_cnt = 10;
+				if (sbar_vec > 0 && list_idx >= 2)
 				{
-					num20 -= 2;
+					list_idx -= 2;
 				}
 				if (sbar_vec < 0)
 				{
-					y2 = -81;
+					y = -81;
 				}
 			}
 			else if (sbar_list_ofs_y != 0)
 			{
-				y2 = sbar_list_ofs_y;
-				num43 = 10;
-				if (sbar_list_ofs_y > 0 && num20 >= 2)
+				y = sbar_list_ofs_y;
+				cell_cnt = 10;
+				if (sbar_list_ofs_y > 0 && list_idx >= 2)
 				{
-					num20 -= 2;
-					y2 -= 81;
+					list_idx -= 2;
+					y -= 81;
 				}
 			}
-			for (int i = 0; i < num43; i++, num20++)
+			for (int i = 0; i < cell_cnt; i++, list_idx++)
 			{
 				// An empty shop list draws no cells at all, not even empty frames.
 				if (mnuMax == 0)
 				{
 					break;
 				}
-				int num44 = SCREEN_OFS_X + 106 + i % 2 * 380;
-				int num45 = 144 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y2;
-				window_draw(num44, num45, 368, 60, 2);
-				if (num20 >= mnuMax)
+				int cell_x = SCREEN_OFS_X + 106 + i % 2 * 380;
+				int cell_y = 144 + i / 2 * 81 + 81 * sbar_list_ofs_cnt * sbar_vec * -1 / 3 + y;
+				window_draw(cell_x, cell_y, 368, 60, 2);
+				if (list_idx >= mnuMax)
 				{
 					continue;
 				}
 				setColor(16777215);
-				int num26 = 0;
-				if (num20 == menu_csr)
+				int txt_style = 0;
+				if (list_idx == menu_csr)
 				{
 					if (shop_sel_flg == 0)
 					{
-						window_draw(num44, num45, 368, 60, 4);
+						window_draw(cell_x, cell_y, 368, 60, 4);
 						set_act_col();
-						num26 = 4;
+						txt_style = 4;
 					}
 					else
 					{
-						window_draw(num44, num45, 368, 60, 8);
+						window_draw(cell_x, cell_y, 368, 60, 8);
 						setColor(16777215);
 					}
 				}
@@ -1983,52 +1983,52 @@ public partial class talveliaCanvas : MonoBehaviour
 				// scr_hensu[242] holds (running total included), or when exchanging needs more
 				// coins than scr_hensu[224] holds. It is also greyed when buying or exchanging
 				// would reach STATUS_KCHECK_NOCHECK held.
-				if (shop_price_list[num20] < 0 || (shop_mode == 0 && (sint_cmp(scr_hensu, 242, shop_all_price + shop_price_list[num20]) < 0 || get_have_item_num(shop_item_list[num20], 0) + shop_buy_num_list[num20] >= STATUS_KCHECK_NOCHECK)) || (shop_mode == 2 && (scr_hensu[224] < shop_all_price + shop_price_list[num20] || get_have_item_num(shop_item_list[num20], 0) + shop_buy_num_list[num20] >= STATUS_KCHECK_NOCHECK)))
+				if (shop_price_list[list_idx] < 0 || (shop_mode == 0 && (sint_cmp(scr_hensu, 242, shop_all_price + shop_price_list[list_idx]) < 0 || get_have_item_num(shop_item_list[list_idx], 0) + shop_buy_num_list[list_idx] >= STATUS_KCHECK_NOCHECK)) || (shop_mode == 2 && (scr_hensu[224] < shop_all_price + shop_price_list[list_idx] || get_have_item_num(shop_item_list[list_idx], 0) + shop_buy_num_list[list_idx] >= STATUS_KCHECK_NOCHECK)))
 				{
 					setColor(8421504);
-					num26 = 0;
+					txt_style = 0;
 				}
-				if (shop_price_list[num20] >= 0)
+				if (shop_price_list[list_idx] >= 0)
 				{
-					draw_kazu(shop_price_list[num20], 1, num44 + 272 + 46, num45 + 32 - 14);
+					draw_kazu(shop_price_list[list_idx], 1, cell_x + 272 + 46, cell_y + 32 - 14);
 					// Buy and sell prices show the money icon. Exchange prices show a coin count
 					// instead.
 					if (shop_mode == 0 || shop_mode == 1)
 					{
-						draw_ptn_sub(154, num44 + 288 + 46, num45 + 35 - 14, 0, 60);
+						draw_ptn_sub(154, cell_x + 288 + 46, cell_y + 35 - 14, 0, 60);
 					}
 					else
 					{
 						setColor(16777215);
 						Java.Graphics.SetGameFontSize(20f);
-						drawString("枚", num44 + 288 + 4 + 46, num45 + 32 - 14);
+						drawString("枚", cell_x + 288 + 4 + 46, cell_y + 32 - 14);
 						Java.Graphics.SetGameFontSize(32f);
 					}
 				}
 				else
 				{
-					minus_draw(num44 + 272, num45 + 32, 5, 0, 1);
+					minus_draw(cell_x + 272, cell_y + 32, 5, 0, 1);
 				}
 				Java.Graphics.SetGameFontSize(20f);
 				// Ids below 50 and from 190 up show only the held count. Equipment shows the
 				// remaining count and the held count.
-				if (shop_item_list[num20] < 50 || shop_item_list[num20] >= 190)
+				if (shop_item_list[list_idx] < 50 || shop_item_list[list_idx] >= 190)
 				{
-					draw_kazu(get_have_item_num(shop_item_list[num20], 0), 1, num44 + 104, num45 + 32);
+					draw_kazu(get_have_item_num(shop_item_list[list_idx], 0), 1, cell_x + 104, cell_y + 32);
 					setColor(16777215);
-					drawString("所持数", num44 + 24, num45 + 32);
+					drawString("所持数", cell_x + 24, cell_y + 32);
 				}
 				else
 				{
-					draw_kazu(get_have_item_num(shop_item_list[num20], 1), 1, num44 + 104, num45 + 32);
-					draw_kazu(get_have_item_num(shop_item_list[num20], 0), 1, num44 + 198, num45 + 32);
+					draw_kazu(get_have_item_num(shop_item_list[list_idx], 1), 1, cell_x + 104, cell_y + 32);
+					draw_kazu(get_have_item_num(shop_item_list[list_idx], 0), 1, cell_x + 198, cell_y + 32);
 					setColor(16777215);
-					drawString("残\u3000数", num44 + 24, num45 + 32);
-					drawString("所持数", num44 + 122, num45 + 32);
+					drawString("残\u3000数", cell_x + 24, cell_y + 32);
+					drawString("所持数", cell_x + 122, cell_y + 32);
 				}
 				reset_clip();
 				Java.Graphics.SetGameFontSize(26f);
-				drawString_sub(menu_one_page_data[num20], num44 + 14, num45 + 4, num26);
+				drawString_sub(menu_one_page_data[list_idx], cell_x + 14, cell_y + 4, txt_style);
 				Java.Graphics.SetGameFontSize(32f);
 			}
 			draw_ptn_sub(315, SCREEN_OFS_X + 50, 52, 0, 100, 40);
@@ -2038,7 +2038,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			draw_ptn_sub(315, SCREEN_OFS_X + 45, 400, 0, 102, 190);
 			ac_bar(SCREEN_OFS_X + 103, 454, 752);
 			setColor(16777215);
-			drawStringCenter(array9[shop_mode], SCREEN_CTR_X, 80);
+			drawStringCenter(shop_prompts[shop_mode], SCREEN_CTR_X, 80);
 			draw_item_bar_sub(menu_idx_start, 8, mnuMax, 2);
 			setColor(16777215);
 			Java.Graphics.SetGameFontSize(32f);
@@ -2080,26 +2080,26 @@ public partial class talveliaCanvas : MonoBehaviour
 			window_draw(SCREEN_OFS_X + 177, 518, 620, 100, 1024);
 			for (int i = 0; i < player_max; i++)
 			{
-				int num46 = 0;
+				int nudge_x = 0;
 				// Per-slot x nudges for party sprites when equipment is shown.
-				int[] array10 = new int[4] { 6, 0, 5, 4 };
-				int num52 = scr_hensu[262 + i];
-				int num53 = btl_ptn_start[num52];
+				int[] nudge_x_tbl = new int[4] { 6, 0, 5, 4 };
+				int chr_no = scr_hensu[262 + i];
+				int chr_ptn = btl_ptn_start[chr_no];
 				// Bits 0..3 of the item data mark equipment. Characters whose bit in field 3 is
 				// set can equip it, and only those play their idle animation.
 				if ((item_dat_tbl[shop_item_list[menu_csr]][0] & 0xF) != 0)
 				{
-					if ((item_dat_tbl[shop_item_list[menu_csr]][3] & (1 << num52)) != 0)
+					if ((item_dat_tbl[shop_item_list[menu_csr]][3] & (1 << chr_no)) != 0)
 					{
-						num53 = btl_ptn_start[num52] + idling_ptn_tbl[num52][(sysTim % idling_ptn_tbl[num52][0] >> 1) + 1];
+						chr_ptn = btl_ptn_start[chr_no] + idling_ptn_tbl[chr_no][(sysTim % idling_ptn_tbl[chr_no][0] >> 1) + 1];
 					}
-					num46 = array10[i];
+					nudge_x = nudge_x_tbl[i];
 				}
 				else
 				{
-					num46 = -10;
+					nudge_x = -10;
 				}
-				draw_ptn(num53, SCREEN_OFS_X + 177 + 100 + 12 + i * 152 + num46 - ptn_senter_point[num53 - 475 << 1], 607 - ptn_senter_point[(num53 - 475 << 1) + 1]);
+				draw_ptn(chr_ptn, SCREEN_OFS_X + 177 + 100 + 12 + i * 152 + nudge_x - ptn_senter_point[chr_ptn - 475 << 1], 607 - ptn_senter_point[(chr_ptn - 475 << 1) + 1]);
 			}
 			if (mnuMax > 0 && shop_item_list[menu_csr] < 190 && (item_dat_tbl[shop_item_list[menu_csr]][0] & 0xF) != 0)
 			{
@@ -2112,22 +2112,22 @@ public partial class talveliaCanvas : MonoBehaviour
 				}
 				for (int i = 0; i < player_max; i++)
 				{
-					int num47 = 0;
+					int equ_kind = 0;
 					// Equip kind is 0 for weapon, 1 for armor (bit 2), 2 for bit 4 and 3 for bit
 					// 8. A higher bit overrides a lower one.
 					if ((item_dat_tbl[shop_item_list[menu_csr]][0] & 2) != 0)
 					{
-						num47 = 1;
+						equ_kind = 1;
 					}
 					if ((item_dat_tbl[shop_item_list[menu_csr]][0] & 4) != 0)
 					{
-						num47 = 2;
+						equ_kind = 2;
 					}
 					if ((item_dat_tbl[shop_item_list[menu_csr]][0] & 8) != 0)
 					{
-						num47 = 3;
+						equ_kind = 3;
 					}
-					soubi_para_draw(scr_hensu[262 + i], shop_item_list[menu_csr], SCREEN_OFS_X + 177 + i * 152, 518, num47);
+					soubi_para_draw(scr_hensu[262 + i], shop_item_list[menu_csr], SCREEN_OFS_X + 177 + i * 152, 518, equ_kind);
 				}
 				talveliaCanvas.curTim = curTim;
 				setColor(16777215);
