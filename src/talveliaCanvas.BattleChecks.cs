@@ -113,27 +113,27 @@ int mov_yuka_ctrl_idx_get( int cidx )
 int mov_yuka_ctrl_chr_set( int cidx )
 	{
 		int num ;
-		int num2 = -1 ;
+		int slot_idx = -1 ;
 		for ( num = 0 ; num < 2 ; num++ )
 		{
 			if ( mov_yuka_chk_chr[num] == 200 )
 			{
-				if ( num2 == -1 )
+				if ( slot_idx == -1 )
 				{
-					num2 = num ;
+					slot_idx = num ;
 				}
 			}
 			else if ( mov_yuka_chk_chr[num] == cidx )
 			{
-				num2 = num ;
+				slot_idx = num ;
 				break;
 			}
 		}
-		if ( num2 != -1 )
+		if ( slot_idx != -1 )
 		{
-			mov_yuka_chk_chr[num2] = (short)cidx ;
+			mov_yuka_chk_chr[slot_idx] = (short)cidx ;
 		}
-		return num2 ;
+		return slot_idx ;
 	}
 int mov_yuka_ctrl_chr_clr( int cidx )
 	{
@@ -152,29 +152,29 @@ int mov_yuka_ctrl_chr_clr( int cidx )
 int mov_yuka_chk( int cidx )
 	{
 		int num ;
-		int num2 ;
-		int num3 ;
-		int num4 = 0 ;
+		int on_yuka ;
+		int tile_code ;
+		int slot_idx = 0 ;
 		if ( cidx != 0 )
 		{
-			num4 = mov_yuka_ctrl_idx_get( cidx ) ;
-			if ( num4 == -1 )
+			slot_idx = mov_yuka_ctrl_idx_get( cidx ) ;
+			if ( slot_idx == -1 )
 			{
 				return 0 ;
 			}
 		}
-		num2 = 0 ;
+		on_yuka = 0 ;
 		if ( scr_hensu[260] != 0 )
 		{
 			// While either scr_hensu[491] or scr_hensu[608] is set, character 0 is exempt from the
 			// conveyor check.
 			if ( cidx != 0 || scr_hensu[491] == 0 && scr_hensu[608] == 0 )
 			{
-				num3 = map_data[gchr_x[cidx] / 10][gchr_y[cidx] / 10] & 255 ;
+				tile_code = map_data[gchr_x[cidx] / 10][gchr_y[cidx] / 10] & 255 ;
 				// A tile counts as a conveyor if its code lies in the map's MyukaTbl range, or if
 				// this slot is already carrying the character. An entry of -1 turns the range test
 				// off for that map.
-				if ( MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] != -1 && num3 >= MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] && num3 <= MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][1] || ( mov_yuka_x[num4] != 0 || mov_yuka_y[num4] != 0 ))
+				if ( MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] != -1 && tile_code >= MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] && tile_code <= MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][1] || ( mov_yuka_x[slot_idx] != 0 || mov_yuka_y[slot_idx] != 0 ))
 				{
 					// Pixel positions are divided by 10 to get the cell index, while direction is
 					// only read at multiples of 20. This way a character is redirected only when
@@ -183,28 +183,28 @@ int mov_yuka_chk( int cidx )
 					{
 						for ( num = 0 ; num < 4 ; num++ )
 						{
-							if ( num3 == MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] + num )
+							if ( tile_code == MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] + num )
 							{
-								num2 = 1 ;
+								on_yuka = 1 ;
 								break;
 							}
 						}
-						if ( num2 != 0 )
+						if ( on_yuka != 0 )
 						{
-							return num2 ;
+							return on_yuka ;
 						}
 					}
 				}
-				if ( num2 == 0 )
+				if ( on_yuka == 0 )
 				{
-					if ( mov_yuka_x[num4] != 0 || mov_yuka_y[num4] != 0 || gchr_object_x[cidx] != gchr_x[cidx] || gchr_object_y[cidx] != gchr_y[cidx] )
+					if ( mov_yuka_x[slot_idx] != 0 || mov_yuka_y[slot_idx] != 0 || gchr_object_x[cidx] != gchr_x[cidx] || gchr_object_y[cidx] != gchr_y[cidx] )
 					{
-						num2 = 1 ;
+						on_yuka = 1 ;
 					}
 				}
 			}
 		}
-		return num2 ;
+		return on_yuka ;
 	}
 void jidou_yuka_mov_chk()
 	{
@@ -231,10 +231,10 @@ void jidou_yuka_mov_chk()
 void jidou_yuka_mov_chk_sub( int cidx , int midx )
 	{
 		int num ;
-		int num2 ;
+		int cel_size ;
 		byte b = 0 ;
-		num2 = MAP_CEL_SIZE ;
-		num = map_data[gchr_x[cidx] / num2][gchr_y[cidx] / num2] & 255 ;
+		cel_size = MAP_CEL_SIZE ;
+		num = map_data[gchr_x[cidx] / cel_size][gchr_y[cidx] / cel_size] & 255 ;
 		if ( MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] != -1 && num >= MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][0] && num <= MyukaTbl[(int)map_png_tbl[(int)scr_hensu[260]][0]][1] || ( mov_yuka_x[midx] != 0 || mov_yuka_y[midx] != 0 ))
 		{
 			if ( gchr_x[cidx] % 20 == 0 && gchr_y[cidx] % 20 == 0 )
@@ -634,24 +634,24 @@ void emy_wep_set( int idx , int emy_no , int x , int y , int mode , int del_flg 
 		int j ;
 		int ptn ;
 		int num ;
-		int num2 ;
-		int num3 ;
-		int num6 ;
-		short mode2 = trans_mode ;
+		int wep_y_ofs ;
+		int trans_org ;
+		int wep_slot ;
+		short trans_mode_save = trans_mode ;
 		if ( idx != -1 && ( btl_chr_stat[idx] & 32768 ) != 0 )
 		{
 			return;
 		}
 		// An idx of -1 draws with no battler and uses weapon slot 0. In that case the flip and
 		// delete branches are skipped because they index arrays by idx.
-		num6 = idx - btl_ply_max ;
+		wep_slot = idx - btl_ply_max ;
 		if ( idx == -1 )
 		{
-			num6 = 0 ;
+			wep_slot = 0 ;
 		}
-		if ( btl_ewep_no[num6] != -1 )
+		if ( btl_ewep_no[wep_slot] != -1 )
 		{
-			i = btl_ewep_no[num6] ;
+			i = btl_ewep_no[wep_slot] ;
 			j = 0 ;
 			for ( ; j < emy_wep_tbl[i][1] ; j++ )
 			{
@@ -660,10 +660,10 @@ void emy_wep_set( int idx , int emy_no , int x , int y , int mode , int del_flg 
 					ptn = emy_wep_tbl[i][2 + j * 5] ;
 					trans_mode = emy_wep_tbl[i][6 + j * 5] ;
 					num = emy_wep_tbl[i][3 + j * 5] ;
-					num2 = 0 ;
+					wep_y_ofs = 0 ;
 					if ( idx != -1 && btl_chr_vector[idx] != 0 )
 					{
-						num3 = trans_mode ;
+						trans_org = trans_mode ;
 						// Mirroring for a flipped enemy: the value is moved between the 0..3 and
 						// 4..7 halves, and odd rotations 1 and 3 swap with each other. The x
 						// offset is then measured from the opposite edge using the pattern width
@@ -676,15 +676,15 @@ void emy_wep_set( int idx , int emy_no , int x , int y , int mode , int del_flg 
 						{
 							trans_mode -= 4 ;
 						}
-						if ( num3 % 4 == 1 )
+						if ( trans_org % 4 == 1 )
 						{
 							trans_mode += 2 ;
 						}
-						else if ( num3 % 4 == 3 )
+						else if ( trans_org % 4 == 3 )
 						{
 							trans_mode -= 2 ;
 						}
-						if ( num3 % 2 == 0 )
+						if ( trans_org % 2 == 0 )
 						{
 							num = btl_chr_width[idx] - num - ( all_ptn[ptn * 4 + 2] & 65535 ) ;
 						}
@@ -695,7 +695,7 @@ void emy_wep_set( int idx , int emy_no , int x , int y , int mode , int del_flg 
 					}
 					if ( del_flg == 0 || idx == -1 )
 					{
-						draw_ptn_sub( ptn , x + num , y + emy_wep_tbl[i][4 + j * 5] + num2 , alpha_flg , 100 ) ;
+						draw_ptn_sub( ptn , x + num , y + emy_wep_tbl[i][4 + j * 5] + wep_y_ofs , alpha_flg , 100 ) ;
 					}
 					else
 					{
@@ -711,7 +711,7 @@ void emy_wep_set( int idx , int emy_no , int x , int y , int mode , int del_flg 
 		}
 		// The caller's trans_mode is restored on every path, including when the enemy has no
 		// weapon entry.
-		trans_mode = mode2 ;
+		trans_mode = trans_mode_save ;
 	}
 void lboss_wep_set( int idx , int x , int y , int mode , int del_flg , int alpha_flg )
 	{
@@ -858,9 +858,9 @@ void nor_atk_flg_reset()
 int nor_atk_tag_set( int act_idx , int tag_idx )
 	{
 		int num ;
-		int num2 ;
-		int num3 ;
-		int num4 ;
+		int tag_col ;
+		int side_top ;
+		int side_end ;
 		int num5 ;
 		dam_sound_reset () ;
 		btl_target_reset () ;
@@ -868,19 +868,19 @@ int nor_atk_tag_set( int act_idx , int tag_idx )
 		{
 			tag_idx = (short)konran_skl_tag_chk( act_idx , tag_idx , 0 ) ;
 		}
-		num3 = 0 ;
-		num4 = btl_ply_max ;
+		side_top = 0 ;
+		side_end = btl_ply_max ;
 		if ( tag_idx >= btl_ply_max )
 		{
-			num3 = btl_ply_max ;
-			num4 = btl_chr_max ;
+			side_top = btl_ply_max ;
+			side_end = btl_chr_max ;
 		}
 		// Weapons 359, 77 and 91 strike every target that passes zen_tag_chk on the target's side.
 		// Because 359 matches here first, the 359 test in the next branch is never reached.
 		if ( chr_wep_chk( act_idx , 359 ) != 0 || chr_wep_chk( act_idx , 77 )!=0 || chr_wep_chk( act_idx , 91 )!=0 )
 		{
-			num = num3 ;
-			for ( ; num < num4 ; num++ )
+			num = side_top ;
+			for ( ; num < side_end ; num++ )
 			{
 				if ( zen_tag_chk( num )!=0 )
 				{
@@ -899,8 +899,8 @@ int nor_atk_tag_set( int act_idx , int tag_idx )
 		else if ( chr_wep_chk( act_idx , 359 ) != 0 || chr_wep_chk( act_idx , 75 ) != 0 )
 		{
 			num5 = tag_idx ;
-			num = num3 ;
-			for ( ; num < num4 ; num++ )
+			num = side_top ;
+			for ( ; num < side_end ; num++ )
 			{
 				if ( btl_chr_pos[num5] == btl_chr_pos[num] || btl_chr_size[num] == 4 )
 				{
@@ -922,14 +922,14 @@ int nor_atk_tag_set( int act_idx , int tag_idx )
 		else if ( tag_idx >= btl_ply_max && ( chr_wep_chk( act_idx , 71 ) != 0 || chr_wep_chk( act_idx , 107 )!=0 ))
 		{
 			num5 = tag_idx ;
-			num = num3 ;
-			for ( ; num < num4 ; num++ )
+			num = side_top ;
+			for ( ; num < side_end ; num++ )
 			{
 				// Horizontal-pierce weapons (71, 107) hit every living enemy in the same area
 				// column, found as (area - 6) % 3. Size-3 enemies also take hits from the next
 				// column, except when the target column is 2.
-				num2 = ( btl_chr_area[num5] - 6 ) % 3 ;
-				if ( num2 == ( btl_chr_area[num] - 6 ) % 3 || num2 != 2 && num2 + 1 == ( btl_chr_area[num] - 6 ) % 3 && btl_chr_size[num] == 3 )
+				tag_col = ( btl_chr_area[num5] - 6 ) % 3 ;
+				if ( tag_col == ( btl_chr_area[num] - 6 ) % 3 || tag_col != 2 && tag_col + 1 == ( btl_chr_area[num] - 6 ) % 3 && btl_chr_size[num] == 3 )
 				{
 					if ( btl_chr_hp[num] > 0 )
 					{
