@@ -172,19 +172,19 @@ public partial class talveliaCanvas : MonoBehaviour
         bool flag = chr_num < 0;
         if (!flag)
         {
-            bool flag2 = gchr_eve[chr_num] != 0;
-            if (flag2)
+            bool hasEve = gchr_eve[chr_num] != 0;
+            if (hasEve)
             {
                 result = scr_hensu[61 + (int)(gchr_eve[chr_num] - 1)];
-                bool flag3 = result == 0;
-                if (flag3)
+                bool isNone = result == 0;
+                if (isNone)
                 {
                     result = -1;
                 }
             }
 
-            bool flag4 = gchr_fuk[chr_num] != -1;
-            if (flag4)
+            bool hasFuk = gchr_fuk[chr_num] != -1;
+            if (hasFuk)
             {
                 result = gchr_fuk[chr_num];
             }
@@ -993,65 +993,65 @@ public partial class talveliaCanvas : MonoBehaviour
         {
             for (int j = 0; j < sizX; j++)
             {
-                int num2 = (short)((x + j * 20) / 10);
-                int num3 = (short)((y + i * 20) / 10);
+                int cellX = (short)((x + j * 20) / 10);
+                int cellY = (short)((y + i * 20) / 10);
                 // Stops the whole call at the first block that falls outside the map. Blocks that
                 // were already written stay changed.
-                if (num2 < 0 || num2 >= map_size_x * 2 || num3 < 0 || num3 >= map_size_y * 2)
+                if (cellX < 0 || cellX >= map_size_x * 2 || cellY < 0 || cellY >= map_size_y * 2)
                 {
                     return;
                 }
 
-                int num = num2 / 4;
+                int num = cellX / 4;
                 if (flg)
                 {
                     // Each case ORs in the two adjacent 2-bit column pairs that a 20-wide block
                     // covers. For example, column 0 sets bits 0xA0, which is one bit in each of
                     // columns 0 and 1.
-                    if (num2 % 4 == 0)
+                    if (cellX % 4 == 0)
                     {
-                        map_atr_data[num][num3] |= 160;
-                        map_atr_data[num][num3 + 1] |= 160;
+                        map_atr_data[num][cellY] |= 160;
+                        map_atr_data[num][cellY + 1] |= 160;
                     }
-                    else if (num2 % 4 == 1)
+                    else if (cellX % 4 == 1)
                     {
-                        map_atr_data[num][num3] |= 40;
-                        map_atr_data[num][num3 + 1] |= 40;
+                        map_atr_data[num][cellY] |= 40;
+                        map_atr_data[num][cellY + 1] |= 40;
                     }
-                    else if (num2 % 4 == 2)
+                    else if (cellX % 4 == 2)
                     {
-                        map_atr_data[num][num3] |= 10;
-                        map_atr_data[num][num3 + 1] |= 10;
+                        map_atr_data[num][cellY] |= 10;
+                        map_atr_data[num][cellY + 1] |= 10;
                     }
                     else
                     {
-                        map_atr_data[num][num3] |= 2;
-                        map_atr_data[num + 1][num3] |= 128;
-                        map_atr_data[num][num3 + 1] |= 2;
-                        map_atr_data[num + 1][num3 + 1] |= 128;
+                        map_atr_data[num][cellY] |= 2;
+                        map_atr_data[num + 1][cellY] |= 128;
+                        map_atr_data[num][cellY + 1] |= 2;
+                        map_atr_data[num + 1][cellY + 1] |= 128;
                     }
                 }
-                else if (num2 % 4 == 0)
+                else if (cellX % 4 == 0)
                 {
-                    map_atr_data[num][num3] &= 95;
-                    map_atr_data[num][num3 + 1] &= 95;
+                    map_atr_data[num][cellY] &= 95;
+                    map_atr_data[num][cellY + 1] &= 95;
                 }
-                else if (num2 % 4 == 1)
+                else if (cellX % 4 == 1)
                 {
-                    map_atr_data[num][num3] &= 215;
-                    map_atr_data[num][num3 + 1] &= 215;
+                    map_atr_data[num][cellY] &= 215;
+                    map_atr_data[num][cellY + 1] &= 215;
                 }
-                else if (num2 % 4 == 2)
+                else if (cellX % 4 == 2)
                 {
-                    map_atr_data[num][num3] &= 245;
-                    map_atr_data[num][num3 + 1] &= 245;
+                    map_atr_data[num][cellY] &= 245;
+                    map_atr_data[num][cellY + 1] &= 245;
                 }
                 else
                 {
-                    map_atr_data[num][num3] &= 253;
-                    map_atr_data[num + 1][num3] &= 127;
-                    map_atr_data[num][num3 + 1] &= 253;
-                    map_atr_data[num + 1][num3 + 1] &= 127;
+                    map_atr_data[num][cellY] &= 253;
+                    map_atr_data[num + 1][cellY] &= 127;
+                    map_atr_data[num][cellY + 1] &= 253;
+                    map_atr_data[num + 1][cellY + 1] &= 127;
                 }
             }
         }
@@ -1187,19 +1187,19 @@ public partial class talveliaCanvas : MonoBehaviour
         }
 
         int num = hit_chk(x, y, 0, 0);
-        bool flag2 = !flag && mode != 5 && ((num & 170) == 0);
-        if (!flag2)
+        bool skipSearch = !flag && mode != 5 && ((num & 170) == 0);
+        if (!skipSearch)
         {
-            int num2 = chr_idx_search(0, x, y, mode);
-            bool flag3 = num2 != -1;
-            if (flag3)
+            int foundChr = chr_idx_search(0, x, y, mode);
+            bool isFound = foundChr != -1;
+            if (isFound)
             {
-                bool objType = gchr_char_type[num2] == 2 || gchr_char_type[num2] == 11 || gchr_char_type[num2] == 9 ||
-                               gchr_char_type[num2] == 10 || gchr_char_type[num2] == 12 || gchr_char_type[num2] == 15;
-                bool flag4 = flag ? objType : !objType;
-                if (flag4)
+                bool objType = gchr_char_type[foundChr] == 2 || gchr_char_type[foundChr] == 11 || gchr_char_type[foundChr] == 9 ||
+                               gchr_char_type[foundChr] == 10 || gchr_char_type[foundChr] == 12 || gchr_char_type[foundChr] == 15;
+                bool typeMatch = flag ? objType : !objType;
+                if (typeMatch)
                 {
-                    return num2;
+                    return foundChr;
                 }
             }
         }
