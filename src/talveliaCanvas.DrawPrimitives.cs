@@ -84,18 +84,18 @@ public partial class talveliaCanvas : MonoBehaviour {
 			off.drawString( str , x + offWidth , y + fonty + offHeight + str_offHeight );
 		}
 	}
-    private static void drawRect(int x, int y, int x2, int y2)
+    private static void drawRect(int x, int y, int wh, int ht)
     {
         // Width and height below 1 are raised to 1 so the size passed on after the -1 is never
         // negative. An outline of size n-1 covers n pixels, so a 10x10 request spans exactly 10
         // pixels.
-        if (x2 < 1) {
-            x2 = 1;
+        if (wh < 1) {
+            wh = 1;
         }
-        if (y2 < 1) {
-            y2 = 1;
+        if (ht < 1) {
+            ht = 1;
         }
-        off.drawRect(x + offWidth, y + offHeight, x2 - 1, y2 - 1);
+        off.drawRect(x + offWidth, y + offHeight, wh - 1, ht - 1);
     }
     private static void drawLine(int x1, int y1, int x2, int y2)
     {
@@ -354,7 +354,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 	    col_dt[3] = col_dt[2] = (colors[curr_col + 1][2] - colors[curr_col][2]) / dankai;
 
 	    int colorOfRGB;
-	    int i4 = 0;
+	    int band_cnt = 0;
 
 	    while (y1 < y2) {
 
@@ -398,8 +398,8 @@ public partial class talveliaCanvas : MonoBehaviour {
 
 		    y1 += j;
 
-		    if (++i4 >= dankai) {
-			    i4 = 0;
+		    if (++band_cnt >= dankai) {
+			    band_cnt = 0;
 			    // After dankai bands, the next segment starts at colors[curr_col+1], which was
 			    // never stepped and so equals its input colour exactly. curr_col stops at 2.
 			    if (++curr_col > 2) {
@@ -458,7 +458,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 	    col_dt[3] = col_dt[2] = (colors[curr_col + 1][2] - colors[curr_col][2]) / dankai;
 
 	    int colorOfRGB;
-	    int i4 = 0;
+	    int band_cnt = 0;
 
 	    while (x1 < x2) {
 		    colorOfRGB = colors[curr_col][0] | (colors[curr_col][1] << 8) | (colors[curr_col][2] << 16);
@@ -496,8 +496,8 @@ public partial class talveliaCanvas : MonoBehaviour {
 		    }
 
 		    x1 += j;
-		    if (++i4 >= dankai) {
-			    i4 = 0;
+		    if (++band_cnt >= dankai) {
+			    band_cnt = 0;
 			    if (++curr_col > 2) {
 				    curr_col = 2;
 			    }
@@ -516,38 +516,38 @@ public partial class talveliaCanvas : MonoBehaviour {
     /// than 1.
     /// </summary>
     private static void fillRectGradationY(int x1, int y1, int sx, int sy, int col, int col2, int dankai) {
-	    int i3;
-	    int i4;
+	    int y_end;
+	    int band_ht;
 
-	    int i4r = col >> 16 & 0xff ;
-	    int i4g = col >> 8 & 0xff ;
-	    int i4b = col & 0xff ;
+	    int start_r = col >> 16 & 0xff ;
+	    int start_g = col >> 8 & 0xff ;
+	    int start_b = col & 0xff ;
 
-	    int i5r = col2 >> 16 & 0xff ;
-	    int i5g = col2 >> 8 & 0xff ;
-	    int i5b = col2 & 0xff ;
+	    int end_r = col2 >> 16 & 0xff ;
+	    int end_g = col2 >> 8 & 0xff ;
+	    int end_b = col2 & 0xff ;
 
 
-	    i3 = y1 + sy ;
-	    i4 = sy / dankai;
-	    if ( i4 < 1 ) {
-		      i4 = 1;
+	    y_end = y1 + sy ;
+	    band_ht = sy / dankai;
+	    if ( band_ht < 1 ) {
+		      band_ht = 1;
 	    }
 	    int red;
 	    int green;
 	    int blue;
 	    int j = 0;
 
-	    while (y1 <= i3 - i4) {
-		      red		= i4r + ( ( ( i5r - i4r ) * j ) / ( sy - 1 ) ) ;
-		      green	= i4g + ( ( ( i5g - i4g ) * j ) / ( sy - 1 ) ) ;
-		      blue	= i4b + ( ( ( i5b - i4b ) * j ) / ( sy - 1 ) ) ;
+	    while (y1 <= y_end - band_ht) {
+		      red		= start_r + ( ( ( end_r - start_r ) * j ) / ( sy - 1 ) ) ;
+		      green	= start_g + ( ( ( end_g - start_g ) * j ) / ( sy - 1 ) ) ;
+		      blue	= start_b + ( ( ( end_b - start_b ) * j ) / ( sy - 1 ) ) ;
 
 			setColor(  ( red << 16 )  + ( green << 8 ) +  blue  ) ;
 
-			fillRect( x1 , y1 , sx , i4 );
-		    y1 += i4;
-		    j += i4;
+			fillRect( x1 , y1 , sx , band_ht );
+		    y1 += band_ht;
+		    j += band_ht;
 	    }
     }
 
@@ -570,18 +570,18 @@ public partial class talveliaCanvas : MonoBehaviour {
 	private static void fillRectPoly( int x , int y , int z , int wh , int ht , int color , int flg ) {
 		// Four corners clockwise from the top-left. z is negated for the 3D space. The single
 		// colour entry applies to the whole quad.
-		int[] v3 = new int[]{ x , y , -z , x+wh , y , -z , x+wh , y+ht , -z , x , y+ht , -z } ;
+		int[] vtx_tbl = new int[]{ x , y , -z , x+wh , y , -z , x+wh , y+ht , -z , x , y+ht , -z } ;
 		int[] col_tbl = new int[]{ color } ;
 
-		PrimitiveArray v5 = new PrimitiveArray( 0x4000000 , 1024 , 1 , false ) ;
+		PrimitiveArray prim = new PrimitiveArray( 0x4000000 , 1024 , 1 , false ) ;
 		int[] array_buf ;
-		array_buf = v5.getVertexArray() ;
+		array_buf = prim.getVertexArray() ;
 		if ( array_buf != null ) {
-			for ( int i = 0 ; i < v3.Length ; i++ ) {
-			      array_buf[i] = v3[i];
+			for ( int i = 0 ; i < vtx_tbl.Length ; i++ ) {
+			      array_buf[i] = vtx_tbl[i];
 			}
 		}
-		array_buf = v5.getColorArray() ;
+		array_buf = prim.getColorArray() ;
 		if (array_buf != null) {
 		    for ( int i = 0 ; i < col_tbl.Length ; i++ ) {
 			      array_buf[i] = col_tbl[i] ;
@@ -589,12 +589,12 @@ public partial class talveliaCanvas : MonoBehaviour {
 		}
 
 		off3d.enableSemiTransparent( true ) ;
-		off3d.renderPrimitives( v5 , flg ) ;
+		off3d.renderPrimitives( prim , flg ) ;
 	}
 
 	/// 説明：FillRect回転付きメソッド（ハーフ用）
 	private static void fillRectPolyAng( int x , int y , int z , int wh , int ht , int color , int flg , int ang ) {
-		int[] v3 = new int[]{ x , y , -z , x+wh , y , -z , x+wh , y+ht , -z , x , y+ht , -z } ;
+		int[] vtx_tbl = new int[]{ x , y , -z , x+wh , y , -z , x+wh , y+ht , -z , x , y+ht , -z } ;
 		int[] col_tbl = new int[]{ color } ;
 		
 		if ( ang != 0 ) {
@@ -604,40 +604,40 @@ public partial class talveliaCanvas : MonoBehaviour {
 			while ( ang  >= 360 ) { ang -= 360 ;}
 			while ( ang  < 0 ) { ang += 360 ;}
 
-			e_pos[0] = v3[0] ;
-			e_pos[1] = v3[1] ;
+			e_pos[0] = vtx_tbl[0] ;
+			e_pos[1] = vtx_tbl[1] ;
 			spr_rotate2( ang , x + ( wh >> 1 ) , y + ( ht >> 1 ) , e_pos ) ;
-			v3[0] = e_pos[0];
-			v3[1] = e_pos[1];
+			vtx_tbl[0] = e_pos[0];
+			vtx_tbl[1] = e_pos[1];
 
-			e_pos[0] = v3[3] ;
-			e_pos[1] = v3[4] ;
+			e_pos[0] = vtx_tbl[3] ;
+			e_pos[1] = vtx_tbl[4] ;
 			spr_rotate2( ang , x + ( wh >> 1 ) , y + ( ht >> 1 ) , e_pos ) ;
-			v3[3] = e_pos[0];
-			v3[4] = e_pos[1];
+			vtx_tbl[3] = e_pos[0];
+			vtx_tbl[4] = e_pos[1];
 
-			e_pos[0] = v3[6] ;
-			e_pos[1] = v3[7] ;
+			e_pos[0] = vtx_tbl[6] ;
+			e_pos[1] = vtx_tbl[7] ;
 			spr_rotate2( ang , x + ( wh >> 1 ) , y + ( ht >> 1 ) , e_pos ) ;
-			v3[6] = e_pos[0];
-			v3[7] = e_pos[1];
+			vtx_tbl[6] = e_pos[0];
+			vtx_tbl[7] = e_pos[1];
 
-			e_pos[0] = v3[9] ;
-			e_pos[1] = v3[10] ;
+			e_pos[0] = vtx_tbl[9] ;
+			e_pos[1] = vtx_tbl[10] ;
 			spr_rotate2( ang , x + ( wh >> 1 ) , y + ( ht >> 1 ) , e_pos ) ;
-			v3[9] = e_pos[0];
-			v3[10] = e_pos[1];
+			vtx_tbl[9] = e_pos[0];
+			vtx_tbl[10] = e_pos[1];
 		}
 
-		PrimitiveArray v5 = new PrimitiveArray( 0x4000000 , 1024 , 1 , false ) ;
+		PrimitiveArray prim = new PrimitiveArray( 0x4000000 , 1024 , 1 , false ) ;
 		int[] array_buf ;
-		array_buf = v5.getVertexArray() ;
+		array_buf = prim.getVertexArray() ;
 		if ( array_buf != null ) {
-			for ( int i = 0 ; i < v3.Length ; i++ ) {
-			      array_buf[i] = v3[i];
+			for ( int i = 0 ; i < vtx_tbl.Length ; i++ ) {
+			      array_buf[i] = vtx_tbl[i];
 			}
 		}
-		array_buf = v5.getColorArray() ;
+		array_buf = prim.getColorArray() ;
 		if (array_buf != null) {
 		    for ( int i = 0 ; i < col_tbl.Length ; i++ ) {
 			      array_buf[i] = col_tbl[i] ;
@@ -645,26 +645,26 @@ public partial class talveliaCanvas : MonoBehaviour {
 		}
 
 		off3d.enableSemiTransparent( true ) ;
-		off3d.renderPrimitives( v5 , flg ) ;
+		off3d.renderPrimitives( prim , flg ) ;
 	}
 
      private static void fillTrianglePoly( int x1 , int y1 , int x2 , int y2 , int x3 , int y3 , int z , int color , int flg ) {
-		int[] v3 = new int[]{ x1 , y1 , -z , x2 , y2 , -z , x3 , y3 , -z} ;
+		int[] vtx_tbl = new int[]{ x1 , y1 , -z , x2 , y2 , -z , x3 , y3 , -z} ;
 		int[] col_tbl = new int[]{ color } ;
 
-		PrimitiveArray v5 = new PrimitiveArray( 50331648 , 1024 , 1 , false ) ;
+		PrimitiveArray prim = new PrimitiveArray( 50331648 , 1024 , 1 , false ) ;
 		int[] array_buf ;
-		array_buf = v5.getVertexArray() ;
+		array_buf = prim.getVertexArray() ;
 		if ( array_buf != null ) {
-			for ( int i = 0 ; i < v3.Length ; i++ ) { array_buf[i] = v3[i];}
+			for ( int i = 0 ; i < vtx_tbl.Length ; i++ ) { array_buf[i] = vtx_tbl[i];}
 		}
-		array_buf = v5.getColorArray() ;
+		array_buf = prim.getColorArray() ;
 		if ( array_buf != null ) {
 			for ( int i = 0 ; i < col_tbl.Length ; i++ ) { array_buf[i] = col_tbl[0] ;}
 		}
 
 		off3d.enableSemiTransparent( true ) ;
-		off3d.renderPrimitives( v5 , flg ) ;
+		off3d.renderPrimitives( prim , flg ) ;
 	}
 
 	/// 説明：旧式描画システム化テクスチャ表示メソッド
@@ -672,14 +672,14 @@ public partial class talveliaCanvas : MonoBehaviour {
         // all_ptn holds four shorts per pattern (x, y, width, height), read unsigned through &
         // 0xffff. size is a percentage: a 40-wide pattern at 150 becomes 60.
         int num = img_idx * 4;
-        int num2 = all_idx[img_idx];
+        int tex_idx = all_idx[img_idx];
 
         int wh = all_ptn[num + 2] & 0xffff;
         int ht = all_ptn[num + 3] & 0xffff;
         int w = (wh * size) / 100;
         int h = (ht * size) / 100;
 
-		if (num2 >= 0 && _tex_tbl[num2] != null) {
+		if (tex_idx >= 0 && _tex_tbl[tex_idx] != null) {
 			// alpha_flg 1 uses the half-transparent path. 2 and 3 pass 64 and 128, and any other
 			// value passes 0.
 			if ( alpha_flg != 1 ) {
@@ -689,9 +689,9 @@ public partial class talveliaCanvas : MonoBehaviour {
 				}else if(alpha_flg == 3){
 					alpha_cod=128;
 				}
-				drawTexPolyAng( _tex_tbl[num2] , x , y , z , w , h , all_ptn[num + 0] & 0xffff , all_ptn[num + 1] & 0xffff , all_ptn[num + 2] & 0xffff , all_ptn[num + 3] & 0xffff , alpha_cod , ang , hanten) ;
+				drawTexPolyAng( _tex_tbl[tex_idx] , x , y , z , w , h , all_ptn[num + 0] & 0xffff , all_ptn[num + 1] & 0xffff , all_ptn[num + 2] & 0xffff , all_ptn[num + 3] & 0xffff , alpha_cod , ang , hanten) ;
 			} else {
-				drawTexHalf( _tex_tbl[num2] , x , y , z , w , h , all_ptn[num + 0] & 0xffff , all_ptn[num + 1] & 0xffff , all_ptn[num + 2] & 0xffff , all_ptn[num + 3] & 0xffff , ang , hanten) ;
+				drawTexHalf( _tex_tbl[tex_idx] , x , y , z , w , h , all_ptn[num + 0] & 0xffff , all_ptn[num + 1] & 0xffff , all_ptn[num + 2] & 0xffff , all_ptn[num + 3] & 0xffff , ang , hanten) ;
 				alpha_mode = 0 ;
 			}
 			draw_3d_flg = true ;
@@ -885,7 +885,7 @@ public partial class talveliaCanvas : MonoBehaviour {
     private static void drawTex_base(int tex_idx, int x, int y, int z, int alpha_flg, int cut_x, int cut_y, int cut_wh, int cut_ht, int size_x, int size_y) { drawTex_base(tex_idx, x, y, z, alpha_flg, cut_x, cut_y, cut_wh, cut_ht, size_x, size_y, false); }
     /// <summary>
     /// buf[0] holds the cut rectangle; slots 4 and 5 are the display width and height, which mode
-    /// i15 swaps. i13 and i14 mark modes that shift the draw point on x and on y. With i5 = 1 the
+    /// swap_wh_flg swaps. shift_x_flg and shift_y_flg mark modes that shift the draw point on x and on y. With piece_cnt = 1 the
     /// loop runs once.
     /// </summary>
     private static void drawTex_base(int tex_idx/*使用テクスチャ配列添え字*/, int x, int y, int z, int alpha_flg, int cut_x, int cut_y, int cut_wh/*幅*/, int cut_ht/*高さ*/, int size_x/*表示倍率*/, int size_y/*表示倍率*/, bool do_clip) {
@@ -895,17 +895,17 @@ public partial class talveliaCanvas : MonoBehaviour {
         int size_wh;
         int size_ht;
         int[][] buf = new int[4][];
-        for (int i4 = 0; i4 < 4; i4++) {
-            buf[i4] = new int[6];
+        for (int buf_idx = 0; buf_idx < 4; buf_idx++) {
+            buf[buf_idx] = new int[6];
         }
         int[] temp_buf = new int[] { 0, 1, 2, 3 }; //6/29バグ修正 -101になっていたのを変更
-        int i5 = 1;
-        int i6 = 1;
-        int i10 = 0;
-        int i11 = 0;
-        int i13 = 0;
-        int i14 = 0;
-        int i15 = 0;
+        int piece_cnt = 1;
+        int piece_step = 1;
+        int shift_x = 0;
+        int shift_y = 0;
+        int shift_x_flg = 0;
+        int shift_y_flg = 0;
+        int swap_wh_flg = 0;
         buf[0][0] = cut_x;
         buf[0][1] = cut_y;
         buf[0][2] = cut_wh;
@@ -916,97 +916,97 @@ public partial class talveliaCanvas : MonoBehaviour {
 
             switch (trans_mode) {
                 case 1:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i13 = 1;
-                    i15 = 1;
+                    shift_x_flg = 1;
+                    swap_wh_flg = 1;
                     break;
                 case 2:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i13 = 1;
-                    i14 = 1;
+                    shift_x_flg = 1;
+                    shift_y_flg = 1;
                     break;
                 case 3:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i14 = 1;
-                    i15 = 1;
+                    shift_y_flg = 1;
+                    swap_wh_flg = 1;
                     break;
                 case 4:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i13 = 1;
+                    shift_x_flg = 1;
                     break;
                 case 5:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i13 = 1;
-                    i14 = 1;
-                    i15 = 1;
+                    shift_x_flg = 1;
+                    shift_y_flg = 1;
+                    swap_wh_flg = 1;
                     break;
                 case 6:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i14 = 1;
+                    shift_y_flg = 1;
                     break;
                 case 7:
-                    if (i5 == 1) {
+                    if (piece_cnt == 1) {
                         temp_buf[0] = 0;
                     }
-                    i15 = 1;
+                    swap_wh_flg = 1;
                     break;
             }
 
-            if (i15 != 0) {
+            if (swap_wh_flg != 0) {
                 i = buf[0][2];
                 buf[0][4] = buf[0][5];
                 buf[0][5] = i;
             }
         }
-        int x2 = x;
-        for (i = 0; i < i5; ) {
+        int draw_x = x;
+        for (i = 0; i < piece_cnt; ) {
             j = temp_buf[i];
-            int i16 = buf[j][0];
-            int i9 = buf[j][1];
-            int i8 = buf[j][2];
-            int i7 = buf[j][3];
-            int i17 = buf[j][4];
-            int i18 = buf[j][5];
+            int tex_x = buf[j][0];
+            int tex_y = buf[j][1];
+            int tex_wh = buf[j][2];
+            int tex_ht = buf[j][3];
+            int disp_wh = buf[j][4];
+            int disp_ht = buf[j][5];
             // A percentage of 100 skips the multiply and divide, so there is no rounding at full
             // size.
             if (size_x != 100) {
-                size_wh = (i17 * size_x) / 100;
+                size_wh = (disp_wh * size_x) / 100;
             } else {
-                size_wh = i17;
+                size_wh = disp_wh;
             }
 
             if (size_y != 100) {
-                size_ht = (i18 * size_y) / 100;
+                size_ht = (disp_ht * size_y) / 100;
             } else {
-                size_ht = i18;
+                size_ht = disp_ht;
             }
 
-            i10 = i11 = 0;
-            if (i13 != 0) {
-                i10 = size_wh - ((buf[j][4] * size_x) / 100);
+            shift_x = shift_y = 0;
+            if (shift_x_flg != 0) {
+                shift_x = size_wh - ((buf[j][4] * size_x) / 100);
             }
 
-            if (i14 != 0) {
-                i11 = size_ht - ((buf[j][5] * size_y) / 100);
+            if (shift_y_flg != 0) {
+                shift_y = size_ht - ((buf[j][5] * size_y) / 100);
             }
 
             if (alpha_flg == 0) {
                 if (tex_draw_mode == 0) {
-                    drawTexPoly(_tex_tbl[tex_idx], x2 - i10, y - i11, z, size_wh, size_ht, i16, i9, i8, i7, 0, do_clip);
+                    drawTexPoly(_tex_tbl[tex_idx], draw_x - shift_x, y - shift_y, z, size_wh, size_ht, tex_x, tex_y, tex_wh, tex_ht, 0, do_clip);
                 } else {
-                    drawTexNorPoly(_tex_tbl[tex_idx], x2 - i10, y - i11, z, size_wh, size_ht, i16, i9, i8, i7, 0, do_clip);
+                    drawTexNorPoly(_tex_tbl[tex_idx], draw_x - shift_x, y - shift_y, z, size_wh, size_ht, tex_x, tex_y, tex_wh, tex_ht, 0, do_clip);
                 }
             } else {
                 // alpha_mode is set only for the half draw and cleared right after it, so it does
@@ -1017,29 +1017,29 @@ public partial class talveliaCanvas : MonoBehaviour {
                     alpha_mode = 2;
                 }
                 if (tex_draw_mode == 0) {
-                    drawTexHalf(_tex_tbl[tex_idx], x2 - i10, y - i11, z, size_wh, size_ht, i16, i9, i8, i7, 0, 0);
+                    drawTexHalf(_tex_tbl[tex_idx], draw_x - shift_x, y - shift_y, z, size_wh, size_ht, tex_x, tex_y, tex_wh, tex_ht, 0, 0);
                 } else {
-                    drawTexNorHalf(_tex_tbl[tex_idx], x2 - i10, y - i11, z, size_wh, size_ht, i16, i9, i8, i7);
+                    drawTexNorHalf(_tex_tbl[tex_idx], draw_x - shift_x, y - shift_y, z, size_wh, size_ht, tex_x, tex_y, tex_wh, tex_ht);
                 }
                 alpha_mode = 0;
             }
-            if (i6 == 1) {
+            if (piece_step == 1) {
                 if (size_x != 100) {
-                    x2 += (buf[j][4] * size_x) / 100;
+                    draw_x += (buf[j][4] * size_x) / 100;
                 } else {
-                    x2 += buf[j][4];
+                    draw_x += buf[j][4];
                 }
             }
 
-            if (((i % 2) != 0 || i6 == 2) ) {
-                x2 = x;
+            if (((i % 2) != 0 || piece_step == 2) ) {
+                draw_x = x;
                 if (size_y != 100) {
                     y += (buf[j][5] * size_y) / 100;
                 } else {
                     y += buf[j][5];
                 }
             }
-            i += i6;
+            i += piece_step;
         }
     }
 
