@@ -20,7 +20,7 @@ public partial class talveliaCanvas : MonoBehaviour
         int MesCnt;
         int type;
         char c;
-        char c2;
+        char code_chr;
         int local1;
         int local2;
         int local3;
@@ -41,20 +41,20 @@ public partial class talveliaCanvas : MonoBehaviour
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
         char chr;
         int i1;
-        int i2;
+        int move_idx;
         int i3;
-        int i5;
+        int posi_col;
         int i6;
         int i7;
         int i8;
         int jmp_muki;
         int[] num1;
-        int num4;
-        int num5;
-        int num6;
+        int cmd_cnt;
+        int aft_eve_flg;
+        int pc_step_flg;
         bool loop_flg;
         bool flg;
-        char[] menustr2;
+        char[] menu_chars;
 
         // A len of 0 means "no limit given"; the scan then stops after 512 characters or at the
         // end of the string, whichever comes first.
@@ -83,7 +83,7 @@ public partial class talveliaCanvas : MonoBehaviour
             x -= (font.stringWidth(menustr) >> 1);
         }
 
-        menustr2 = menustr.ToCharArray();
+        menu_chars = menustr.ToCharArray();
 
         str_len = menustr.Length;
         help = start;
@@ -91,7 +91,7 @@ public partial class talveliaCanvas : MonoBehaviour
         // leaves help on its last consumed character, so the loop's help++ steps past it.
         for (loop_cnt = 0; help < str_len && loop_cnt < len; help++, loop_cnt++)
         {
-            c = menustr2[help];
+            c = menu_chars[help];
             switch (c)
             {
                 case '\n':
@@ -109,13 +109,13 @@ public partial class talveliaCanvas : MonoBehaviour
                 case '%':
                     // A control code is '%', a command letter and usually an argument. help now
                     // points at the command letter.
-                    c = menustr2[++help];
+                    c = menu_chars[++help];
                     try
                     {
                         // If the character after the command letter is a digit, it becomes the
                         // default argument i. Anything else, including a '(' or the end of the
                         // string, leaves i at 0.
-                        i = (int)(System.Convert.ToInt32(string.Empty + menustr2[help + 1]));
+                        i = (int)(System.Convert.ToInt32(string.Empty + menu_chars[help + 1]));
                     }
                     catch (Exception)
                     {
@@ -124,8 +124,8 @@ public partial class talveliaCanvas : MonoBehaviour
                     // help now points at the first argument character. Each case below moves it to
                     // the last character it consumes.
                     help++;
-                    c2 = c;
-                    switch (c2)
+                    code_chr = c;
+                    switch (code_chr)
                     {
                         // '@' marks a selectable position. Entries are stored in pairs: an even
                         // uin_cnt holds the start (columns 0 and 1) and an odd uin_cnt holds the
@@ -135,9 +135,9 @@ public partial class talveliaCanvas : MonoBehaviour
                             if (put_cnt != 65534)
                             {
                                 put_ofs_y = 0;
-                                i5 = (uin_cnt & 1) * 2;
-                                uin_posi[uin_cnt / 2][i5] = (short)(font.stringWidth(msg) + x);
-                                uin_posi[uin_cnt / 2][i5 + 1] = (short)y;
+                                posi_col = (uin_cnt & 1) * 2;
+                                uin_posi[uin_cnt / 2][posi_col] = (short)(font.stringWidth(msg) + x);
+                                uin_posi[uin_cnt / 2][posi_col + 1] = (short)y;
                                 // Only the opening half of a pair decides highlighting. The
                                 // currently selected item is drawn with background type 2.
                                 if ((uin_cnt % 2) == 0)
@@ -169,7 +169,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         case 'f':
                             // F, f, D and U need a "(…)" argument. Without one, only debug builds
                             // log and skip the code; other builds read on from the same index.
-                            if (IApplication.DebugMode() && menustr2[help] != '(')
+                            if (IApplication.DebugMode() && menu_chars[help] != '(')
                             {
                                 Log.debug("□□ FON, FOFF, FSET, FADD 設定で ( がない □□");
                                 break;
@@ -222,7 +222,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         // They use the same fire-once bitmask scheme as the flag codes, kept in
                         // mes_hen_bit and mes_hen_cnt.
                         case 'H':
-                            if (IApplication.DebugMode() && menustr2[help] != '(')
+                            if (IApplication.DebugMode() && menu_chars[help] != '(')
                             {
                                 Log.debug("□□ HSET, HADD 設定で ( がない □□");
                                 break;
@@ -348,7 +348,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             put_flg = 32768;
                             break;
                         case 'K':
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
@@ -483,7 +483,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         case 'E':
                             // Any E code makes the function return 1.
                             num_len = 1;
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             // When no effect is running, E sets one. The argument is either
                             // "(a,b,c,d,e)" or nine fixed digits: one digit then four two-digit
                             // fields, after which help moves by 8.
@@ -607,7 +607,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             help++;
                             break;
                         case 'i':
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
@@ -644,7 +644,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             break;
                         case 'I':
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
@@ -957,7 +957,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             help = str_num_idx - 1;
                             break;
                         case 'z':
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
@@ -998,7 +998,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         // (map,x,y,direction,label). A leading quote gives mode 3, R gives mode 2
                         // and J gives mode 1. The map defaults to the current one.
                         case 'R':
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 flg = false;
@@ -1636,7 +1636,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         case 'e':
                             // Any e code makes the function return 1.
                             num_len = 1;
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
@@ -1698,19 +1698,19 @@ public partial class talveliaCanvas : MonoBehaviour
                             str_end_cod = '\0';
                             while (str_end_cod != ')')
                             {
-                                str_end_cod = menustr2[str_num_idx];
+                                str_end_cod = menu_chars[str_num_idx];
                                 str_num_idx++;
                                 switch (str_end_cod)
                                 {
                                     case 'R':
                                         local5 = 0;
-                                        str_end_cod = menustr2[str_num_idx];
+                                        str_end_cod = menu_chars[str_num_idx];
                                         str_num_idx++;
                                         local1 = 1;
                                         break;
                                     case 'U':
                                         local5 = 1;
-                                        str_end_cod = menustr2[str_num_idx];
+                                        str_end_cod = menu_chars[str_num_idx];
                                         str_num_idx++;
                                         local1 = 1;
                                         break;
@@ -1723,7 +1723,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                         local1 = 1;
                                         break;
                                     case '0':
-                                        chr = menustr2[str_num_idx];
+                                        chr = menu_chars[str_num_idx];
                                         // A "0x…" value is read starting from the '0' that was
                                         // already consumed, so str_num_get can see the prefix.
                                         i1 = str_num_get(menustr, str_num_idx - 1, ",)");
@@ -1734,13 +1734,13 @@ public partial class talveliaCanvas : MonoBehaviour
                                         break;
                                     case 'D':
                                         local5 = 3;
-                                        str_end_cod = menustr2[str_num_idx];
+                                        str_end_cod = menu_chars[str_num_idx];
                                         str_num_idx++;
                                         local1 = 1;
                                         break;
                                     case 'L':
                                         local5 = 2;
-                                        str_end_cod = menustr2[str_num_idx];
+                                        str_end_cod = menu_chars[str_num_idx];
                                         str_num_idx++;
                                         local1 = 1;
                                         break;
@@ -1824,9 +1824,9 @@ public partial class talveliaCanvas : MonoBehaviour
                             // action wait and a loop. Characters 200 and 201 move the view
                             // instead.
                             num1 = new int[2];
-                            num5 = 0;
-                            num6 = 0;
-                            num4 = 0;
+                            aft_eve_flg = 0;
+                            pc_step_flg = 0;
+                            cmd_cnt = 0;
                             str_num_idx = help;
                             local4 = (local2 = (type = 0));
                             local1 = str_num_get(menustr, str_num_idx, "(");
@@ -1880,12 +1880,12 @@ public partial class talveliaCanvas : MonoBehaviour
                                 {
                                     wk_move_cmd_para[type][i3][0] = 0;
                                 }
-                                num4 = 0;
+                                cmd_cnt = 0;
                                 // After a "PC" step, the next step is a relative jump with its
                                 // position zeroed, and it is built without reading the text.
-                                if (num6 != 0)
+                                if (pc_step_flg != 0)
                                 {
-                                    num6 = 0;
+                                    pc_step_flg = 0;
                                     wk_move_pos_x[type] = 0;
                                     wk_move_pos_y[type] = 0;
                                     wk_move_jmp[type] = 1;
@@ -1896,7 +1896,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                 }
                                 while (str_end_cod != ')')
                                 {
-                                    chr = menustr2[str_num_idx];
+                                    chr = menu_chars[str_num_idx];
                                     str_num_idx++;
                                     switch (chr)
                                     {
@@ -1914,7 +1914,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                         case 'D':
                                             // A letter directly followed by ',' or ')' only sets
                                             // the facing; followed by a number, it moves.
-                                            if (menustr2[str_num_idx] != ',' && (menustr2[str_num_idx] != ')'))
+                                            if (menu_chars[str_num_idx] != ',' && (menu_chars[str_num_idx] != ')'))
                                             {
                                                 i6 = str_num_get(menustr, str_num_idx, ",)");
                                                 wk_move_pos_y[type] += (short)(i6 * 20);
@@ -1927,7 +1927,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             else
                                             {
                                                 wk_move_muki[type] = 3;
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
                                             break;
@@ -1936,36 +1936,36 @@ public partial class talveliaCanvas : MonoBehaviour
                                             wk_move_pos_y[type] = scr_hensu[611];
                                             wk_move_muki[type] = (byte)scr_hensu[483];
                                             wk_move_jmp[type] = 1;
-                                            str_end_cod = menustr2[str_num_idx];
+                                            str_end_cod = menu_chars[str_num_idx];
                                             str_num_idx++;
                                             quick_save_flg = 2;
                                             break;
                                         case 'G':
-                                            c2 = menustr2[str_num_idx];
+                                            code_chr = menu_chars[str_num_idx];
                                             str_num_idx++;
-                                            if (c2 == 'R')
+                                            if (code_chr == 'R')
                                             {
                                                 wk_move_ang[type] = 1;
                                             }
-                                            else if (c2 == 'L')
+                                            else if (code_chr == 'L')
                                             {
                                                 wk_move_ang[type] = 3;
                                             }
-                                            else if (c2 == 'U')
+                                            else if (code_chr == 'U')
                                             {
                                                 wk_move_ang[type] = 0;
                                             }
-                                            else if (c2 == 'D')
+                                            else if (code_chr == 'D')
                                             {
                                                 wk_move_ang[type] = 2;
                                             }
-                                            if (menustr2[str_num_idx] != ',' && (menustr2[str_num_idx] != ')'))
+                                            if (menu_chars[str_num_idx] != ',' && (menu_chars[str_num_idx] != ')'))
                                             {
                                                 wk_move_ang_cnt[type] = (byte)str_num_get(menustr, str_num_idx, ",)");
                                             }
                                             else
                                             {
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
                                             break;
@@ -1982,7 +1982,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             break;
                                         case 'J':
                                             wk_move_jmp[type] = 1;
-                                            str_end_cod = menustr2[str_num_idx];
+                                            str_end_cod = menu_chars[str_num_idx];
                                             str_num_idx++;
                                             quick_save_flg = 2;
                                             break;
@@ -1990,7 +1990,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             wk_move_pyon_rot[type] = (byte)str_num_get(menustr, str_num_idx, ",)");
                                             break;
                                         case 'L':
-                                            if (menustr2[str_num_idx] != ',' && (menustr2[str_num_idx] != ')'))
+                                            if (menu_chars[str_num_idx] != ',' && (menu_chars[str_num_idx] != ')'))
                                             {
                                                 i1 = str_num_get(menustr, str_num_idx, ",)");
                                                 wk_move_pos_x[type] -= (short)(i1 * 20);
@@ -1999,31 +1999,31 @@ public partial class talveliaCanvas : MonoBehaviour
                                             else
                                             {
                                                 wk_move_muki[type] = 2;
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
                                             break;
                                         case 'P':
-                                            c2 = menustr2[str_num_idx];
-                                            if (c2 == 'C')
+                                            code_chr = menu_chars[str_num_idx];
+                                            if (code_chr == 'C')
                                             {
-                                                num6 = 1;
+                                                pc_step_flg = 1;
                                                 wk_move_pos_x[type] = gchr_x[0];
                                                 wk_move_pos_y[type] = gchr_y[0];
                                                 str_num_idx++;
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
-                                            else if (c2 == 'O')
+                                            else if (code_chr == 'O')
                                             {
                                                 wk_move_pos_x[type] = gchr_x[0];
                                                 wk_move_pos_y[type] = gchr_y[0];
                                                 wk_move_jmp[type] = 1;
                                                 str_num_idx++;
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
-                                            else if (c2 == 'R')
+                                            else if (code_chr == 'R')
                                             {
                                                 str_num_idx++;
                                                 wk_move_pru_cnt[type] = (byte)str_num_get(menustr, str_num_idx, ",)");
@@ -2045,7 +2045,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             }
                                             break;
                                         case 'R':
-                                            if (menustr2[str_num_idx] != ',' && (menustr2[str_num_idx] != ')'))
+                                            if (menu_chars[str_num_idx] != ',' && (menu_chars[str_num_idx] != ')'))
                                             {
                                                 i1 = str_num_get(menustr, str_num_idx, ",)");
                                                 wk_move_pos_x[type] += (short)(i1 * 20);
@@ -2054,7 +2054,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             else
                                             {
                                                 wk_move_muki[type] = 0;
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
                                             break;
@@ -2073,7 +2073,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                             }
                                             break;
                                         case 'U':
-                                            if (menustr2[str_num_idx] != ',' && (menustr2[str_num_idx] != ')'))
+                                            if (menu_chars[str_num_idx] != ',' && (menu_chars[str_num_idx] != ')'))
                                             {
                                                 i6 = str_num_get(menustr, str_num_idx, ",)");
                                                 wk_move_pos_y[type] -= (short)(i6 * 20);
@@ -2082,33 +2082,33 @@ public partial class talveliaCanvas : MonoBehaviour
                                             else
                                             {
                                                 wk_move_muki[type] = 1;
-                                                str_end_cod = menustr2[str_num_idx];
+                                                str_end_cod = menu_chars[str_num_idx];
                                                 str_num_idx++;
                                             }
                                             break;
                                         case 'V':
-                                            c2 = menustr2[str_num_idx];
+                                            code_chr = menu_chars[str_num_idx];
                                             str_num_idx++;
                                             i7 = str_num_get(menustr, str_num_idx, ",)");
-                                            if (c2 == 'R')
+                                            if (code_chr == 'R')
                                             {
                                                 wk_move_pos_x[type] = (short)(scr_x + scr_put_dot_size_x);
                                                 wk_move_pos_x[type] += (short)(i7 * 20);
                                                 wk_move_pos_x[type] += (short)(str_num_dec * 20 / str_num_car);
                                             }
-                                            else if (c2 == 'U')
+                                            else if (code_chr == 'U')
                                             {
                                                 wk_move_pos_y[type] = (short)(scr_y - 20);
                                                 wk_move_pos_y[type] -= (short)(i7 * 20);
                                                 wk_move_pos_y[type] -= (short)(str_num_dec * 20 / str_num_car);
                                             }
-                                            else if (c2 == 'L')
+                                            else if (code_chr == 'L')
                                             {
                                                 wk_move_pos_x[type] = (short)(scr_x - 20);
                                                 wk_move_pos_x[type] -= (short)(i7 * 20);
                                                 wk_move_pos_x[type] -= (short)(str_num_dec * 20 / str_num_car);
                                             }
-                                            else if (c2 == 'D')
+                                            else if (code_chr == 'D')
                                             {
                                                 wk_move_pos_y[type] = (short)(scr_y + scr_put_dot_size_y);
                                                 wk_move_pos_y[type] += (short)(i7 * 20);
@@ -2145,12 +2145,12 @@ public partial class talveliaCanvas : MonoBehaviour
                                             }
                                             break;
                                         case '*':
-                                            c2 = menustr2[str_num_idx];
+                                            code_chr = menu_chars[str_num_idx];
                                             str_num_idx++;
-                                            switch (c2)
+                                            switch (code_chr)
                                             {
                                                 case 'E':
-                                                    scr_eve_move_para_set(menustr, menustr2, c2, type, 0, 5);
+                                                    scr_eve_move_para_set(menustr, menu_chars, code_chr, type, 0, 5);
                                                     break;
                                                 case 'M':
                                                     i7 = str_num_get(menustr, str_num_idx, ",)");
@@ -2159,22 +2159,22 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     break;
                                                 case 'D':
                                                 case 'U':
-                                                    scr_eve_move_para_set(menustr, menustr2, c2, type, num1[0], 1);
+                                                    scr_eve_move_para_set(menustr, menu_chars, code_chr, type, num1[0], 1);
                                                     num1[0] += 1;
                                                     break;
                                                 case 'F':
-                                                    scr_eve_move_para_set(menustr, menustr2, c2, type, num1[0], 2);
+                                                    scr_eve_move_para_set(menustr, menu_chars, code_chr, type, num1[0], 2);
                                                     num1[0] += 1;
                                                     break;
                                                 case 'H':
-                                                    scr_eve_move_para_set(menustr, menustr2, c2, type, num1[1], 2);
+                                                    scr_eve_move_para_set(menustr, menu_chars, code_chr, type, num1[1], 2);
                                                     num1[1]++;
                                                     break;
                                                 case 'V':
                                                     i7 = str_num_get(menustr, str_num_idx, ",)");
-                                                    wk_move_cmd_para[type][num4][0] = (short)c2;
-                                                    wk_move_cmd_para[type][num4][1] = (short)i7;
-                                                    num4++;
+                                                    wk_move_cmd_para[type][cmd_cnt][0] = (short)code_chr;
+                                                    wk_move_cmd_para[type][cmd_cnt][1] = (short)i7;
+                                                    cmd_cnt++;
                                                     break;
                                             }
                                             break;
@@ -2196,7 +2196,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                 flg = true;
                                 while (flg)
                                 {
-                                    if (num6 != 0)
+                                    if (pc_step_flg != 0)
                                     {
                                         flg = false;
                                     }
@@ -2206,10 +2206,10 @@ public partial class talveliaCanvas : MonoBehaviour
                                     }
                                     else
                                     {
-                                        chr = menustr2[str_num_idx];
+                                        chr = menu_chars[str_num_idx];
                                         if (chr == '+')
                                         {
-                                            chr = menustr2[str_num_idx + 1];
+                                            chr = menu_chars[str_num_idx + 1];
                                             switch (chr)
                                             {
                                                 case '(':
@@ -2217,7 +2217,7 @@ public partial class talveliaCanvas : MonoBehaviour
                                                     flg = false;
                                                     break;
                                                 case 'E':
-                                                    num5 = 1;
+                                                    aft_eve_flg = 1;
                                                     str_num_idx += 4;
                                                     local2 = 1;
                                                     break;
@@ -2246,25 +2246,25 @@ public partial class talveliaCanvas : MonoBehaviour
                                 // The path is copied into a free movement slot only on the action
                                 // pass. Each step gets its own new parameter arrays, so later
                                 // paths do not share them.
-                                i2 = move_chr_make_idx_get(local1);
-                                if (i2 >= 0)
+                                move_idx = move_chr_make_idx_get(local1);
+                                if (move_idx >= 0)
                                 {
-                                    if (num5 != 0)
+                                    if (aft_eve_flg != 0)
                                     {
                                         move_aft_eve = local1;
                                     }
                                     move_act_flg |= local2;
-                                    move_lop_flg[i2] = local4;
+                                    move_lop_flg[move_idx] = local4;
                                     if (local4 != 0)
                                     {
                                         move_lop_chr = local1;
                                     }
-                                    move_wait_time[i2] = 0;
-                                    move_pos_idx[i2] = 0;
-                                    move_pos_cnt[i2] = type;
+                                    move_wait_time[move_idx] = 0;
+                                    move_pos_idx[move_idx] = 0;
+                                    move_pos_cnt[move_idx] = type;
                                     if (local1 < 110)
                                     {
-                                        move_chr_spd_mem[i2] = gchr_spd[local1];
+                                        move_chr_spd_mem[move_idx] = gchr_spd[local1];
                                     }
                                     else if (local1 == 200 || local1 == 201)
                                     {
@@ -2272,48 +2272,48 @@ public partial class talveliaCanvas : MonoBehaviour
                                     }
                                     for (cnt = 0; cnt < type; cnt++)
                                     {
-                                        move_pos_x[i2][cnt] = wk_move_pos_x[cnt];
-                                        move_pos_y[i2][cnt] = wk_move_pos_y[cnt];
-                                        move_spd[i2][cnt] = wk_move_spd[cnt];
-                                        move_ang[i2][cnt] = wk_move_ang[cnt];
-                                        move_ang_cnt[i2][cnt] = wk_move_ang_cnt[cnt];
-                                        move_muki[i2][cnt] = wk_move_muki[cnt];
-                                        move_wait[i2][cnt] = wk_move_wait[cnt];
-                                        move_jmp[i2][cnt] = wk_move_jmp[cnt];
-                                        move_flg_set[i2][cnt] = wk_move_flg_set[cnt];
-                                        move_flg_clr[i2][cnt] = wk_move_flg_clr[cnt];
-                                        move_pyon_cnt[i2][cnt] = wk_move_pyon_cnt[cnt];
-                                        move_pyon_rot[i2][cnt] = wk_move_pyon_rot[cnt];
-                                        move_pru_cnt[i2][cnt] = wk_move_pru_cnt[cnt];
-                                        move_efe_para[i2][cnt] = new byte[5];
+                                        move_pos_x[move_idx][cnt] = wk_move_pos_x[cnt];
+                                        move_pos_y[move_idx][cnt] = wk_move_pos_y[cnt];
+                                        move_spd[move_idx][cnt] = wk_move_spd[cnt];
+                                        move_ang[move_idx][cnt] = wk_move_ang[cnt];
+                                        move_ang_cnt[move_idx][cnt] = wk_move_ang_cnt[cnt];
+                                        move_muki[move_idx][cnt] = wk_move_muki[cnt];
+                                        move_wait[move_idx][cnt] = wk_move_wait[cnt];
+                                        move_jmp[move_idx][cnt] = wk_move_jmp[cnt];
+                                        move_flg_set[move_idx][cnt] = wk_move_flg_set[cnt];
+                                        move_flg_clr[move_idx][cnt] = wk_move_flg_clr[cnt];
+                                        move_pyon_cnt[move_idx][cnt] = wk_move_pyon_cnt[cnt];
+                                        move_pyon_rot[move_idx][cnt] = wk_move_pyon_rot[cnt];
+                                        move_pru_cnt[move_idx][cnt] = wk_move_pru_cnt[cnt];
+                                        move_efe_para[move_idx][cnt] = new byte[5];
                                         for (i7 = 0; i7 < 5; i7++)
                                         {
-                                            move_efe_para[i2][cnt][i7] = wk_move_efe_para[cnt][i7];
+                                            move_efe_para[move_idx][cnt][i7] = wk_move_efe_para[cnt][i7];
                                         }
-                                        move_snd_para[i2][cnt] = new byte[2];
+                                        move_snd_para[move_idx][cnt] = new byte[2];
                                         for (i7 = 0; i7 < 2; i7++)
                                         {
-                                            move_snd_para[i2][cnt][i7] = wk_move_snd_para[cnt][i7];
+                                            move_snd_para[move_idx][cnt][i7] = wk_move_snd_para[cnt][i7];
                                         }
                                         for (i8 = 0; i8 < 1; i8++)
                                         {
-                                            move_fset_para[i2][cnt][i8] = new short[2];
+                                            move_fset_para[move_idx][cnt][i8] = new short[2];
                                             for (i7 = 0; i7 < 2; i7++)
                                             {
-                                                move_fset_para[i2][cnt][i8][i7] = wk_move_fset_para[cnt][i8][i7];
+                                                move_fset_para[move_idx][cnt][i8][i7] = wk_move_fset_para[cnt][i8][i7];
                                             }
-                                            move_hset_para[i2][cnt][i8] = new short[2];
+                                            move_hset_para[move_idx][cnt][i8] = new short[2];
                                             for (i7 = 0; i7 < 2; i7++)
                                             {
-                                                move_hset_para[i2][cnt][i8][i7] = wk_move_hset_para[cnt][i8][i7];
+                                                move_hset_para[move_idx][cnt][i8][i7] = wk_move_hset_para[cnt][i8][i7];
                                             }
                                         }
                                         for (i8 = 0; i8 < 1; i8++)
                                         {
-                                            move_cmd_para[i2][cnt][i8] = new short[2];
+                                            move_cmd_para[move_idx][cnt][i8] = new short[2];
                                             for (i7 = 0; i7 < 2; i7++)
                                             {
-                                                move_cmd_para[i2][cnt][i8][i7] = wk_move_cmd_para[cnt][i8][i7];
+                                                move_cmd_para[move_idx][cnt][i8][i7] = wk_move_cmd_para[cnt][i8][i7];
                                             }
                                         }
                                     }
@@ -2321,7 +2321,7 @@ public partial class talveliaCanvas : MonoBehaviour
                             }
                             break;
                         case 'y':
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
@@ -2338,7 +2338,7 @@ public partial class talveliaCanvas : MonoBehaviour
                         case 'T':
                             // Any T code makes the function return 1.
                             num_len = 1;
-                            chr = menustr2[help];
+                            chr = menu_chars[help];
                             if (chr == '(')
                             {
                                 str_num_idx = help + 1;
