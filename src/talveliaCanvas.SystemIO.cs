@@ -361,35 +361,35 @@ public partial class talveliaCanvas : MonoBehaviour
         int i;
         long ret;
         int rsin;
-        long dat32;
+        long dis;
 
         // The squared distance is done in long so that large coordinate differences cannot
         // overflow int.
-        dat32 = ((long)x1 - x2) * ((long)x1 - x2);
-        dat32 += ((long)y1 - y2) * ((long)y1 - y2);
-        if (dat32 == 0)
+        dis = ((long)x1 - x2) * ((long)x1 - x2);
+        dis += ((long)y1 - y2) * ((long)y1 - y2);
+        if (dis == 0)
         {
             return 0;
         }
         else
         {
-            long dat1, dat0;
+            long dis_sq_m1, prev_dis;
             // Newton iteration for the integer square root, stopping once the estimate stops
             // falling. For example, 25 gives 5 and 24 gives 4 (floor).
-            dat1 = dat32 - 1;
-            if (dat1 > 0)
+            dis_sq_m1 = dis - 1;
+            if (dis_sq_m1 > 0)
             {
                 do
                 {
-                    dat0 = dat32;
-                    dat32 = (dat1 / dat32 + dat32) / 2;
-                } while (dat0 > dat32);
+                    prev_dis = dis;
+                    dis = (dis_sq_m1 / dis + dis) / 2;
+                } while (prev_dis > dis);
             }
         }
 
         // The sine of the angle is scaled to 0..65535. The table search below assumes sin90_tbl is
         // ascending and has at least 91 entries, because it reads index i+1.
-        ret = ((long)y2 - y1) * 65535 / dat32;
+        ret = ((long)y2 - y1) * 65535 / dis;
 
         rsin = (int)ret;
         if (rsin < 0) rsin *= -1;
@@ -436,26 +436,26 @@ public partial class talveliaCanvas : MonoBehaviour
     private static int sub_dis_get(int x1, int y1, int x2, int y2)
     {
         long dat;
-        long dat32 = ((long)x1 - x2) * ((long)x1 - x2);
-        dat32 += ((long)y1 - y2) * ((long)y1 - y2);
-        if (dat32 == 0)
+        long dis = ((long)x1 - x2) * ((long)x1 - x2);
+        dis += ((long)y1 - y2) * ((long)y1 - y2);
+        if (dis == 0)
         {
             return 0;
         }
         else
         {
-            long dat1, dat0;
-            dat1 = dat32 - 1;
-            if (dat1 > 0)
+            long dis_sq_m1, prev_dis;
+            dis_sq_m1 = dis - 1;
+            if (dis_sq_m1 > 0)
             {
                 do
                 {
-                    dat0 = dat32;
-                    dat32 = (dat1 / dat32 + dat32) / 2;
-                } while (dat0 > dat32);
+                    prev_dis = dis;
+                    dis = (dis_sq_m1 / dis + dis) / 2;
+                } while (prev_dis > dis);
             }
         }
-        dat = dat32;
+        dat = dis;
 
         return (int)dat;
     }
@@ -463,14 +463,14 @@ public partial class talveliaCanvas : MonoBehaviour
     private static int sub_dis_get_light(int x1, int y1, int x2, int y2)
     {
         int dat;
-        int dat32 = x2 - x1;
-        if (dat32 < 0) dat32 *= -1;
-        int dat22 = y2 - y1;
-        if (dat22 < 0) dat22 *= -1;
+        int dis_x = x2 - x1;
+        if (dis_x < 0) dis_x *= -1;
+        int dis_y = y2 - y1;
+        if (dis_y < 0) dis_y *= -1;
 
         // A cheap estimate that returns half of the Manhattan distance, not the Euclidean one. For
         // example, (0,0) to (6,8) gives 7, where the true distance is 10.
-        dat = (dat32 + dat22) >> 1;
+        dat = (dis_x + dis_y) >> 1;
 
         return dat;
     }
@@ -1217,7 +1217,7 @@ public partial class talveliaCanvas : MonoBehaviour
         return 0;
     }
 
-    private int res_data_read2(string name, ref byte[] data, int idx, int num1, int num2, int num3 = 0)
+    private int res_data_read2(string name, ref byte[] data, int idx, int first_no, int second_no, int sub_no = 0)
     {
         int size = 0;
 
@@ -1225,19 +1225,19 @@ public partial class talveliaCanvas : MonoBehaviour
         {
             name += "_";
 
-            if (num3 == 0)
+            if (sub_no == 0)
             {
-                // Resource names get a three-digit suffix. For example, name "ev", num1 5 gives
-                // "ev_005". A second file num2 is appended after the first only when num1 < num2.
-                size = res_data_read(name + (num1) / 100 + (num1) % 100 / 10 + (num1) % 10, ref data, 0);
-                if (num1 < num2)
+                // Resource names get a three-digit suffix. For example, name "ev", first_no 5 gives
+                // "ev_005". A second file second_no is appended after the first only when first_no < second_no.
+                size = res_data_read(name + (first_no) / 100 + (first_no) % 100 / 10 + (first_no) % 10, ref data, 0);
+                if (first_no < second_no)
                 {
-                    size += res_data_read(name + (num2) / 100 + (num2) % 100 / 10 + (num2) % 10, ref data, size);
+                    size += res_data_read(name + (second_no) / 100 + (second_no) % 100 / 10 + (second_no) % 10, ref data, size);
                 }
             }
             else
             {
-                size = res_data_read(name + (num1) / 100 + (num1) % 100 / 10 + (num1) % 10 + "_" + num3, ref data, 0);
+                size = res_data_read(name + (first_no) / 100 + (first_no) % 100 / 10 + (first_no) % 10 + "_" + sub_no, ref data, 0);
             }
         }
         return size;
@@ -1313,12 +1313,12 @@ public partial class talveliaCanvas : MonoBehaviour
         int size = -1;
         int retry = 1;
         int retry_cnt = 0;
-        int bp1, bp2, max;
+        int rec_ofs, rec_end, max;
         byte[] buff = new byte[8];
 
         if (errNum != 0) return -1;
 
-        bp1 = bp2 = 0;
+        rec_ofs = rec_end = 0;
 
         while (retry == 1 && retry_cnt < 5)
         {
@@ -1338,15 +1338,15 @@ public partial class talveliaCanvas : MonoBehaviour
                 }
 
                 io_stream.Read(buff, 0, 8);
-                bp1 = bdat_get(buff, 0, 4);
-                bp2 = bdat_get(buff, 4, 4);
-                size = bp2 - bp1;
-                // bp1 becomes the distance from the current stream position, which is just past
+                rec_ofs = bdat_get(buff, 0, 4);
+                rec_end = bdat_get(buff, 4, 4);
+                size = rec_end - rec_ofs;
+                // rec_ofs becomes the distance from the current stream position, which is just past
                 // the two offsets read, to the start of the record.
-                bp1 -= (idx << 2) + 8;
-                if (bp1 != 0)
+                rec_ofs -= (idx << 2) + 8;
+                if (rec_ofs != 0)
                 {
-                    io_stream.Seek(bp1, SeekOrigin.Current);
+                    io_stream.Seek(rec_ofs, SeekOrigin.Current);
                 }
 
                 io_stream.Read(data, sidx, size);
@@ -1394,7 +1394,7 @@ public partial class talveliaCanvas : MonoBehaviour
     private void map_stop_get(int map_no, int pla_no)
     {
         int size;
-        int i, t1;
+        int i, buf_pos;
 
         size = dataset_read("map_st.bin", map_pak_dat_tbl[map_idx_get(map_no, pla_no)], ref any_buff, 0);
         scr_stop_cnt = 0;
@@ -1405,13 +1405,13 @@ public partial class talveliaCanvas : MonoBehaviour
             // scr_stop_cnt keeps the count as read.
             if (scr_stop_cnt <= 50)
             {
-                t1 = 1;
+                buf_pos = 1;
                 for (i = 0; i < scr_stop_cnt; i++)
                 {
                     for (var j = 0; j < 4; j++)
                     {
-                        scr_stop[i][j] = (short)bdat_get(any_buff, t1, 2);
-                        t1 += 2;
+                        scr_stop[i][j] = (short)bdat_get(any_buff, buf_pos, 2);
+                        buf_pos += 2;
                     }
                 }
             }
@@ -1444,7 +1444,7 @@ public partial class talveliaCanvas : MonoBehaviour
     private void map_worp_get(int map_no, int pla_no)
     {
         int size;
-        int i, j, t1;
+        int i, j, buf_pos;
 
         size = dataset_read("map_wp.bin", map_pak_dat_tbl[map_idx_get(map_no, pla_no)], ref any_buff, 0);
         map_worp_make_flg = 0;
@@ -1456,17 +1456,17 @@ public partial class talveliaCanvas : MonoBehaviour
             // Counts above 100 skip parsing, the same way stop data does.
             if (map_worp_cnt <= 100)
             {
-                t1 = 1;
+                buf_pos = 1;
                 for (i = 0; i < map_worp_cnt; i++)
                 {
                     for (j = 0; j < 10; j++)
                     {
-                        map_worp[i][j] = any_buff[t1];
+                        map_worp[i][j] = any_buff[buf_pos];
                         if (j == 3 || j == 8)
                         {
                             map_worp[i][j] = (byte)(map_worp[i][j] >> 1);
                         }
-                        t1++;
+                        buf_pos++;
                     }
                 }
             }
