@@ -11,13 +11,13 @@ public partial class talveliaCanvas : MonoBehaviour
 	// システムの状態ビットフラグアイコン描画関数
 	int sys_stat_ico_draw( int x, int y, int stat, int mode ){
 
-		int dat, dat2, ret;
+		int dat, y_step, ret;
 	
 		ret = dat = 0;
 	
-		dat2 = dat;
-		dat = dat2;
-		ret = dat2;
+		y_step = dat;
+		dat = y_step;
+		ret = y_step;
 	
 		// Count the flags first. The count is the return value and, outside mode 0, sets how far
 		// the row is pulled back so it stays centred.
@@ -38,7 +38,7 @@ public partial class talveliaCanvas : MonoBehaviour
 		if( mode == 0 )
 			dat = 1;
 		if( mode == 2 ) {
-			dat2 = dat;
+			y_step = dat;
 			dat =  1;
 		}
 	
@@ -46,39 +46,39 @@ public partial class talveliaCanvas : MonoBehaviour
 		// 1 the row is centred on x: three flags give x-8, x, x+8. Mode 0 starts at x and runs
 		// right (x, x+8, x+16). Mode 2 stacks the icons on y the same way and keeps x fixed.
 		if( (stat & 512) != 0 ) {			// 先制
-			draw_ptn( 141, x-((dat-1) * 4 ), y-((dat2-1)*4) );
+			draw_ptn( 141, x-((dat-1) * 4 ), y-((y_step-1)*4) );
 			if( mode != 2 )
 				dat-=2;
 			else
-				dat2-=2;
+				y_step-=2;
 		}
 	
 		if( (stat & 1024) != 0 ) {			// ブレイブ(連続攻撃)
-			draw_ptn( 140, x-((dat-1) * 4 ), y-((dat2-1)*4) );
+			draw_ptn( 140, x-((dat-1) * 4 ), y-((y_step-1)*4) );
 			if( mode != 2 )
 				dat-=2;
 			else
-				dat2-=2;
+				y_step-=2;
 		}
 	
 		if( (stat & 4096) != 0 ) {			// ガード(防御)
-			draw_ptn( 0, x-((dat-1) * 4), y-((dat2-1)*4) );
+			draw_ptn( 0, x-((dat-1) * 4), y-((y_step-1)*4) );
 			if( mode != 2 )
 				dat-=2;
 			else
-				dat2-=2;
+				y_step-=2;
 		}
 	
 		if( (stat & 8192) != 0 ) {			// サイドステップ
-			draw_ptn( 142, x-((dat-1) * 4 ), y-((dat2-1)*4) );
+			draw_ptn( 142, x-((dat-1) * 4 ), y-((y_step-1)*4) );
 			if( mode != 2 )
 				dat-=2;
 			else
-				dat2-=2;
+				y_step-=2;
 		}
 	
 		if( (stat & 16384) != 0 ) {	// スピードアップ
-			draw_ptn( 139, x-((dat-1) * 4 ), y-((dat2-1)*4) );
+			draw_ptn( 139, x-((dat-1) * 4 ), y-((y_step-1)*4) );
 		}
 	
 		return ret;
@@ -127,7 +127,7 @@ public partial class talveliaCanvas : MonoBehaviour
 	void kakin_menu_draw() {
 
 		int loop;
-		int loop2;
+		int choice_idx;
 		int mask;
 		int yp = 0;
 		
@@ -388,20 +388,20 @@ public partial class talveliaCanvas : MonoBehaviour
 					ac_bar( SCREEN_OFS_X+103,477, 752 );
 
 					// 選択肢表示
-					for( loop2 = 0; loop2 < 2; loop2++ ) {
-						window_draw( SCREEN_OFS_X+297,307+(loop2*(84+8)), 368, 60, 2 );
+					for( choice_idx = 0; choice_idx < 2; choice_idx++ ) {
+						window_draw( SCREEN_OFS_X+297,307+(choice_idx*(84+8)), 368, 60, 2 );
 
 						setColor( 16777215 );			// 文字色 白
 						mask = 1;
 						
-						if( selAsk == loop2 ) {
-							window_draw( SCREEN_OFS_X+297,307+(loop2*(84+8)), 368, 60, 4 );
+						if( selAsk == choice_idx ) {
+							window_draw( SCREEN_OFS_X+297,307+(choice_idx*(84+8)), 368, 60, 4 );
 		
 							set_act_col();
 							mask |= 4;
 						}
 						
-						drawString_sub(ask_str[loop2], SCREEN_CTR_X, 307+(loop2*(84+8))+12, mask );
+						drawString_sub(ask_str[choice_idx], SCREEN_CTR_X, 307+(choice_idx*(84+8))+12, mask );
 					}
 				}
 
@@ -440,20 +440,20 @@ public partial class talveliaCanvas : MonoBehaviour
 					(SCREEN_WIDTH / 2), 519+16);
 					
 				// 選択肢表示
-				for( loop2 = 0; loop2 < 2; loop2++ ) {
-					window_draw( SCREEN_OFS_X+297,307+(loop2*(81)), 368, 60, 2 );
+				for( choice_idx = 0; choice_idx < 2; choice_idx++ ) {
+					window_draw( SCREEN_OFS_X+297,307+(choice_idx*(81)), 368, 60, 2 );
 
 					setColor( 16777215 );			// 文字色 白
 					mask = 1;
 					
-					if( selAsk == loop2 ) {
-						window_draw( SCREEN_OFS_X+297,307+(loop2*(81)), 368, 60, 4 );
+					if( selAsk == choice_idx ) {
+						window_draw( SCREEN_OFS_X+297,307+(choice_idx*(81)), 368, 60, 4 );
 	
 						set_act_col();
 						mask |= 4;
 					}
 					
-					drawString_sub(ask_str[loop2], SCREEN_CTR_X, 307+(loop2*(81))+12, mask );
+					drawString_sub(ask_str[choice_idx], SCREEN_CTR_X, 307+(choice_idx*(81))+12, mask );
 				}
 			}
 			
@@ -470,20 +470,20 @@ public partial class talveliaCanvas : MonoBehaviour
 	        	ac_bar( SCREEN_OFS_X+103,477, 752 );
 
 				// 選択肢表示
-				for( loop2 = 0; loop2 < 2; loop2++ ) {
-					window_draw( SCREEN_OFS_X+297,307+(loop2*(81)), 368, 60, 2 );
+				for( choice_idx = 0; choice_idx < 2; choice_idx++ ) {
+					window_draw( SCREEN_OFS_X+297,307+(choice_idx*(81)), 368, 60, 2 );
 
 					setColor( 16777215 );			// 文字色 白
 					mask = 1;
 					
-					if( selAsk == loop2 ) {
-						window_draw( SCREEN_OFS_X+297,307+(loop2*(81)), 368, 60, 4 );
+					if( selAsk == choice_idx ) {
+						window_draw( SCREEN_OFS_X+297,307+(choice_idx*(81)), 368, 60, 4 );
 	
 						set_act_col();
 						mask |= 4;
 					}
 					
-					drawString_sub(ask_str[loop2], (SCREEN_WIDTH / 2), 307+loop2*81+12, mask );
+					drawString_sub(ask_str[choice_idx], (SCREEN_WIDTH / 2), 307+choice_idx*81+12, mask );
 				}
 			}
 			else {
@@ -497,20 +497,20 @@ public partial class talveliaCanvas : MonoBehaviour
 	        	ac_bar( SCREEN_OFS_X+103,477, 752 );
 				
 				// 選択肢表示
-				for( loop2 = 0; loop2 < 2; loop2++ ) {
-					window_draw( SCREEN_OFS_X+297,307+(loop2*(81)), 368, 60, 2 );
+				for( choice_idx = 0; choice_idx < 2; choice_idx++ ) {
+					window_draw( SCREEN_OFS_X+297,307+(choice_idx*(81)), 368, 60, 2 );
 
 					setColor( 16777215 );			// 文字色 白
 					mask = 1;
 					
-					if( selAsk == loop2 ) {
-						window_draw( SCREEN_OFS_X+297,307+(loop2*(81)), 368, 60, 4 );
+					if( selAsk == choice_idx ) {
+						window_draw( SCREEN_OFS_X+297,307+(choice_idx*(81)), 368, 60, 4 );
 	
 						set_act_col();
 						mask |= 4;
 					}
 					
-					drawString_sub(review_str[loop2], (SCREEN_WIDTH / 2), 307+(loop2*(81))+12, mask );
+					drawString_sub(review_str[choice_idx], (SCREEN_WIDTH / 2), 307+(choice_idx*(81))+12, mask );
 				}
 			}
 		}
@@ -546,21 +546,21 @@ public partial class talveliaCanvas : MonoBehaviour
 		
 		int loop;
 		int cnt;
-		int num2;
-		int num3;
+		int sel_entry;
+		int cell_entry;
 		int mask;
 		int max;
-		int max2;
+		int diff_max;
 		int haikei;
 		int dat;
-		float dat1;
+		float font_size;
 		string[] str = { "初　級", "中　級", "上　級" };
-		string[] str2 = { "イージー", "ノーマル", "ハード" };
+		string[] diff_str = { "イージー", "ノーマル", "ハード" };
 		
 		// Keep the current font size so it can be restored after the 36 pt and 24 pt labels below.
-		dat1 = Java.Graphics.GetGameFontSize();
+		font_size = Java.Graphics.GetGameFontSize();
 		
-		num2 = tougijyou_num_get( selGrp, scr_hensu[19] );
+		sel_entry = tougijyou_num_get( selGrp, scr_hensu[19] );
 		haikei = tougijyou_henTWin_get();
 		
 		dat = scr_hensu[721];
@@ -592,7 +592,7 @@ public partial class talveliaCanvas : MonoBehaviour
 			drawString("参加費",SCREEN_OFS_X+454, 205);
 			draw_ptn( 154, SCREEN_OFS_X+803, 208 );
 
-			Java.Graphics.SetGameFontSize( dat1 );		
+			Java.Graphics.SetGameFontSize( font_size );		
 			// The fee table holds 3 entries per row: scr_hensu[721] picks the row and selGrp the
 			// course.
 			draw_kazu_img( tougijyou_sankahi_list[(dat*3)+selGrp],1,SCREEN_OFS_X+777,208,4,1 );
@@ -603,12 +603,12 @@ public partial class talveliaCanvas : MonoBehaviour
 			drawString("参加費",SCREEN_OFS_X+454, 205);
 			draw_ptn( 154, SCREEN_OFS_X+803, 208 );
 
-			Java.Graphics.SetGameFontSize( dat1 );		
+			Java.Graphics.SetGameFontSize( font_size );		
 			draw_kazu_img( tougijyou_sankahi_list[(dat*3)+selGrp],1,SCREEN_OFS_X+777,208,4,1 );
 
-			drawStringCenter(str[selGrp]+"コースに参加｡(LV:"+tougijyou_suishou_lv_list[num2]+"相当)", SCREEN_CTR_X, 77);
+			drawStringCenter(str[selGrp]+"コースに参加｡(LV:"+tougijyou_suishou_lv_list[sel_entry]+"相当)", SCREEN_CTR_X, 77);
 
-			drawString("ルール："+tougijyou_jyouken_list[num2], SCREEN_OFS_X+80, 576);
+			drawString("ルール："+tougijyou_jyouken_list[sel_entry], SCREEN_OFS_X+80, 576);
 		}
 		
 		loop = 0;
@@ -660,9 +660,9 @@ public partial class talveliaCanvas : MonoBehaviour
 		setColor( 16777215 );
 		drawStringCenter("難易度", SCREEN_CTR_X, 467);
 
-		max2 = 3;
+		diff_max = 3;
 		
-		for( loop = 0; loop < max2; loop++ ) {
+		for( loop = 0; loop < diff_max; loop++ ) {
 			mask = 0;
 			
 			reset_clip();
@@ -686,22 +686,22 @@ public partial class talveliaCanvas : MonoBehaviour
 				setColor( 16777215 );
 			}
 			
-			num3 = tougijyou_num_get( selGrp, loop );
+			cell_entry = tougijyou_num_get( selGrp, loop );
 			
 			// Easy on an open course is always shown enabled. Every other cell is greyed unless
-			// the flag for the entry before it is set (120 + num3 - 1).
+			// the flag for the entry before it is set (120 + cell_entry - 1).
 			if( loop > 0 || selGrp > cnt /3 ) {
-				if( scr_flg[120+(num3 - 1)] == 0 ) {
+				if( scr_flg[120+(cell_entry - 1)] == 0 ) {
 					mask = 0;
 					setColor( 9737364 );
 				}
 			}
 			
-			drawString_sub(str2[loop], SCREEN_OFS_X+227+(253*loop), 519, mask|1 );
+			drawString_sub(diff_str[loop], SCREEN_OFS_X+227+(253*loop), 519, mask|1 );
 			
-			// num2/3*3 rounds down to the first difficulty of the course, so the mark lands on
+			// sel_entry/3*3 rounds down to the first difficulty of the course, so the mark lands on
 			// each difficulty whose own flag is set.
-			if( scr_flg[120+(num2/3*3)+loop] != 0 ) {
+			if( scr_flg[120+(sel_entry/3*3)+loop] != 0 ) {
 				draw_ptn( 254, SCREEN_OFS_X+308+(253*loop), 519 );
 				reset_clip();
 			}
@@ -735,13 +735,13 @@ public partial class talveliaCanvas : MonoBehaviour
 		setColor( 16777215 );
 		// An icon entry of -1 means the prize has no picture, and the word スキル is drawn in its
 		// place.
-		if( tougijyou_shouhin_icon[num2*2] != -1 )
-			draw_ptn_sub( tougijyou_shouhin_icon[num2*2],SCREEN_OFS_X+132+24*6, 380,0,30);
+		if( tougijyou_shouhin_icon[sel_entry*2] != -1 )
+			draw_ptn_sub( tougijyou_shouhin_icon[sel_entry*2],SCREEN_OFS_X+132+24*6, 380,0,30);
 		else
 			drawString( "スキル", SCREEN_OFS_X+132+24*5, 380 );
 		
-		if( tougijyou_shouhin_icon[num2*2+1] != -1 )
-			draw_ptn_sub( tougijyou_shouhin_icon[num2*2+1],SCREEN_OFS_X+132+24*6, 380+32,0,30);
+		if( tougijyou_shouhin_icon[sel_entry*2+1] != -1 )
+			draw_ptn_sub( tougijyou_shouhin_icon[sel_entry*2+1],SCREEN_OFS_X+132+24*6, 380+32,0,30);
 		else
 			drawString( "スキル",SCREEN_OFS_X+132+24*5, 380+32 );
 
@@ -749,12 +749,12 @@ public partial class talveliaCanvas : MonoBehaviour
 		drawString("：",SCREEN_OFS_X+132+24*8,380+32);
 		reset_clip();
 		
-		drawString(tougijyou_shouhin_list[num2*2],SCREEN_OFS_X+132+24*9,380);
-		drawString(tougijyou_shouhin_list[num2*2+1],SCREEN_OFS_X+132+24*9,380+32);
+		drawString(tougijyou_shouhin_list[sel_entry*2],SCREEN_OFS_X+132+24*9,380);
+		drawString(tougijyou_shouhin_list[sel_entry*2+1],SCREEN_OFS_X+132+24*9,380+32);
 
 		// Restore the saved font size before the dialog so later text uses the size in use on
 		// entry.
-		Java.Graphics.SetGameFontSize( dat1 );
+		Java.Graphics.SetGameFontSize( font_size );
 		
 		if( selSys == 2 ) {
 			draw_yes_no_dlg("挑戦しますか？", selAsk );
@@ -1078,10 +1078,10 @@ void system_key_con() {
 			// For a player the shown value is dam/10 with a minimum of 1 (35 gives 3, and 5 gives
 			// 1), but the full dam is returned. Enemies return what dam_draw_req gives.
 			if( idx < btl_ply_max ) {
-				int dat2 = dam / 10;
-				if( dat2 == 0 )
-					dat2 = 1;
-				dam_draw_req(idx, dat2*-1, 20,7,wait+4);
+				int shown_dam = dam / 10;
+				if( shown_dam == 0 )
+					shown_dam = 1;
+				dam_draw_req(idx, shown_dam*-1, 20,7,wait+4);
 				ret = dam;
 			}
 			else {
