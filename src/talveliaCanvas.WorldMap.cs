@@ -96,7 +96,7 @@ public partial class talveliaCanvas : MonoBehaviour {
                 478
             }
         };
-        string[] array2 = new string[]
+        string[] district_name = new string[]
         {
             "ＡＭマーチャントビル",
             "ＥＰマーチャントビル",
@@ -179,9 +179,9 @@ public partial class talveliaCanvas : MonoBehaviour {
         float font = Java.Graphics.GetGameFontSize();
         for (i = 0; i < (int)talveliaCanvas.have_item_list_max; i++)
         {
-            int num2 = (int)talveliaCanvas.have_item_list[i];
-            k = (int)talveliaCanvas.SCREEN_OFS_X + (int)array[num2][0];
-            l = (int)array[num2][1];
+            int district_idx = (int)talveliaCanvas.have_item_list[i];
+            k = (int)talveliaCanvas.SCREEN_OFS_X + (int)array[district_idx][0];
+            l = (int)array[district_idx][1];
             talveliaCanvas.draw_ptn(250, k, l);
             // The touch box is 64x64 and starts 15 px up-left of the marker. Taps are only taken
             // while no jump dialog is open.
@@ -195,19 +195,19 @@ public partial class talveliaCanvas : MonoBehaviour {
             }
             // Every name is longer than 2 characters, so this shift applies to all labels. The
             // three overrides below then pin labels that would sit badly.
-            if (array2[num2].Length > 2)
+            if (district_name[district_idx].Length > 2)
             {
                 k -= 24;
             }
-            if (num2 == 2)
+            if (district_idx == 2)
             {
                 k = (int)talveliaCanvas.SCREEN_OFS_X + 18;
             }
-            if (num2 == 6)
+            if (district_idx == 6)
             {
                 k = (int)talveliaCanvas.SCREEN_OFS_X + 250;
             }
-            if (num2 == 10)
+            if (district_idx == 10)
             {
                 k = (int)talveliaCanvas.SCREEN_OFS_X + 691 + 15;
             }
@@ -215,17 +215,17 @@ public partial class talveliaCanvas : MonoBehaviour {
             talveliaCanvas.setHutiColor(3551021);
             // Indexes have_item_list with itemIdx. This needs at least one district listed and
             // itemIdx within range.
-            if (num2 == (int)talveliaCanvas.have_item_list[(int)talveliaCanvas.itemIdx])
+            if (district_idx == (int)talveliaCanvas.have_item_list[(int)talveliaCanvas.itemIdx])
             {
                 talveliaCanvas.set_act_col();
                 Java.Graphics.SetGameFontSize(28f);
-                talveliaCanvas.drawString_sub(array2[num2], k, l + 58, 4);
+                talveliaCanvas.drawString_sub(district_name[district_idx], k, l + 58, 4);
             }
             else
             {
                 talveliaCanvas.setColor(16777215);
                 Java.Graphics.SetGameFontSize(24f);
-                talveliaCanvas.drawString_sub(array2[num2], k, l + 58, 4);
+                talveliaCanvas.drawString_sub(district_name[district_idx], k, l + 58, 4);
             }
         }
         talveliaCanvas.setColor(16777215);
@@ -313,7 +313,7 @@ public partial class talveliaCanvas : MonoBehaviour {
         }
         if ((int)talveliaCanvas.map_jump_flg == 1)
         {
-            this.draw_yes_no_dlg(array2[(int)talveliaCanvas.have_item_list[(int)talveliaCanvas.itemIdx]] + "へ移動しますか？", (int)talveliaCanvas.selAsk);
+            this.draw_yes_no_dlg(district_name[(int)talveliaCanvas.have_item_list[(int)talveliaCanvas.itemIdx]] + "へ移動しますか？", (int)talveliaCanvas.selAsk);
         }
         else
         {
