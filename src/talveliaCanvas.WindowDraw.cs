@@ -604,14 +604,14 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
 	}
 
 	/// <summary>
-	/// A non-empty str2 adds a 32-pixel second line and grows the window by the same amount. Mode 0
+	/// A non-empty sub_str adds a 32-pixel second line and grows the window by the same amount. Mode 0
 	/// also dims the whole screen first.
 	/// </summary>
-	private void draw_dlg_sub(string str, string str2, int mode)
+	private void draw_dlg_sub(string str, string sub_str, int mode)
 	{
 		int height = 0;
 		reset_clip();
-		if (str2 != string.Empty)
+		if (sub_str != string.Empty)
 		{
 			height = 32;
 		}
@@ -624,9 +624,9 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
 		window_draw(SCREEN_OFS_X + 240, 256, 480, 150 + height, 1024);
 		setColor(0xffffff);
 		drawStringCenter(str, SCREEN_CTR_X, 316);
-		if (str2 != string.Empty)
+		if (sub_str != string.Empty)
 		{
-			drawStringCenter(str2, SCREEN_CTR_X, 316 + height);
+			drawStringCenter(sub_str, SCREEN_CTR_X, 316 + height);
 		}
 		// The prompt arrow bobs by curTim in mode 0 and by diaTim % 3 otherwise.
 		if (0 == mode)
@@ -649,12 +649,12 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
 	/// <summary>
 	/// A second line adds 56 pixels and pushes both buttons down by that amount.
 	/// </summary>
-	private void draw_yes_no_dlg_sub(string str, string str2, int mode, int sel, string strY, string strN)
+	private void draw_yes_no_dlg_sub(string str, string sub_str, int mode, int sel, string strY, string strN)
 	{
 		int i;
 		int height = 0;
 		reset_clip();
-		if (str2 != string.Empty)
+		if (sub_str != string.Empty)
 		{
 			height = 32 + 24;
 		}
@@ -669,31 +669,31 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
 		window_draw(SCREEN_OFS_X + 160, 200, 640, 240 + height, 1024);
 		setColor(0xffffff);
 		drawStringCenter(str, SCREEN_CTR_X, 200 + 16);
-		if (str2 != string.Empty)
+		if (sub_str != string.Empty)
 		{
-			drawStringCenter(str2, SCREEN_CTR_X, 200 + 4 + height);
+			drawStringCenter(sub_str, SCREEN_CTR_X, 200 + 4 + height);
 		}
 
 		for (i = 0; i < 2; i++)
 		{
 			window_draw(SCREEN_CTR_X - 120, 260 + (i * 80) + height, 240, 64, 2);
 			setColor(0xffffff);
-			int mode2 = 1;
+			int label_mode = 1;
 			// The selected button is redrawn with the animated frame over its base, and its label
 			// is drawn in the active colour with flag 0x04.
 			if (i == sel)
 			{
 				window_draw(SCREEN_CTR_X - 120, 260 + (i * 80) + height, 240, 64, 4);
 				set_act_col();
-				mode2 |= 0x04;
+				label_mode |= 0x04;
 			}
 			if (0 == i)
 			{
-				drawString_sub(strY, SCREEN_WIDTH / 2, 260 + (i * 80) + 12 + height, mode2);
+				drawString_sub(strY, SCREEN_WIDTH / 2, 260 + (i * 80) + 12 + height, label_mode);
 			}
 			else
 			{
-				drawString_sub(strN, SCREEN_WIDTH / 2, 260 + (i * 80) + 12 + height, mode2);
+				drawString_sub(strN, SCREEN_WIDTH / 2, 260 + (i * 80) + 12 + height, label_mode);
 			}
 		}
 		reset_clip();
@@ -704,7 +704,7 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
   /// The caller's font size is saved first so each temporary switch to 36 can be undone with
   /// SetGameFontSize(size).
   /// </summary>
-  private void draw_shop_set_num_dlg(string str, int item_no, int num, int price, string sel1, string sel2)
+  private void draw_shop_set_num_dlg(string str, int item_no, int num, int price, string strY, string strN)
   {
     float size = Java.Graphics.GetGameFontSize();
     setColor(16777215);
@@ -774,14 +774,14 @@ public partial class talveliaCanvas : UnityEngine.MonoBehaviour
     {
       window_draw(SCREEN_OFS_X + 294, 360, 372, 60, 4);
     }
-    drawStringCenter(sel1, SCREEN_CTR_X, 375);
+    drawStringCenter(strY, SCREEN_CTR_X, 375);
 
     window_draw(SCREEN_OFS_X + 294, 451, 372, 60, 2);
     if (KeyPad.KeyPad.CheckTouchArea(SCREEN_OFS_X + 294, 451, 372, 60, -1, false) || selAsk == 1)
     {
       window_draw(SCREEN_OFS_X + 294, 451, 372, 60, 4);
     }
-    drawStringCenter(sel2, SCREEN_CTR_X, 466);
+    drawStringCenter(strN, SCREEN_CTR_X, 466);
   }
 
 }
