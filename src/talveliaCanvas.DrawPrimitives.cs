@@ -573,7 +573,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 		int[] vtx_tbl = new int[]{ x , y , -z , x+wh , y , -z , x+wh , y+ht , -z , x , y+ht , -z } ;
 		int[] col_tbl = new int[]{ color } ;
 
-		PrimitiveArray prim = new PrimitiveArray( 0x4000000 , 1024 , 1 , false ) ;
+		PrimitiveArray prim = new PrimitiveArray( Graphics3D.PRIMITIVE_QUADS , 1024 , 1 , false ) ;
 		int[] array_buf ;
 		array_buf = prim.getVertexArray() ;
 		if ( array_buf != null ) {
@@ -629,7 +629,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 			vtx_tbl[10] = e_pos[1];
 		}
 
-		PrimitiveArray prim = new PrimitiveArray( 0x4000000 , 1024 , 1 , false ) ;
+		PrimitiveArray prim = new PrimitiveArray( Graphics3D.PRIMITIVE_QUADS , 1024 , 1 , false ) ;
 		int[] array_buf ;
 		array_buf = prim.getVertexArray() ;
 		if ( array_buf != null ) {
@@ -652,7 +652,7 @@ public partial class talveliaCanvas : MonoBehaviour {
 		int[] vtx_tbl = new int[]{ x1 , y1 , -z , x2 , y2 , -z , x3 , y3 , -z} ;
 		int[] col_tbl = new int[]{ color } ;
 
-		PrimitiveArray prim = new PrimitiveArray( 50331648 , 1024 , 1 , false ) ;
+		PrimitiveArray prim = new PrimitiveArray( Graphics3D.PRIMITIVE_TRIANGLES , 1024 , 1 , false ) ;
 		int[] array_buf ;
 		array_buf = prim.getVertexArray() ;
 		if ( array_buf != null ) {
