@@ -1058,7 +1058,8 @@ public partial class talveliaCanvas : MonoBehaviour
 					{
 						work = chrIdx;
 						// A reflected hit is credited to the current actor. Damage to a party
-						// member ends the damage animation at once.
+						// member ends the damage animation at once: 1 here, 0 after the count
+						// below.
 						if (this.reflect_chk(work) != 0)
 						{
 							work = (int)this.btl_act_que_tbl[0];
@@ -1069,7 +1070,7 @@ public partial class talveliaCanvas : MonoBehaviour
 						}
 						if (work < talveliaCanvas.btl_ply_max)
 						{
-							talveliaCanvas.dam_ani_time = 0;
+							talveliaCanvas.dam_ani_time = 1;
 						}
 					}
 				}

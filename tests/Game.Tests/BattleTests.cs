@@ -67,8 +67,10 @@ public class BattleTests
 	public void AnEventBattleLostWithG2GoesOnWithItsScriptAndScrFlg38Zero()
 	{
 		GameRun run = new GameRun();
+		run.Probe = () => Int(run, "dam_ani_time");
 		// The party falls on the monsters' first turns; the defeat closes by itself.
 		Assert.Equal(0, run.Play([.. ToEventBattle(10), "wait 200"]));
+		Assert.All(run.Probed, t => Assert.True((int)t >= 0));	// a hit on the party ends its animation at 0
 		Assert.Contains(Battle, run.Phases);
 		Assert.DoesNotContain(GameOver, run.Phases);
 		Assert.Equal(Field, run.Phases[^1]);
