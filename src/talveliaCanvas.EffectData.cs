@@ -643,7 +643,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 {
                     // now_buff_no has to be set before play_effect, because the helpers below read
                     // the per-slot counters through it.
-                    now_buff_no = (sbyte)i;
+                    now_buff_no = (short)i;
                     play_effect(efe_buff_data_efe_no[i], SCREEN_OFS_X + efe_buff_data_x[i], efe_buff_data_y[i]);
                     all_efe_time[now_buff_no]++;
                 }

@@ -1048,7 +1048,7 @@ public partial class talveliaCanvas : MonoBehaviour //Canvas
 	private static short[][] req_chk_buff;
 	private static sbyte pmx;
 	private static sbyte pmy;
-	private static sbyte now_buff_no;
+	private static short now_buff_no;
 	private static byte oku_flg;
 	private static byte tenmetu_draw_flg;
 	private static byte effect_req_cnt;
