@@ -425,13 +425,13 @@ public partial class talveliaCanvas : MonoBehaviour
                         int chrIdx = (int)talveliaCanvas.chr_idx_search(0, talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0);
                         int landOk = 0;
                         // Landing is refused if another character stands on the spot. The floor
-                        // attribute must also be 999 or above but below the map's hit-table limit,
-                        // must not be 999 itself, and must not be in the range 25..28. A refused
-                        // landing sends the ship back up (addy +4).
+                        // attribute must also be below the map's hit-table limit, must not be 999,
+                        // and must not be in the range 25..28. A refused landing sends the ship
+                        // back up (addy +4).
                         if (chrIdx < 0)
                         {
                             int hitAtr = talveliaCanvas.hit_chk2(talveliaCanvas.gchr_x[0], talveliaCanvas.gchr_y[0], 0, 0);
-                            if (hitAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 999)
+                            if (hitAtr < (int)((short)this.map_hit_tbl[(int)talveliaCanvas.map_png_tbl[0][0]][0]) && hitAtr >= 0)
                             {
                                 if (hitAtr < 25 || hitAtr > 28)
                                 {
