@@ -688,8 +688,12 @@ namespace Java
             if (primitives.getType() == Graphics3D.PRIMITIVE_POINTS)
             {
                 // Points: each one becomes a small quad of four corners at distance 0.5 along the
-                // diagonals, about 0.35 on each axis, around the scaled position.
-                for (int i = 0; i < arrayUseSize / 12; i++)
+                // diagonals, about 0.35 on each axis, around the scaled position, so the output
+                // holds four vertices a point.
+                vertices = new Vector3[arrayUseSize / 3 * 4];
+                uvs = new Vector2[vertices.Length];
+                colors = new Color[vertices.Length];
+                for (int i = 0; i < arrayUseSize / 3; i++)
                 {
                     uvs[i] = Vector2.zero;
                     colors[i] = col;
@@ -701,11 +705,11 @@ namespace Java
                     vertices[i * 4 + 2] = v + new Vector3(1, 1, 0).normalized * (size);
                     vertices[i * 4 + 3] = v + new Vector3(-1, 1, 0).normalized * (size);
                 }
-                // Per-vertex colours are written from index 0 up, so they overwrite the colours
-                // set in the loop above.
-                for (int i = 0; i < colorArray.Length; i++)
+                // Each point's colour goes to its four corners, over the colours set in the loop
+                // above.
+                for (int i = 0; i < colors.Length && i / 4 < colorArray.Length; i++)
                 {
-                    colors[i] = getBlendColor(attr, getIntOfColor(colorArray[i]));
+                    colors[i] = getBlendColor(attr, getIntOfColor(colorArray[i / 4]));
                 }
 
 

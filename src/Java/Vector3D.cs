@@ -46,15 +46,15 @@ namespace Java
 		}
 
 		/// <summary>
-		/// Scales by 4096/length, so each component ends up near 4096 times its unit value. d/16 is
-		/// cast to int before multiplying.
+		/// Scales by 4096/length, so each component ends up near 4096 times its unit value. Each
+		/// product is cast to int after multiplying.
 		/// </summary>
 		public void normalize()
 		{
 			float d = (((4096* 16))/Mathf.Sqrt(x*x + y*y + z*z));
-			x *= (int)(d/(16));
-			y *= (int)(d/(16));
-			z *= (int)(d/(16));
+			x = (int)(x*d/(16));
+			y = (int)(y*d/(16));
+			z = (int)(z*d/(16));
 		}
 
 		public override string ToString(){
