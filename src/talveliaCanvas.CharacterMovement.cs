@@ -45,9 +45,7 @@ public partial class talveliaCanvas : MonoBehaviour
                 if ((int)gchr_fuk_mode[i] != 254 && (int)gchr_fuk_mode[i] != 253)
                 {
                     gchr_fuk_mode[i]--;
-                    // The byte wraps from 0 to 255 on the decrement. This check reads that wrap
-                    // through the int cast and never sees a value below zero, so expiry actually
-                    // happens when the byte hits 255 in the check at line 44.
+                    // The count is a short, so a timed bubble expires as it goes from 0 to -1.
                     if ((int)gchr_fuk_mode[i] < 0)
                     {
                         gchr_fuk_mode[i] = 255;
